@@ -1,0 +1,34 @@
+using FluentValidation;
+
+namespace FluentValidation
+{
+    /// <summary>
+    /// Static class for implementing custom FluentValidation rules
+    /// </summary>
+    public static class IRuleBuilderOptions
+    {
+        /// <summary>
+        /// Checks if the validation context is not null before running the check
+        /// </summary>
+        /// <param name="rule">The validation rule being checked</param>
+        /// <returns>The validation options</returns>
+        public static IRuleBuilderOptions<T, TProperty> WhenNotNull<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule, ApplyConditionTo applyConditionTo = ApplyConditionTo.AllValidators)
+        {
+            // The condition tests the object being validated, not the property value, so a null
+            // property still runs the rule.
+            return rule.Configure(config => config.ApplyCondition(p => p != null, applyConditionTo));
+        }
+
+        /// <summary>
+        /// Checks if the instance being validated is a string that is neither null nor empty before running the check
+        /// </summary>
+        /// <param name="rule">The validation rule being checked</param>
+        /// <returns>The validation options</returns>
+        public static IRuleBuilderOptions<T, TProperty> UnlessIsNullOrEmpty<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule, ApplyConditionTo applyConditionTo = ApplyConditionTo.AllValidators)
+        {
+            // Any instance that is not a string skips the rule entirely, as do null and empty
+            // strings; only a non-empty string instance is checked.
+            return rule.Configure(config => config.ApplyCondition(p => p.InstanceToValidate is string instance && !string.IsNullOrEmpty(instance), applyConditionTo));
+        }
+    }
+}

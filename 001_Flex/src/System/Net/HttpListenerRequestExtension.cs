@@ -1,0 +1,45 @@
+// ReSharper disable CheckNamespace
+
+namespace System.Net;
+
+public static class HttpListenerRequestExtension
+{
+    public static Dictionary<string, string> GetFormValues(this HttpListenerRequest request)
+    {
+        var keyValuePairs = new Dictionary<string, string>();
+
+        // Missing request, empty body or no content type all give an empty dictionary.
+        if (request == null || !request.HasEntityBody || request.ContentType == null)
+        {
+            return keyValuePairs;
+        }
+
+        Stream body = request.InputStream;
+        Text.Encoding encoding = request.ContentEncoding;
+        using (IO.StreamReader reader = new(body, encoding))
+        {
+            // Only URL-encoded forms are parsed; other content types give an empty dictionary but
+            // the body is still consumed and closed.
+            if (request.ContentType.ToLower() == "application/x-www-form-urlencoded")
+            {
+                var pairs = reader
+                    .ReadToEnd()
+                    .Split('&')
+                    .Select(
+                        t => t.Split('=')
+                    );
+                foreach (var pair in pairs)
+                {
+                    // Keys are added undecoded and values decoded; a repeated key makes Add throw,
+                    // and a pair without "=" makes pair[1] throw.
+                    keyValuePairs.Add(pair[0], WebUtility.UrlDecode(pair[1]));
+                }
+            }
+
+            body.Close();
+            reader.Close();
+        }
+
+        return keyValuePairs;
+    }
+}

@@ -1,0 +1,15 @@
+namespace Flex.Hardware.DataObjects.Enumerations
+{
+    /// <summary>
+    /// Values have gaps, for example 1 then 5, so they must not be treated as a dense range or
+    /// array index.
+    /// </summary>
+    public enum SourceSystem
+    {
+        Mercury = 0,
+        Assa = 1,
+        Axis = 5,
+        Isonas = 9,
+        Engage = 13,
+    }
+}

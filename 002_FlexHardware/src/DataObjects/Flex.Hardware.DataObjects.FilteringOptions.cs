@@ -1,0 +1,15 @@
+namespace Flex.Hardware.DataObjects
+{
+    /// <summary>
+    /// Independent flags with no defaults set here, so each one starts false.
+    /// </summary>
+    public class FilteringOptions
+    {
+        public bool Operator { get; set; }
+        public bool TenantsEnabled { get; set; }
+        public bool TenantsFiltering { get; set; }
+        public bool ExplicitTenantFiltering { get; set; }
+        public bool ExplicitOperatorFiltering { get; set; }
+    }
+
+}

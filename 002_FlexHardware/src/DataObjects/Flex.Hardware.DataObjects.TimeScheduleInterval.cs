@@ -1,0 +1,52 @@
+using System;
+
+namespace Flex.Hardware.DataObjects
+{
+    /// <summary>
+    /// Time Schedule Interval object
+    /// </summary>
+    public class TimeScheduleInterval
+    {
+        /// <summary>
+        /// Day flags and the eight holiday flags are independent, so any mix is allowed.
+        /// </summary>
+        public bool Sunday { get; set; }
+
+        public bool Monday { get; set; }
+
+        public bool Tuesday { get; set; }
+
+        public bool Wednesday { get; set; }
+
+        public bool Thursday { get; set; }
+
+        public bool Friday { get; set; }
+
+        public bool Saturday { get; set; }
+
+        /// <summary>
+        /// Nothing in this type relates Start to Stop.
+        /// </summary>
+        public DateTime Start { get; set; }
+
+        public DateTime Stop { get; set; }
+
+        public bool Holiday1 { get; set; }
+
+        public bool Holiday2 { get; set; }
+
+        public bool Holiday3 { get; set; }
+
+        public bool Holiday4 { get; set; }
+
+        public bool Holiday5 { get; set; }
+
+        public bool Holiday6 { get; set; }
+
+        public bool Holiday7 { get; set; }
+
+        public bool Holiday8 { get; set; }
+
+        public Guid UniqueKey { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using AutoMapper;
+using AutoMapper.QueryableExtensions;
+
+using Flex.API.Services;
+
+using Microsoft.EntityFrameworkCore;
+
+using System.Data.Common;
+
+namespace Flex.Hardware.Stores;
+
+public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLevelRemover
+{
+private async Task<IEnumerable<InternalGroups>> GetAccessLevelGroups()
+{
+// Read-only projection: AsNoTracking avoids change tracking, and ProjectTo selects only the
+// InternalGroups columns in SQL.
+var internalGroups = await _draravanFusionEntities.AccessLevelGroups
+.AsNoTracking()
+.ProjectTo<InternalGroups>(_mapper.ConfigurationProvider)
+.ToListAsync();
+
+return internalGroups;
+}
+
+}

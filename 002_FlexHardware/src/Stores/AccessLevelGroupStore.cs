@@ -1,0 +1,364 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Data.Common;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+using AutoMapper;
+using AutoMapper.QueryableExtensions;
+using CodexMicroORM.Core;
+using Flex.API.DataObjects;
+using Flex.API.DataObjects.Enumerations;
+using Flex.API.Enumerations;
+using Flex.API.Extensions;
+using Flex.API.Requests;
+using Flex.API.Services;
+using Flex.Audit;
+using Flex.Authorization;
+using Flex.Common.Services.Abstractions;
+using Flex.Common.Stores;
+using Flex.Common.Utilities;
+using Flex.EntityFrameworkCore;
+using Flex.EntityFrameworkCore.Composites;
+using Flex.Hardware.Extensions;
+using Flex.Hardware.Pipelines.CustomRequests;
+using Flex.Hardware.Services;
+using Flex.Hardware.Stores.Abstraction;
+using Flex.Localization.Liquid;
+using Gurock.SmartInspect;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Data.SqlClient;
+using Microsoft.EntityFrameworkCore;
+using Newtonsoft.Json;
+using LocalizeEnum = Flex.Localization.Localize;
+using ValidationResult = Flex.API.Utilities.ValidationResult;
+
+namespace Flex.Hardware.Stores;
+
+public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLevelRemover
+{
+    private readonly IFlexAudit _audit;
+    private readonly IMapper _mapper;
+    private readonly DraravanFusionModel _context;
+    private readonly IOperatorRightsStore _operatorRights;
+    private readonly ISession<AccessLevelGroupStore> _logger;
+    private readonly ISettingsService _settings;
+    private readonly ILiquidStringLocalizer _liquidLocalizer;
+    private readonly AccessLevelGroupItemsExecutor _itemsExecutor;
+    private readonly IDatabaseSize _databaseSize;
+
+    public AccessLevelGroupStore(ISession<AccessLevelGroupStore> logger, DraravanFusionModel context, IMapper mapper, ILiquidStringLocalizer liquidLocalizer, IOperatorRightsStore operatorRights, ISettingsService settings, IFlexAudit audit, AccessLevelGroupItemsExecutor itemsExecutor, IDatabaseSize databaseSize)
+    {
+        _mapper = mapper;
+        _logger = logger;
+        _context = context;
+        _liquidLocalizer = liquidLocalizer;
+        _operatorRights = operatorRights;
+        _settings = settings;
+        _audit = audit;
+        _itemsExecutor = itemsExecutor;
+        _databaseSize = databaseSize;
+    }
+
+    /// <summary>
+    /// Only groups of the access-level group type whose sub-type is Main or Assets are listed; the
+    /// query is read without change tracking.
+    /// </summary>
+    private Task<List<AccessLevelGroup>> AllAccessLevelsAsync()
+    {
+        return _context.Groups.Where(q => q.GroupType == (int)GroupType.AccessLevelGroup && (q.SubGroupType == (int)AccessLevelType.Main || q.SubGroupType == (int)AccessLevelType.Assets)).OrderBy(q => q.GroupName).ProjectTo<AccessLevelGroup>(_mapper.ConfigurationProvider).AsNoTracking().ToListAsync();
+    }
+
+    private async Task<StoreResult<IEnumerable<AccessLevelGroup>>> GetAll(Func<Task<List<AccessLevelGroup>>> accessLevels, bool includeItems = false)
+    {
+        using var task = _logger.TraceMethodInOut<IEnumerable<AccessLevelGroup>>();
+
+        try
+        {
+            // The query delegate is invoked here, inside the try, so failures thrown while it
+            // starts are turned into error results like those raised while it is awaited.
+            return await GetUserAccessGroups(accessLevels(), new UserAccessLevelGroupsRequest(includeItems));
+        }
+        catch (SqlException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromLicenseServer, o => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Database, message);
+        }
+        catch (DbException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromSql, o => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Database, message);
+        }
+        catch (Exception e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CouldNotLoad, operation => "Retrieving All Access Levels",
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Exception, message);
+        }
+    }
+
+    /// <summary>
+    /// Returns every main and asset access-level group ordered by name, without items. Failures are
+    /// reported as a Database or Exception result rather than thrown.
+    /// </summary>
+    public async Task<StoreResult<IEnumerable<AccessLevelGroup>>> GetAllAsync()
+    {
+        try
+        {
+            var accessLevels = await GetAll(AllAccessLevelsAsync);
+            return accessLevels;
+        }
+        catch (SqlException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromLicenseServer, operation => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Database, message);
+        }
+        catch (DbException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromSql, operation => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Database, message);
+        }
+        catch (Exception e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CouldNotLoad, operation => "Retrieving All Access Levels",
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Exception, message);
+        }
+    }
+
+    /// <summary>
+    /// Fetches one main or asset access-level group by unique key. An unknown key gives a result
+    /// holding null, not an error.
+    /// </summary>
+    public async Task<StoreResult<AccessLevelGroup?>> GetAsync(Guid uniqueKey)
+    {
+        try
+        {
+            _logger.LogGuid(nameof(uniqueKey), uniqueKey);
+
+            var storeResult = await Get(() => (_context.Groups.Where(q => q.GroupType == (int)GroupType.AccessLevelGroup && q.UniqueKey == uniqueKey && (q.SubGroupType == (int)AccessLevelType.Main || q.SubGroupType == (int)AccessLevelType.Assets)).OrderBy(q => q.GroupName).ProjectTo<AccessLevelGroup>(_mapper.ConfigurationProvider)).AsNoTracking().FirstOrDefaultAsync());
+            return storeResult;
+        }
+        catch (SqlException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromLicenseServer, operation => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<AccessLevelGroup?>(StoreOperationResult.Database, message);
+        }
+        catch (DbException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromSql, operation => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<AccessLevelGroup?>(StoreOperationResult.Database, message);
+        }
+        catch (Exception e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CouldNotLoad, operation => "Retrieving Access Level",
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<AccessLevelGroup?>(StoreOperationResult.Exception, message);
+        }
+    }
+
+    /// <summary>
+    /// Returns the access-level groups assigned to one credential. The key is recorded for audit
+    /// before the query runs.
+    /// </summary>
+    public async Task<StoreResult<IEnumerable<AccessLevelGroup>>> GetAllAsync(Guid credentialKey)
+    {
+        try
+        {
+            // Recorded before loading, so the audit entry carries the credential key even when the
+            // load fails.
+            _audit.AddKeyItem(AuditKey.Key, credentialKey);
+
+            return await GetAll(() => CredentialAccessLevelsAsync(credentialKey));
+        }
+        catch (SqlException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromLicenseServer, operation => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Database, message);
+        }
+        catch (DbException e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CannotLoadHardwareConfigurationFromSql, operation => LocalizeEnum.AccessLevel,
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Database, message);
+        }
+        catch (Exception e)
+        {
+            var message = _liquidLocalizer[LocalizeEnum.CouldNotLoad, operation => "Retrieving All Access Levels",
+                exception => e];
+            _logger.LogException(message, e);
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Exception, message);
+        }
+    }
+
+    /// <summary>
+    /// Builds the assignable set from the system groups found among the groups that can be
+    /// assigned; an empty source gives an empty list.
+    /// </summary>
+    private async Task<IEnumerable<InternalGroups>> AssignableGroups()
+    {
+        var groups = await GetAssignableGroups();
+        var list = new List<InternalGroups>();
+
+        list.AddRange(GetSystemGroups(groups).ToList());
+
+        return list;
+    }
+
+    /// <summary>
+    /// Loads visible groups of type 3 with their access rows, one InternalGroups per group key,
+    /// sub-type, name and unique key.
+    /// </summary>
+    private async Task<IEnumerable<InternalGroups>> OperatorExplicitGroups()
+    {
+        using var task = _logger.TraceMethodInOut<IEnumerable<InternalGroups>>();
+
+        // The join and grouping are materialised with ToListAsync before items are built, so the
+        // item projection runs in memory.
+        var query = await _context.Groups.Where(q => q.IsHidden == false && q.GroupType == 3)
+                                  .Join(_context.Accesses, q => q.ItemId, k => k.GroupId,
+                                   (group, access) => new
+                                   {
+                                       GroupName = group.GroupName,
+                                       TypeOf = group.SubGroupType,
+                                       GroupKey = access.GroupId,
+                                       AccessKey = access.ItemId,
+                                       AccessSubGroup = access.SubGroupType,
+                                       Name = access.GroupName,
+                                       GroupUniqueKey = group.UniqueKey
+                                   })
+                                  .GroupBy(p => new
+                                  {
+                                      p.GroupKey,
+                                      p.TypeOf,
+                                      p.GroupName,
+                                      p.GroupUniqueKey
+                                   })
+                                   .ToListAsync();
+
+        return query.Select(accessLevelGroup => new InternalGroups((AccessLevelType)accessLevelGroup.Key.TypeOf,
+                     accessLevelGroup.Select(p => new AccessLevelGroupItem
+                     {
+                         Name = p.Name,
+                         Key = p.AccessKey,
+                         AccessType = p.AccessSubGroup == 1 ? Enumerations.AccessType.AllOn : Enumerations.AccessType.Off
+                     }), accessLevelGroup.Key.GroupName, accessLevelGroup.Key.GroupUniqueKey));
+    }
+
+    /// <summary>
+    /// Runs the same query and projection as OperatorExplicitGroups.
+    /// </summary>
+    private async Task<IEnumerable<InternalGroups>> TenantExplicitGroups()
+    {
+        using var task = _logger.TraceMethodInOut<IEnumerable<InternalGroups>>();
+
+        var query = await _context.Groups.Where(q => q.IsHidden == false && q.GroupType == 3)
+                                  .Join(_context.Accesses, q => q.ItemId, k => k.GroupId,
+                                   (group, access) => new
+                                   {
+                                       GroupName = group.GroupName,
+                                       TypeOf = group.SubGroupType,
+                                       GroupKey = access.GroupId,
+                                       AccessKey = access.ItemId,
+                                       AccessSubGroup = access.SubGroupType,
+                                       Name = access.GroupName,
+                                       GroupUniqueKey = group.UniqueKey
+                                   })
+                                  .GroupBy(p => new
+                                  {
+                                      p.GroupKey,
+                                      p.TypeOf,
+                                      p.GroupName,
+                                      p.GroupUniqueKey
+                                   })
+                                   .ToListAsync();
+
+        return query.Select(accessLevelGroup => new InternalGroups((AccessLevelType)accessLevelGroup.Key.TypeOf,
+                     accessLevelGroup.Select(p => new AccessLevelGroupItem
+                     {
+                         Name = p.Name,
+                         Key = p.AccessKey,
+                         AccessType = p.AccessSubGroup == 1 ? Enumerations.AccessType.AllOn : Enumerations.AccessType.Off
+                     }), accessLevelGroup.Key.GroupName, accessLevelGroup.Key.GroupUniqueKey));
+    }
+
+    /// <summary>
+    /// Reads the levels of one group through a table-valued function. FromSqlInterpolated passes
+    /// groupId as a parameter, not as text spliced into the query.
+    /// </summary>
+    private Task<List<AccessLevelGroupLevel>> GetAccessLevelGroupLevelsAsync(int groupId)
+    {
+        return _context.AccessLevelGroupLevels.FromSqlInterpolated($"SELECT * FROM [dbo].[FlexV2_AccessLevelsByGroupId]({groupId})")
+            .AsNoTracking()
+            .ToListAsync();
+    }
+
+    /// <summary>
+    /// For each removed level, either removes the credential from the controller or re-sends it,
+    /// depending on whether the credential still has access there. An empty array sends nothing.
+    /// </summary>
+    private async Task RemoveCredentialFromPanel(Keycard keycard, params RemovedLevels[] removedLevels)
+    {
+        // Controllers or sites of zero are skipped, and entries are ordered and de-duplicated by
+        // Packed, so each packed door or level gets at most one pair of commands per call.
+        var items = removedLevels.Where(p => p.Controller > 0 && p.Site > 0).OrderBy(p => p.Packed).DistinctBy(p => p.Packed);
+
+        foreach (var rLevel in items)
+        {
+            string auditText;
+
+            // Precision is tested before group, so an entry flagged as both is audited as
+            // precision access.
+            if (rLevel.IsPrecision)
+            {
+                auditText = $"Removed Precision Access for door {rLevel.Site}.{rLevel.Controller}.D{rLevel.Key}";
+            }
+            else if (rLevel.IsGroup)
+            {
+                auditText = $"Removed Access Level Group ({rLevel.Name}) from {rLevel.Site}.{rLevel.Controller}";
+            }
+            else
+            {
+                auditText = $"Removed Access Level {rLevel.Site}.{rLevel.Controller}.AL{rLevel.Key}";
+            }
+
+            // When the credential keeps no access level on this site and controller, the
+            // controller is told to drop the card; otherwise the whole credential is downloaded
+            // again so the controller holds its remaining access.
+            if (_context.FlexV2KeyCardAccessLevelCount(keycard.UniqueKey, rLevel.Site, rLevel.Controller) == 0)
+            {
+                // The delete command runs first, then the issue command, both with the same audit
+                // text; keep this order when changing the removal sequence.
+                await _context.AddDraravanDirectCommand(_operatorRights, auditText, rLevel.Site,
+                    CommandCode.DraravanKit_KeyCardsMarkedAsDeletedBitRemoved, 2, rLevel.Controller, 0,
+                    0, 0, 0, 0, 0, -1, 0, string.Empty, keycard.KeyNumber);
+
+                await _context.AddDraravanIssueCommand(_operatorRights, auditText, rLevel.Site, rLevel.Controller,
+                    keycard.KeyNumber ?? 0ul, keycard.KeycardID);
+            }
+            else
+            {
+                await _context.AddCredentialDownload(_operatorRights, auditText, keycard, 0, 0);
+            }
+        }
+    }
+}

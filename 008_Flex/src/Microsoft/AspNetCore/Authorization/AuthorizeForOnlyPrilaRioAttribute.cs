@@ -1,0 +1,10 @@
+namespace Microsoft.AspNetCore.Authorization
+{
+    public class AuthorizeForOnlyPrilaRioAttribute : AuthorizeAttribute
+    {
+        public AuthorizeForOnlyPrilaRioAttribute() : base()
+        {
+            Policy = "PrilaRioOnly";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Microsoft.AspNetCore.Authorization
+{
+    public class AutoAuthorizeAttribute : AuthorizeAttribute
+	{
+        public AutoAuthorizeAttribute() : base()
+        {
+            Policy = "Dynamic";
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace BlazorStrap
+{
+    public partial class BSStepperLabel : CodeBSStepperLabel {}
+}

@@ -1,0 +1,38 @@
+using BlazorComponentUtilities;
+using Microsoft.AspNetCore.Components;
+using RenderTreeBuilder = Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder;
+
+namespace BlazorStrap;
+
+/// <summary>
+/// Moves the group to the step before the current one; the first step leaves it unchanged.
+/// </summary>
+public class CodeBSStepperPrevious : ComponentBase
+{
+    [Parameter(CaptureUnmatchedValues = true)]
+    public IDictionary<string, object> UnknownParameters { get; set; }
+
+    public string ClassName
+    {
+        get
+        {
+            var builder = new CssBuilder("btn btn-primary");
+            builder.AddClass(Class);
+            return builder.Build();
+        }
+    }
+
+    [Parameter]
+    public string Class { get; set; }
+
+    [Parameter]
+    public RenderFragment ChildContent { get; set; }
+
+    [CascadingParameter] protected BSStepperGroup Group { get; set; }
+
+    public Task Previous()
+    {
+        // Throws if no step is selected.
+        return Group.Selected.Previous();
+    }
+}

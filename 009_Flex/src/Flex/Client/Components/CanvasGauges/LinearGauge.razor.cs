@@ -1,0 +1,19 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+namespace Flex.Client.Components.CanvasGauges;
+[Authorize]
+public class LinearGauge : BaseGauge
+{
+    /// <summary>
+    /// The data-type attribute selects the linear gauge; all other options come from Attributes.
+    /// </summary>
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenElement(0, "canvas");
+        builder.AddAttribute(1, "data-type", "linear-gauge");
+        // Added after data-type, so a data-type in Attributes takes precedence.
+        builder.AddMultipleAttributes(2, Attributes);
+        builder.CloseElement();
+    }
+}

@@ -1,0 +1,16 @@
+using Flex.Shared;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Timer = Flex.Shared.Timer;
+
+namespace Flex.Client.Components.Dashboard.Metrics;
+
+[Authorize]
+public partial class TimerChart
+{
+    /// <summary>
+    /// Meter and Histogram may each be null; only the parts present get a chart.
+    /// </summary>
+    [Parameter]
+    public Timer Data { get; set; } = null!;
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Threading.Tasks;
+using Flex.SignalR;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Diagnostics.HealthChecks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.Configuration;
+
+namespace Flex
+{
+    public class Startup
+    {
+        /// <summary>
+        /// Route patterns that are answered with a not-found status instead of reaching controllers
+        /// or fallbacks. Entries without a catch-all match only that exact single path segment.
+        /// </summary>
+        private readonly string[] IgnoredDispatches = new string[]
+        {
+            "/ManagementServer/{*more}",
+            "/IDP/{*more}",
+            "/serverAPI/{*more}",
+            "/RCServer/{*more}",
+            ".env",
+            "shell",
+            "_profiler",
+            "phpinfo.php",
+            "phpinfo",
+            "aws.yml",
+            ".env.bak",
+            "info.php",
+            ".aws",
+            "config.js",
+            "T3Blbk9wdG",
+            "portal",
+            "hudson",
+            "setup.cgi",
+            "a.txt",
+            "debug",
+            "latest",
+            "system_api.php",
+            "streaming",
+            "stalker_portal",
+            "stream",
+            "flu",
+            "evox",
+            "HNAP1",
+            "vendor",
+            "wp-content",
+            "solr",
+            "index.php",
+            "console",
+            "Autodiscover",
+            "_ignition",
+            "actuator",
+            "boafor"
+        };
+
+        private readonly IWebHostEnvironment _environment;
+        public Startup(IConfiguration configuration, IWebHostEnvironment environment)
+        {
+            this.Configuration = configuration;
+            _environment = environment;
+        }
+
+        private IConfiguration Configuration { get; }
+
+        public static IServiceProvider ServiceProvider { get; set; }
+
+        /// <summary>
+        /// Registers all endpoints. The ignored patterns come first so the probing paths are
+        /// claimed before the general routes.
+        /// </summary>
+        private void fm(IEndpointRouteBuilder p)
+        {
+            foreach (var m in this.IgnoredDispatches)
+            {
+                // Only POST requests to these patterns are intercepted here. The handler sets 404
+                // and writes no body.
+                p.MapPost(m, context =>
+                {
+                    // 404
+                    return Task.FromResult(context.Response.StatusCode = 404);
+                });
+            }
+            p.MapHub<SystemHub>("/signalr/api/v2/system");
+            p.MapControllers();
+            p.MapDefaultControllerRoute();
+            // Catch-all fallback to Home/Index for any path that no other route matches.
+            p.MapFallbackToController("Index", "Home");
+            // Takes precedence over the general fallback for /api paths. The nonfile constraint
+            // leaves paths that look like file names, such as /api/x.js, to other handling.
+            p.MapFallbackToController("/api/{**path:nonfile}", "ApiFallback", "Home");
+
+            p.MapHealthChecks("/health", new HealthCheckOptions()
+            {
+                // Exclude caching for this
+                AllowCachingResponses = false,
+            });
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace FlexibleAssistant.Views
+{
+    public partial class NavigationView
+    {
+        /// <summary>
+        /// Loads the view's XAML markup.
+        /// </summary>
+        public NavigationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,362 @@
+using Argus.Core.Identity;
+using Argus.Core.Model;
+using Argus.Core.Security;
+using Argus.Core.Snapshots;
+using Argus.Remediation.Executors;
+using Argus.Remediation.Model;
+using Argus.Remediation.Templates.Builders;
+
+namespace Argus.Remediation.Templates;
+
+/// <summary>
+/// The remediation catalog. Each template is offered for the finding checks it is registered for.
+/// </summary>
+public static class TemplateCatalog
+{
+    /// <summary>
+    /// Lazy&lt;T&gt; in its default thread-safe mode runs Create at most once, even under
+    /// concurrent first access, and every caller then shares the same template instances. If Create
+    /// throws, that exception is cached and rethrown on every later read of All, so a bad template
+    /// constructor breaks the whole catalog rather than one entry.
+    /// </summary>
+    private static readonly Lazy<IReadOnlyList<IRemediationTemplate>> Lazy = new(Create);
+
+    /// <summary>All templates, built once.</summary>
+    public static IReadOnlyList<IRemediationTemplate> All => Lazy.Value;
+
+    /// <summary>
+    /// Matching is an exact, case-sensitive string comparison against each template's CheckIds. A
+    /// check id can be registered on more than one template, so callers must expect zero, one or
+    /// several results. They come back in catalog order. An unknown id yields an empty sequence
+    /// rather than an error. The query is lazy and is re-run on each enumeration, but the
+    /// underlying list never changes after it is built.
+    /// </summary>
+    public static IEnumerable<IRemediationTemplate> For(string checkId) =>
+        All.Where(t => t.CheckIds.Contains(checkId));
+
+    // --- condition helpers (pure functions of the scan snapshot) ---
+
+    private static bool Tier0Group(ScanContext c, DirectoryObject g) => c.Tier0.Tier0GroupDns.Contains(g.Dn);
+
+    // 525 = Protected Users
+    private static bool ProtectedUsers(ScanContext c, DirectoryObject g) =>
+        g.ObjectSid is { } s && WellKnownSids.RidOf(s) == 525;
+
+    /// <summary>
+    /// True only when both the dc-host and sysvol collectors ran for this scan. The check id is
+    /// tested only for being non-empty; it does not otherwise change the result. Every caller
+    /// passes a literal id, so in practice this is a collector check that keeps the audit id
+    /// visible at the call site.
+    /// </summary>
+    private static bool AuditOn(ScanContext c, string checkId) =>
+        c.HasCollector("dc-host") && c.HasCollector("sysvol") && !string.IsNullOrEmpty(checkId);
+
+    private static IReadOnlyList<IRemediationTemplate> Create() => new IRemediationTemplate[]
+    {
+        // --- UAC flag templates ---
+
+        new UacFlagTemplate(
+            name: "RemoveUnconstrainedDelegation",
+            checkIds: new[] { "ADX-KRB-001", "ADX-KRB-002" },
+            flagBit: 524288,
+            mustBeSet: false,
+            impactNote: "Services on this host that rely on unconstrained delegation stop forwarding user TGTs; use constrained/RBCD delegation instead."),
+
+        new UacFlagTemplate(
+            name: "RemoveProtocolTransition",
+            checkIds: new[] { "ADX-KRB-003" },
+            flagBit: 16777216,
+            mustBeSet: false,
+            impactNote: "Services using S4U2Self protocol transition (non-Kerberos front ends) lose delegation."),
+
+        new UacFlagTemplate(
+            name: "RequireKerberosPreauth",
+            checkIds: new[] { "ADX-KRB-011" },
+            flagBit: 4194304,
+            mustBeSet: false,
+            impactNote: "Clients that cannot perform Kerberos pre-authentication (rare legacy/UNIX) fail to authenticate."),
+
+        new UacFlagTemplate(
+            name: "ClearDesOnly",
+            checkIds: new[] { "ADX-KRB-013" },
+            flagBit: 2097152,
+            mustBeSet: false,
+            impactNote: "DES-only clients (removed on WS2025) break; the account needs a password reset to gain AES keys."),
+
+        new UacFlagTemplate(
+            name: "ClearPasswordNotRequired",
+            checkIds: new[] { "ADX-STALE-005" },
+            flagBit: 32,
+            mustBeSet: false,
+            impactNote: "The account can no longer have an empty password; set one first if it has none."),
+
+        new UacFlagTemplate(
+            name: "ClearReversibleEncryption",
+            checkIds: new[] { "ADX-STALE-006" },
+            flagBit: 128,
+            mustBeSet: false,
+            impactNote: "Apps needing reversible passwords (CHAP/Digest) break; the stored reversible value persists until the next reset."),
+
+        new UacFlagTemplate(
+            name: "MarkSensitiveCannotBeDelegated",
+            checkIds: new[] { "ADX-PRIV-006" },
+            flagBit: 1048576, mustBeSet: true,
+            impactNote: "Delegated access on behalf of this privileged human account stops working (intended).",
+            applyToKinds: new[] { IdentityKind.Human }),
+
+        // --- attribute clears ---
+
+        new AttributeClearTemplate(
+            name: "RemoveConstrainedDelegation",
+            checkIds: new[] { "ADX-KRB-004" },
+            attribute: "msDS-AllowedToDelegateTo",
+            reversibility: Reversibility.Reversible,
+            impactNote: "The service loses delegation to the listed SPNs."),
+
+        new AttributeClearTemplate(
+            name: "RemoveRbcd",
+            checkIds: new[] { "ADX-KRB-006" },
+            attribute: "msDS-AllowedToActOnBehalfOfOtherIdentity",
+            reversibility: Reversibility.Reversible,
+            impactNote: "Principals configured for resource-based delegation to this host lose it.",
+            requireKnownValues: true),
+
+        new AttributeClearTemplate(
+            name: "RemoveSidHistory",
+            checkIds: new[] { "ADX-PRIV-014" },
+            attribute: "sIDHistory",
+            reversibility: Reversibility.Irreversible,
+            impactNote: "Access that relied on the historical SID (migrations) is lost; confirm migration is complete."),
+
+        new AttributeClearTemplate(
+            name: "RemoveCleartextPasswordAttribute",
+            checkIds: new[] { "ADX-OBJ-006" },
+            attribute: "userPassword",
+            reversibility: Reversibility.Irreversible,
+            impactNote: "Applications reading userPassword (legacy LDAP apps) lose the value; rotate the exposed password afterwards."),
+
+        new AttributeClearTemplate(
+            name: "RemoveKeyCredential",
+            checkIds: new[] { "ADX-SHDW-002" },
+            attribute: "msDS-KeyCredentialLink",
+            reversibility: Reversibility.Reversible,
+            impactNote: "Windows Hello for Business / device keys on this object stop working until re-registered."),
+
+        // --- DACL trustee removal ---
+
+        new RemoveAceTemplate(
+            name: "RemoveAce",
+            checkIds: new[]
+            {
+                "ADX-ACL-002", "ADX-ACL-003", "ADX-ACL-004", "ADX-ACL-005", "ADX-ACL-006", "ADX-ACL-007", "ADX-ACL-008", "ADX-ACL-009",
+                "ADX-PRIV-003", "ADX-PRIV-005", "ADX-PRIV-012", "ADX-PRIV-013", "ADX-PRIV-022", "ADX-PRIV-024", "ADX-SHDW-001",
+                "ADX-GPO-001", "ADX-DNS-002", "ADX-DNS-004", "ADX-ADCS-004", "ADX-ADCS-005",
+                "ADX-HYB-004", "ADX-HYB-005", "ADX-NHI-013", "ADX-NHI-015"
+            }),
+
+        new RemoveAceTemplate(
+            name: "ScopeKdsRootKeyAcl",
+            checkIds: new[] { "ADX-NHI-008" }),
+
+        new RemoveAceTemplate(
+            name: "RestrictDmsaCreateChild",
+            checkIds: new[] { "ADX-NHI-009" }),
+
+        new RemoveAceTemplate(
+            name: "RestrictDmsaLinkWrite",
+            checkIds: new[] { "ADX-NHI-010" }),
+
+        new RemoveAceTemplate(
+            name: "ScopeGmsaReaders",
+            checkIds: new[] { "ADX-NHI-002", "ADX-ACL-001", "ADX-NHI-012" },
+            attribute: "msDS-GroupMSAMembership"),
+
+        // --- group membership removal ---
+
+        new RemoveGroupMemberTemplate(
+            name: "RemoveFromPrivilegedGroup",
+            checkIds: new[]
+            {
+                "ADX-PRIV-001", "ADX-PRIV-002", "ADX-PRIV-008", "ADX-PRIV-009", "ADX-PRIV-010", "ADX-PRIV-011",
+                "ADX-PRIV-016", "ADX-PRIV-017", "ADX-NHI-004", "ADX-STALE-007", "ADX-NHI-011"
+            },
+            extraGate: Tier0Group),
+
+        new RemoveGroupMemberTemplate(
+            name: "RemoveNhiFromProtectedUsers",
+            checkIds: new[] { "ADX-PRIV-007" },
+            extraGate: ProtectedUsers),
+
+        // --- attribute sets ---
+
+        new AttributeSetTemplate(
+            name: "SetMachineAccountQuotaZero",
+            checkIds: new[] { "ADX-OBJ-001" },
+            attribute: "ms-DS-MachineAccountQuota",
+            value: "0",
+            impactNote: "Non-admin users can no longer join computers; delegate computer creation on specific OUs to the provisioning group first."),
+
+        // --- registry policies ---
+
+        new RegistryPolicyScriptTemplate(
+            name: "EnforceLdapSigning",
+            checkIds: new[] { "ADX-PROT-001" },
+            key: @"SYSTEM\CurrentControlSet\Services\NTDS\Parameters",
+            value: "LDAPServerIntegrity", expected: 2,
+            proofNeeds: "Directory Service log event 2889 (unsigned binds), requires NTDS diagnostics '16 LDAP Interface Events' >= 2 (AUD-002)",
+            proofRemoteGroup: "Event Log Readers on DCs",
+            auditCondition: c => AuditOn(c, "ADX-AUD-002"),
+            impactNote: "Clients binding without signing (simple binds over 389, old appliances) fail."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "EnforceLdapChannelBinding",
+            checkIds: new[] { "ADX-PROT-002", "ADX-AUD-003" },
+            key: @"SYSTEM\CurrentControlSet\Services\NTDS\Parameters",
+            value: "LdapEnforceChannelBinding", expected: 2,
+            proofNeeds: "Directory Service events 3074/3075 (CBT audit, KB4520412) — only when LdapEnforceChannelBinding >= 1 (AUD-003)",
+            proofRemoteGroup: "Event Log Readers on DCs",
+            auditCondition: c => AuditOn(c, "ADX-AUD-003"),
+            minExpected: 1,
+            impactNote: "LDAPS clients without channel-binding support fail."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "RequireSmbSigning",
+            checkIds: new[] { "ADX-PROT-003" },
+            key: @"SYSTEM\CurrentControlSet\Services\LanmanServer\Parameters",
+            value: "RequireSecuritySignature", expected: 1,
+            proofNeeds: "SMB client capability (no audit log)",
+            proofRemoteGroup: "none",
+            auditCondition: _ => false, // nothing to audit: a SMB client just fails at negotiation
+            impactNote: "SMB clients that cannot sign (very old devices) fail."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "DisableNtlmV1",
+            checkIds: new[] { "ADX-PROT-004" },
+            key: @"SYSTEM\CurrentControlSet\Control\Lsa",
+            value: "LmCompatibilityLevel", expected: 5,
+            proofNeeds: "Security log 4624 with LmPackageName = NTLM V1 over N days (needs the Security-log collector and Audit Logon, AUD-001)",
+            proofRemoteGroup: "Security-log read (beyond Event Log Readers)",
+            auditCondition: c => c.HasCollector("security-log"),
+            impactNote: "Clients still authenticating with NTLMv1 fail."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "DisableLmHashStorage",
+            checkIds: new[] { "ADX-PROT-005" },
+            key: @"SYSTEM\CurrentControlSet\Control\Lsa",
+            value: "NoLMHash", expected: 1,
+            proofNeeds: "none needed",
+            proofRemoteGroup: "none",
+            auditCondition: _ => true,
+            impactNote: "LM hashes stop being stored at the next password change (no client impact)."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "RestrictNtlm",
+            checkIds: new[] { "ADX-PROT-009", "ADX-AUD-004" },
+            key: @"SYSTEM\CurrentControlSet\Control\Lsa\MSV1_0",
+            value: "RestrictSendingNTLMTraffic", expected: 2,
+            minExpected: 1, // 1 = audit: operational log 8001-8004 becomes the offender-source report
+            proofNeeds: "NTLM operational log 8001-8004 in audit mode",
+            proofRemoteGroup: "Event Log Readers",
+            auditCondition: c => c.HasCollector("dc-host"),
+            impactNote: "Outbound NTLM from DCs is blocked."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "EnableLsaProtection",
+            checkIds: new[] { "ADX-DC-003" },
+            key: @"SYSTEM\CurrentControlSet\Control\Lsa",
+            value: "RunAsPPL", expected: 1,
+            proofNeeds: "CodeIntegrity events 3033/3063 (LSA plug-in load audit)",
+            proofRemoteGroup: "Event Log Readers",
+            auditCondition: c => c.HasCollector("dc-host"),
+            impactNote: "Unsigned LSA plug-ins/password filters stop loading (check the AD Argus filter DLL is signed)."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "RemoveRc4FromDcDefault",
+            checkIds: new[] { "ADX-KRB-010" },
+            key: @"SYSTEM\CurrentControlSet\Services\Kdc",
+            value: "DefaultDomainSupportedEncTypes", expected: 24,
+            proofNeeds: "Security log 4769 ticket encryption type and System events 201-205",
+            proofRemoteGroup: "Security-log read + Event Log Readers",
+            auditCondition: c => c.HasCollector("security-log"),
+            impactNote: "Accounts without AES keys (never reset since DFL 2008) fail Kerberos."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "EnforceStrongCertificateBinding",
+            checkIds: new[] { "ADX-ADCS-022" },
+            key: @"SYSTEM\CurrentControlSet\Services\Kdc",
+            value: "StrongCertificateBindingEnforcement", expected: 2,
+            minExpected: 1,
+            proofNeeds: "System log events 39/40/41 on DCs (corroborating)",
+            proofRemoteGroup: "Event Log Readers",
+            auditCondition: c => c.HasCollector("dc-host"),
+            impactNote: "Certificates without the SID extension or a strong mapping fail logon."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "RemoveWeakSchannelMapping",
+            checkIds: new[] { "ADX-ADCS-023" },
+            key: @"SYSTEM\CurrentControlSet\Control\SecurityProviders\Schannel",
+            value: "CertificateMappingMethods", expected: 24,
+            proofNeeds: "System log events 39/40/41",
+            proofRemoteGroup: "Event Log Readers",
+            auditCondition: c => c.HasCollector("dc-host"),
+            impactNote: "Schannel UPN/subject-based mappings stop working."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "EnableKerberosArmoring",
+            checkIds: new[] { "ADX-PRIV-021" },
+            key: @"Software\Microsoft\Windows\CurrentVersion\Policies\System\KDC\Parameters",
+            value: "EnableCbacAndArmor", expected: 1,
+            proofNeeds: "none",
+            proofRemoteGroup: "none",
+            auditCondition: _ => true, // 'supported', never 'required' — no client can break
+            impactNote: "No client impact at 'supported'; enforcing FAST later can break old clients."),
+
+        new RegistryPolicyScriptTemplate(
+            name: "EnableLdapInterfaceDiagnostics",
+            checkIds: new[] { "ADX-AUD-002" },
+            key: @"SYSTEM\CurrentControlSet\Services\NTDS\Diagnostics",
+            value: "16 LDAP Interface Events", expected: 2,
+            proofNeeds: "none",
+            proofRemoteGroup: "none",
+            auditCondition: _ => true, // proof for AUD-002/003 depends on it
+            impactNote: "Adds Directory Service log volume (event 2889 per unsigned bind)."),
+
+        new ServiceDisableScriptTemplate(
+            name: "DisableSpoolerOnDcs",
+            checkIds: new[] { "ADX-PROT-006" },
+            serviceName: "Spooler",
+            impactNote: "Printing from/through DCs stops; closes the MS-RPRN coercion primitive only."),
+
+        new ServiceDisableScriptTemplate(
+            name: "DisableWebClientOnDcs",
+            checkIds: new[] { "ADX-PROT-007" },
+            serviceName: "WebClient",
+            impactNote: "WebDAV client on DCs stops."),
+
+        // --- credentialed ---
+
+        new MigrateToGmsaTemplate(
+            checkIds: new[] { "ADX-NHI-007" },
+            passwordAgeThresholdDays: 14),
+
+        new RotateServiceAccountPasswordTemplate(
+            checkIds: new[]
+            {
+                "ADX-KRB-012", "ADX-KRB-008",
+                "ADX-PWD-020", "ADX-PWD-021", "ADX-PWD-022",
+                "ADX-PWD-023", "ADX-PWD-024"
+            }),
+
+        new DenyInteractiveLogonGpoTemplate(
+            checkIds: new[] { "ADX-NHI-006" }),
+
+        new RotateMachinePasswordTemplate(
+            checkIds: new[] { "ADX-NHI-014", "ADX-NHI-016" })
+    };
+
+    /// <summary>Human-readable catalog dump: one line per template with its name, transport,
+    /// reversibility and check ids.</summary>
+    public static string Describe() => string.Join(Environment.NewLine,
+        All.Select(t => t.Name.PadRight(36) + " " + t.Transport.ToString().PadRight(14) + " " +
+                        t.Reversibility.ToString().PadRight(12) + " " + string.Join(",", t.CheckIds)));
+}

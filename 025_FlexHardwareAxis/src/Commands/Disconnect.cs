@@ -1,0 +1,19 @@
+using System;
+using Flex.Relay;
+
+namespace Flex.Hardware.Axis.Commands
+{
+    /// <summary>
+    /// No OverrideMessageType, so it is sent under its default type name.
+    /// </summary>
+    public class Disconnect : IMessage
+    {
+		public Guid UniqueKey { get; set; }
+		public DateTime? Expires { get; set; }
+
+		public Int32 Station { get; set; }
+		public Int32 Tag { get; set; }
+		public string BackgroundTaskJobId { get; set; }
+		public string CorrelationId { get; set; }
+	}
+}

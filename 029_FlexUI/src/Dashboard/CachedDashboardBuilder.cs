@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Flex.Authorization;
+using Flex.Common.Services.Abstractions;
+using Flex.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Memory;
+using Gurock.SmartInspect;
+using Microsoft.Extensions.Primitives;
+
+namespace Flex.UI.Dashboard
+{
+    /// <summary>
+    /// Base for builders whose widgets are reused for a few seconds per operator profile.
+    /// </summary>
+    public abstract class CachedDashboardBuilder : IDashboardBuilder
+    {
+        private readonly ISession _logger;
+        private readonly IMemoryCache _memoryCache;
+        protected readonly IOperatorRightsStore RightsStore;
+        
+        public abstract string Name { get; }
+        public abstract string[] HardwareTypes { get; }
+        public abstract bool MultiUse { get; }
+        protected abstract Task<IDashboardWidget> BuildWidget(IEnumerable<FlexV2Dashboard> dashboards,
+            string hardwareType,
+            Guid uniqueKey,
+            Guid parentKey,
+            bool settingsOnly);
+        
+        /// <summary>
+        /// With sliding expiration, each read within 5 seconds extends the entry's lifetime.
+        /// </summary>
+        protected virtual MemoryCacheEntryOptions Options { get; } = new MemoryCacheEntryOptions()
+            .SetSlidingExpiration(TimeSpan.FromSeconds(5));
+        
+        protected CachedDashboardBuilder(ISession logger,
+            IMemoryCache memoryCache,
+            IOperatorRightsStore rightsStore)
+        {
+            _logger = logger;
+            _memoryCache = memoryCache;
+            RightsStore = rightsStore;
+        }
+
+        /// <summary>
+        /// The key holds only Name, HardwareTypes, MultiUse and profile. uniqueKey, hardwareType
+        /// and settingsOnly are not part of it, so calls that differ only in those share one entry.
+        /// </summary>
+        private string CachedId => $"{Name}:{HardwareTypes}:{MultiUse}:{RightsStore.ProfileName}";
+        
+        public async Task<IDashboardWidget> BuildWidgetAsync(IEnumerable<FlexV2Dashboard> dashboards,
+            string hardwareType,
+            Guid uniqueKey,
+            Guid parentKey,
+            bool settingsOnly)
+        {
+            if (_memoryCache.TryGetValue<IDashboardWidget>(CachedId, out var cache))
+            {
+                _logger.LogString(Level.Message, "Returning cached widget.", CachedId);
+                return cache;
+            }
+
+            var widget = await BuildWidget(dashboards, hardwareType, uniqueKey, parentKey, settingsOnly);
+            
+            // Set stores the widget and returns it. A null widget is cached too.
+            return _memoryCache.Set(CachedId, widget, Options);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+namespace zenverio.elevate
+{
+    using System.Diagnostics;
+    using Spectre.Cli;
+
+    public class RunCommand : Command<RunSettings>
+    {
+        public override int Execute(CommandContext context, RunSettings settings)
+        {
+            // The "runas" verb only takes effect with UseShellExecute set, which triggers the
+            // elevation prompt.
+            var process = new Process
+            {
+                StartInfo = new ProcessStartInfo
+                {
+                    FileName = settings.Application,
+                    Arguments = settings.Arguments,
+                    UseShellExecute = true,
+                    Verb = "runas"
+                },
+            };
+
+            // Only a declined prompt maps to 1; any other Win32Exception propagates.
+            try
+            {
+                process.Start();
+                // Returns as soon as the process starts, without waiting for it to exit.
+                return 0;
+            }
+            catch (System.ComponentModel.Win32Exception e) when (e.Message == "The operation was canceled by the user")
+            {
+                // User did not accept the UAC
+                return 1;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Flex.AspNetCore.Components
+{
+    public partial class FlexibleUpdate
+    {
+    }
+}

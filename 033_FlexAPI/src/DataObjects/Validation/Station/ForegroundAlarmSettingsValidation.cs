@@ -1,0 +1,18 @@
+using System.ComponentModel;
+using FluentValidation;
+using Flex.API.DataObjects.Settings.Station;
+using Flex.API.DataObjects.Validation;
+
+namespace Flex.API.DataObjects.Validation.Station
+{
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public class ForegroundAlarmSettingsValidation : AbstractValidator<ForegroundAlarm>
+    {
+        /// <summary>
+        /// Declares no rules, so every ForegroundAlarm passes, including when nested in AlarmGrid.
+        /// </summary>
+        public ForegroundAlarmSettingsValidation()
+        {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel;
+using FluentValidation;
+using Flex.API.DataObjects.Settings.Station;
+using Flex.API.DataObjects.Validation;
+
+namespace Flex.API.DataObjects.Validation.Station
+{
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public class ForegroundTroubleSettingsValidation : AbstractValidator<ForegroundTrouble>
+    {
+        /// <summary>
+        /// Declares no rules, so every ForegroundTrouble passes, including when nested in
+        /// AlarmGrid.
+        /// </summary>
+        public ForegroundTroubleSettingsValidation()
+        {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Flex.API.Enumerations
+{
+    /// <summary>
+    /// This structure enumerates event filters.
+    /// </summary>
+    public enum EventFilter
+    {
+        /// <summary>
+        /// This is not a flags enum. The values are sequential and exclusive.
+        /// </summary>
+        Access = 0,
+        Comm = 1,
+        Detailed = 2,
+        Operator = 3,
+        AccessDenied = 4,
+        AccessGranted = 5,
+        DoorEvents = 6
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using Flex.API.DataObjects;
+using MediatR;
+
+namespace Flex.API.Messages;
+
+/// <summary>
+/// Notification to send credentials. Reason stays Unknown when the publisher does not set it.
+/// </summary>
+public class DownloadCredentials : INotification
+{
+    public IEnumerable<Credential>? Credentials { get; set; }
+
+    public Cardholder? Cardholder { get; set; }
+
+    public Cause Reason { get; set; } = Flex.API.Messages.DownloadCredentials.Cause.Unknown;
+
+    public enum Cause
+    {
+        AccessLevelGroupApplied,
+        CredentialAdded,
+        CredentialUpdated,
+        Unknown
+    }
+}
