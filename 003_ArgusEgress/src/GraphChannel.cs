@@ -11,8 +11,12 @@ namespace Argus.Egress;
 /// </summary>
 public sealed class GraphChannel : EgressChannel, IDisposable
 {
-    public const string Host = "graph.microsoft.com";
-    public static readonly Uri BaseUri = new("https://graph.microsoft.com/");
+    /// <summary>
+    /// The Graph root; the ADX_GRAPH_BASE_URI environment variable replaces it (a lab or test
+    /// Graph). Every page stays pinned to this host over https.
+    /// </summary>
+    public static readonly Uri BaseUri = new(Environment.GetEnvironmentVariable("ADX_GRAPH_BASE_URI") is { Length: > 0 } graphBase ? graphBase : "https://graph.microsoft.com/");
+    public static readonly string Host = BaseUri.Host;
     private readonly HttpClient client;
     private readonly Func<CancellationToken, ValueTask<string>> accessToken;
     /// <summary>

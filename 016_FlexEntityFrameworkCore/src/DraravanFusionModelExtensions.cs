@@ -13,7 +13,7 @@ namespace Flex.EntityFrameworkCore
     /// Segregation" setting is missing or its ValueSetting1 is 0. Otherwise it keeps only rows
     /// whose tenant is one of the profile's DRARAVANOperatorTenants rows.
     /// </summary>
-    public static class DraravanFusionModelExtensions
+    public static partial class DraravanFusionModelExtensions
     {
         #region DbSet Tenant Filters
         public static IQueryable<DeletedKeycard> ApplyTenantFilter(this IQueryable<DeletedKeycard> self, DraravanFusionModel context, string profileName)
@@ -200,7 +200,7 @@ namespace Flex.EntityFrameworkCore
         /// Hardware is read from the Flex_Hardware view instead of the mapped table. The result is
         /// still an IQueryable, so further LINQ composes on top of the raw SQL.
         /// </summary>
-        public static IQueryable<Hardware> FlexHardware(this DraravanFusionModel self)
+        public static IQueryable<Composites.Hardware> FlexHardware(this DraravanFusionModel self)
         {
             return self.Hardware.FromSqlRaw("SELECT * FROM [dbo].[Flex_Hardware]");
         }

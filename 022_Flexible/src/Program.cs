@@ -1,5 +1,7 @@
+using Flex.Common.Native;
 using Flexible.Frosting;
 using Flexible.Frosting.CustomImplementation;
+using Flexible.Nuget;
 using Flexible.Utility;
 using Gurock.SmartInspect;
 using Microsoft.Extensions.DependencyInjection;
@@ -53,7 +55,8 @@ internal static class Program
 				}
 				// Offline mode requires this shared package store; without its sleet index file
 				// the run aborts before Cake starts.
-				String packages = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "Contoso Tools, Inc\\Flex\\.nuget\\packages");
+				// The same folder as NugetPackages.Local.Source, which the tasks read in local mode.
+				String packages = NugetPackages.Local.Source;
 				String indexPath = Path.Combine(packages, "sleet.packageindex.json");
 				if (!File.Exists(indexPath))
 				{
@@ -79,7 +82,8 @@ internal static class Program
 
 
 			// Build the context.
-			if (UacHelper.IsProcessElevated)
+			// UacHelper reads Windows tokens; on Linux root counts as elevated.
+			if (OperatingSystem.IsWindows() ? UacHelper.IsProcessElevated : Environment.IsPrivilegedProcess)
 			{
 				var host = CakeHost.Create(arguments.ToArray())
 				.ConfigureServices(p => p.AddSingleton<Cake.Core.IConsole, Cake.Core.CakeConsole>())

@@ -1,4 +1,4 @@
-using Spectre.Cli;
+using Spectre.Console.Cli;
 
 namespace zenverio.elevate
 {

@@ -1,7 +1,7 @@
 namespace zenverio.elevate
 {
     using System.Diagnostics;
-    using Spectre.Cli;
+    using Spectre.Console.Cli;
 
     public class RunCommand : Command<RunSettings>
     {
@@ -16,7 +16,9 @@ namespace zenverio.elevate
                     FileName = settings.Application,
                     Arguments = settings.Arguments,
                     UseShellExecute = true,
-                    Verb = "runas"
+                    // "runas" is a Windows shell verb; other systems have no UAC prompt and
+                    // refuse the verb (ERROR_NO_ASSOCIATION), so there the app starts as is.
+                    Verb = OperatingSystem.IsWindows() ? "runas" : string.Empty
                 },
             };
 

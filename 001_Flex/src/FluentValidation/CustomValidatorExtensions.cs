@@ -1,4 +1,5 @@
 using Flex.Common.Validation.Validators;
+using Flex.Client.Extensions.Validators;
 
 
 namespace FluentValidation

@@ -1,5 +1,8 @@
 using System;
 using System.Threading.Tasks;
+using CorrelationId;
+using CorrelationId.DependencyInjection;
+using Flex.Common.MVC;
 using Flex.SignalR;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Diagnostics.HealthChecks;
@@ -7,6 +10,8 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace Flex
 {
@@ -67,6 +72,55 @@ namespace Flex
         private IConfiguration Configuration { get; }
 
         public static IServiceProvider ServiceProvider { get; set; }
+
+        public void ConfigureServices(IServiceCollection services)
+        {
+            services.AddMemoryCache();
+            services.AddLicense();
+            services.AddFlexCommonServices();
+            services.AddDefaultCorrelationId();
+            services.AddCors();
+            services.AddSignalR();
+            services.AddControllersWithViews()
+                .AddApplicationPart(typeof(BaseController).Assembly)
+                .AddNewtonsoftJson();
+            services.AddHealthChecks();
+        }
+
+        public void Configure(IApplicationBuilder app)
+        {
+            // Exposed statically so code outside dependency injection can resolve services after
+            // startup.
+            ServiceProvider = app.ApplicationServices;
+
+            string basePath = Configuration["basePath"];
+
+            if (!string.IsNullOrEmpty(basePath))
+            {
+                app.UsePathBase(new PathString(basePath));
+            }
+
+            if (_environment.IsDevelopment())
+            {
+                app.UseDeveloperExceptionPage();
+            }
+
+            app.UseCorrelationId();
+            app.UseMiddleware<RequestLoggerMiddleware>();
+            app.UseCors(policy =>
+            {
+                policy.AllowAnyHeader();
+                policy.AllowAnyMethod();
+            });
+
+            app.UseRouting();
+
+            app.UseDefaultFiles();
+            app.UseStaticFiles();
+            app.UseCookiePolicy();
+
+            app.UseEndpoints(fm);
+        }
 
         /// <summary>
         /// Registers all endpoints. The ignored patterns come first so the probing paths are

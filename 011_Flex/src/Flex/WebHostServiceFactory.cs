@@ -33,6 +33,24 @@ namespace Flex
         private CancellationTokenSource _cts;
 
         /// <summary>
+        /// Builds the host: HTTP.sys on Windows, Kestrel elsewhere, both on the "urls" of the
+        /// settings. The caller's hook runs last, so its settings override the rest.
+        /// </summary>
+        public WebHostServiceFactory(string[] args, Action<IWebHostBuilder> configure = null)
+        {
+            var isDocker = new OsInfo().IsDocker;
+            var builder = CreateWebHostBuilder(isDocker, args)
+                .ConfigureAppConfiguration((context, config) => ConfigureAppConfiguration(args, context, config))
+                .ConfigureLogging(ConfigureLogger)
+                .UseStartup<Startup>();
+
+            builder = !isDocker && OperatingSystem.IsWindows() ? UseHttpListener(builder, args) : UseKestrel(builder, args);
+
+            configure?.Invoke(builder);
+            _webHost = builder.Build();
+        }
+
+        /// <summary>
         /// Configuration is layered: the settings.json snapshot first, then environment variables
         /// and command-line arguments added at app-configuration time, so later sources override
         /// earlier ones for the same key.

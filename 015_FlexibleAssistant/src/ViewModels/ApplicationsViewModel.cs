@@ -12,6 +12,7 @@ using Flexible.Frosting;
 using Flexible.Frosting.CustomImplementation;
 using Flexible.Utility;
 using Microsoft.Extensions.DependencyInjection;
+using CakeHost = Flexible.Frosting.CustomImplementation.CakeHost;
 
 namespace FlexibleAssistant.ViewModels
 {

@@ -57,7 +57,7 @@ namespace FlexibleAssistant.ViewModels {
         void InitializeCertificates() {
             CertificateHash = string.Empty;
             CurrentCertificate = null;
-            if (NetSH.CMD.Http.Show.SSLCert("0.0.0.0:443")?.ResponseObject is List<object> instances) {
+            if (SharpNetSH.NetSH.CMD.Http.Show.SSLCert("0.0.0.0:443")?.ResponseObject is List<object> instances) {
                 if (instances.FirstOrDefault() is Dictionary<string, string> properties && properties.TryGetValue("Certificate Hash", out string value)) { 
                     CertificateHash = value;
                     CurrentCertificate = CertificateManager.GetCertificateByThumbprint(value);

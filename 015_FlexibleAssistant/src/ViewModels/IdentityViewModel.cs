@@ -9,6 +9,7 @@ using System.Windows.Input;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
+using Flexible.Frosting.CustomImplementation;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 

@@ -2,8 +2,6 @@ namespace FlexibleAssistant.Views;
 
 using System.Windows.Controls;
 
-using DevExpress.Xpf.Controls;
-
 using FlexibleAssistant.ViewModels;
 
 public partial class BindingEditor

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Mvvm.UI;
-using DevExpress.Xpf.Controls;
 using DevExpress.Xpf.Core;
 
 using FlexibleAssistant.ViewModels;

@@ -7,8 +7,6 @@ using DevExpress.Mvvm;
 using DevExpress.Mvvm.UI;
 using DevExpress.Mvvm.UI.Interactivity;
 
-using DevExpress.Xpf.Controls;
-
 using FlexibleAssistant.ViewModels;
 
 public partial class MainView

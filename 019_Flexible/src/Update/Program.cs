@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using SemVer;
+using SemanticVersioning;
 using Cake.Core;
 using Cake.Core.Diagnostics;
 using Cake.Core.IO;
@@ -18,7 +18,8 @@ using Flexible.Frosting.Extensions;
 using Flexible.Frosting.Commands;
 using Flexible.Nuget;
 using Flexible.Utility;
-using Version = SemVer.Version;
+using Version = SemanticVersioning.Version;
+using Path = System.IO.Path;
 
 namespace Update
 {
@@ -50,7 +51,7 @@ namespace Update
                     AnsiConsole.MarkupLine("[[[bold red]X[/]]] Internet access is not available.");
                 
                 // Points at the same folder as NugetPackages.Local.Source.
-                var localSource = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments),"Sample Vendor Co\\Flex\\.nuget\\packages");
+                var localSource = NugetPackages.Local.Source;
 
                 // Offline mode needs a prebuilt index; without one the run exits with code 1
                 // before Cake starts.
@@ -76,7 +77,8 @@ namespace Update
             // The original args go to Cake, while the adjusted commandargs only affect the
             // injected FlexibleCommands.
             return new CakeHost()
-                .InstallTool(new Uri("nuget:?package=NuGet.CommandLine&version=5.8.0"))
+                // 6.12.5: the NuGet.CommandLine version that the package source here serves (5.8.0 is not).
+                .InstallTool(new Uri("nuget:?package=NuGet.CommandLine&version=6.12.5"))
                 .ConfigureServices(p=>p.AddSingleton(commands))
                 .UseContext<BuildContext>()
                 .Run(args);
@@ -90,7 +92,7 @@ namespace Update
         public BuildContext(ICakeContext context, FlexibleCommands commands) : base(context)
         {
             Commands = commands;
-            CommonAppDirectory = context.Directory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments),"Sample Vendor Co\\Flex"));
+            CommonAppDirectory = context.Directory(NugetPackages.CommonAppDirectory);
         }
     }
     [TaskName("Default")]

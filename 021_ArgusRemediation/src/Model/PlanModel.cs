@@ -14,6 +14,12 @@ public enum ImpactState
 
     /// <summary>Nothing to assess (effective zero current members).</summary>
     NotApplicable,
+
+    /// <summary>The input was read (joined from the Model/ImpactState.cs copy).</summary>
+    Known,
+
+    /// <summary>The input could not be read (joined from the Model/ImpactState.cs copy).</summary>
+    Unknown,
 }
 
 /// <summary>
@@ -27,7 +33,7 @@ public sealed record ImpactAnalysis(
     string? RightNeeded,
     string? UnknownFallback,
     IReadOnlyList<string>? Details,
-    int? BlastRadius);
+    int? BlastRadius = null);
 
 /// <summary>How an <see cref="LdapChange"/> mutates its attribute.</summary>
 public enum ChangeOperation

@@ -176,7 +176,9 @@ public static class Planner
             Reversibility = template.Reversibility.ToString(),
             Stages = template.Stages,
             Changes = template.Changes(finding, context),
-            Script = template.Script(finding, context),
+            // LDAP templates return no script; the item keeps its empty default so guards and the
+            // stale-preflight comparison read the same value as a plan loaded from disk.
+            Script = template.Script(finding, context) ?? string.Empty,
             Preflight = template.Preflight(finding, context),
             Rollback = template.Rollback(finding, context),
             SubjectIdentityKind = finding.SubjectIdentityKind.ToString(),

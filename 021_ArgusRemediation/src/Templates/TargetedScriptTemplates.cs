@@ -234,7 +234,7 @@ public sealed class ServiceDisableScriptTemplate : TemplateBase
         => CheckIds.Contains(finding.CheckId);
 
     public override ImpactAnalysis Preflight(Finding finding, ScanContext context)
-        => new(context.HasCollector("dc-host") ? ImpactState.Safe : ImpactState.ReviewRequired,
+        => new(context.HasCollector("dc-host") ? ImpactState.Known : ImpactState.Unknown,
             impact,
             "DC service configuration (dc-host collector)",
             "Remote registry read on DCs",

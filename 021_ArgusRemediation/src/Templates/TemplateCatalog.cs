@@ -2,9 +2,7 @@ using Argus.Core.Identity;
 using Argus.Core.Model;
 using Argus.Core.Security;
 using Argus.Core.Snapshots;
-using Argus.Remediation.Executors;
 using Argus.Remediation.Model;
-using Argus.Remediation.Templates.Builders;
 
 namespace Argus.Remediation.Templates;
 
@@ -169,7 +167,7 @@ public static class TemplateCatalog
         new RemoveAceTemplate(
             name: "ScopeGmsaReaders",
             checkIds: new[] { "ADX-NHI-002", "ADX-ACL-001", "ADX-NHI-012" },
-            attribute: "msDS-GroupMSAMembership"),
+            sdAttribute: "msDS-GroupMSAMembership"),
 
         // --- group membership removal ---
 
@@ -180,12 +178,12 @@ public static class TemplateCatalog
                 "ADX-PRIV-001", "ADX-PRIV-002", "ADX-PRIV-008", "ADX-PRIV-009", "ADX-PRIV-010", "ADX-PRIV-011",
                 "ADX-PRIV-016", "ADX-PRIV-017", "ADX-NHI-004", "ADX-STALE-007", "ADX-NHI-011"
             },
-            extraGate: Tier0Group),
+            groupFilter: Tier0Group),
 
         new RemoveGroupMemberTemplate(
             name: "RemoveNhiFromProtectedUsers",
             checkIds: new[] { "ADX-PRIV-007" },
-            extraGate: ProtectedUsers),
+            groupFilter: ProtectedUsers),
 
         // --- attribute sets ---
 
@@ -194,7 +192,7 @@ public static class TemplateCatalog
             checkIds: new[] { "ADX-OBJ-001" },
             attribute: "ms-DS-MachineAccountQuota",
             value: "0",
-            impactNote: "Non-admin users can no longer join computers; delegate computer creation on specific OUs to the provisioning group first."),
+            impact: "Non-admin users can no longer join computers; delegate computer creation on specific OUs to the provisioning group first."),
 
         // --- registry policies ---
 
@@ -202,142 +200,143 @@ public static class TemplateCatalog
             name: "EnforceLdapSigning",
             checkIds: new[] { "ADX-PROT-001" },
             key: @"SYSTEM\CurrentControlSet\Services\NTDS\Parameters",
-            value: "LDAPServerIntegrity", expected: 2,
-            proofNeeds: "Directory Service log event 2889 (unsigned binds), requires NTDS diagnostics '16 LDAP Interface Events' >= 2 (AUD-002)",
-            proofRemoteGroup: "Event Log Readers on DCs",
-            auditCondition: c => AuditOn(c, "ADX-AUD-002"),
-            impactNote: "Clients binding without signing (simple binds over 389, old appliances) fail."),
+            valueName: "LDAPServerIntegrity", enforceValue: 2, auditValue: null,
+            evidenceLog: "Directory Service log event 2889 (unsigned binds), requires NTDS diagnostics '16 LDAP Interface Events' >= 2 (AUD-002)",
+            rightNeeded: "Event Log Readers on DCs",
+            evidenceAvailable: c => AuditOn(c, "ADX-AUD-002"),
+            impact: "Clients binding without signing (simple binds over 389, old appliances) fail."),
 
         new RegistryPolicyScriptTemplate(
             name: "EnforceLdapChannelBinding",
             checkIds: new[] { "ADX-PROT-002", "ADX-AUD-003" },
             key: @"SYSTEM\CurrentControlSet\Services\NTDS\Parameters",
-            value: "LdapEnforceChannelBinding", expected: 2,
-            proofNeeds: "Directory Service events 3074/3075 (CBT audit, KB4520412) — only when LdapEnforceChannelBinding >= 1 (AUD-003)",
-            proofRemoteGroup: "Event Log Readers on DCs",
-            auditCondition: c => AuditOn(c, "ADX-AUD-003"),
-            minExpected: 1,
-            impactNote: "LDAPS clients without channel-binding support fail."),
+            valueName: "LdapEnforceChannelBinding", enforceValue: 2,
+            evidenceLog: "Directory Service events 3074/3075 (CBT audit, KB4520412) — only when LdapEnforceChannelBinding >= 1 (AUD-003)",
+            rightNeeded: "Event Log Readers on DCs",
+            evidenceAvailable: c => AuditOn(c, "ADX-AUD-003"),
+            auditValue: 1,
+            impact: "LDAPS clients without channel-binding support fail."),
 
         new RegistryPolicyScriptTemplate(
             name: "RequireSmbSigning",
             checkIds: new[] { "ADX-PROT-003" },
             key: @"SYSTEM\CurrentControlSet\Services\LanmanServer\Parameters",
-            value: "RequireSecuritySignature", expected: 1,
-            proofNeeds: "SMB client capability (no audit log)",
-            proofRemoteGroup: "none",
-            auditCondition: _ => false, // nothing to audit: a SMB client just fails at negotiation
-            impactNote: "SMB clients that cannot sign (very old devices) fail."),
+            valueName: "RequireSecuritySignature", enforceValue: 1, auditValue: null,
+            evidenceLog: "SMB client capability (no audit log)",
+            rightNeeded: "none",
+            evidenceAvailable: _ => false, // nothing to audit: a SMB client just fails at negotiation
+            impact: "SMB clients that cannot sign (very old devices) fail."),
 
         new RegistryPolicyScriptTemplate(
             name: "DisableNtlmV1",
             checkIds: new[] { "ADX-PROT-004" },
             key: @"SYSTEM\CurrentControlSet\Control\Lsa",
-            value: "LmCompatibilityLevel", expected: 5,
-            proofNeeds: "Security log 4624 with LmPackageName = NTLM V1 over N days (needs the Security-log collector and Audit Logon, AUD-001)",
-            proofRemoteGroup: "Security-log read (beyond Event Log Readers)",
-            auditCondition: c => c.HasCollector("security-log"),
-            impactNote: "Clients still authenticating with NTLMv1 fail."),
+            valueName: "LmCompatibilityLevel", enforceValue: 5, auditValue: null,
+            evidenceLog: "Security log 4624 with LmPackageName = NTLM V1 over N days (needs the Security-log collector and Audit Logon, AUD-001)",
+            rightNeeded: "Security-log read (beyond Event Log Readers)",
+            evidenceAvailable: c => c.HasCollector("security-log"),
+            impact: "Clients still authenticating with NTLMv1 fail."),
 
         new RegistryPolicyScriptTemplate(
             name: "DisableLmHashStorage",
             checkIds: new[] { "ADX-PROT-005" },
             key: @"SYSTEM\CurrentControlSet\Control\Lsa",
-            value: "NoLMHash", expected: 1,
-            proofNeeds: "none needed",
-            proofRemoteGroup: "none",
-            auditCondition: _ => true,
-            impactNote: "LM hashes stop being stored at the next password change (no client impact)."),
+            valueName: "NoLMHash", enforceValue: 1, auditValue: null,
+            evidenceLog: "none needed",
+            rightNeeded: "none",
+            evidenceAvailable: _ => true,
+            impact: "LM hashes stop being stored at the next password change (no client impact)."),
 
         new RegistryPolicyScriptTemplate(
             name: "RestrictNtlm",
             checkIds: new[] { "ADX-PROT-009", "ADX-AUD-004" },
             key: @"SYSTEM\CurrentControlSet\Control\Lsa\MSV1_0",
-            value: "RestrictSendingNTLMTraffic", expected: 2,
-            minExpected: 1, // 1 = audit: operational log 8001-8004 becomes the offender-source report
-            proofNeeds: "NTLM operational log 8001-8004 in audit mode",
-            proofRemoteGroup: "Event Log Readers",
-            auditCondition: c => c.HasCollector("dc-host"),
-            impactNote: "Outbound NTLM from DCs is blocked."),
+            valueName: "RestrictSendingNTLMTraffic", enforceValue: 2,
+            auditValue: 1, // 1 = audit: operational log 8001-8004 becomes the offender-source report
+            evidenceLog: "NTLM operational log 8001-8004 in audit mode",
+            rightNeeded: "Event Log Readers",
+            evidenceAvailable: c => c.HasCollector("dc-host"),
+            impact: "Outbound NTLM from DCs is blocked."),
 
         new RegistryPolicyScriptTemplate(
             name: "EnableLsaProtection",
             checkIds: new[] { "ADX-DC-003" },
             key: @"SYSTEM\CurrentControlSet\Control\Lsa",
-            value: "RunAsPPL", expected: 1,
-            proofNeeds: "CodeIntegrity events 3033/3063 (LSA plug-in load audit)",
-            proofRemoteGroup: "Event Log Readers",
-            auditCondition: c => c.HasCollector("dc-host"),
-            impactNote: "Unsigned LSA plug-ins/password filters stop loading (check the AD Argus filter DLL is signed)."),
+            valueName: "RunAsPPL", enforceValue: 1, auditValue: null,
+            evidenceLog: "CodeIntegrity events 3033/3063 (LSA plug-in load audit)",
+            rightNeeded: "Event Log Readers",
+            evidenceAvailable: c => c.HasCollector("dc-host"),
+            impact: "Unsigned LSA plug-ins/password filters stop loading (check the AD Argus filter DLL is signed)."),
 
         new RegistryPolicyScriptTemplate(
             name: "RemoveRc4FromDcDefault",
             checkIds: new[] { "ADX-KRB-010" },
             key: @"SYSTEM\CurrentControlSet\Services\Kdc",
-            value: "DefaultDomainSupportedEncTypes", expected: 24,
-            proofNeeds: "Security log 4769 ticket encryption type and System events 201-205",
-            proofRemoteGroup: "Security-log read + Event Log Readers",
-            auditCondition: c => c.HasCollector("security-log"),
-            impactNote: "Accounts without AES keys (never reset since DFL 2008) fail Kerberos."),
+            valueName: "DefaultDomainSupportedEncTypes", enforceValue: 24, auditValue: null,
+            evidenceLog: "Security log 4769 ticket encryption type and System events 201-205",
+            rightNeeded: "Security-log read + Event Log Readers",
+            evidenceAvailable: c => c.HasCollector("security-log"),
+            impact: "Accounts without AES keys (never reset since DFL 2008) fail Kerberos."),
 
         new RegistryPolicyScriptTemplate(
             name: "EnforceStrongCertificateBinding",
             checkIds: new[] { "ADX-ADCS-022" },
             key: @"SYSTEM\CurrentControlSet\Services\Kdc",
-            value: "StrongCertificateBindingEnforcement", expected: 2,
-            minExpected: 1,
-            proofNeeds: "System log events 39/40/41 on DCs (corroborating)",
-            proofRemoteGroup: "Event Log Readers",
-            auditCondition: c => c.HasCollector("dc-host"),
-            impactNote: "Certificates without the SID extension or a strong mapping fail logon."),
+            valueName: "StrongCertificateBindingEnforcement", enforceValue: 2,
+            auditValue: 1,
+            evidenceLog: "System log events 39/40/41 on DCs (corroborating)",
+            rightNeeded: "Event Log Readers",
+            evidenceAvailable: c => c.HasCollector("dc-host"),
+            impact: "Certificates without the SID extension or a strong mapping fail logon."),
 
         new RegistryPolicyScriptTemplate(
             name: "RemoveWeakSchannelMapping",
             checkIds: new[] { "ADX-ADCS-023" },
             key: @"SYSTEM\CurrentControlSet\Control\SecurityProviders\Schannel",
-            value: "CertificateMappingMethods", expected: 24,
-            proofNeeds: "System log events 39/40/41",
-            proofRemoteGroup: "Event Log Readers",
-            auditCondition: c => c.HasCollector("dc-host"),
-            impactNote: "Schannel UPN/subject-based mappings stop working."),
+            valueName: "CertificateMappingMethods", enforceValue: 24, auditValue: null,
+            evidenceLog: "System log events 39/40/41",
+            rightNeeded: "Event Log Readers",
+            evidenceAvailable: c => c.HasCollector("dc-host"),
+            impact: "Schannel UPN/subject-based mappings stop working."),
 
         new RegistryPolicyScriptTemplate(
             name: "EnableKerberosArmoring",
             checkIds: new[] { "ADX-PRIV-021" },
             key: @"Software\Microsoft\Windows\CurrentVersion\Policies\System\KDC\Parameters",
-            value: "EnableCbacAndArmor", expected: 1,
-            proofNeeds: "none",
-            proofRemoteGroup: "none",
-            auditCondition: _ => true, // 'supported', never 'required' — no client can break
-            impactNote: "No client impact at 'supported'; enforcing FAST later can break old clients."),
+            valueName: "EnableCbacAndArmor", enforceValue: 1, auditValue: null,
+            evidenceLog: "none",
+            rightNeeded: "none",
+            evidenceAvailable: _ => true, // 'supported', never 'required' — no client can break
+            impact: "No client impact at 'supported'; enforcing FAST later can break old clients."),
 
         new RegistryPolicyScriptTemplate(
             name: "EnableLdapInterfaceDiagnostics",
             checkIds: new[] { "ADX-AUD-002" },
             key: @"SYSTEM\CurrentControlSet\Services\NTDS\Diagnostics",
-            value: "16 LDAP Interface Events", expected: 2,
-            proofNeeds: "none",
-            proofRemoteGroup: "none",
-            auditCondition: _ => true, // proof for AUD-002/003 depends on it
-            impactNote: "Adds Directory Service log volume (event 2889 per unsigned bind)."),
+            valueName: "16 LDAP Interface Events", enforceValue: 2, auditValue: null,
+            evidenceLog: "none",
+            rightNeeded: "none",
+            evidenceAvailable: _ => true, // proof for AUD-002/003 depends on it
+            impact: "Adds Directory Service log volume (event 2889 per unsigned bind)."),
 
         new ServiceDisableScriptTemplate(
             name: "DisableSpoolerOnDcs",
             checkIds: new[] { "ADX-PROT-006" },
-            serviceName: "Spooler",
-            impactNote: "Printing from/through DCs stops; closes the MS-RPRN coercion primitive only."),
+            service: "Spooler",
+            impact: "Printing from/through DCs stops; closes the MS-RPRN coercion primitive only."),
 
         new ServiceDisableScriptTemplate(
             name: "DisableWebClientOnDcs",
             checkIds: new[] { "ADX-PROT-007" },
-            serviceName: "WebClient",
-            impactNote: "WebDAV client on DCs stops."),
+            service: "WebClient",
+            impact: "WebDAV client on DCs stops."),
 
         // --- credentialed ---
 
+        // The template takes no password-age threshold (an older catalog's passwordAgeThresholdDays: 14);
+        // its soak window keeps its own default of 14 days.
         new MigrateToGmsaTemplate(
-            checkIds: new[] { "ADX-NHI-007" },
-            passwordAgeThresholdDays: 14),
+            checkIds: new[] { "ADX-NHI-007" }),
 
         new RotateServiceAccountPasswordTemplate(
             checkIds: new[]

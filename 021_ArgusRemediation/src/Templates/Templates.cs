@@ -63,7 +63,7 @@ public sealed class RemoveAceTemplate(string name, string[] checkIds, string? sd
         var attribute = sdAttribute ?? "nTSecurityDescriptor";
         // The prior descriptor travels with the change as its old value, so the replace can be
         // reversed byte for byte.
-        return [new LdapChange(target.Dn, attribute, ChangeOperation.Replace, [Sd.ToBase64(after)], [Sd.ToBase64(before)], StructuralSoundness: true)];
+        return [new LdapChange(target.Dn, attribute, ChangeOperation.Replace, [Sd.ToBase64(after)], [Sd.ToBase64(before)], BinarySd: true)];
     }
 
     /// <summary>

@@ -689,7 +689,7 @@ namespace Flex.Xml
             var backTickPosition = serializationName.IndexOf('`');
             if (backTickPosition >= 0)
             {
-                serializationName = serializationName.Substring(0, backTickPosition - 1);
+                serializationName = serializationName.Substring(0, backTickPosition);
             }
 
             foreach (XmlRename attrib in anXmlAttributesArray.OfType<XmlRename>())

@@ -6,8 +6,8 @@ using System.Net;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SemVer;
-using Version = SemVer.Version;
+using SemanticVersioning;
+using Version = SemanticVersioning.Version;
 
 namespace Flexible.Nuget
 {
@@ -17,7 +17,11 @@ namespace Flexible.Nuget
         /// Shared documents folder, so the installed files are the same for every user on the
         /// machine.
         /// </summary>
-        public static string CommonAppDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "Sample Vendor Co.", "Flex");
+        /// <remarks>
+        /// CommonDocuments is empty on Linux, so FLEXIBLE_COMMON_DOCUMENTS, when set, names the
+        /// shared documents folder instead (on any platform).
+        /// </remarks>
+        public static string CommonAppDirectory = Path.Combine(Environment.GetEnvironmentVariable("FLEXIBLE_COMMON_DOCUMENTS") ?? Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "Sample Vendor Co.", "Flex");
 
         /// <summary>
         /// Prefers the machine-wide dotnet tools folder and falls back to one under the shared app

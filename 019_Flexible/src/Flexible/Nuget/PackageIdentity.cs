@@ -1,6 +1,6 @@
 using System;
-using SemVer;
-using Version = SemVer.Version;
+using SemanticVersioning;
+using Version = SemanticVersioning.Version;
 
 namespace Flexible.Nuget
 {
@@ -17,7 +17,7 @@ namespace Flexible.Nuget
         private readonly Version _version;
 
         /// <summary>
-        ///     Initializes a new instance of the <see cref="PackageIdentity" /> class, using a <see cref="SemVer.Version" /> for
+        ///     Initializes a new instance of the <see cref="PackageIdentity" /> class, using a <see cref="SemanticVersioning.Version" /> for
         ///     the version.
         /// </summary>
         /// <param name="id">Package ID.</param>

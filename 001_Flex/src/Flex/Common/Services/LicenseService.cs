@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Abstractions;
 
 using Flex.Common.License;
 using Flex.Common.Services.Abstractions;

@@ -17,7 +17,7 @@ using System.Reflection;
 
 namespace Microsoft.Extensions.DependencyInjection
 {   
-    public static class IServiceCollectionExtension
+    public static partial class IServiceCollectionExtension
     {
         /// <summary>
         /// The concrete LicenseProvider is registered so ILicenseProvider resolves to it while it

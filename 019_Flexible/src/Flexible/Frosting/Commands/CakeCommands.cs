@@ -9,7 +9,7 @@ namespace Flexible.Frosting.Commands {
         public string Target { get; set; }
 
         [Option('w', "working", Required = false, HelpText = "Sets the working directory.")]
-        [System.ComponentModel.TypeConverter(typeof(DirectoryPathConverter))]
+        [System.ComponentModel.TypeConverter(typeof(Cake.Cli.DirectoryPathConverter))]
         public DirectoryPath WorkingDirectory { get; set; }
 
         /// <summary>

@@ -1,0 +1,21 @@
+namespace Flex.Common.Validation
+{
+    /// <summary>
+    /// A validation failure of the preprocessing rules. The property names ERROR_MESSAGE and
+    /// WARNING_MESSAGE mark failures that concern the whole request rather than one field.
+    /// </summary>
+    public class ValidationFailure : FluentValidation.Results.ValidationFailure
+    {
+        public const string ERROR_MESSAGE = "ErrorMessage";
+        public const string WARNING_MESSAGE = "WarningMessage";
+
+        public ValidationFailure(string propertyName, string errorMessage) : base(propertyName, errorMessage)
+        {
+        }
+
+        public ValidationFailure(string propertyName, string errorMessage, object attemptedValue)
+            : base(propertyName, errorMessage, attemptedValue)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Flex.Xml;
+
+/// <summary>
+/// Direction of the XmlSequenceable property order.
+/// </summary>
+public enum Order
+{
+	Ascending,
+	Descending
+}

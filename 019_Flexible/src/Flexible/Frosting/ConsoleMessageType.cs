@@ -1,0 +1,11 @@
+namespace Flexible.Frosting
+{
+    public enum ConsoleMessageType
+    {
+        Text,
+        TextLine,
+        Error,
+        ErrorLine,
+        Information
+    }
+}

@@ -1,0 +1,96 @@
+using Argus.Core.Checks;
+using Argus.Core.Logging;
+using Argus.Core.Model;
+using Argus.Example;
+using Argus.Remediation.Apply;
+using Argus.Remediation.Model;
+using Argus.Remediation.Planning;
+using Xunit;
+
+namespace Argus.Tests;
+
+public class RemediationTests
+{
+    private static readonly Dictionary<string, ICheck> Checks = new()
+    {
+        ["ADX-KRB-001"] = new UnconstrainedDelegationCheck(),
+        ["ADX-PRIV-001"] = new NonHumanInTier0Check(),
+    };
+
+    private static PlanBuildResult Build()
+    {
+        var context = new ScanContext(Lab.Snapshot(true));
+        var scan = Lab.Scan("scan-1", context, DateTimeOffset.UnixEpoch, Checks.Values);
+        return Planner.Build(scan, context, "sha", DateTimeOffset.UnixEpoch);
+    }
+
+    [Fact]
+    public void BuildSkipsKrbtgtAndGuardedItems()
+    {
+        var built = Build();
+        Assert.Equal(["RemoveFromPrivilegedGroup", "RemoveUnconstrainedDelegation"], built.Plan.Items.Select(i => i.Template).Order());
+        Assert.Equal(2, built.Skipped.Count);
+        Assert.Contains(built.Skipped, s => s.Reason.StartsWith("krbtgt excluded", StringComparison.Ordinal));
+        Assert.Contains(built.Skipped, s => s.Reason == "guard: NeverModifiesRunningIdentity");
+    }
+
+    [Theory]
+    [InlineData(false, false, "plan is not approved")]
+    [InlineData(true, true, "plan content hash does not match")]
+    [InlineData(true, false, null)]
+    public void ApplyRefusesUnapprovedOrChangedPlansAndDryRunsApprovedOnes(bool approve, bool changeAfter, string refusal)
+    {
+        var plan = Build().Plan;
+        if (approve)
+            Planner.Approve(plan, "tester", DateTimeOffset.UnixEpoch);
+        if (changeAfter)
+            plan.Items[0].Decision = PlanItemDecision.Hold;
+        var engine = new ApplyEngine(new NoWriter(), new Fresh(), new No(), new Catalog(), new SafeLog(TextWriter.Null, LogLevel.Normal), TextWriter.Null);
+
+        var report = engine.Apply(plan, new ApplyOptions { DryRun = refusal is null });
+
+        Assert.Equal(refusal is not null, report.Refused);
+        if (refusal is null)
+            Assert.All(report.Items, i => Assert.Equal(ItemResult.DryRun, i.Result));
+        else
+            Assert.StartsWith(refusal, report.RefusalReason);
+    }
+
+    [Fact]
+    public void PlanFileReadsSchema1And2AndRejectsOthers()
+    {
+        var plan = Build().Plan;
+        var v2 = plan.Serialize();
+        var v1 = v2.Replace("\"schemaVersion\": \"2\"", "\"schemaVersion\": \"1\"")
+                   .Replace("\"decision\": \"Do\",", "\"enabled\": false,");
+
+        Assert.Equal(PlanItemDecision.Do, PlanFile.Parse(v2).Items[0].Decision);
+        var fromV1 = PlanFile.Parse(v1);
+        Assert.Equal("2", fromV1.SchemaVersion);
+        Assert.All(fromV1.Items, i => Assert.Equal(PlanItemDecision.Hold, i.Decision));
+        Assert.Throws<InvalidDataException>(() => PlanFile.Parse(v2.Replace("\"schemaVersion\": \"2\"", "\"schemaVersion\": \"3\"")));
+    }
+
+    private sealed class NoWriter : IDirectoryWriter
+    {
+        public string PinnedDc => "dc01.corp.lab";
+        public void Apply(LdapChange change) => throw new InvalidOperationException("no writes in tests");
+        public bool WaitForConvergence(LdapChange change, TimeSpan timeout) => false;
+    }
+
+    private sealed class Fresh : IFreshState
+    {
+        public ScanContext Load() => new(Lab.Snapshot(true));
+    }
+
+    private sealed class No : IConfirmer
+    {
+        public bool Confirm(string prompt) => false;
+        public bool ConfirmIrreversible(string prompt, string expectedTyped) => false;
+    }
+
+    private sealed class Catalog : ICheckCatalog
+    {
+        public ICheck Find(string checkId) => Checks.GetValueOrDefault(checkId);
+    }
+}
