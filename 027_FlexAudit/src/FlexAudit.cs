@@ -88,14 +88,14 @@ public class FlexAudit: IFlexAudit
 
     public AuditArea Area
     {
-        // Throws if read before Area has been set, because the nullable value is forced.
-        get => (AuditArea)_audit.AuditArea!.Value;
+        // Reads None (the column's 0) until Area has been set.
+        get => (AuditArea)_audit.AuditArea;
         set => _audit.AuditArea = (int)value;
     }
 
     public AuditAction Action
     {
-        get => (AuditAction)_audit.AuditAction!.Value;
+        get => (AuditAction)_audit.AuditAction;
         set => _audit.AuditAction = (int)value;
     }
 

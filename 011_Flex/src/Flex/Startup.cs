@@ -78,6 +78,7 @@ namespace Flex
             services.AddMemoryCache();
             services.AddLicense();
             services.AddFlexCommonServices();
+            services.AddFlexLocalization();
             services.AddDefaultCorrelationId();
             services.AddCors();
             services.AddSignalR();

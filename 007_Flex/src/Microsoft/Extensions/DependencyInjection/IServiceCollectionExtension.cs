@@ -1,10 +1,11 @@
+using Flex.Liquid;
 using Flex.Localization;
 using Flex.Localization.Json;
 using Flex.Localization.Liquid;
 using Microsoft.Extensions.Localization;
 
 namespace Microsoft.Extensions.DependencyInjection;
-public static class IServiceCollectionExtension
+public static partial class IServiceCollectionExtension
 {
     public static IServiceCollection AddFlexLocalization(this IServiceCollection services)
     {
@@ -14,6 +15,7 @@ public static class IServiceCollectionExtension
         services.AddSingleton<IStringLocalizerFactory, JsonStringLocalizerFactory>();
         // The unkeyed IStringLocalizer is the shared one; LiquidStringLocalizer depends on it.
         services.AddSingleton<IStringLocalizer, JsonSharedStringLocalization>();
+        services.AddSingleton<ILiquidTemplateRender, LiquidTemplateRender>();
         services.AddScoped<ILiquidStringLocalizer, LiquidStringLocalizer>();
         services.AddScoped(typeof(ILiquidStringLocalizer<>), typeof(LiquidStringLocalizer<>));
         // Registered after the JSON factory; the factory registered first is the one resolved for

@@ -6,7 +6,7 @@ using Flex.EntityFrameworkCore.Abstraction;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
-public static class IServiceCollectionExtension
+public static partial class IServiceCollectionExtension
 {
     public static IServiceCollection AddFlexAudits(this IServiceCollection services
         , IConfiguration configuration)

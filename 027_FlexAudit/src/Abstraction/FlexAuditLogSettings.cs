@@ -1,0 +1,9 @@
+namespace Flex.Audit.Abstraction;
+
+/// <summary>
+/// The "Audit" configuration section.
+/// </summary>
+public class FlexAuditLogSettings
+{
+    public AuditLogLevel LogLevel { get; set; }
+}

@@ -1,0 +1,17 @@
+namespace Flex.Audit;
+
+/// <summary>
+/// Stored in the PropertyType of audit details and fields; the same values as the client's
+/// AuditHistory.AuditPropertyTypeCode that reads them back.
+/// </summary>
+public enum AuditPropertyTypeCode
+{
+    Unknown = 0,
+    Integer = 1,
+    String = 2,
+    UnsignedInteger = 3,
+    DateTime = 4,
+    Guid = 5,
+    Json = 6,
+    TaskId = 7
+}
