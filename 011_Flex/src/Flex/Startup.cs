@@ -3,12 +3,16 @@ using System.Threading.Tasks;
 using CorrelationId;
 using CorrelationId.DependencyInjection;
 using Flex.Common.MVC;
+using Flex.EntityFrameworkCore;
+using Flex.EntityFrameworkCore.Utils;
 using Flex.SignalR;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Diagnostics.HealthChecks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.Infrastructure;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -75,10 +79,20 @@ namespace Flex
 
         public void ConfigureServices(IServiceCollection services)
         {
+            var connectionString = ConnectionString.Build(Configuration, "DefaultConnection");
+            services.AddDbContextFactory<DraravanFusionModel>(p => p.UseSqlServer(connectionString), ServiceLifetime.Scoped);
+            services.AddScoped(p => p.GetRequiredService<IDbContextFactory<DraravanFusionModel>>().CreateDbContext());
+            services.AddDbContextFactory<AuditDraravanFusionModel>(p => p.UseSqlServer(connectionString));
+
             services.AddMemoryCache();
             services.AddLicense();
             services.AddFlexCommonServices();
             services.AddFlexLocalization();
+            services.AddFlexIdentity(Configuration);
+            services.AddFlexAudits(Configuration);
+            services.AddAutoMapper(p => { }, typeof(BaseController).Assembly);
+            services.AddMediatR(p => p.RegisterServicesFromAssembly(typeof(BaseController).Assembly));
+            services.AddSingleton<IActionContextAccessor, ActionContextAccessor>();
             services.AddDefaultCorrelationId();
             services.AddCors();
             services.AddSignalR();
@@ -115,6 +129,8 @@ namespace Flex
             });
 
             app.UseRouting();
+            // Placed between routing and endpoints so authentication sees the chosen endpoint.
+            app.UseFlexAuthentication();
 
             app.UseDefaultFiles();
             app.UseStaticFiles();

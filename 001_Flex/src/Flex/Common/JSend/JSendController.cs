@@ -1,3 +1,4 @@
+using Flex.Common.JSend.Mvc.ActionResults;
 using Flex.Common.JSend.Responses;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

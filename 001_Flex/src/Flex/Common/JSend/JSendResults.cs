@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 
-namespace Flex.Common.JSend.Mvc
+namespace Flex.Common.JSend.Mvc.ActionResults
 {
     /// <summary>
     /// Writes a JSend body with the status code that its kind implies (success 200, fail 400,
@@ -23,10 +23,7 @@ namespace Flex.Common.JSend.Mvc
             };
         }
     }
-}
 
-namespace Flex.Common.JSend.Mvc.ActionResults
-{
     public class OkResult<T> : JSendResult
     {
         public OkResult(T data) : base(new SuccessResponse<T>(data), HttpStatusCode.OK)
@@ -45,7 +42,7 @@ namespace Flex.Common.JSend.Mvc.ActionResults
 
 namespace Flex.Common.Validation
 {
-    using Flex.Common.JSend.Mvc;
+    using Flex.Common.JSend.Mvc.ActionResults;
 
     /// <summary>
     /// A fail response whose data maps each property name to its error messages.

@@ -36,5 +36,15 @@ namespace Microsoft.AspNetCore.Authentication
             
             return builder.AddRemoteScheme<OpenIdConnectOptions, DynamicOpenIdConnectHandler>(authenticationScheme, OpenIdConnectDefaults.DisplayName, configureOptions);
         }
+
+        public static AuthenticationBuilder AddDynamicAuthorityResolver<TResolver>(this AuthenticationBuilder builder) where TResolver : class, IDynamicAuthorityResolver
+        {
+            builder.Services.AddHttpContextAccessor();
+            builder.Services.AddMemoryCache();
+            builder.Services.TryAddScoped<IDynamicAuthorityResolver, TResolver>();
+            builder.Services.TryAddScoped<IDynamicConfigurationResolver, DynamicAuthorityHandlerConfigurationResolver>();
+
+            return builder;
+        }
     }
 }

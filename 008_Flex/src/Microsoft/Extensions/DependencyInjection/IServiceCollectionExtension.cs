@@ -24,7 +24,7 @@ using Microsoft.Extensions.Configuration;
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    public static class IServiceCollectionExtension
+    public static partial class IServiceCollectionExtension
     {
         public static IServiceCollection AddFlexIdentity(this IServiceCollection services, IConfiguration configuration)
         {

@@ -1,0 +1,14 @@
+namespace Flex.Privileges.Enumerators
+{
+    /// <summary>
+    /// The security level of a door or access level group; the hardware keeps it in bits 20 to 31
+    /// of the rights mask. Rights that differ per level switch to their _L, _M and _H members.
+    /// </summary>
+    public enum SecurityLevel
+    {
+        Normal = 0,
+        Low = 1,
+        Medium = 2,
+        High = 3
+    }
+}

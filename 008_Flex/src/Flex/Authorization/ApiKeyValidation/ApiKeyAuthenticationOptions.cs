@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Authentication;
+
+namespace Flex.Authorization.ApiKeyValidation
+{
+    public class ApiKeyAuthenticationOptions : AuthenticationSchemeOptions
+    {
+    }
+}
