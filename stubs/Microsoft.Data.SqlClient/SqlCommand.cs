@@ -75,7 +75,15 @@ namespace Microsoft.Data.SqlClient
 
         public override void Prepare() => Run(() => { Bind().Prepare(); return 0; });
 
-        public override int ExecuteNonQuery() => Run(() => Bind().ExecuteNonQuery());
+        public override int ExecuteNonQuery() => Run(() =>
+        {
+            var result = Bind().ExecuteNonQuery();
+            // SQL Server has no extensions: a script that adds one (citext) makes its types known
+            // to the connections that were opened before.
+            if (CommandText.Contains("CREATE EXTENSION", StringComparison.OrdinalIgnoreCase))
+                _connection.Connection.ReloadTypes();
+            return result;
+        });
 
         public override Task<int> ExecuteNonQueryAsync(CancellationToken cancellationToken) =>
             RunAsync(() => Bind().ExecuteNonQueryAsync(cancellationToken));

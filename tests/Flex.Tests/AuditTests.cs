@@ -10,7 +10,7 @@ namespace Flex.Tests;
 
 public class AuditTests
 {
-	const string Connection = "Server=127.0.0.1;Database=AUDIT_CHECK;User Id=flex;Password=flex";
+	static readonly string Connection = $"Server=127.0.0.1;Database=AUDIT_{Guid.NewGuid():N};User Id=flex;Password=flex";
 
 	public class CompanyName
 	{

@@ -1,5 +1,6 @@
 using System.Net;
 using Flex;
+using Flex.EntityFrameworkCore;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.TestHost;
@@ -34,6 +35,11 @@ public class HostTests
         var unknown = await client.GetAsync("/api/v2/nothing-here");
         Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
         Assert.Contains("\"status\":\"fail\"", await unknown.Content.ReadAsStringAsync());
+
+        // Dust made the schema and its seed rows before the host started.
+        using var scope = Startup.ServiceProvider.CreateScope();
+        var context = scope.ServiceProvider.GetRequiredService<DraravanFusionModel>();
+        Assert.Contains(context.DRARAVANSettings.ToList(), p => p.StationName == "GLOBALDNA");
 
         // Probing paths are refused before any route.
         var probe = await client.PostAsync("/wp-content", null);
