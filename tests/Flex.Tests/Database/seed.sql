@@ -18,3 +18,9 @@ INSERT INTO dbo."Transactions" ("EventDateTime","Site","Controller","Subcontroll
 VALUES (LOCALTIMESTAMP - interval '30 minutes',1,2,0,0,1,0,0,0,0,true,0,'1.2.3','11111111-0000-0000-0000-000000000003',10,1234,9,1002),
        (LOCALTIMESTAMP - interval '20 minutes',1,2,0,0,2,0,0,0,0,true,0,'1.2.3','11111111-0000-0000-0000-000000000003',NULL,NULL,9,1002),
        (LOCALTIMESTAMP - interval '10 minutes',1,2,0,0,3,0,0,0,0,true,0,'1.2','11111111-0000-0000-0000-000000000001',NULL,NULL,0,1002);
+INSERT INTO dbo."DRARAVANOperatorTenants" ("OperatorProfileName","OperatorTenant") VALUES ('Tenant 0',0);
+INSERT INTO dbo."DRARAVANOperatorSSPs" ("OperatorProfileName","OperatorSSP") VALUES ('Tenant 0',2);
+INSERT INTO dbo."Transactions" ("EventDateTime","Site","Controller","Subcontroller","RDR_PTNumber","EventTypeIndex","TenantID","AntipassbackZone","DistributionMask","ElevatorID","Display","SrcSystem","HdwAddr","HdwUniqueKey","PointType","PackedAddress")
+SELECT LOCALTIMESTAMP - interval '5 minutes',1,2,0,0,3,0,0,0,0,true,0,'1.2.0',k::uuid,0,p FROM (VALUES ('11111111-0000-0000-0000-000000000002',1002),
+       ('66666666-0000-0000-0000-000000000001',1002),('66666666-0000-0000-0000-000000000002',1002),('66666666-0000-0000-0000-000000000003',1002),
+       ('66666666-0000-0000-0000-000000000004',1002),('66666666-0000-0000-0000-000000000005',1002),(NULL,2001)) AS v(k,p);
