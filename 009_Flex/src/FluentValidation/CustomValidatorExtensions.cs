@@ -1,4 +1,5 @@
 using Flex.Client.Extensions.Validators;
+using Flex.Common.Validation.Validators;
 
 namespace FluentValidation;
 
@@ -9,7 +10,7 @@ public static class CustomValidatorExtensions
 	/// </summary>
 	public static IRuleBuilderOptions<T, string> AnsiCharacters<T>(this IRuleBuilder<T, string> ruleBuilder)
 	{
-		return ruleBuilder.SetValidator(new AnsiValidator<T>());
+		return ruleBuilder.SetValidator(new AnsiValidator<T, string>());
 	}
 
 	public static IRuleBuilderOptions<T, string> IsUrl<T>(this IRuleBuilder<T, string> ruleBuilder)

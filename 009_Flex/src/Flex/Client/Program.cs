@@ -22,8 +22,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
 using CurrieTechnologies.Razor.SweetAlert2;
-using Flex.Shared.PubSub.Services;
-using Flex.Shared.PubSub.Services.Abstractions;
+using Flex.Common.PubSub.Services;
+using Flex.Common.PubSub.Services.Abstractions;
 
 namespace Flex.Client
 {
@@ -96,7 +96,7 @@ namespace Flex.Client
             // because date parsing is off.
             JsonConvert.DefaultSettings = () => new JsonSerializerSettings
             {
-                NullValueHandling = NullValueHandling.Ignore,
+                NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore,
                 FloatFormatHandling = FloatFormatHandling.DefaultValue,
                 DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind,
                 DateParseHandling = DateParseHandling.None,

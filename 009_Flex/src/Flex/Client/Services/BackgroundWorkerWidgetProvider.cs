@@ -1,5 +1,7 @@
 using BlazorWorker.WorkerBackgroundService;
+using Flex.Client.DataObjects.Dashboard.Widgets;
 using Flex.Client.Logging;
+using Newtonsoft.Json;
 
 namespace Flex.Client.Services;
 

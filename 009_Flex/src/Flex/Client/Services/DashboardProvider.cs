@@ -1,3 +1,5 @@
+using Flex.Client.DataObjects.Hardware;
+
 namespace Flex.Client.Services;
 
 /// <summary>

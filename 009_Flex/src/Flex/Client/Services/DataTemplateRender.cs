@@ -1,5 +1,8 @@
 using Microsoft.AspNetCore.Components.Rendering;
 using System.Reflection;
+using Flex.Client.Components.Framework;
+using Flex.Client.Components.Templates;
+using Flex.Client.DataObjects.Hardware;
 
 namespace Flex.Client.Services;
 

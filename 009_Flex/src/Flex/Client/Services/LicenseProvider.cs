@@ -1,5 +1,5 @@
-using Flex.License;
-using Flex.Shared.FileSpecification;
+using Flex.Common.License;
+using Flex.FileSpecification;
 
 namespace Flex.Client.Services;
 
@@ -20,7 +20,7 @@ public class LicenseProvider : ILicenseProvider
     /// Licences are cached per type signature. Failures return null and are not cached, so the next
     /// call tries the server again.
     /// </summary>
-    public async Task<TLicense?> Retrieve<TLicense>() where TLicense : global::Flex.License.License, new()
+    public async Task<TLicense?> Retrieve<TLicense>() where TLicense : global::Flex.Common.License.License, new()
     {
         TLicense license = new TLicense();
         string signature = license.Signature();

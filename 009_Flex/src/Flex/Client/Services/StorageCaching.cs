@@ -349,7 +349,7 @@ public class StorageCaching : IStorageCaching
 
 		if (jsend?.IsSuccess() == true)
 		{
-			return jsend.Deserialize<T>(default);
+			return jsend.Deserialize<T>();
 		}
 
 		_logger.LogWarning("Retrieval failed: '{message}'\r\n[{url}]", jsend.Message, url);
@@ -362,7 +362,7 @@ public class StorageCaching : IStorageCaching
 
 		// Requests 500 records per page; later pages follow the server's NextPageUrl until it is
 		// empty.
-		var url2 = url.SetQueryParam("pageSize", 500, NullValueHandling.Remove);
+		var url2 = url.SetQueryParam("pageSize", 500, Flurl.NullValueHandling.Remove);
 		Array? result = null;
 
 		int index = 0;
@@ -382,7 +382,7 @@ public class StorageCaching : IStorageCaching
 				// The result array is sized once from the first page's total, so records beyond
 				// that total would overflow it. T must be an array type.
 				result ??= Array.CreateInstance(typeof(T).GetElementType()!, jsend.TotalNumberOfRecords);
-				if (jsend.Deserialize<T>(default) is System.Collections.IEnumerable enumerable)
+				if (jsend.Deserialize<T>() is System.Collections.IEnumerable enumerable)
 				{
 					foreach (var v in enumerable)
 					{

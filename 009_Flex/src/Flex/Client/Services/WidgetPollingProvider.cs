@@ -2,7 +2,7 @@ using Flex.Client.DataObjects.Dashboard.Widgets;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Logging;
 using Flex.Client.Services.Abstractions;
-using Flex.Shared.PubSub.Services.Abstractions;
+using Flex.Common.PubSub.Services.Abstractions;
 using Microsoft.AspNetCore.Components;
 using Newtonsoft.Json;
 
@@ -198,7 +198,7 @@ public class WidgetPollingProvider : IWidgetProvider, IDisposable
 
             var response = await client.GetJsendAsync( "/ui/dashboard/databaseSize" ).ConfigureAwait( false );
 
-            _databaseSize = response.Deserialize<string>( null ).ToLower();
+            _databaseSize = response.Deserialize<string>().ToLower();
         }
 
         // A single device polls faster than the full dashboard. A small database polls every 1 s

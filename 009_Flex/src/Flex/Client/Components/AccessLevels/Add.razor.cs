@@ -11,7 +11,7 @@ using Flex.Client.DataObjects.Privileges;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
 using Flex.ChangeTracking;
-using Flex.License;
+using Flex.Common.License;
 using Flex.Shared.DataObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -1,7 +1,7 @@
 using Blazored.FluentValidation;
 using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.CardholderSearch;
-using Flex.Client.DataObjects.Extensions;
+using Cardholder = Flex.Client.DataObjects.CardholderSearch.Cardholder;
 using Flex.Client.DataObjects.Privileges;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
@@ -16,7 +16,6 @@ using CurrieTechnologies.Razor.SweetAlert2;
 using BlazorStrap;
 using Flex.Client.Components.Shared;
 using Flex.Client.Components.Framework;
-using Flex.Client.Components.Intellisense;
 using DevExpress.Blazor;
 
 namespace Flex.Client.Components.Cardholders;
@@ -62,7 +61,7 @@ public partial class AddCardholderCompany: LoadableComponent
             await Storage.Remove<Flex.Client.DataObjects.CardholderDetails.Company[]>();
             // Replaces the form data with the server's copy, because the UniqueId used in the
             // navigation below comes from the server response.
-            data = response.Deserialize<Flex.Client.DataObjects.CardholderDetails.Company>(null);
+            data = response.Deserialize<Flex.Client.DataObjects.CardholderDetails.Company>();
             NavigationManager.NavigateTo($"/cardholder/company/{data.UniqueId}");
             Mixins.DisplayToast("Company added successfully");
             
@@ -136,7 +135,7 @@ public partial class AddCardholderCompany: LoadableComponent
         var response = await HttpClient.GetJsendAsync(url);
         if (response.IsSuccess())
         {
-            SearchResults = response.Deserialize<SearchModel>(null);
+            SearchResults = response.Deserialize<SearchModel>();
             StateHasChanged();
         }
         else

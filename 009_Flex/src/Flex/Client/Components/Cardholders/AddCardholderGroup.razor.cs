@@ -13,6 +13,7 @@ using Flex.Shared.DataObjects;
 using Microsoft.AspNetCore.Authorization;
 using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.CardholderSearch;
+using Cardholder = Flex.Client.DataObjects.CardholderSearch.Cardholder;
 
 namespace Flex.Client.Components.Cardholders
 {

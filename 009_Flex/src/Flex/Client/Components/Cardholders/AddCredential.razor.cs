@@ -16,6 +16,7 @@ using Flex.Client.DataObjects.Programming.Enumerations;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.DataObjects.Settings;
 using Flex.Client.DataObjects.Validation;
+using AccessLevelGroup = Flex.Client.DataObjects.Hardware.AccessLevelGroup;
 using Flex.Client.Services;
 using Flex.Client.Services.Abstractions;
 using Flurl;
@@ -39,7 +40,7 @@ namespace Flex.Client.Components.Cardholders
 	public class AddCredential : LoadableComponent
 	{
 		[CascadingParameter]
-		public Flex.License.DRARAVANFusion License { get; set; }
+		public Flex.Common.License.DRARAVANFusion License { get; set; }
 
 		/// <summary>
 		/// Information about the logged in operator.
@@ -816,7 +817,7 @@ namespace Flex.Client.Components.Cardholders
 					{
 						// A validation error on NoMultipleProfileAdds gets its own explanation.
 						// Any other field error goes to the form's validator.
-						if (jsend.Deserialize<ValidationError[]>().Any(p => p.Field == nameof(Credential.NoMultipleProfileAdds)))
+						if (jsend.Deserialize<ValidationError[]>().Any(p => p.Field == "NoMultipleProfileAdds"))
 						{
 							await Mixins.Service.FireAsync(new SweetAlertOptions
 							{

@@ -332,7 +332,7 @@ namespace Flex.Client.Components.Cardholders
                 .WithUrl("http://localhost:47926/signalr/badging")
                 .AddNewtonsoftJsonProtocol(options =>
                 {
-                    options.PayloadSerializerSettings.NullValueHandling = NullValueHandling.Ignore;
+                    options.PayloadSerializerSettings.NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore;
                     options.PayloadSerializerSettings.Converters.Add(
                         new StringEnumConverter(
                             new CamelCaseNamingStrategy(true, false, true), true));

@@ -15,6 +15,7 @@ using Flex.Client.DataObjects.Settings;
 using Flex.Client.DataObjects.Hardware.Assa;
 using Flex.Client.DataObjects.Privileges;
 using CardMode = Flex.API.DataObjects.CardMode;
+using Flex.Client.Components.Shared;
 
 namespace Flex.Client.Components.Cardholders
 {
@@ -268,7 +269,7 @@ namespace Flex.Client.Components.Cardholders
         public bool EditMode { get; set; }
 
         [CascadingParameter]
-        public Flex.License.DRARAVANFusion License { get; set; }
+        public Flex.Common.License.DRARAVANFusion License { get; set; }
 
         private bool AutoModeGrid
         {

@@ -5,6 +5,7 @@ using Flex.Client.Components.Shared;
 using Flex.Client.DataObjects.Hardware;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.DataObjects.Validation;
+using AccessLevelGroup = Flex.Client.DataObjects.Hardware.AccessLevelGroup;
 using Flex.Client.Services.Abstractions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
@@ -57,7 +58,7 @@ public partial class CredentialDetails
     private KoneElevatorFlags _koneElevatorFlags;
 
     [CascadingParameter]
-    public License.DRARAVANFusion License { get; set; } = default!;
+    public Flex.Common.License.DRARAVANFusion License { get; set; } = default!;
 
     [CascadingParameter]
     public DataObjects.Settings.Settings Settings { get; set; } = default!;
@@ -173,12 +174,12 @@ public partial class CredentialDetails
     {
         base.OnInitialized();
 
-        License.Feature? assaFeature = License["DoorsASSA"];
-        License.Feature? schindlerFeature = License["Schindler"];
-        License.Feature? tkeFeature = License["Thyssenkrupp"];
-        License.Feature? otisFeature = License["Otis"];
-        License.Feature? mitsubishiFeature = License["Mitsubishi"];
-        License.Feature? koneFeature = License["KoneDops"];
+        Flex.Common.License.Feature? assaFeature = License["DoorsASSA"];
+        Flex.Common.License.Feature? schindlerFeature = License["Schindler"];
+        Flex.Common.License.Feature? tkeFeature = License["Thyssenkrupp"];
+        Flex.Common.License.Feature? otisFeature = License["Otis"];
+        Flex.Common.License.Feature? mitsubishiFeature = License["Mitsubishi"];
+        Flex.Common.License.Feature? koneFeature = License["KoneDops"];
 
         showAssaCardFormats = assaFeature is not null && assaFeature.AsBool;
         showSchindlerMasterGroup = schindlerFeature is not null && schindlerFeature.AsBool;

@@ -8,7 +8,6 @@ using Flex.Client.Components.Framework;
 using Flex.Client.DataObjects;
 using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.Hardware;
-using Flex.Client.DataObjects.Identities;
 using Flex.Client.Extensions;
 using Flex.Client.Services;
 using Flex.Client.Services.Abstractions;

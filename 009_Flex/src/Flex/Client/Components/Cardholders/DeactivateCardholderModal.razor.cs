@@ -176,7 +176,7 @@ public class DeactivateCardholderModal : LoadableComponent
         LoadState.LoadingStarted();
         await base.OnInitializedAsync();
 
-        var settings = await _storage.Retrieve<Settings.Settings>();
+        var settings = await _storage.Retrieve<DataObjects.Settings.Settings>();
         // Only types flagged CanAssign are offered, so a type that cannot be assigned never
         // appears as a choice.
         _personnelTypes = settings.CardholderTypes.Where(p => p.CanAssign).ToList();

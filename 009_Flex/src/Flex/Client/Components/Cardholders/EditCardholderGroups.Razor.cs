@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Logging;
+using Flex.Client.Components.Shared;
 
 namespace Flex.Client.Components.Cardholders;
 
@@ -24,19 +25,19 @@ public class EditCardholderGroups : LoadableComponent
     [Inject] private ILogger<EditCardholderGroups> Logger { get; set; } = default!;
     [Inject] private HttpClient HttpClient { get; set; } = default!;
 
-    [Parameter] public CardholderDetails.DetailResult Details { get; set; } = default!;
+    [Parameter] public DataObjects.CardholderDetails.DetailResult Details { get; set; } = default!;
 
-    [Parameter] public EventCallback<CardholderDetails.DetailResult> DataChanged { get; set; }
+    [Parameter] public EventCallback<DataObjects.CardholderDetails.DetailResult> DataChanged { get; set; }
 
-    [Parameter] public CardholderDetails.Tenant[]? Tenants { get; set; }
+    [Parameter] public DataObjects.CardholderDetails.Tenant[]? Tenants { get; set; }
 
     [Parameter] public bool TenantsEnabled { get; set; }
 
     private class TenantPersonnelGroup : PersonnelGroup
     {
-        private readonly CardholderDetails.Tenant[]? _tenants;
+        private readonly DataObjects.CardholderDetails.Tenant[]? _tenants;
 
-        public TenantPersonnelGroup(CardholderDetails.Tenant[]? tenants) => _tenants = tenants;
+        public TenantPersonnelGroup(DataObjects.CardholderDetails.Tenant[]? tenants) => _tenants = tenants;
 
         public string Tenant
         {
@@ -159,7 +160,7 @@ public class EditCardholderGroups : LoadableComponent
         var response = await HttpClient.GetJsendAsync(url);
         if (response.IsSuccess())
         {
-            var accessLevelAssignments = response.Deserialize<Dictionary<Guid, IEnumerable<Hardware.AccessLevelGroup>>>();
+            var accessLevelAssignments = response.Deserialize<Dictionary<Guid, IEnumerable<DataObjects.Hardware.AccessLevelGroup>>>();
             if (accessLevelAssignments.Any(p => p.Value.Any()))
             {
                 var confirmation = await Mixins.Service.FireAsync(new()
@@ -239,7 +240,7 @@ public class EditCardholderGroups : LoadableComponent
                 var response3 = await HttpClient.GetJsendAsync($"/api/v2/credential/{credential.UniqueKey}/accesslevel/groups");
                 if (response3.IsSuccess())
                 {
-                    var accessLevelGroups = response3.Deserialize<IEnumerable<Hardware.AccessLevelGroup>>();
+                    var accessLevelGroups = response3.Deserialize<IEnumerable<DataObjects.Hardware.AccessLevelGroup>>();
                     // Each credential is expected to have a UniqueKey here. Adding the same key
                     // twice would throw.
                     Details.AccessLevelGroups.Add(credential.UniqueKey!.Value, accessLevelGroups.ToList()!);

@@ -3,7 +3,6 @@ using CurrieTechnologies.Razor.SweetAlert2;
 using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
-using Flex.Extensions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;

@@ -5,7 +5,6 @@ using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.Hardware.Kone;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
-using Flex.Extensions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;

@@ -6,7 +6,6 @@ using Flex.Client.DataObjects.Hardware.Enumerations;
 using Flex.Client.DataObjects.Hardware.Mitsubishi;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
-using Flex.Client.Shared;
 using BlazorStrap;
 using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
@@ -14,6 +13,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Authorization;
+using Flex.Client.Components.Shared;
 
 namespace Flex.Client.Components.Cardholders;
 

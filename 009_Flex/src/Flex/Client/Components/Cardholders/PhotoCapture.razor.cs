@@ -2,7 +2,6 @@ using BlazorStrap;
 using CurrieTechnologies.Razor.SweetAlert2;
 using Flex.Client.Components.PhotoTaking;
 using Flex.Client.DataObjects.Responses;
-using Flex.Client.Shared;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -48,7 +48,7 @@ namespace Flex.Client.Components.Cardholders
 
                 // Replaces the local copy with the server's saved version before DataChanged tells
                 // the parent.
-                Details.Cardholder = response.Deserialize<Cardholder>(null);
+                Details.Cardholder = response.Deserialize<Cardholder>();
                 await DataChanged.InvokeAsync(Details);
                 Modal.Hide();
                 Mixins.DisplayToast("Tenant changed successfully", null, SweetAlertIcon.Success);

@@ -226,7 +226,7 @@ public partial class CardholderTraceHistory : LoadableComponent
 
         if (pRequest.IsSuccess())
         {
-            personnel = pRequest.Deserialize<Minimal>(null);
+            personnel = pRequest.Deserialize<Minimal>();
 
             // Each credential key becomes a per-credential endpoint, and its value is the text
             // shown in the combo box.
@@ -280,7 +280,7 @@ public partial class CardholderTraceHistory : LoadableComponent
         {
             totalNumberOfPages = pRequest.TotalNumberOfPages;
             
-            Data = pRequest.Deserialize<TraceHistory[]>(null);
+            Data = pRequest.Deserialize<TraceHistory[]>();
 
             // A render is requested explicitly because this may run from a setter that is not
             // awaited, outside the event's own render.

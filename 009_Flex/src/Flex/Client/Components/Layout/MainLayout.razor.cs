@@ -3,7 +3,6 @@ using Flex.Client.Components.Server;
 using Flex.Client.DataObjects.Privileges;
 using Flex.Client.Logging;
 using Flex.Client.Services.Abstractions;
-using Flex.Client.Services.Implementation;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

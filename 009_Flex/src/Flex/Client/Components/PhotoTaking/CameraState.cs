@@ -7,6 +7,7 @@ namespace Flex.Client.Components.PhotoTaking
         /// </summary>
         LoadingCameras,
         FoundCameras,
+        NoCamerasFound,
         Error,
     }
 }

@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
-using Flex.Shared.PubSub.Services;
-using Flex.Shared.PubSub.Services.Abstractions;
+using Flex.Common.PubSub.Services;
+using Flex.Common.PubSub.Services.Abstractions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.SignalR.Client;
 using Flex.Client.Components.Dashboard.Metrics;

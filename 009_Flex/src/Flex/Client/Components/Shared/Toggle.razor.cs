@@ -99,6 +99,64 @@ public class Toggle<T> : ComponentBase
     [Parameter(CaptureUnmatchedValues = true)]
     public IDictionary<string, object> UnknownParameters { get; set; }
 
+    // The names other callers give the same settings: the value and its change, the labels and
+    // the two values of the switch.
+
+    [Parameter]
+    public T Value { get => Checked; set => Checked = value; }
+
+    [Parameter]
+    public Action<T> ValueChanged { get; set; }
+
+    [Parameter]
+    public bool Enabled { get => !Disabled; set => Disabled = !value; }
+
+    [Parameter]
+    public string OnText { get => OnLabel; set => OnLabel = value; }
+
+    [Parameter]
+    public string OffText { get => OffLabel; set => OffLabel = value; }
+
+    [Parameter]
+    public string On { get => OnLabel; set => OnLabel = value; }
+
+    [Parameter]
+    public string Off { get => OffLabel; set => OffLabel = value; }
+
+    [Parameter]
+    public string LabelOnText { get => OnLabel; set => OnLabel = value; }
+
+    [Parameter]
+    public string LabelOffText { get => OffLabel; set => OffLabel = value; }
+
+    [Parameter]
+    public string RightText { get => OnLabel; set => OnLabel = value; }
+
+    [Parameter]
+    public string LeftText { get => OffLabel; set => OffLabel = value; }
+
+    [Parameter]
+    public T TChecked { get => ValueChecked; set => ValueChecked = value; }
+
+    [Parameter]
+    public T TUnChecked { get => ValueUnchecked; set => ValueUnchecked = value; }
+
+    [Parameter]
+    public T RightValue { get => ValueChecked; set => ValueChecked = value; }
+
+    [Parameter]
+    public T LeftValue { get => ValueUnchecked; set => ValueUnchecked = value; }
+
+    [Parameter]
+    public string ChildContentOn { get => OnLabel; set => OnLabel = value; }
+
+    [Parameter]
+    public string ChildContentOff { get => OffLabel; set => OffLabel = value; }
+
+    /// <summary>Makes the on and off labels from the checked and unchecked values.</summary>
+    [Parameter]
+    public Func<object, string> Formatter { get; set; }
+
     /// <summary>
     /// Outer classes follow ActualChecked. The on and off labels always carry their own colour.
     /// </summary>
@@ -137,6 +195,7 @@ public class Toggle<T> : ComponentBase
         // CheckedChanged is a plain Action, not an EventCallback. The framework therefore does not
         // re-render the parent, and this component re-renders itself below.
         CheckedChanged?.Invoke(Checked);
+        ValueChanged?.Invoke(Checked);
 
 
         StateHasChanged();
@@ -153,6 +212,12 @@ public class Toggle<T> : ComponentBase
         {
             ValueChecked = (T)values[0];
             ValueUnchecked = (T)values[1];
+        }
+
+        if (Formatter != null)
+        {
+            OnLabel = Formatter(ValueChecked);
+            OffLabel = Formatter(ValueUnchecked);
         }
 
         if (typeof(T) == typeof(string))

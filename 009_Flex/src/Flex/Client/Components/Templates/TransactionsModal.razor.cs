@@ -1,9 +1,6 @@
 using Flex.Client.Components.Framework;
 using Flex.Client.Components.Transactions;
 using Flex.Client.DataObjects.Hardware;
-using Flex.Client.DataObjects.Hardware.Access;
-using Flex.Client.DataObjects.Hardware.Alarms;
-using Flex.Client.DataObjects.Hardware.Controllers;
 using Flex.Client.DataObjects.Hardware.Enumerations;
 using Flex.Client.DataObjects.InfoReady;
 using Flex.Client.DataObjects.Responses;

@@ -1,8 +1,6 @@
-using Flex.Client.DataObjects.Enumerations;
 using Flex.ChangeTracking;
 using Flex.Client.DataObjects.Hardware.Enumerations;
 using Flex.Shared.DataObjects;
-using Flex.Shared.DataObjects.EnumeratedValues;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

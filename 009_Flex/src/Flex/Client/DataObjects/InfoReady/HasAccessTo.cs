@@ -1,6 +1,4 @@
-using Flex.Client.DataObjects.Enumerations;
 using Flex.ChangeTracking;
-using Flex.Shared.DataObjects.EnumeratedValues;
 using Newtonsoft.Json;
 
 namespace Flex.Client.DataObjects.InfoReady;

@@ -1,6 +1,5 @@
 using Flex.ChangeTracking;
 using Newtonsoft.Json;
-using Flex.Client.DataObjects.Enumerations;
 
 namespace Flex.Client.DataObjects.InfoReady
 {

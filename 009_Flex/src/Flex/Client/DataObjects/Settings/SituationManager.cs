@@ -3,9 +3,7 @@
 
 using Flex.Shared;
 
-using Shared;
 
-using Shared.Situations;
 
 #endregion Using Directives
 

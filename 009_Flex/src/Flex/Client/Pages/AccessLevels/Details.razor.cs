@@ -18,7 +18,7 @@ namespace Flex.Client.Pages.AccessLevels
     using DataObjects.Responses;
     using DevExpress.Blazor;
     using Flex.ChangeTracking;
-    using License;
+    using Flex.Common.License;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.AspNetCore.Components;
     using Microsoft.AspNetCore.Components.Forms;

@@ -109,7 +109,7 @@ namespace Flex.Client.Pages.Audits
             var response = await HttpClient.GetJsendAsync(url);
             if (response.IsSuccess())
             {
-                _auditDetail = response.Deserialize<AuditDetails>(null);
+                _auditDetail = response.Deserialize<AuditDetails>();
             }
             // This tests the field rather than the response. After a failed request it still
             // builds details from the record loaded earlier, if there is one.

@@ -30,7 +30,7 @@ namespace Flex.Client.Pages.CardHolders
          private UserInfo _userInfo;
         private AddCardholderCompany _addCardholderCompanyModal;
 
-        private List<Company> _companyList;
+        private List<DataObjects.CardholderDetails.Company> _companyList;
         private int _totalNumberOfPages;
         /// <summary>
         /// Converts between DxPager's zero-based page index and the one-based page number kept in
@@ -58,7 +58,7 @@ namespace Flex.Client.Pages.CardHolders
             {
                 // On a failed response, the previous page count and list stay in place.
                 _totalNumberOfPages = jsendResponse.TotalNumberOfPages;
-                _companyList = jsendResponse.Deserialize<List<Company>>();
+                _companyList = jsendResponse.Deserialize<List<DataObjects.CardholderDetails.Company>>();
                 await InvokeAsync(StateHasChanged);
             }
 

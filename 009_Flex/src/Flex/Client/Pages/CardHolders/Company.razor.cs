@@ -1,13 +1,11 @@
 using Blazored.FluentValidation;
 using CurrieTechnologies.Razor.SweetAlert2;
 using DevExpress.Blazor;
-using DevExpress.Blazor.Internal;
 using Flex.ChangeTracking;
 using Flex.Client.Components.Cardholders;
 using Flex.Client.Components.Framework;
 using Flex.Client.Components.Layout;
 using Flex.Client.Components.Shared;
-using Flex.Client.DataObjects.CardholderDetail.Credentials;
 using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.CardholderSearch;
 using Flex.Client.DataObjects.Responses;

@@ -14,6 +14,7 @@ using Flex.Client.Components.Framework;
 using Flex.Client.Components.Layout;
 using Flex.Client.Components.Shared;
 using Flex.Client.DataObjects.Companion;
+using Status = Flex.Client.DataObjects.Companion.Status;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Logging;
 using Flex.Client.Services;
@@ -23,7 +24,7 @@ using Flex.Client.DataObjects.Hardware;
 using Flex.Client.DataObjects.Privileges;
 using Flex.Client.DataObjects.Settings;
 using Flex.Client.Workers;
-using Flex.License;
+using Flex.Common.License;
 using Flex.Shared;
 using Flex.Shared.DataObjects;
 using Microsoft.AspNetCore.Authorization;
@@ -600,7 +601,7 @@ public class Detail : LoadableComponent
         builder.AddAttribute(217, "Value", companionStatus);
         builder.AddAttribute(218, "ChildContent", new RenderFragment(companionScope =>
         {
-            companionScope.OpenComponent<Badging>(219);
+            companionScope.OpenComponent<Components.Cardholders.Badging>(219);
             companionScope.AddAttribute(220, "Data", Details);
             companionScope.AddAttribute(221, "Visible", ActiveTabIndex == 2 && !editingPersonnel);
             companionScope.AddAttribute(222, "CompanionStatusChanged", EventCallback.Factory.Create<Status>(this, (Status p) => { companionStatus = p; }));

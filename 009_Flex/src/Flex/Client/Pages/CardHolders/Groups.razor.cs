@@ -5,7 +5,6 @@ using Flex.Client.Components.Framework;
 using Flex.Client.Components.Shared;
 using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.Privileges;
-using Flex.Client.DataObjects.Security;
 using Flex.Client.Extensions;
 using Flex.Client.Services;
 using Flex.Client.Services.Abstractions;

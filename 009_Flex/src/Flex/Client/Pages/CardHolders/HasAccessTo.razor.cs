@@ -1,11 +1,9 @@
 using Blazored.FluentValidation;
 using BlazorStrap;
-using Flex.Client.Components.CardholderDetails;
 using Flex.Client.Components.Framework;
 using Flex.Client.Components.InfoReady;
 using Flex.Client.DataObjects.CardholderDetails;
 using Flex.Client.DataObjects.Privileges;
-using Flex.Client.DataObjects.Security;
 using Flex.Client.Extensions;
 using Flex.Client.Services;
 using Flex.Client.Services.Abstractions;

@@ -13,7 +13,6 @@ using Flex.Client.DataObjects.Dashboard.Settings;
 using Flex.Client.DataObjects.Hardware;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
-using Flex.Shared.Enum;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -6,7 +6,6 @@ using Flex.Client.Components.Shared;
 using Flex.Client.DataObjects;
 using Flex.Client.DataObjects.Hardware;
 using Flex.Client.DataObjects.Privileges;
-using Flex.Client.DataObjects.Utility;
 using Flex.Client.Services;
 using Flex.Client.Services.Abstractions;
 using Microsoft.AspNetCore.Authorization;

@@ -6,7 +6,6 @@ using Flex.Client.DataObjects.Privileges;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Logging;
 using Flex.Client.Services.Abstractions;
-using Flex.Client.Shared;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

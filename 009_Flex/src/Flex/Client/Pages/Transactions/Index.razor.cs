@@ -1,6 +1,5 @@
 using Flex.Client.Components.Framework;
 using Flex.Client.DataObjects.Hardware;
-using Flex.Client.DataObjects.Panel;
 using Flex.Client.DataObjects.Privileges;
 using Flex.Client.Services;
 using Flex.Client.Services.Abstractions;

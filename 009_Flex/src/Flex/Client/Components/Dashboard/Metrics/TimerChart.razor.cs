@@ -1,7 +1,7 @@
 using Flex.Shared;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
-using Timer = Flex.Shared.Timer;
+using Timer = Flex.Client.Components.Dashboard.Metrics.Timer;
 
 namespace Flex.Client.Components.Dashboard.Metrics;
 

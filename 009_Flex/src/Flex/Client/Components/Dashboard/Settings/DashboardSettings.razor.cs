@@ -18,6 +18,7 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.WebUtilities;
 using Newtonsoft.Json;
 using Color = BlazorStrap.Color;
+using Flex.Client.Components.Shared;
 
 namespace Flex.Client.Components.Dashboard.Settings
 {

@@ -8,6 +8,8 @@ public enum SourceSystem
     /// <summary>
     /// Codes are not contiguous; casting a number such as 2 yields an unnamed value.
     /// </summary>
+    /// <summary>No particular system: events of every system.</summary>
+    None = -1,
     Mercury = 0x00,
     Assa = 0x01,
     Axis = 0x05,

@@ -304,7 +304,7 @@ namespace Flex.Client.Components.Templates.Doors.Widget
         #region Implementation of IHardwareStatus
 
         [Parameter]
-        public Status HardwareStatus { get; set; }
+        public DataObjects.Hardware.Status HardwareStatus { get; set; }
 
         /// <summary>
         /// Door is online only when a status exists and its "online" token reads as true; a missing
@@ -325,7 +325,7 @@ namespace Flex.Client.Components.Templates.Doors.Widget
         /// Receives a batch of status updates and returns true when the batch held this door's
         /// status or a driver status.
         /// </summary>
-        public override bool UpdateStatus(Status[] status)
+        public override bool UpdateStatus(DataObjects.Hardware.Status[] status)
         {
             var driver = status.FirstOrDefault(p => p.Type == "13:Driver");
 

@@ -1,13 +1,11 @@
 using BlazorStrap;
 using CurrieTechnologies.Razor.SweetAlert2;
 using DevExpress.Blazor;
-using Flex.Client.Common;
 using Flex.Client.Components.Framework;
 using Flex.Client.DataObjects.Hardware;
 using Flex.Client.DataObjects.Privileges;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
-using Flex.Constants.Hardware;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

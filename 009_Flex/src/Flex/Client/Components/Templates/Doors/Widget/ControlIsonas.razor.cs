@@ -10,7 +10,6 @@ using Flex.Client.DataObjects.Hardware;
 using Flex.Client.DataObjects.Hardware.Isonas;
 using Flex.Client.DataObjects.Responses;
 using Flex.Client.Services.Abstractions;
-using Flex.Client.Utils;
 
 using Humanizer;
 
@@ -377,7 +376,7 @@ public class ControlIsonas : WidgetItem, ITemplate, IHardwareStatus
 		var response = await HttpClient.GetJsendAsync($"/ui/isonas/{Data!.UniqueKey}/state");
 		if (response.IsSuccess())
 		{
-			IsonasControlState controlState = response.Deserialize<IsonasControlState>(null)!;
+			IsonasControlState controlState = response.Deserialize<IsonasControlState>()!;
 			_decommission = controlState.Decommission;
 			_confirmed = controlState.Confirm;
 			_cardOrPin = controlState.CardOrPin;

@@ -22,7 +22,6 @@ namespace Flex.Client.Components.Templates.Doors.Widget
 #line default
 #line hidden
 #nullable restore
-    using Flex.Shared.Interlock.Widget;
 
 #line default
 #line hidden
@@ -40,7 +39,6 @@ namespace Flex.Client.Components.Templates.Doors.Widget
 #line hidden
 #nullable disable
 #nullable restore
-    using DevExpress.Office.Model;
 
 #line default
 #line hidden
@@ -52,13 +50,11 @@ namespace Flex.Client.Components.Templates.Doors.Widget
 #line hidden
 #nullable disable
 #nullable restore
-    using DevExpress.Diagram.Core;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using DevExpress.Diagram.Core.InternalLayout;
 
 #line default
 #line hidden
@@ -76,43 +72,36 @@ namespace Flex.Client.Components.Templates.Doors.Widget
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.HttpInterceptors;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Queries;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Mutations;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Queries.History;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Queries.Investigation;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Queries.Cameras;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Queries.Cameras.Bookmarks;
 
 #line default
 #line hidden
@@ -124,7 +113,6 @@ namespace Flex.Client.Components.Templates.Doors.Widget
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Shared.Authorization;
 
 #line default
 #line hidden
@@ -136,13 +124,11 @@ namespace Flex.Client.Components.Templates.Doors.Widget
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Components.Partials;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
-    using Flex.Client.Components.HardwareTree;
 
 #line default
 #line hidden

@@ -6,7 +6,6 @@ using Flex.Client.DataObjects.Hardware.Enumerations;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Shared;
 
 namespace Flex.Client.Components.Templates.Doors.Widget;
 

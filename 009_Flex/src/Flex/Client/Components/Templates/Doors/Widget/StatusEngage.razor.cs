@@ -22,7 +22,7 @@ namespace Flex.Client.Components.Templates.Doors.Widget
 
         [CascadingParameter] public SystemHub SystemHub { get; set; }
         [Parameter] public object DataContext { get; set; }
-        [Parameter] public Status HardwareStatus { get; set; }
+        [Parameter] public DataObjects.Hardware.Status HardwareStatus { get; set; }
 
         public HardwareTreeItem Data => DataContext as HardwareTreeItem;
 
@@ -117,7 +117,7 @@ namespace Flex.Client.Components.Templates.Doors.Widget
             return (HardwareStatus?[key].WithDefault<string>(null) ?? "Unknown").Humanize();
         }
 
-        string Message(Status status, string prefix) 
+        string Message(DataObjects.Hardware.Status status, string prefix) 
         {
             if (status == null) return "Unknown";
             // A missing "heldOpen" or "forcedOpen" value defaults to false, so it reads "No"; only
@@ -126,7 +126,7 @@ namespace Flex.Client.Components.Templates.Doors.Widget
             return "Yes";
         }
 
-        public override bool UpdateStatus(Status[] status)
+        public override bool UpdateStatus(DataObjects.Hardware.Status[] status)
         {
             var driver = status.FirstOrDefault(p => p.Type == "13:Driver");
 

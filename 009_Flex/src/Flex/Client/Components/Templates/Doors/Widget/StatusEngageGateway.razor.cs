@@ -48,7 +48,7 @@ public class StatusEngageGateway : WidgetItem, ITemplate, IHardwareStatus
 
     [Parameter] public object DataContext { get; set; }
 
-    [Parameter] public Status HardwareStatus { get; set; }
+    [Parameter] public DataObjects.Hardware.Status HardwareStatus { get; set; }
 
     public HardwareTreeItem Data => DataContext as HardwareTreeItem;
 
@@ -56,7 +56,7 @@ public class StatusEngageGateway : WidgetItem, ITemplate, IHardwareStatus
     /// Takes a batch of statuses and keeps the one whose Index matches this item; returns false
     /// when none matches so the caller knows this widget took nothing.
     /// </summary>
-    public override bool UpdateStatus(Status[] status)
+    public override bool UpdateStatus(DataObjects.Hardware.Status[] status)
     {
         // Data is null if DataContext is not a HardwareTreeItem, and this line then throws.
         var found = status.FirstOrDefault(s => s.Index == Data.Index);

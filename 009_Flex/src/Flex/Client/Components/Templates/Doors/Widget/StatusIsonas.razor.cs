@@ -179,11 +179,11 @@ public class StatusIsonas : WidgetItem, ITemplate, IHardwareStatus
 
    [Parameter] public object DataContext { get; set; }
 
-   [Parameter] public Status HardwareStatus { get; set; }
+   [Parameter] public DataObjects.Hardware.Status HardwareStatus { get; set; }
 
    public HardwareTreeItem Data => DataContext as HardwareTreeItem;
 
-   private string DecommissionMessage(Status status)
+   private string DecommissionMessage(DataObjects.Hardware.Status status)
    {
       if (status == null)
          return "Unknown";
@@ -191,7 +191,7 @@ public class StatusIsonas : WidgetItem, ITemplate, IHardwareStatus
       return status["decommissioned"].WithDefault(defaultValue: false) ? "Yes" : "No";
    }
 
-   private string Message(Status status, string prefix)
+   private string Message(DataObjects.Hardware.Status status, string prefix)
    {
       if (status == null)
          return "Unknown";
@@ -200,11 +200,11 @@ public class StatusIsonas : WidgetItem, ITemplate, IHardwareStatus
       return status[prefix + "Open"].WithDefault(defaultValue: false) ? "Yes" : "No";
    }
 
-   public override bool UpdateStatus(Status[] status)
+   public override bool UpdateStatus(DataObjects.Hardware.Status[] status)
    {
       // The driver status can arrive in the same batch as the door's own status, so it is picked
       // out first by type, not by index.
-      Status driver = status.FirstOrDefault(p => p.Type == "9:Driver");
+      DataObjects.Hardware.Status driver = status.FirstOrDefault(p => p.Type == "9:Driver");
 
       if (driver != null)
          DriverOnline = driver["online"].WithDefault(false);
@@ -251,7 +251,7 @@ public class StatusIsonas : WidgetItem, ITemplate, IHardwareStatus
    {
       // If the hub already holds a driver status its online flag is used at once; otherwise the
       // server is asked for one and the answer is expected to come back through UpdateStatus.
-      Status driver = SystemHub.Statuses.Values.FirstOrDefault(p => p.Type == "9:Driver");
+      DataObjects.Hardware.Status driver = SystemHub.Statuses.Values.FirstOrDefault(p => p.Type == "9:Driver");
 
       // If no driver, then request isonas
       if (driver == null)

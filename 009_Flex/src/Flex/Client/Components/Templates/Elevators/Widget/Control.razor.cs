@@ -30,7 +30,7 @@ namespace Flex.Client.Components.Templates.Elevators.Widget
         /// Its "mode" value (1 to 8) decides which dropdown entry shows the check mark; -1 means
         /// none.
         /// </summary>
-        [Parameter] public Status HardwareStatus { get; set; }
+        [Parameter] public DataObjects.Hardware.Status HardwareStatus { get; set; }
         private TemporaryDoorOverrideModal temporaryDoorOverrideModal;
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Flex.Client.Components.Templates.Elevators.Widget
         /// Returns false when the batch holds no entry for this item's Index, and leaves the
         /// current status unchanged.
         /// </summary>
-        public override bool UpdateStatus(Status[] status)
+        public override bool UpdateStatus(DataObjects.Hardware.Status[] status)
         {
             var item = status.FirstOrDefault(s => s.Index == Data.Index);
 

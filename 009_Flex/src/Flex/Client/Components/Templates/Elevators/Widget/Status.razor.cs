@@ -7,8 +7,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using Newtonsoft.Json.Linq;
-using Flex.Client.HubServices;
-using Flex.Shared.SignalR;
 using System.Linq;
 
 namespace Flex.Client.Components.Templates.Elevators.Widget;

@@ -4,7 +4,6 @@ using DevExpress.Blazor;
 using Flex.Client.Components.Framework;
 using Flex.Client.DataObjects.Hardware;
 using Flex.Client.DataObjects.Responses;
-using Flex.Client.DataObjects.Setup;
 using Flex.Client.Services;
 using Flex.Client.Services.Abstractions;
 using Microsoft.AspNetCore.Authorization;
@@ -70,7 +69,7 @@ public class Control : Framework.WidgetItem, ITemplate, IHardwareStatus
     public object DataContext { get; set; }
 
     [Microsoft.AspNetCore.Components.Parameter]
-    public Status HardwareStatus { get; set; }
+    public DataObjects.Hardware.Status HardwareStatus { get; set; }
 
 
     public HardwareTreeItem Data => DataContext as HardwareTreeItem;
@@ -99,7 +98,7 @@ public class Control : Framework.WidgetItem, ITemplate, IHardwareStatus
     /// Picks the first status whose Index matches this item's Index. It returns false when none
     /// matches, and the current status is then kept unchanged.
     /// </summary>
-    public override bool UpdateStatus(Status[] status)
+    public override bool UpdateStatus(DataObjects.Hardware.Status[] status)
     {
         var newStatus = status.FirstOrDefault(s => s.Index == Data.Index);
         if (newStatus is not null)

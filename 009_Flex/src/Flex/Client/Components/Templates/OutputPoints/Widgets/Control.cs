@@ -58,7 +58,7 @@ namespace Flex.Client.Components.Templates.OutputPoints.Widgets
         [Microsoft.AspNetCore.Components.Parameter] public object DataContext { get; set; }
 
         /// <inheritdoc/>
-        [Microsoft.AspNetCore.Components.Parameter] public Status HardwareStatus { get; set; }
+        [Microsoft.AspNetCore.Components.Parameter] public DataObjects.Hardware.Status HardwareStatus { get; set; }
 
         /// <inheritdoc/>
         public HardwareTreeItem? Data => DataContext as HardwareTreeItem;
@@ -94,7 +94,7 @@ namespace Flex.Client.Components.Templates.OutputPoints.Widgets
         /// Same matching rule as the other status widgets: the first entry whose Index equals this
         /// item's Index wins, and a missed batch keeps the old status.
         /// </summary>
-        public override bool UpdateStatus(Status[] status)
+        public override bool UpdateStatus(DataObjects.Hardware.Status[] status)
         {
             var widget = status.FirstOrDefault(s => s.Index == Data.Index);
             if (widget is not null)

@@ -1,0 +1,9 @@
+namespace Flex.Client.Workers.DataObjects.Hardware
+{
+    public enum PasswordMode
+    {
+        None,
+        Operator,
+        User
+    }
+}

@@ -1,0 +1,15 @@
+namespace System
+{
+    using System.Security.Cryptography;
+    using System.Text;
+    using Newtonsoft.Json;
+
+    internal static class WorkerObjectExtensions
+    {
+        /// <summary>
+        /// A hash of the object's JSON form: objects with the same values have the same hash.
+        /// </summary>
+        public static string GenerateHash(this object value) =>
+            Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value))));
+    }
+}

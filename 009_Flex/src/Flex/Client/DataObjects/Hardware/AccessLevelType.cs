@@ -1,0 +1,7 @@
+namespace Flex.Client.DataObjects.Hardware;
+
+public enum AccessLevelType
+{
+    Standard,
+    Escort
+}

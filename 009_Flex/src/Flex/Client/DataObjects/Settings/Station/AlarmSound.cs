@@ -1,0 +1,5 @@
+namespace Flex.Client.DataObjects.Settings.Station;
+
+public class AlarmSound
+{
+}
