@@ -132,6 +132,8 @@ namespace Flex
             // Placed between routing and endpoints so authentication sees the chosen endpoint.
             app.UseFlexAuthentication();
 
+            // The client's _framework files, then the static files (the client's among them).
+            app.UseBlazorFrameworkFiles();
             app.UseDefaultFiles();
             app.UseStaticFiles();
             app.UseCookiePolicy();

@@ -42,7 +42,9 @@ namespace Flex
             var builder = CreateWebHostBuilder(isDocker, args)
                 .ConfigureAppConfiguration((context, config) => ConfigureAppConfiguration(args, context, config))
                 .ConfigureLogging(ConfigureLogger)
-                .UseStartup<Startup>();
+                .UseStartup<Startup>()
+                // Serves the client's files from the build output as well as from a publish.
+                .UseStaticWebAssets();
 
             builder = !isDocker && OperatingSystem.IsWindows() ? UseHttpListener(builder, args) : UseKestrel(builder, args);
 
