@@ -6,19 +6,18 @@ public static class IRuleBuilderOptions
 	{
 		return rule.Configure(config =>
 		{
-			config.ApplyCondition(context => context != null, applyConditionTo);
+			config.ApplyCondition(context => config.GetPropertyValue(context.InstanceToValidate) != null, applyConditionTo);
 		});
 	}
 
 	/// <summary>
-	/// The condition tests the object being validated, not the property value, so these validators
-	/// run only when that object is a non-empty string.
+	/// The validators run only when the property has a value: not null, and not an empty string.
 	/// </summary>
 	public static IRuleBuilderOptions<T, TProperty> UnlessIsNullOrEmpty<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule, ApplyConditionTo applyConditionTo = ApplyConditionTo.AllValidators)
 	{
 		return rule.Configure(config =>
 		{
-			config.ApplyCondition(context => context.InstanceToValidate is string text && !string.IsNullOrEmpty(text), applyConditionTo);
+			config.ApplyCondition(context => config.GetPropertyValue(context.InstanceToValidate) is { } value && value is not "", applyConditionTo);
 		});
 	}
 }

@@ -1,0 +1,57 @@
+extern alias client;
+using System.Net;
+using Bunit;
+using client::Flex.Client.Components.ProgressIndicator;
+using client::Flex.Client.DataObjects.Hardware;
+using client::Flex.Client.DataObjects.Privileges;
+using client::Flex.Client.Services.Abstractions;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using Xunit;
+using AlarmsPage = client::Flex.Client.Pages.Alarms.Index;
+
+namespace Flex.Client.Tests;
+
+/// <summary>Pages rendered against a fake API.</summary>
+public class PageTests : BunitContext
+{
+    public PageTests()
+    {
+        ClientProgram.Configure();
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        client::Microsoft.Extensions.DependencyInjection.IServiceCollectionExtensions.AddProgressIndicator(Services);
+    }
+
+    private static UserInfo User(params string[] rights) => JsonConvert.DeserializeObject<UserInfo>(
+        "{\"rights\":[" + string.Join(",", rights.Select(p => $"{{\"right\":\"{p}\",\"type\":\"boolean\",\"value\":true}}")) + "]}")!;
+
+    [Fact]
+    public void TheAlarmPageListsTheServersAlarms()
+    {
+        var handler = new FakeHandler(_ => (HttpStatusCode.OK, FakeHandler.Success(
+            "[{\"uniqueId\":5,\"eventDescriptionId\":12,\"priority\":2,\"count\":3,\"status\":\"alarm\",\"hardwareAddress\":\"1.2.3\",\"hardwareDescription\":\"Front door\"}]")));
+        Services.AddSingleton(new HttpClient(handler) { BaseAddress = new Uri("http://127.0.0.1:5000/") });
+        Services.AddSingleton<IStorageCaching>(new FakeStorage()
+            .With(User("ViewHardware"))
+            .With(new[] { new EventDescription { UniqueId = 12, Description = "Door forced open" } }));
+
+        var page = Render<AlarmsPage>();
+
+        page.WaitForAssertion(() => Assert.Single(page.FindAll("tbody tr")));
+        var cells = page.FindAll("tbody tr td").Select(p => p.TextContent).ToArray();
+        Assert.Equal(new[] { "2", "1.2.3", "Front door", "Door forced open", "Alarm", "3" }, new[] { cells[0], cells[2], cells[3], cells[4], cells[5], cells[6] });
+        Assert.Equal("/api/v2/hardware/alarms?page=1&pageSize=50", handler.Requests.Single().Request.RequestUri!.PathAndQuery);
+    }
+
+    [Fact]
+    public void TheAlarmPageNeedsTheRightToViewHardware()
+    {
+        Services.AddSingleton(new HttpClient(new FakeHandler(_ => (HttpStatusCode.OK, FakeHandler.Success("[]")))) { BaseAddress = new Uri("http://127.0.0.1:5000/") });
+        Services.AddSingleton<IStorageCaching>(new FakeStorage().With(User()).With(Array.Empty<EventDescription>()));
+
+        var page = Render<AlarmsPage>();
+
+        page.WaitForAssertion(() => Assert.Contains("do not have rights to this feature", page.Markup));
+        Assert.Empty(page.FindAll("table"));
+    }
+}
