@@ -8,7 +8,6 @@ using DevExpress.DataAccess.Sql;
 using DevExpress.DashboardCommon;
 using DevExpress.DashboardWeb;
 using DevExpress.DashboardWeb.Native;
-using DevExpress.XtraPrinting;
 
 using Flex.Authorization;
 using Flex.Reports.CustomFunctions;

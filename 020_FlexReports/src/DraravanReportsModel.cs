@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Microsoft.EntityFrameworkCore;
-using Flex.Reports.Models;
 
 namespace Flex.Reports {
     public class DraravanReportsModel : DbContext {

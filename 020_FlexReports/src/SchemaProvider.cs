@@ -5,7 +5,6 @@ using DevExpress.DataAccess.Native.Web;
 using DevExpress.DataAccess.Sql;
 using DevExpress.DataAccess.Web;
 using DevExpress.Utils.Extensions;
-using DevExpress.XtraReports.Web.ReportDesigner.Native.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -162,7 +161,7 @@ namespace Flex.Reports
             _serviceProvider = serviceProvider;
         }
 
-        public SqlDataSourceWizardService CreateSqlDataSourceWizardService(SqlDataSourceWizardServiceContext context)
+        public ISqlDataSourceWizardService CreateSqlDataSourceWizardService(SqlDataSourceWizardServiceContext context)
         {
             return ActivatorUtilities.GetServiceOrCreateInstance<SqlDataSourceWizardService>(_serviceProvider);
         }

@@ -16,4 +16,6 @@ public enum AuditAction
     Delete = 1 << 2,
     Execute = 1 << 3,
     Retrieve = 1 << 4,
+    // The name the controllers audit reads under.
+    Read = Retrieve,
 }

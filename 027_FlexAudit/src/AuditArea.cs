@@ -19,5 +19,7 @@ public enum AuditArea
     Operator = 1 << 4,
     Settings = 1 << 5,
     Tenants = 1 << 6,
-    AccessLevels = 1 << 7
+    AccessLevels = 1 << 7,
+    // The name the reports server audits its reports under.
+    Report = InfoReadyReport
 }

@@ -57,6 +57,13 @@ namespace Flex
             Console.WriteLine("Physical location " + AppDomain.CurrentDomain.BaseDirectory);
             Console.WriteLine("AppContext.BaseDir " + AppContext.BaseDirectory);
 
+            // Docker and non-Windows run the web host in the console; Windows runs it as a service.
+            if (isDocker || OsInfo.IsNotWindows)
+            {
+                new WebHostServiceFactory(args).Run();
+                return;
+            }
+
             HostFactory.Run(p =>
             {
                 p.Service<WebHostServiceFactory>(s =>

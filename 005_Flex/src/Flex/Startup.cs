@@ -3,6 +3,7 @@ namespace Flex
     using System;
 
     using CorrelationId;
+    using CorrelationId.DependencyInjection;
 
     using DevExpress.AspNetCore;
     using DevExpress.DashboardAspNetCore;
@@ -11,6 +12,7 @@ namespace Flex
     using Flex.Common;
     using Flex.Common.License;
     using Flex.EntityFrameworkCore;
+    using Flex.EntityFrameworkCore.Utils;
     using Flex.Mqtt;
     using Flex.Reports;
 
@@ -24,8 +26,6 @@ namespace Flex
     using Microsoft.Extensions.DependencyInjection;
     using Microsoft.Extensions.DependencyModel;
     using Microsoft.Extensions.Hosting;
-
-    using MQTTnet.Client;
 
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
@@ -41,6 +41,29 @@ namespace Flex
         private IConfiguration Configuration { get; }
 
         public static IServiceProvider ServiceProvider { get; set; }
+
+        public void ConfigureServices(IServiceCollection services)
+        {
+            var connectionString = ConnectionString.Build(Configuration, "DefaultConnection");
+            services.AddDbContextFactory<DraravanFusionModel>(p => p.UseSqlServer(connectionString), ServiceLifetime.Scoped);
+            services.AddScoped(p => p.GetRequiredService<IDbContextFactory<DraravanFusionModel>>().CreateDbContext());
+            services.AddDbContextFactory<AuditDraravanFusionModel>(p => p.UseSqlServer(connectionString));
+
+            services.AddMemoryCache();
+            services.AddLicense();
+            services.AddFlexCommonServices();
+            services.AddFlexLocalization();
+            services.AddFlexIdentity(Configuration);
+            services.AddFlexAudits(Configuration);
+            services.AddFlexReports(Configuration);
+            services.AddUserInterfaceServices();
+            // Announces the reports server on the network (mDNS) while it runs.
+            services.AddHostedService<AdvertisingService>();
+            services.AddDefaultCorrelationId();
+            services.AddCors();
+            services.AddControllersWithViews()
+                .AddNewtonsoftJson();
+        }
 
         public void Configure(
             IApplicationBuilder app,

@@ -1,11 +1,9 @@
 using DevExpress.AspNetCore.Reporting;
 using DevExpress.DataAccess.Web;
 using DevExpress.Utils;
-using DevExpress.XtraReports.Web.ReportDesigner.Services;
 using DevExpress.XtraReports.Web.ClientControls;
 using DevExpress.XtraReports.UI;
 using Flex;
-using Flex.Audit.MQTT;
 using Flex.Common.EnvironmentInfo;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Utils;
@@ -39,6 +37,24 @@ namespace Flex {
     public class WebHostServiceFactory {
         private readonly IWebHost _webHost;
         private CancellationTokenSource _cts;
+
+        /// <summary>
+        /// Builds the host: HTTP.sys on Windows, Kestrel elsewhere (the "Kestrel" section of the
+        /// settings names its endpoints). The caller's hook runs last, so its settings override the
+        /// rest.
+        /// </summary>
+        public WebHostServiceFactory(string[] args, Action<IWebHostBuilder> configure = null) {
+            bool isDocker = new OsInfo().IsDocker;
+            IWebHostBuilder builder = CreateWebHostBuilder(isDocker, args)
+                .ConfigureAppConfiguration((context, config) => ConfigureAppConfiguration(args, context, config))
+                .ConfigureLogging(ConfigureLogger)
+                .UseStartup<Startup>();
+
+            builder = !isDocker && OperatingSystem.IsWindows() ? UseHttpListener(builder, args) : UseKestrel(builder, args);
+
+            configure?.Invoke(builder);
+            _webHost = builder.Build();
+        }
 
         /// <summary>
         /// Create WebHostBuilder instance with default settings

@@ -28,4 +28,6 @@ public class DirectoryService : IDirectoryService
     public string PhotoDirectory => FileSystem.Path.Combine(BasePath, "Photos");
 
     public string TemplatesDirectory => FileSystem.Path.Combine(BasePath, "Templates");
+
+    public string ReportsDirectory => FileSystem.Path.Combine(BasePath, "Reports");
 }

@@ -3,7 +3,7 @@ namespace Microsoft.Extensions.DependencyInjection
     /// <summary>
     /// IServiceCollection Extension methods.
     /// </summary>
-    public static class IServiceCollectionExtension
+    public static partial class IServiceCollectionExtension
     {
         /// <summary>
         /// Add Flex API user interface services.

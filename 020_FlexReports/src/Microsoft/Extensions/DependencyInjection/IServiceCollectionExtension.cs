@@ -21,7 +21,7 @@ namespace Microsoft.Extensions.DependencyInjection
     /// Registers the reporting and dashboard services for the application; call it once at startup,
     /// because it also sets process-wide state (the custom function and static configuration).
     /// </summary>
-    public static class IServiceCollectionExtension
+    public static partial class IServiceCollectionExtension
     {
         public static IServiceCollection AddFlexReports(this IServiceCollection services, IConfiguration configuration)
         {

@@ -23,6 +23,8 @@ namespace Flex.Common.Services.Abstractions
         string PhotoDirectory { get; }
 
         string TemplatesDirectory { get; }
+
+        string ReportsDirectory { get; }
     }
 
     public interface IDatabaseSize
