@@ -118,8 +118,23 @@ namespace Gurock.SmartInspect
             Logger.Log(logLevel, exception, "{Message}", message);
         }
 
-        private static string Format(string message, object[] args) =>
-            args == null || args.Length == 0 ? message : string.Format(message, args);
+        /// <summary>
+        /// A log call never throws: a message that is not a composite format (e.g. "{clientId} found")
+        /// is written with its arguments after it.
+        /// </summary>
+        private static string Format(string message, object[] args)
+        {
+            if (args == null || args.Length == 0)
+                return message;
+            try
+            {
+                return string.Format(message, args);
+            }
+            catch (FormatException)
+            {
+                return message + " " + Join(args);
+            }
+        }
 
         private static string Join(IEnumerable items) =>
             items == null ? "<null>" : string.Join(", ", items.Cast<object>());

@@ -79,6 +79,9 @@ namespace Flex
 
         public void ConfigureServices(IServiceCollection services)
         {
+            // The key of the operators' stored passwords; the same setting as Flex.Identity's.
+            FileSpecification.OOFile.DefaultPassword = Configuration["fileSpecification:defaultPassword"];
+
             var connectionString = ConnectionString.Build(Configuration, "DefaultConnection");
             services.AddDbContextFactory<DraravanFusionModel>(p => p.UseSqlServer(connectionString), ServiceLifetime.Scoped);
             services.AddScoped(p => p.GetRequiredService<IDbContextFactory<DraravanFusionModel>>().CreateDbContext());

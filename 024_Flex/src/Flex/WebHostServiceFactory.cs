@@ -25,6 +25,24 @@ namespace Flex
 		private CancellationTokenSource _cts;
 
 		/// <summary>
+		/// Builds the host: HTTP.sys under the identity prefix on Windows, Kestrel elsewhere, both on
+		/// the "urls" of the settings. The caller's hook runs last, so its settings override the rest.
+		/// </summary>
+		public WebHostServiceFactory(string[] args, Action<IWebHostBuilder> configure = null)
+		{
+			bool isDocker = new EnvironmentInfo.OsInfo().IsDocker;
+			IWebHostBuilder builder = CreateWebHostBuilder(isDocker, args)
+				.ConfigureAppConfiguration((context, config) => ConfigureAppConfiguration(args, context, config))
+				.ConfigureLogging(ConfigureLogger)
+				.UseStartup<Identity.Startup>();
+
+			builder = !isDocker && OperatingSystem.IsWindows() ? UseHttpListener(builder, args) : UseKestrel(builder, args);
+
+			configure?.Invoke(builder);
+			_webHost = builder.Build();
+		}
+
+		/// <summary>
 		/// Builds the production host. Configuration is layered: settings.json is read first, then
 		/// environment variables, then command-line arguments, so each later source overrides an
 		/// earlier one.

@@ -253,20 +253,27 @@ namespace Flex.FileSpecification
 		}
 
 		/// <summary>
-		/// The product's own obfuscation of stored operator passwords. Its key and scheme are hidden
-		/// in the original code and are not rebuilt here.
+		/// Encrypts text for storage (the operators' passwords): its UTF-8 bytes, zero padded to
+		/// whole blocks, through the FLEX standard cipher (AES256_REDACTED) keyed by DefaultPassword,
+		/// as Base64.
 		/// </summary>
 		public static string DraravanStringEncrypt(string value)
 		{
-			throw new NotSupportedException("DRARAVAN string encryption is not available in this build.");
+			var bytes = Encoding.UTF8.GetBytes(value);
+			Array.Resize(ref bytes, (bytes.Length + BlockSize - 1) / BlockSize * BlockSize);
+
+			var file = new OOFile { EncryptionFormat = EncryptionFormat.AES256_REDACTED };
+			return Convert.ToBase64String(file.Transform(bytes, CryptoStreamMode.Write));
 		}
 
 		/// <summary>
-		/// See DraravanStringEncrypt: no decoder is written for the hidden scheme.
+		/// Reverses DraravanStringEncrypt; the zero padding is dropped.
 		/// </summary>
 		public static string DraravanStringDecrypt(string value)
 		{
-			throw new NotSupportedException("DRARAVAN string decryption is not available in this build.");
+			var file = new OOFile { EncryptionFormat = EncryptionFormat.AES256_REDACTED };
+			var bytes = file.Transform(Convert.FromBase64String(value), CryptoStreamMode.Read);
+			return Encoding.UTF8.GetString(bytes).TrimEnd('\0');
 		}
 	}
 }

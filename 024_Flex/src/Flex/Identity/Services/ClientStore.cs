@@ -15,6 +15,9 @@ using Microsoft.Extensions.Configuration;
 
 namespace Flex.Identity.Services;
 
+// Inside the namespace, so that it comes before the namespace Flex.Client of the library.
+using Client = IdentityServer4.Models.Client;
+
 public class ClientStore : IClientStore
 {
     protected readonly IConfigurationDbContext Context;
@@ -33,7 +36,7 @@ public class ClientStore : IClientStore
     public virtual async Task<Client> FindClientByIdAsync(string clientId)
     {
         // Look for an internal client.
-        var internalClient = Config.GetClients(_configuration).FirstOrDefault(p => p.ClientId == clientId);
+        var internalClient = Helpers.Config.GetClients(_configuration).FirstOrDefault(p => p.ClientId == clientId);
         // Configured clients win over a database row with the same id and are returned without the
         // license check.
         if (internalClient != null)

@@ -1,5 +1,4 @@
 using Flex.EntityFrameworkCore;
-using Flex.Identity.Models;
 using IdentityModel;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;

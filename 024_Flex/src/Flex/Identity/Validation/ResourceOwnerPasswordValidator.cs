@@ -54,7 +54,7 @@ public class ResourceOwnerPasswordValidator : IResourceOwnerPasswordValidator
                 if (_claimOptions.IncludeAdminLevel)
                 {
                     // A missing level becomes the enum's default value.
-                    var value = user.Profile.OperatorAdminLevel.GetValueOrDefault();
+                    var value = (OperatorProfileLevel)user.Profile.OperatorAdminLevel.GetValueOrDefault();
                     // Internal and System swap their emitted numbers; every other level passes
                     // through unchanged.
                     value = value switch

@@ -16,7 +16,8 @@ namespace Microsoft.Extensions.DependencyInjection
         {
             var options = configuration.BuildFromOptions<MailOptions>("mail") ?? new MailOptions();
 
-            var builder = services.AddFluentEmail(options.DefaultFromEmail, options.DefaultFromName).AddRazorRenderer();
+            // Called through this class: FluentEmail.Core declares the same extension, and this copy builds the builder that the senders below extend.
+            var builder = FluentEmailServiceCollectionExtensions.AddFluentEmail(services, options.DefaultFromEmail, options.DefaultFromName).AddRazorRenderer();
 
             switch (options.Service)
             {

@@ -1,0 +1,8 @@
+using Flex.Identity.ExceptionHandling;
+
+namespace Flex.Identity.Services.Abstractions;
+
+public interface IApiErrorResources
+{
+    ApiError CannotSetId();
+}

@@ -1,0 +1,5 @@
+namespace Flex.Identity.Services.Abstractions;
+
+public interface IClientService
+{
+}

@@ -1,0 +1,7 @@
+using Flex.Identity.Services.Abstractions;
+
+namespace Flex.Identity.Services;
+
+public class ClientServiceResources : IClientServiceResources
+{
+}
