@@ -32,8 +32,9 @@ namespace Flex.Authorization.DynamicAuthority
                 // An entry is dropped one hour after it is fetched, so changes at the provider
                 // show up within that time.
                 cacheEntry.AbsoluteExpirationRelativeToNow = _authorityResolver.ExpirationOfConfiguration;
+                // Plain http is allowed, as the schemes that resolve through here set RequireHttpsMetadata = false.
                 return await new ConfigurationManager<OpenIdConnectConfiguration>($"{authority}/.well-known/openid-configuration",
-                    new OpenIdConnectConfigurationRetriever()).GetConfigurationAsync(context.RequestAborted);
+                    new OpenIdConnectConfigurationRetriever(), new HttpDocumentRetriever { RequireHttps = false }).GetConfigurationAsync(context.RequestAborted);
             });
         }
     }
