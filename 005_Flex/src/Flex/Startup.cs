@@ -11,6 +11,7 @@ namespace Flex
     using Flex.Authorization;
     using Flex.Common;
     using Flex.Common.License;
+    using Flex.Common.MVC;
     using Flex.EntityFrameworkCore;
     using Flex.EntityFrameworkCore.Utils;
     using Flex.Mqtt;
@@ -55,6 +56,8 @@ namespace Flex
             services.AddFlexLocalization();
             services.AddFlexIdentity(Configuration);
             services.AddFlexAudits(Configuration);
+            services.AddAutoMapper(p => { }, typeof(BaseController).Assembly);
+            services.AddMediatR(p => p.RegisterServicesFromAssembly(typeof(BaseController).Assembly));
             services.AddFlexReports(Configuration);
             services.AddUserInterfaceServices();
             // Announces the reports server on the network (mDNS) while it runs.
