@@ -33,7 +33,13 @@ namespace Elevate.Tests
         [InlineData("run")]
         public void Run_FailureToStart_IsNotReportedAsStarted(params string[] args)
         {
-            var code = Elevate(args);
+            // Without an executable, .NET hands the path to a desktop opener (xdg-open) found on
+            // PATH, which would start; an empty PATH leaves none.
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Directory.CreateTempSubdirectory().FullName);
+            int code;
+            try { code = Elevate(args); }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
 
             Assert.NotEqual(0, code);
             Assert.NotEqual(1, code);
