@@ -1,21 +1,17 @@
-using CurrieTechnologies.Razor.SweetAlert2;
 using CorrelationId;
+using CorrelationId.DependencyInjection;
+using Flex.Common.PubSub.Services.Abstractions;
 using FluentValidation.AspNetCore;
 using Flex.BackgroundTask;
 using Flex.Common;
 using Flex.SignalR;
-using Flex.Audit.Routes;
-using Flex.EntityFrameworkCore.AspNetCore;
-using Flex.ServiceModel;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
-using CronScheduler.Extensions.Scheduler;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Components.Web;
 using System.Text.Json.Serialization;
-using Flex.BackgroundTask.Pilots;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -32,7 +28,6 @@ using Microsoft.Extensions.Primitives;
 using Microsoft.AspNetCore.Cors.Infrastructure;
 using Microsoft.Extensions.Logging;
 using BlazorStrap;
-using Flex.Certificate;
 
 namespace Flex.AspNetCore {
 	public class Startup {
@@ -43,8 +38,24 @@ namespace Flex.AspNetCore {
 
 		private IConfiguration Configuration { get; }
 
+		public void ConfigureServices(IServiceCollection services) {
+			services.AddFlexIdentity(Configuration);
+			services.AddDefaultCorrelationId();
+			services.AddCors();
+			services.AddSignalR();
+			services.AddRazorPages();
+			services.AddServerSideBlazor();
+			// The log entries that the background tasks receive, for the pages.
+			services.AddSingleton<IHub, Flex.Common.PubSub.Services.Hub>();
+		}
+
 		// This method gets called by the runtime. Use this method to configure the HTTP request pipeline.
 		public void Configure(IApplicationBuilder app, IWebHostEnvironment env) {
+			// Off HTTP.sys the path of the URL prefix (/flex-tac) comes from the settings.
+			string basePath = Configuration["basePath"];
+			if (!string.IsNullOrEmpty(basePath)) {
+				app.UsePathBase(new PathString(basePath));
+			}
 			// Every request gets the detailed exception page, regardless of environment, so stack
 			// traces reach the browser.
 			app.UseDeveloperExceptionPage();

@@ -5,7 +5,6 @@ using System.Net.Security;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using Flex.Audit;
-using Flex.ServiceModel;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.HostFiltering;
 using Microsoft.AspNetCore.Hosting.StaticWebAssets;
@@ -50,7 +49,10 @@ namespace Flex.AspNetCore {
 				.UseEnvironment(Environments.Production)
 				.UseWebRoot(Path.Combine(folderPath, "wwwroot"))
 				.UseContentRoot(folderPath)
-				.UseConfiguration(ConfigureConfiguration(args))
+				.UseConfiguration(ConfigureConfiguration(args));
+			// HTTP.sys on Windows; elsewhere Kestrel at the "urls" of the settings, with the path of
+			// the prefix as the settings' basePath.
+			webHostBuilder = (!OperatingSystem.IsWindows() ? webHostBuilder.UseKestrel() : webHostBuilder
 				.UseHttpSys(p => {
 					// The listen URLs come from the shared settings and command line, not from the
 					// web host configuration.
@@ -62,7 +64,7 @@ namespace Flex.AspNetCore {
 							uri.Path + "flex-tac");
 						p.UrlPrefixes.Add(urlPrefix);
 					}
-				})
+				}))
 				.UseIISIntegration()
 				.ConfigureServices((hostingContext, services) => {
 					// Fallback
@@ -98,9 +100,17 @@ namespace Flex.AspNetCore {
 			return webHostBuilder;
 		}
 
+		/// <summary>
+		/// The shared documents folder on Windows; elsewhere the config folder under the working
+		/// directory, as the other hosts have it.
+		/// </summary>
+		private static string SettingsFolder => OperatingSystem.IsWindows()
+			? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), @"Northwind Systems\Flex")
+			: Path.Combine(Directory.GetCurrentDirectory(), "config");
+
 		private static IConfiguration ConfigureConfiguration(string[] args) {
 			var config = new ConfigurationBuilder()
-				.SetBasePath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), @"Northwind Systems\Flex"))
+				.SetBasePath(SettingsFolder)
 				.AddEnvironmentVariables()
 				.AddJsonFile("settings.json")
 				.AddJsonFile("tac.settings.json", true, true)
@@ -111,7 +121,7 @@ namespace Flex.AspNetCore {
 
 		private static IConfiguration GlobalConfiguration(params string[] args) {
 			var config = new ConfigurationBuilder()
-				.SetBasePath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), @"Northwind Systems\Flex"))
+				.SetBasePath(SettingsFolder)
 				.AddJsonFile("settings.json")
 				.AddCommandLine(args)
 				.AddEnvironmentVariables();
@@ -125,7 +135,7 @@ namespace Flex.AspNetCore {
 
 			// Later sources override earlier ones: environment variables, then the JSON files,
 			// then the command line. Environment-specific files override the base files.
-			config.SetBasePath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), @"Northwind Systems\Flex"))
+			config.SetBasePath(SettingsFolder)
 				.AddEnvironmentVariables()
 				.AddJsonFile("settings.json", false, true)
 				.AddJsonFile("tac.settings.json", true, true)

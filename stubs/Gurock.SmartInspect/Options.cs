@@ -1,5 +1,6 @@
 // Stand-in for the SmartInspect logging library (not served here): its logging-builder options and
-// registration. The protocol lists are kept as given; the sessions write through the host's loggers.
+// registration. The sessions write through the host's loggers; the console and pipe protocols are
+// loggers of the host, the others are kept as given.
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
@@ -11,10 +12,29 @@ namespace Gurock.SmartInspect
     {
         public bool Enabled { get; set; }
         public string Interval { get; set; }
+
+        /// <summary>A count with an optional unit: "500" (ms), "500ms", "1s", "2m", "1h", "1d".</summary>
+        public static TimeSpan ParseInterval(string interval)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(interval ?? "", @"^\s*(\d+)\s*(ms|s|m|h|d)?\s*$");
+            if (!match.Success)
+                return TimeSpan.Zero;
+            var count = long.Parse(match.Groups[1].Value);
+            return match.Groups[2].Value switch
+            {
+                "s" => TimeSpan.FromSeconds(count),
+                "m" => TimeSpan.FromMinutes(count),
+                "h" => TimeSpan.FromHours(count),
+                "d" => TimeSpan.FromDays(count),
+                _ => TimeSpan.FromMilliseconds(count)
+            };
+        }
     }
 
     public class PipeProtocolOptions
     {
+        /// <summary>The pipe that the protocol writes to and its listener reads.</summary>
+        public string Pipename { get; set; } = "smartinspect";
         public ReconnectOptions Reconnect { get; } = new ReconnectOptions();
     }
 
@@ -65,6 +85,10 @@ namespace Microsoft.Extensions.Logging
             // The console protocol shows the log in the console.
             if (options.Enabled && options.Console.Count > 0)
                 builder.AddConsole();
+            // The pipe protocol sends the log entries to the program that listens on the pipe.
+            if (options.Enabled)
+                foreach (var pipe in options.Pipe)
+                    builder.Services.AddSingleton<ILoggerProvider>(new PipeLoggerProvider(options.AppName, new PipeProtocol(pipe)));
             builder.Services.AddSingleton(options);
             builder.Services.AddSingleton(typeof(ISession<>), typeof(Session<>));
             builder.Services.AddSingleton<ISession>(p => new Session<SmartInspect>(p.GetRequiredService<ILoggerFactory>()));

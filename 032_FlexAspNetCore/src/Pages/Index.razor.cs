@@ -28,7 +28,8 @@ public partial class Index : IDisposable
             Pattern = "[%timestamp{HH:mm:ss.fff}%] [%appname%] %title%"
         };
 
-        Hub.Subscribe<Packet>(async p =>
+        // Subscribed as this page, so that Dispose can unsubscribe it.
+        Hub.Subscribe<Packet>(this, async p =>
         {
             // Only log entries are written; other packet types are dropped.
             if (p.PacketType == PacketType.LogEntry)
