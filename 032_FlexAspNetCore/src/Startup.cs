@@ -45,6 +45,7 @@ namespace Flex.AspNetCore {
 			services.AddSignalR();
 			services.AddRazorPages();
 			services.AddServerSideBlazor();
+			services.AddBootstrapCss();
 			// The log entries that the background tasks receive, for the pages.
 			services.AddSingleton<IHub, Flex.Common.PubSub.Services.Hub>();
 		}
