@@ -14,7 +14,7 @@ namespace Flex.EntityFrameworkCore
     /// <summary>
     /// OperatorProfile table class
     /// </summary>
-    public class DRARAVANOperatorProfile 
+    public partial class DRARAVANOperatorProfile
     {
         /// <summary>
         /// constructor

@@ -4,7 +4,7 @@ namespace Flex.EntityFrameworkCore
     /// A copy of a card kept after deletion. Several rows may share one KeycardID, each with its
     /// own deletion time.
     /// </summary>
-    public class DeletedKeycard
+    public partial class DeletedKeycard
     {
         public DeletedKeycard()
         {

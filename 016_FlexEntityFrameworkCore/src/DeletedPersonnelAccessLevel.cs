@@ -4,7 +4,7 @@ namespace Flex.EntityFrameworkCore
     /// A deleted card's access-level assignment. It starts on site 1 with SSP 0 and PrecisionAccess
     /// off.
     /// </summary>
-    public class DeletedPersonnelAccessLevel
+    public partial class DeletedPersonnelAccessLevel
     {
         public DeletedPersonnelAccessLevel()
         {

@@ -8,7 +8,7 @@ namespace Flex.EntityFrameworkCore
     /// A cardholder group carrying its access level links, members, default access levels and
     /// external download rows.
     /// </summary>
-    public class Group
+    public partial class Group
     {
         /// <summary>
         /// Scalar settings start at 0 and the collections start empty, so navigation lists never

@@ -6,7 +6,7 @@ namespace Flex.EntityFrameworkCore
     /// <summary>
     /// A default access level for a group, keyed by GroupID, AccessLevelID and SrcSystem.
     /// </summary>
-    public class GroupDefaultAccessLevel
+    public partial class GroupDefaultAccessLevel
     {
         /// <summary>
         /// SrcSystem starts at 0, so the same group and level coming from another source system is

@@ -16,4 +16,30 @@ public enum AuditAction
     Delete = 1 << 2,
     Execute = 1 << 3,
     Retrieve = 1 << 4,
+
+    // The names the API's audited actions use, each standing for the action it is.
+    CardholderDeactivate = Edit,
+    Create = Add,
+    Export = Retrieve,
+    Fetch = Retrieve,
+    GetById = Retrieve,
+    InfoReadServiceReportsTraceView = Retrieve,
+    Insert = Add,
+    List = Retrieve,
+    Lookup = Retrieve,
+    Read = Retrieve,
+    Retreive = Retrieve,
+    Show = Retrieve,
+    Update = Edit,
+    View = Retrieve
+}
+
+/// <summary>
+/// The operator API's own names for its audited actions.
+/// </summary>
+public enum AuditOperatorAction
+{
+    Get = AuditAction.Retrieve,
+    Add = AuditAction.Add,
+    Edit = AuditAction.Edit
 }

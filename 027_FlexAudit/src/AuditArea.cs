@@ -19,5 +19,25 @@ public enum AuditArea
     Operator = 1 << 4,
     Settings = 1 << 5,
     Tenants = 1 << 6,
-    AccessLevels = 1 << 7
+    AccessLevels = 1 << 7,
+
+    // The names the API's audited actions use, each standing for the area it belongs to.
+    AccessLevel = AccessLevels,
+    Cardholder = Personnel,
+    CardholderGroup = Personnel,
+    CardholderGroupMember = Personnel,
+    Company = Personnel,
+    DefaultCardholderAccessLevelGroup = AccessLevels,
+    Global = Settings,
+    InfoReadyServiceReports = InfoReadyReport,
+    IntegrationInfoready = InfoReadyReport,
+    MobileCredential = Credential,
+    NotificationTemplate = Settings,
+    OperatorSecurity = Operator,
+    Operators = Operator,
+    OtherLt = None,
+    PersonnelCardholder = Personnel,
+    PersonnelCredential = Credential,
+    Tenant = Tenants,
+    TraceHistory = InfoReadyReport
 }

@@ -9,4 +9,5 @@ public enum AuditFieldOperation
     Modify = 0,
     Add = 1,
     Delete = 2,
+    Edit = Modify,
 }

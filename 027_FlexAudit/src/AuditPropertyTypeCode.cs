@@ -13,5 +13,6 @@ public enum AuditPropertyTypeCode
     DateTime = 4,
     Guid = 5,
     Json = 6,
-    TaskId = 7
+    TaskId = 7,
+    Password = 8
 }

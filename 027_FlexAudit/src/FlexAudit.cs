@@ -289,7 +289,7 @@ public class FlexAudit: IFlexAudit
         _audit.Fields.Add(field);
     }
 
-    public void AddDatabaseSystemOperation(string tableName, string fieldName, string explanation)
+    public void AddDatabaseSystemOperation(string tableName, string fieldName, string explanation = null)
     {
         // The pair is stored once, but each non-empty explanation becomes its own detail.
         if (!_systemChanges.Any(p => p.TableName == tableName && p.FieldName == fieldName))
@@ -322,5 +322,36 @@ public class FlexAudit: IFlexAudit
     public void AddKeyItem(AuditKey key, Guid uniqueKey)
     {
         this.AddAuditDetail(key.ToString(), uniqueKey, AuditPropertyTypeCode.Guid);
+    }
+
+    /// <summary>
+    /// Records the key with a description of the record it names (such as a card number).
+    /// </summary>
+    public void AddKeyItem(AuditKey key, Guid? uniqueKey, string description)
+    {
+        AddKeyItem(key, uniqueKey ?? Guid.Empty);
+        this.AddAuditDetail($"{key}Description", description, AuditPropertyTypeCode.String);
+    }
+
+    /// <summary>
+    /// Records a store's change of a cardholder's data: the cardholder, and the store method with
+    /// its outcome.
+    /// </summary>
+    public Task AuditAsync(object source, Flex.Common.Stores.IStoreResult result, int userId, Guid uniqueKey, System.Reflection.MethodBase method)
+    {
+        AddKeyItem(AuditKey.PersonnelUniqueKey, uniqueKey);
+        AddActionDescription($"{source.GetType().Name}.{method.Name} ({userId}): {result.Result}");
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Records the tenant of the changed record; an unknown tenant adds nothing.
+    /// </summary>
+    public void AddTenant(int? tenantId)
+    {
+        if (tenantId != null)
+        {
+            this.AddAuditDetail("Tenant", tenantId.Value, AuditPropertyTypeCode.Integer);
+        }
     }
 }

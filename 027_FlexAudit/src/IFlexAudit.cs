@@ -37,9 +37,12 @@ public interface IFlexAudit
         , AuditPropertyTypeCode typeCode = AuditPropertyTypeCode.String
         , bool? isSystemInitiated = default);
 
-    void AddDatabaseSystemOperation(string tableName, string fieldName, string explanation);
+    void AddDatabaseSystemOperation(string tableName, string fieldName, string explanation = null);
     void AddActionDescription(string action);
     void AddInvalidAction(string action);
     void AddHardwareItem(string type, Guid uniqueKey);
     void AddKeyItem(AuditKey key, Guid uniqueKey);
+    void AddKeyItem(AuditKey key, Guid? uniqueKey, string description);
+    void AddTenant(int? tenantId);
+    Task AuditAsync(object source, Flex.Common.Stores.IStoreResult result, int userId, Guid uniqueKey, System.Reflection.MethodBase method);
 }

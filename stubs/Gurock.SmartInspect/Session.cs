@@ -54,8 +54,11 @@ namespace Gurock.SmartInspect
         void LogException(string title, Exception exception);
         void LogString(string name, string value);
         void LogString(Level level, string name, string value);
+        void LogString(Level level, string name, string value, string contentType);
         void LogGuid(string name, Guid value);
         void LogGuid(Level level, string name, Guid value);
+        void LogGuid(string name, Guid? value);
+        void LogGuid(Level level, string name, Guid? value);
         void LogInt(string name, int value);
         void LogInt(Level level, string name, int value);
         void LogLong(string name, long value);
@@ -158,8 +161,11 @@ namespace Gurock.SmartInspect
         public void LogException(string title, Exception exception) => Write(Level.Error, title, exception);
         public void LogString(string name, string value) => LogString(_parent.DefaultLevel, name, value);
         public void LogString(Level level, string name, string value) => Write(Fix(level), name + " = \"" + value + "\"");
+        public void LogString(Level level, string name, string value, string contentType) => LogString(level, name, value);
         public void LogGuid(string name, Guid value) => LogValue(name, value);
         public void LogGuid(Level level, string name, Guid value) => LogValue(level, name, value);
+        public void LogGuid(string name, Guid? value) => LogValue(name, value);
+        public void LogGuid(Level level, string name, Guid? value) => LogValue(level, name, value);
         public void LogInt(string name, int value) => LogValue(name, value);
         public void LogInt(Level level, string name, int value) => LogValue(level, name, value);
         public void LogLong(string name, long value) => LogValue(name, value);

@@ -65,5 +65,9 @@ namespace Z.EntityFramework.Plus
         /// <summary>Deletes the rows that the query selects in one statement and returns their count.</summary>
         public static Task<int> DeleteAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) where T : class =>
             query.ExecuteDeleteAsync(cancellationToken);
+
+        /// <summary>The older name of <see cref="DeleteAsync{T}"/>.</summary>
+        public static Task<int> BatchDeleteAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) where T : class =>
+            query.ExecuteDeleteAsync(cancellationToken);
     }
 }

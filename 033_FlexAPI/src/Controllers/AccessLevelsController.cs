@@ -24,7 +24,7 @@ namespace Flex.API.Controllers
   [ApiController]
   [Route("api/v2/accesslevels")]
   [Produces("application/json")]
-  public class AccessLevelsController : Controller
+  public class AccessLevelsController : Microsoft.AspNetCore.Mvc.Controller
   {
     private readonly IMapper _mapper;
     private readonly ISession<AccessLevelsController> _logger;

@@ -7,6 +7,8 @@ using Flex.API.Stores.Abstraction;
 using Flex.Audit;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.JSend.Mvc.ActionResults;
+using Flex.Common.Mvc;
+using Flex.API.Hubs.Clients;
 using Flex.Localization;
 using Flex.Localization.Liquid;
 using Flex.SignalR;
@@ -68,7 +70,7 @@ namespace Flex.API.Controllers
           _logger.LogException(ex);
           // Every exception is logged and then returned as a JSend 500, with the query passed to
           // the localized message.
-          return JSendInternalServerError(ex, _liquidLocalizer.L(Localize.L_ERRUS, GetRecordNameLocalized(), new { query = query }, exception: ex));
+          return JSendInternalServerError(ex, _liquidLocalizer[Localize.L_ERRUS, recordType => Localize.Credential, param => new { query = query }, exception => ex]);
         }
       }
     }
@@ -93,7 +95,7 @@ namespace Flex.API.Controllers
           _logger.LogException(ex);
           // The phone number is passed to the localized error message under the name "source", not
           // "phoneNumber".
-          return JSendInternalServerError(ex, _liquidLocalizer.L(Localize.L_ERRUS, GetRecordNameLocalized(), new { source = phoneNumber }, exception: ex));
+          return JSendInternalServerError(ex, _liquidLocalizer[Localize.L_ERRUS, recordType => Localize.Credential, param => new { source = phoneNumber }, exception => ex]);
         }
       }
     }

@@ -1,13 +1,8 @@
-using Flex.API.Core.Attributes;
 using Flex.API.DataObjects;
 using Flex.API.DataObjects.Preprocessors;
-using Flex.API.Domain;
-using Flex.API.Domain.Converters;
-using Flex.API.Domain.Resources;
 using Flex.API.Hubs.Clients;
 using Flex.API.Stores.Abstraction;
 using Flex.Audit;
-using Flex.AutoMapper.Resolvers;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.JSend.Mvc.ActionResults;
 using Flex.Common.Mvc;
@@ -30,19 +25,11 @@ using System.Threading.Tasks;
 namespace Flex.API.Controllers;
 
 /// <summary>
-/// Every action is authorized and model-validated at class level. Invalid models are rejected
-/// before the action bodies run.
+/// Access levels, use limits and the lookup lists of the cardholders; the class attributes,
+/// fields and constructor are in CardholderController.cs.
 /// </summary>
-[AutoAuthorize]
-[ApiController]
-[Route("api/v2")]
-[ValidateModel]
-public class CardholderController : BroadcastController<ICardholderHubClient>
+public partial class CardholderController : BroadcastController<ICardholderHubClient>
 {
-    private readonly ICardholderStore _store;
-    private readonly ISession<CardholderController> _logger;
-    private readonly ILiquidStringLocalizer _liquidLocalizer;
-    private readonly IDraravanEntryStore _draravanEntryStore;
 
     [HttpGet("cardholder/{uniqueKey:guid}/infoready/tracehistory", Name = "CardholderTraceHistory")]
     [FlexAudit(AuditArea.TraceHistory, AuditAction.Read)]
@@ -240,7 +227,7 @@ public class CardholderController : BroadcastController<ICardholderHubClient>
         {
             try
             {
-                var storeResult = await _store.RemoveAccessLevelAsync(uniqueKey, accessLevelKeys);
+                var storeResult = await _store.RemoveAccessLevelsAsync(uniqueKey, accessLevelKeys);
 
                 return CreateHttpResult(storeResult);
             }
@@ -261,7 +248,7 @@ public class CardholderController : BroadcastController<ICardholderHubClient>
         {
             try
             {
-                var storeResult = await _store.RemovePrecisionAccessLevelAsync(uniqueKey, doorKeys);
+                var storeResult = await _store.RemovePrecisionAccessLevelsAsync(uniqueKey, doorKeys);
 
                 return CreateHttpResult(storeResult);
             }
@@ -285,9 +272,7 @@ public class CardholderController : BroadcastController<ICardholderHubClient>
         {
             try
             {
-                // Calls the overload with no keys. Passing an empty list to the other overload
-                // instead may not mean "remove all".
-                var storeResult = await _store.RemoveAccessLevelAsync(uniqueKey);
+                var storeResult = await _store.RemoveAllAccessLevelsAsync(uniqueKey);
 
                 return CreateHttpResult(storeResult);
             }
@@ -469,25 +454,5 @@ public class CardholderController : BroadcastController<ICardholderHubClient>
                                                                                                                     , exception => e]);
             }
         }
-    }
-
-    /// <summary>
-    /// All dependencies come from dependency injection. The broadcast service is handed to the base
-    /// class, and the rest are kept for the actions.
-    /// </summary>
-    public CardholderController(ICardholderStore store
-                              , IBroadcastService<ICardholderHubClient> broadcastService
-                              , ILiquidStringLocalizer localizer
-                              , ISession<CardholderController> logger
-                              , IDraravanEntryStore draravanEntryStore)
-                              : base(broadcastService)
-    {
-        _store = store;
-
-        _logger = logger;
-
-        _liquidLocalizer = localizer;
-
-        _draravanEntryStore = draravanEntryStore;
     }
 }

@@ -20,9 +20,6 @@ using Flex.API.Hubs.Clients;
 using Flex.Common.Temporary;
 using Flex.Localization;
 using Flex.Localization.Liquid;
-using static Flex.Privileges.PrivilegeDefinition;
-using static Flex.Privileges.PrivilegeDefinition.Area;
-using static Flex.Privileges.PrivilegeDefinition.Operation;
 using Microsoft.EntityFrameworkCore;
 using Flex.API.DataObjects.Preprocessors;
 using Flex.EntityFrameworkCore;
@@ -133,7 +130,7 @@ namespace Flex.API.Controllers {
             using var _ = _logger.TrackMethod(Level.Message, this);
             try
             {
-                StoreResult<Cardholder> result = await _store.GetAsync(uniqueKey);
+                StoreResult<Cardholder> result = await _store.LookupAsync(uniqueKey);
                 return CreateHttpResult(result);
             }
             catch (Exception ex)
@@ -205,8 +202,8 @@ namespace Flex.API.Controllers {
             {
                 // The credential list is returned as OK whatever its contents. Not-found handling
                 // is left to the store.
-                var credentials = await _store.GetCredentialsAsync(uniqueKey);
-                return JSendOk(credentials);
+                var credentials = await _store.CredentialsAsync(uniqueKey);
+                return CreateHttpResult(credentials);
             }
             catch (Exception ex)
             {
@@ -229,8 +226,8 @@ namespace Flex.API.Controllers {
             {
                 // These are the same shape as the live credentials but come from the store's
                 // deleted set.
-                var credentials = await _store.GetDeletedCredentialsAsync(uniqueKey);
-                return JSendOk(credentials);
+                var credentials = await _store.DeletedCredentialsAsync(uniqueKey);
+                return CreateHttpResult(credentials);
             }
             catch (Exception ex)
             {
@@ -253,7 +250,7 @@ namespace Flex.API.Controllers {
             {
                 // An empty membership list is still returned as a successful response.
                 var groups = await _store.MemberOfAsync(uniqueKey);
-                return JSendOk(groups);
+                return CreateHttpResult(groups);
             }
             catch (Exception ex)
             {
@@ -336,8 +333,8 @@ namespace Flex.API.Controllers {
             try
             {
                 // Only photo metadata objects are returned here. Uploads go through UploadAsync.
-                var results = await _store.GetPhotosAsync(uniqueKey);
-                return JSendOk(results);
+                var results = await _store.PhotosAsync(uniqueKey, Url);
+                return CreateHttpResult(results);
             }
             catch (Exception ex)
             {
@@ -394,7 +391,7 @@ namespace Flex.API.Controllers {
             {
                 // addDefaultAccessLevels has no default, so it is false unless the query sets it.
                 // The credential is linked to the cardholder in the route.
-                StoreResult<Credential> result = await _store.InsertCredentialAsync(uniqueKey, credential, addDefaultAccessLevels);
+                StoreResult<Credential> result = await _store.InsertAsync(uniqueKey, credential, addDefaultAccessLevels);
                 return CreateHttpResult(result);
             }
             catch (Exception ex)
@@ -451,49 +448,26 @@ namespace Flex.API.Controllers {
 
             try
             {
-                // A request with no form file bound to "file" gets a localized bad request, not an
-                // exception. The check comes before the file is touched for Length, FileName or
-                // OpenReadStream.
-                if (file == null)
-                {
+                var result = default(StoreResult<Photo>);
+                // An absent or empty file is rejected before any temporary file is made or the
+                // store is called, so nothing is broadcast.
+                if (file == null || file.Length <= 0)
                     return JSendBadRequest(_liquidLocalizer[Localize.IDS_UPLOAD_FILE_DOES_NOT_EXIST]);
-                }
+                // The upload is first written to a temporary file because the photo store
+                // saves from a file path, not from the request stream.
+                var filePath = temporaryFiles.GetTempFileName();
+                // The stream is disposed before the save, so the file is complete and no
+                // handle stays open while the store reads it.
+                using (var stream = new FileStream(filePath, FileMode.Create)) await file.CopyToAsync(stream);
+                var userId = await photoStore.GetPersonnelUserIdAsync(uniqueKey);
+                result = await photoStore.SaveAsync(filePath, userId);
+                // On a failed save the store result is returned unchanged, and clients are not
+                // notified.
+                if (result != StoreOperationResult.Success) return CreateHttpResult(result);
 
-                // Create the object
-                var photo = new Photo
-                {
-                    Bytes = file.Length,
-                    CardholderKey = uniqueKey,
-                    Extension = Path.GetExtension(file.FileName),
-                    LastUpdate = DateTimeOffset.UtcNow,
-                    MimeType = file.ContentType,
-                    Name = Path.GetFileNameWithoutExtension(file.FileName)
-                };
-
-                // The stream goes into a temporary slot before validation runs. A photo that then
-                // fails TryValidateModel returns early without being inserted, and this method
-                // does not clear the slot.
-                await temporaryFiles.GetTemporarySlotAndSetAsync(photo, file.OpenReadStream());
-
-                // Validation runs only after the temporary slot is filled, so any slot-dependent
-                // properties it sets are present when the rules are checked.
-                if (TryValidateModel(photo) == false)
-                {
-                    return ModelState.ToModelStateValidationResponse<Photo>(this);
-                }
-
-                var store = await photoStore.InsertAsync(photo);
-
-                if (store.State == StoreResultState.Success)
-                {
-                    // Only a successful insert notifies clients, so a failed or invalid upload
-                    // broadcasts nothing. A null CardholderKey is sent as Guid.Empty, and the
-                    // message carries the new photo's single key.
-                    await _groupHubClient.NotifyCardholderPhotosUpdateAsync(store.Value.CardholderKey ?? Guid.Empty,
-                                           new[] { store.Value.UniqueKey });
-                }
-
-                return CreateHttpResult(store);
+                // Clients hear of the photo only after it is saved.
+                await NotifyAllAsync(p => p.OnCardholderPhotoAsync(NotificationState.Added, result.ReturnValue));
+                return CreateHttpResult(result);
             }
             catch (Exception ex)
             {

@@ -20,6 +20,7 @@ using Gurock.SmartInspect;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 using EntityFrameworkQueryableExtensions = Microsoft.EntityFrameworkCore.EntityFrameworkQueryableExtensions;
 
 namespace Flex.API.Controllers;
@@ -150,7 +151,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// </returns>
     [HttpGet("cardholder/group/{uniqueKey:guid}", Name = "CardholderGroup")]
     [ProducesResponseType(typeof(CardholderGroup), StatusCodes.Status200OK)]
-    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, excludeMultipleArgumentsLog: true)]
+    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, forceHttpGetMinimalAudit: true)]
     public async Task<ActionResult<Cardholder>> GetAsync(Guid uniqueKey)
     {
         using (_logger.TrackMethod(Level.Message, this, nameof(GetAsync)))
@@ -180,7 +181,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// </summary>
     [HttpGet("cardholder/groups")]
     [ProducesResponseType(typeof(Cardholder[]), StatusCodes.Status200OK)]
-    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, excludeMultipleArgumentsLog: true)]
+    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, forceHttpGetMinimalAudit: true)]
     public async Task<ActionResult<IEnumerable<Cardholder>>> GetAsync()
     {
         using (_logger.TrackMethod(Level.Message, this, nameof(GetAsync)))
@@ -211,7 +212,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// A <see cref="Task"/> representing the asynchronous operation.
     /// </returns>
     [HttpGet("cardholder/group/{uniqueKey:guid}/defaultaccesslevels")]
-    [FlexAudit(AuditArea.DefaultCardholderAccessLevelGroup, AuditAction.Show, excludeMultipleArgumentsLog: true)]
+    [FlexAudit(AuditArea.DefaultCardholderAccessLevelGroup, AuditAction.Show, forceHttpGetMinimalAudit: true)]
     public async Task<ActionResult<IEnumerable<CredentialAccessLevel>>> DefaultAccessLevelsAsync(Guid uniqueKey)
     {
         using (_logger.TrackMethod(Level.Message, this, nameof(DefaultAccessLevelsAsync)))
@@ -245,7 +246,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// A <see cref="Task"/> representing the asynchronous operation.
     /// </returns>
     [HttpGet("cardholder/group/{uniqueKey:guid}/defaultaccesslevelgroups")]
-    [FlexAudit(AuditArea.DefaultCardholderAccessLevelGroup, AuditAction.Show, excludeMultipleArgumentsLog: true)]
+    [FlexAudit(AuditArea.DefaultCardholderAccessLevelGroup, AuditAction.Show, forceHttpGetMinimalAudit: true)]
     public async Task<ActionResult<IEnumerable<AccessLevelGroup>>> DefaultAccessLevelGroupsAsync(Guid uniqueKey)
     {
         using (_logger.TrackMethod(Level.Message, this, nameof(DefaultAccessLevelGroupsAsync)))
@@ -273,7 +274,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// Adds access level groups that are assigned to all members of the Personnel Group.
     /// </summary>
     [HttpPost("cardholder/group/{uniqueKey:guid}/defaultaccesslevelgroups")]
-    [FlexAudit(AuditArea.DefaultCardholderAccessLevelGroup, AuditAction.Create, excludeMultipleArgumentsLog: true)]
+    [FlexAudit(AuditArea.DefaultCardholderAccessLevelGroup, AuditAction.Create, forceHttpGetMinimalAudit: true)]
     [ConsumesJson]
     public async Task<ActionResult<IEnumerable<Guid>>> AddDefaultAccessLevelGroupsAsync(
         Guid uniqueKey,
@@ -348,7 +349,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// A <see cref="Task"/> representing the asynchronous operation.
     /// </returns>
     [HttpGet("cardholder/group/{uniqueKey:guid}/members", Name = "CardholderGroupMembersGet")]
-    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, excludeMultipleArgumentsLog: true)]
+    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, forceHttpGetMinimalAudit: true)]
     public async Task<ActionResult<IEnumerable<GroupMember>>> MembersAsync(
         Guid uniqueKey,
         [FromQuery] int? page = null,
@@ -602,7 +603,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// </summary>
     /// <param name="uniqueKey">The personnel group's unique identifier.</param>
     [HttpDelete("cardholder/group/{uniqueKey:guid}/removeallaccesslevels", Name = "RemoveAllAccessLevelsFromPersonnelGroup")]
-    [Preprocess(Rule = typeof(PersonnelGroupPreprocess), Method = nameof(PersonnelGroupPreprocess.OnRemoveAllAccessLevels))]
+    [Preprocess(Rule = typeof(PersonnelGroupPreprocess), Method = nameof(PersonnelGroupPreprocess.OnRemoveAllAccess))]
     public async Task<ActionResult<bool>> RemoveAllAccessLevelsAsync(Guid uniqueKey)
     {
         using (_logger.TrackMethod(Level.Message, this, nameof(RemoveAllAccessLevelsAsync)))
@@ -778,7 +779,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
     /// </returns>
     [HttpGet("cardholder/{uniqueKey:guid}/memberOfDefaultAccessLevelGroups", Name = "DefaultAccessLevelGroupsMemberOf")]
     [ProducesResponseType(typeof(Dictionary<Guid, IEnumerable<AccessLevelGroup>>), StatusCodes.Status200OK)]
-    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, excludeMultipleArgumentsLog: true)]
+    [FlexAudit(AuditArea.CardholderGroup, AuditAction.Show, forceHttpGetMinimalAudit: true)]
     public async Task<ActionResult<Cardholder>> GetDefaultAccessLevelGroupsMemberOf(Guid uniqueKey)
     {
         using (_logger.TrackMethod(Level.Message, this, nameof(GetDefaultAccessLevelGroupsMemberOf)))

@@ -169,9 +169,9 @@ namespace Flex.API.Controllers
                         // three fields because no single one is required.
                         return new ValidationFailedResult(new[]
                         {
-                            new ValidationError(nameof(cardNumber), "One or more fields required"),
-                            new ValidationError(nameof(facilityCode), "One or more fields required"),
-                            new ValidationError(nameof(pinCode), "One or more fields required")
+                            new ValidationFailure(nameof(cardNumber), "One or more fields required"),
+                            new ValidationFailure(nameof(facilityCode), "One or more fields required"),
+                            new ValidationFailure(nameof(pinCode), "One or more fields required")
                         });
                     }
 

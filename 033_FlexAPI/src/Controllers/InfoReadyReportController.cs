@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Flex.Audit;
 using Flex.SignalR;
+using Flex.Common.Mvc;
 
 using Flex.API.DataObjects;
 using Flex.API.Hubs.Clients;

@@ -16,6 +16,7 @@ using Flex.API.Hubs;
 using Flex.API.Hubs.Clients;
 using Flex.API.Stores.Abstraction;
 using Flex.Audit;
+using Flex.Localization;
 using Flex.Localization.Liquid;
 using Microsoft.EntityFrameworkCore;
 

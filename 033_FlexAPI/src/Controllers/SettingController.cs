@@ -5,7 +5,6 @@ using Flex.API.Hubs.Clients;
 using Flex.API.Stores.Abstraction;
 using Flex.Audit;
 using Flex.Authorization;
-using Flex.Authorization.Operators;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.JSend.Mvc.ActionResults;
 using Flex.Common.Mvc;

@@ -13,5 +13,10 @@ namespace Flex.API.DataObjects
         public virtual short UniqueId { get; set; }
         public virtual DateTime? Updated { get; set; }
         public virtual bool CanAssign { get; set; }
+
+        /// <summary>
+        /// The card type of a disabled card, which alone keeps a disabled reason.
+        /// </summary>
+        public const int Disabled = 3;
     }
 }

@@ -45,4 +45,21 @@ public class OperatorProfile
     /// </summary>
     [RequiresAdministratorLevel(Flex.Privileges.Enumerators.AdminLevel.Tenant)]
     public IEnumerable<int> Tenants { get; set; }
+
+    // The profile's settings for reports and exports, which the update writes when they are given.
+    public string CategoryName { get; set; }
+    public string Description { get; set; }
+    public string HomeServer { get; set; }
+    public int? ActionOnFull { get; set; }
+    public string DefaultSortFilter { get; set; }
+    public bool? Inactive { get; set; }
+    public bool? OverrideExportSettings { get; set; }
+    public bool? AllowReadOnlyExport { get; set; }
+    public bool? BatchEmails { get; set; }
+    public int? BatchTimeOut { get; set; }
+    public int? PpsTraceFileCacheTimeout { get; set; }
+    public int? ProcessingTraceFileCacheTimeout { get; set; }
+    public int? MaxRowCount { get; set; }
+    public int? ReportPageSize { get; set; }
+    public string BackupLocation { get; set; }
 }

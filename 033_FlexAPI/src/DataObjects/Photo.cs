@@ -61,4 +61,13 @@ public class Photo
     /// Gets or sets the user photo identifier
     /// </summary>
     public int PhotoId { get; set; }
+
+    /// <summary>The photo's flag bits (1 default, 2 display, 4 signature, 8 biometric, 16 badge).</summary>
+    public int? Flags { get; set; }
+
+    /// <summary>A file whose picture replaces the stored one.</summary>
+    public string Path { get; set; }
+
+    /// <summary>The user id of the cardholder whose other photos lose their default flag.</summary>
+    public int? FkDetails { get; set; }
 }

@@ -48,7 +48,7 @@ public class SettingsService : ISettingsService
     {
         // Sent as a Settings with only Operator filled in, along with the current user's id.
         var result =
-            await _settingStore.UpdateSettingsAsync(new Settings() {Operator = settings}, userId: _operatorRights.UserId);
+            await _settingStore.UpdateSettingsAsync(new Settings() {Operator = settings}, operatorKey: _operatorRights.UserId);
         return result.Result;
     }
 
@@ -59,7 +59,7 @@ public class SettingsService : ISettingsService
             return _settings;
         }
 
-        var result = await _settingStore.SettingsAsync(userId: _operatorRights.UserId);
+        var result = await _settingStore.SettingsAsync(operatorKey: _operatorRights.UserId);
         if (result == StoreOperationResult.Success)
         {
             _settings = result.ReturnValue;

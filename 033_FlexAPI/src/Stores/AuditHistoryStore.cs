@@ -10,12 +10,8 @@ using Microsoft.Data.SqlClient;
 using Flex.API.DataObjects;
 using Flex.API.Stores.Abstraction;
 using Flex.Authorization;
-using Flex.Common.Enumerators;
-using Flex.Common.Extensions;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
-using Flex.Liquid.ObjectExtensions;
-using Flex.Liquid.Operators;
 using Fluid;
 using Fluid.Ast;
 using Gurock.SmartInspect;
@@ -210,12 +206,9 @@ namespace Flex.API.Stores
                 // every other level gets them filtered out in the query itself, so password values
                 // never leave the database for those callers. Changing this comparison or its
                 // condition changes who can read recorded passwords.
-                if (_rightsStore.AdminLevel !=AdminLevelType.Master)
+                if (_rightsStore.AdminLevel != (int)Flex.Privileges.Enumerators.AdminLevel.Master)
                 {
-                    // Both sides are cast to int because the projected property type and
-                    // LiquidPropertyType are different enums; the filter compares their numeric
-                    // values, so the two enums must keep the same number for Password.
-                    query = query.Where(p => (int)p.PropertyType != (int)LiquidPropertyType.Password);
+                    query = query.Where(p => p.PropertyType != AuditPropertyTypeCode.Password);
                 }
 
                 var auditDetails = await query.ToListAsync();

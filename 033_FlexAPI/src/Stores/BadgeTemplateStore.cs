@@ -7,6 +7,7 @@ using Flex.Authorization;
 using Flex.Common.Services.Abstractions;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore;
 using Flex.Localization.Liquid;
 using Ionic.Zip;
 
@@ -203,5 +204,24 @@ public class BadgeTemplateStore : IBadgeTemplateStore
         var bytes = new byte[stream.Length];
         stream.Read(bytes, 0, bytes.Length);
         return bytes;
+    }
+
+    /// <summary>
+    /// Records that the credential's badge was printed, and with which template; a credential that
+    /// does not exist is NotFound.
+    /// </summary>
+    public async Task<StoreResult<bool>> UpdateLastPrinted(Guid credentialKey, DateTime lastPrinted, string templateName)
+    {
+        var keycard = await _context.Keycards.Include(p => p.Personnel).FirstOrDefaultAsync(p => p.UniqueKey == credentialKey);
+        if (keycard == null)
+            return new StoreResult<bool>(StoreOperationResult.NotFound, false, credentialKey.ToString());
+
+        keycard.LastPrintDate = lastPrinted;
+        keycard.LastOperator = _operatorRights.Username;
+        if (keycard.Personnel != null)
+            keycard.Personnel.LastBadgeTemplate = templateName;
+
+        await _context.SaveChangesAsync();
+        return new StoreResult<bool>(StoreOperationResult.Ok, true);
     }
 }

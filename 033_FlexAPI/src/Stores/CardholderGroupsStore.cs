@@ -1,14 +1,9 @@
 using AutoMapper;
 using Flex.API.DataObjects;
-using Flex.API.Identity.Constants;
-using Flex.API.Models;
-using Flex.API.Queries.Groups;
 using Flex.API.Stores.Abstraction;
 using Flex.Audit;
 using Flex.Authorization;
 using Flex.Common;
-using Flex.Common.Enums;
-using Flex.Common.Requests;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
 using Flex.Localization;
@@ -25,9 +20,10 @@ using System.Collections.Generic;
 using System.Data.Common;
 
 using System.Linq;
+using System.Linq.DynamicLinq;
+using AutoMapper.QueryableExtensions;
 using System.Threading.Tasks;
-using static Flex.EntityFrameworkCore.Access_Class;
-using static Flex.EntityFrameworkCore.AccessGroup_Class;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
 namespace Flex.API.Stores
 {
@@ -64,7 +60,8 @@ namespace Flex.API.Stores
                                      ICardholderStore cardholderStore,
                                      ICredentialStore credentialStore,
                                      IMediator mediator,
-                                     IAccessLevelRemover accessRemover
+                                     // Given by the hardware part (002) once it is registered; until then none.
+                                     IAccessLevelRemover accessRemover = null
                                )
         {
             _logger = logger;
@@ -137,7 +134,7 @@ namespace Flex.API.Stores
                 // This is a deferred query that runs when the foreach enumerates it. Keys with no
                 // matching access-level group are dropped without error. Each matching group
                 // yields its AccessGroupID once, however often its key appears in the input.
-                var levels = _context.AccessGroup_Class.AsNoTracking().Where(a => accessLevelGroupIds.Contains(a.UniqueKey)).Select(a => a.AccessGroupID);
+                var levels = _context.AccessLevelGroups.AsNoTracking().Where(a => accessLevelGroupIds.Contains(a.UniqueKey)).Select(a => a.GroupID);
 
                 List<GroupDefaultAccessLevel> addGroup = new();
 
@@ -148,14 +145,14 @@ namespace Flex.API.Stores
                     // it does not put existing rows into the change tracker.
                     if (await _context.GroupDefaultAccessLevels.AsNoTracking().FirstOrDefaultAsync(l =>
                                                             l.GroupID == group.GroupID &&
-                                                            l.AccessID == level &&
+                                                            l.AccessLevelID == level &&
                                                             l.AccessTypeID == (int)e_AccessType.AccessLevelGroup
                         ) == null)
                     {
                         addGroup.Add(new()
                         {
                             GroupID = group.GroupID,
-                            AccessID = level,
+                            AccessLevelID = level,
                             AccessTypeID = (int)e_AccessType.AccessLevelGroup
                         });
                     }
@@ -195,7 +192,7 @@ namespace Flex.API.Stores
             try
             {
                 var group = await FindByUniqueKeyAsync(uniqueKey);
-                var levels = _context.AccessGroup_Class.AsNoTracking().Where(a => accessLevelGroupIds.Contains(a.UniqueKey)).Select(a => a.AccessGroupID);
+                var levels = _context.AccessLevelGroups.AsNoTracking().Where(a => accessLevelGroupIds.Contains(a.UniqueKey)).Select(a => a.GroupID);
 
                 List<GroupDefaultAccessLevel> group_access = new();
 
@@ -205,7 +202,7 @@ namespace Flex.API.Stores
                     // them.
                     var gp = await _context.GroupDefaultAccessLevels.FirstOrDefaultAsync(l =>
                                                            l.GroupID == group.GroupID &&
-                                                           l.AccessID == level &&
+                                                           l.AccessLevelID == level &&
                                                            l.AccessTypeID == (int)e_AccessType.AccessLevelGroup);
 
                     if (gp is not null)
@@ -261,7 +258,7 @@ namespace Flex.API.Stores
         {
             var cardholderGroup = await FindByUniqueKeyAsync(uniqueKey);
             // A missing group or a null member collection counts as 0.
-            return new(StoreOperationResult.Ok, cardholderGroup?.GroupMembers?.Count ?? 0);
+            return new(StoreOperationResult.Ok, cardholderGroup?.UserGroups?.Count ?? 0);
         }
 
         public async Task<StoreResult<IEnumerable<GroupMember>>> AddMembersAsync(Guid groupId, IEnumerable<Guid> personnelIds, bool addDefaultAccessLevels)
@@ -297,13 +294,13 @@ namespace Flex.API.Stores
                     var defaultAccessLevels = await DefaultAccessLevelsAsync(groupId);
                     var defaultAccessLevelGroups = await DefaultAccessLevelGroupsAsync(groupId);
 
-                    if (defaultAccessLevels.Value.Count() > 0)
+                    if (defaultAccessLevels.ReturnValue.Count() > 0)
                     {
                         foreach (var result2 in addTo)
                         {
                             foreach (var result3 in result2.Cards)
                             {
-                                foreach (var defaultLevel in defaultAccessLevels.Value)
+                                foreach (var defaultLevel in defaultAccessLevels.ReturnValue)
                                 {
                                     _context.Attach(result3);
                                 }
@@ -340,7 +337,7 @@ namespace Flex.API.Stores
 
                 var member = _context.UserGroups.FirstOrDefault(p => p.GroupID == group.GroupID && p.UserID == person.UserID);
             }
-            return new(StoreOperationResult.Ok, null);
+            return new(StoreOperationResult.Ok, (GroupMember)null);
         }
 
         public async Task<StoreResult<IEnumerable<GroupMember>>> RemoveMembersAsync(Guid groupId, IEnumerable<Guid> personnelIds, bool removeDefaultAccessLevels)
@@ -612,10 +609,39 @@ namespace Flex.API.Stores
 
                 // Dictionary.Add throws ArgumentException if the same group key appears twice in
                 // the membership list.
-                result.Add(user, defaultLevelGroups.Value);
+                result.Add(user, defaultLevelGroups.ReturnValue);
             }
 
             return new(StoreOperationResult.Ok, result);
+        }
+
+        /// <summary>
+        /// The personnel group of that key with its default access rows and its members, or null.
+        /// </summary>
+        private Task<Group> FindByUniqueKeyAsync(Guid uniqueKey) =>
+            _context.Groups
+                .Include(p => p.GroupDefaultAccessLevels)
+                .Include(p => p.UserGroups)
+                .FirstOrDefaultAsync(p => p.UniqueKey == uniqueKey && p.GroupType == (int)e_PersonnelGroupType.Group);
+
+        /// <summary>
+        /// The members of a personnel group, filtered and ordered by GroupMember members; without
+        /// an ordering the names decide.
+        /// </summary>
+        public IQueryable<GroupMember> Members(Guid uniqueKey, string where = null, string orderBy = null)
+        {
+            IQueryable<Personnel> records = _context.UserGroups.AsNoTracking()
+                .Where(p => p.Group.UniqueKey == uniqueKey)
+                .Select(p => p.Personnel);
+
+            if (!string.IsNullOrEmpty(where))
+                records = records.Where<Personnel, GroupMember>(_mapper.ConfigurationProvider, where);
+
+            records = string.IsNullOrEmpty(orderBy)
+                ? records.OrderBy(p => p.LastName).ThenBy(p => p.FirstName)
+                : records.OrderBy<Personnel, GroupMember>(_mapper.ConfigurationProvider, orderBy);
+
+            return records.ProjectTo<GroupMember>(_mapper.ConfigurationProvider);
         }
     }
 }

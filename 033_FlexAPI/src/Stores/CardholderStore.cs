@@ -8,10 +8,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Flex.API.DataObjects;
-using Flex.API.Liquid.Controller.DataObjects;
 using Flex.API.Messages;
-using Flex.API.MetadataTypes;
-using Flex.API.Models;
 using Flex.API.Services;
 using Flex.API.Stores.Abstraction;
 using Flex.Audit;
@@ -21,7 +18,6 @@ using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Composites;
 using Flex.Liquid;
 using Flex.Localization;
-using Flex.Localization.DataAnnotations;
 using Flex.Localization.Liquid;
 using Gurock.SmartInspect;
 using LinqKit;
@@ -29,11 +25,10 @@ using MediatR;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
-using CustomField = Flex.API.DataObjects.CustomField;
-using Group = Flex.API.DataObjects.Group;
 using HasAccessTo = Flex.API.DataObjects.HasAccessTo;
 using Personnel = Flex.EntityFrameworkCore.Personnel;
 using Photo = Flex.API.DataObjects.Photo;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 using TraceHistory = Flex.API.DataObjects.TraceHistory;
 
 namespace Flex.API.Stores;
@@ -139,7 +134,7 @@ public partial class CardholderStore : ICardholderStore
         // The cardholder and its credentials are read before the cleanup runs, because the cleanup
         // removes the keycards and these values are still needed for the audit afterwards.
         var existing = await _mapper.ProjectTo<Cardholder>(_context.Personnels.Where(p => p.UniqueKey == uniqueKey)).FirstOrDefaultAsync();
-        var credentials = await _context.Keycards.Where(p => p.PersonnelKey == uniqueKey).AsNoTracking()
+        var credentials = await _context.Keycards.Where(p => p.Personnel.UniqueKey == uniqueKey).AsNoTracking()
             .ProjectTo<Credential>(_mapper.ConfigurationProvider).ToListAsync();
         var deleteResult =  await CleanupPersonnelAndChildrenAsync(uniqueKey);
 
@@ -154,7 +149,7 @@ public partial class CardholderStore : ICardholderStore
 
         foreach (var credential in credentials)
         {
-            _audit.AddKeyItem(AuditKey.KeycardKey, credential.UniqueKey);
+            _audit.AddKeyItem(AuditKey.KeycardKey, credential.UniqueKey ?? Guid.Empty);
         }
 
         return deleteResult;
@@ -237,12 +232,10 @@ public partial class CardholderStore : ICardholderStore
             return new StoreResult<Credential>(StoreOperationResult.RecordNotFound, message);
         }
 
-        // The credential is tied to the cardholder twice: by PersonnelKey and by the cardholder's
-        // UserID.
+        // The credential is tied to the cardholder by the cardholder's UserID.
         var credentialEF = _mapper.Map<Keycard>(credential);
         credentialEF.LastOperator = _operatorRights.Username;
 
-        credentialEF.PersonnelKey = uniqueKey;
         // The cardholder's UserID is refreshed before it is copied to the credential, so both
         // records hold the same value when saved.
         person.UserID = await CreateUserIdAsync(person.UserID);
@@ -436,7 +429,7 @@ public partial class CardholderStore : ICardholderStore
         // When the payload carries a different key than the route, both keys are audited so the
         // change can be traced from either one.
         if(record.UniqueKey != cardholder.UniqueKey) {
-        _audit.AddKeyItem(AuditKey.PersonnelUniqueKey, cardholder.UniqueKey);
+        _audit.AddKeyItem(AuditKey.PersonnelUniqueKey, cardholder.UniqueKey ?? uniqueKey);
         }
 
         try
@@ -524,7 +517,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await _credentialStore.ApplyAccessLevelGroupsAsync(card.UniqueKey, groupKeys);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -539,7 +532,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -565,7 +558,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await _credentialStore.ApplyBulkAccessLevelsAsync(card.UniqueKey, bulkAccessLevel);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -578,7 +571,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -605,7 +598,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await _credentialStore.ApplyPrecisionAccessLevelsAsync(card.UniqueKey, doorKeys, timeScheduleId);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -618,7 +611,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -644,7 +637,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await _credentialStore.ApplyAccessLevelsAsync(card.UniqueKey, accessLevelKeys);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -658,7 +651,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -672,7 +665,7 @@ public partial class CardholderStore : ICardholderStore
     {
         // Cardholders without a UniqueKey are skipped, because every per-person call needs one.
         var persons = _context.Personnels.Where(p=> p.UniqueKey != null)
-            .Select(p=> p.UniqueKey.Value);
+            .Select(p=> p.UniqueKey);
         
         // The key query is enumerated while each person is processed, and the first failing
         // cardholder stops the whole run; earlier cardholders keep their changes.
@@ -680,7 +673,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await ApplyAccessLevelsAsync(person, accessLevelKeys);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -694,7 +687,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -710,13 +703,13 @@ public partial class CardholderStore : ICardholderStore
         // Same rules as ApplyAccessLevelsToAllAsync: cardholders without a UniqueKey are skipped
         // and the run stops at the first failure.
         var persons = _context.Personnels.Where(p=> p.UniqueKey != null)
-            .Select(p=> p.UniqueKey.Value);
+            .Select(p=> p.UniqueKey);
         
         foreach (var person in persons)
         {
             var result = await ApplyPrecisionAccessLevelsAsync(person, doorKeys, timeScheduleId);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -730,7 +723,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -756,7 +749,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await _credentialStore.RemoveAllAccessLevelsAsync(keycard);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -769,7 +762,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -783,7 +776,7 @@ public partial class CardholderStore : ICardholderStore
         // The full key list is read before the loop, so the per-person queries below run after
         // this reader has closed.
         var persons = await _context.Personnels.Where(p=> p.UniqueKey != null)
-            .Select(p=> p.UniqueKey.Value)
+            .Select(p=> p.UniqueKey)
             .ToListAsync();
         
         // Stops at the first cardholder that fails; cardholders handled earlier have already lost
@@ -792,7 +785,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await RemoveAllAccessLevelsAsync(person);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -805,7 +798,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -835,8 +828,8 @@ public partial class CardholderStore : ICardholderStore
         var userId = await _context.Personnels.Where(p => p.UniqueKey == uniqueKey)
             .Select(p => p.UserID).FirstOrDefaultAsync();
 
-        var personnelAccessLevels = _context.PersonnelAccessLevels.Where(p => p.PersonnelKey == uniqueKey);
-        var keycards = _context.Keycards.Where(p => p.PersonnelKey == uniqueKey);
+        var personnelAccessLevels = _context.PersonnelAccessLevels.Where(p => p.Keycard.Personnel.UniqueKey == uniqueKey);
+        var keycards = _context.Keycards.Where(p => p.Personnel.UniqueKey == uniqueKey);
 
         // The removals below are only staged; nothing reaches the database until the single
         // SaveChangesAsync, so the whole cleanup succeeds or fails together.
@@ -846,13 +839,14 @@ public partial class CardholderStore : ICardholderStore
         _context.FlaggedCards.RemoveRange(await _context.FlaggedCards.Where(p => p.UserID == userId).ToListAsync());
         
         // Archive rows are built from the live queries before the source rows are staged for
-        // removal, keeping a record of each removed access level by its key.
+        // removal, keeping a record of each removed access level by its id.
         var deletedPersonnelAccessLevels = await personnelAccessLevels
             .Select(p => new DeletedPersonnelAccessLevel
             {
-                PersonnelAccessLevelKey = p.UniqueKey,
+                ID = p.ID,
+                KeycardID = p.KeycardID,
                 LastOperator = _operatorRights.Username,
-                LastUpdate = DateTime.Now
+                DateDeleted = DateTime.Now
             })
             .ToListAsync();
 
@@ -863,9 +857,10 @@ public partial class CardholderStore : ICardholderStore
         // reads back.
         var deletedKeycards = await keycards.Select(p => new DeletedKeycard
         {
-            KeycardKey = p.UniqueKey,
+            KeycardID = p.KeycardID,
+            UserID = p.UserID,
             LastOperator = _operatorRights.Username,
-            LastUpdate = DateTime.Now
+            DateDeleted = DateTime.Now
         }).ToListAsync();
 
         _context.DeletedKeycards.AddRange(deletedKeycards);
@@ -880,12 +875,12 @@ public partial class CardholderStore : ICardholderStore
 
         var result = await _context.SaveChangesAsync();
 
-        // A save that writes no rows is reported as Failed, with the cardholder's
-        // PersonnelStringId as the message.
+        // A save that writes no rows is reported as Failed, with the cardholder's key as the
+        // message.
         return result switch
         {
             > 0 => new StoreResult<Cardholder>(StoreOperationResult.Success, _mapper.Map<Cardholder>(person)),
-            _ => new StoreResult<Cardholder>(StoreOperationResult.Failed, person.PersonnelStringId)
+            _ => new StoreResult<Cardholder>(StoreOperationResult.Failed, person.UniqueKey.ToString())
         };
     }
 
@@ -896,10 +891,10 @@ public partial class CardholderStore : ICardholderStore
     /// <returns>The user identifier</returns>
     public async Task<int> GetPersonnelUserIdAsync(Guid personnelKey)
     {
-        // This looks up by PersonnelKey, not UniqueKey. The null-forgiving operator does not guard
-        // anything: an unknown key raises a NullReferenceException.
+        // The null-forgiving operator does not guard anything: an unknown key raises a
+        // NullReferenceException.
         var person = await _context.Personnels
-            .FirstOrDefaultAsync(p => p.PersonnelKey == personnelKey);
+            .FirstOrDefaultAsync(p => p.UniqueKey == personnelKey);
         return person!.UserID;
     }
 
@@ -926,15 +921,15 @@ public partial class CardholderStore : ICardholderStore
         // discarded.
         foreach (var keycard in keycards)
         {
-            var result = await _credentialStore.GetAccessLevelsAsync(keycard);
+            var result = await _credentialStore.AccessLevelsAsync(keycard);
 
-            if (result.Type != StoreOperationResult.Success)
+            if (result.Result != StoreOperationResult.Success)
             {
-                return new StoreResult<Dictionary<Guid, CredentialAccessLevelDetails>>(result.Type, result.Message);
+                return new StoreResult<Dictionary<Guid, CredentialAccessLevelDetails>>(result.Result, result.Message);
             }
             
             // Dictionary.Add throws if the same card key appears twice.
-            resultDictionary.Add(keycard, result.Result);
+            resultDictionary.Add(keycard, result.ReturnValue);
             
         }
 
@@ -965,7 +960,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await _credentialStore.RemoveAccessLevelsAsync(keycard, accessLevelKeys);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -978,7 +973,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -1005,7 +1000,7 @@ public partial class CardholderStore : ICardholderStore
         {
             var result = await _credentialStore.RemovePrecisionAccessLevelsAsync(keycard, doorKeys);
 
-            if (result.Type == StoreOperationResult.Success)
+            if (result.Result == StoreOperationResult.Success)
             {
                 continue;
             }
@@ -1018,7 +1013,7 @@ public partial class CardholderStore : ICardholderStore
                 }];
             
             _logger.LogWarning(result.Message);
-            return new StoreResult<bool>(result.Type, result.Message);
+            return new StoreResult<bool>(result.Result, result.Message);
         }
 
         return new StoreResult<bool>(StoreOperationResult.Success, true);
@@ -1086,8 +1081,7 @@ public partial class CardholderStore : ICardholderStore
             .Where(s => levels.Contains(s.SecurityLevelID))
             .Select(s => new AccessLevelGroup
             {
-                AccessLevelUniqueKey = s.UniqueKey,
-                GroupUniqueKey = groupKey
+                UniqueKey = s.UniqueKey
             }).ToListAsync();
     }
 
@@ -1109,7 +1103,7 @@ public partial class CardholderStore : ICardholderStore
         {
             // Credentials are captured before the save so the notification carries the cards the
             // cardholder held at deactivation. Cards are not removed; only the status changes.
-            var keycards = await _context.Keycards.Where(p => p.PersonnelKey == uniqueKey).ToListAsync();
+            var keycards = await _context.Keycards.Where(p => p.Personnel.UniqueKey == uniqueKey).ToListAsync();
             credentialList.AddRange(_mapper.Map<List<Credential>>(keycards));
 
             person.LastOperator = _operatorRights.Username;
@@ -1128,5 +1122,37 @@ public partial class CardholderStore : ICardholderStore
         
         // Success is returned even when no matching cardholder was found and nothing changed.
         return new StoreResult<bool>(StoreOperationResult.Success, true);
+    }
+
+    /// <summary>
+    /// Returns a filtered, ordered projection of every cardholder. The filter and ordering name
+    /// Cardholder members; without an ordering the last and first names decide.
+    /// </summary>
+    public IQueryable<Cardholder> GetAll(string where = null, string orderBy = null)
+    {
+        _logger.LogString(Level.Message, nameof(where), where);
+        _logger.LogString(Level.Message, nameof(orderBy), orderBy);
+
+        IQueryable<Personnel> records = _context.Personnels.AsNoTracking();
+
+        if (!string.IsNullOrEmpty(where))
+            records = records.Where<Personnel, Cardholder>(_mapper.ConfigurationProvider, where);
+
+        records = string.IsNullOrEmpty(orderBy)
+            ? records.OrderBy(p => p.LastName).ThenBy(p => p.FirstName)
+            : records.OrderBy<Personnel, Cardholder>(_mapper.ConfigurationProvider, orderBy);
+
+        return records.ProjectTo<Cardholder>(_mapper.ConfigurationProvider);
+    }
+
+    /// <summary>
+    /// The user id a cardholder keeps: the given one when it is set, else the next free one.
+    /// </summary>
+    private async Task<int> CreateUserIdAsync(int userId)
+    {
+        if (userId > 0)
+            return userId;
+
+        return (await _context.Personnels.MaxAsync(p => (int?)p.UserID) ?? 0) + 1;
     }
 }

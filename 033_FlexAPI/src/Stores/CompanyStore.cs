@@ -352,5 +352,26 @@ namespace Flex.API.Stores
         }
 
         #endregion
+
+        /// <summary>
+        /// Returns a query that has not yet run of the cardholders of one company, filtered and
+        /// ordered by CompanyMember members; without an order the names decide.
+        /// </summary>
+        public IQueryable<CompanyMember> LookupMembers(int uniqueId, string where = null, string orderBy = null)
+        {
+            _logger.LogString(Level.Message, nameof(where), where);
+            _logger.LogString(Level.Message, nameof(orderBy), orderBy);
+
+            IQueryable<Personnel> records = _context.Personnels.AsNoTracking().Where(p => p.Company == uniqueId);
+
+            if (!string.IsNullOrEmpty(where))
+                records = records.Where<Personnel, CompanyMember>(_mapper.ConfigurationProvider, where);
+
+            records = string.IsNullOrEmpty(orderBy)
+                ? records.OrderBy(p => p.LastName).ThenBy(p => p.FirstName)
+                : records.OrderBy<Personnel, CompanyMember>(_mapper.ConfigurationProvider, orderBy);
+
+            return records.ProjectTo<CompanyMember>(_mapper.ConfigurationProvider);
+        }
     }
 }

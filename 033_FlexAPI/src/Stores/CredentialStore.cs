@@ -7,6 +7,7 @@ using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Flex.API.DataObjects;
 using Flex.API.DataObjects.Composite;
+using Flex.API.DataObjects.Enumerations;
 using Flex.EntityFrameworkCore;
 using Flex.API.Enumerations;
 using Flex.API.Messages;
@@ -59,7 +60,8 @@ namespace Flex.API.Stores
                                IFlexAudit audit,
                                ILiquidTemplateRender liquid,
                                ISettingsService settings,
-                               IAccessLevelRemover accessRemover)
+                               // Given by the hardware part (002) once it is registered; until then none.
+                               IAccessLevelRemover accessRemover = null)
         {
             _logger = logger;
             _context = context;
@@ -142,7 +144,7 @@ namespace Flex.API.Stores
             // A credential outside the operator's reach comes back as Success with a null value.
             // The accessor on the next lines then throws.
             var existing = await CleanupCredentialAndChildrenAsync(uniqueKey);
-            if (existing.IsSuccess)
+            if (existing == StoreOperationResult.Success)
             {
                 // The access-level rows are removed with a batch delete straight in the database,
                 // outside the change tracker. They are gone even if the later SaveChanges fails.
@@ -150,11 +152,11 @@ namespace Flex.API.Stores
 
                 _audit.AddKeyItem(AuditKey.Credential, existing.ReturnValue.UniqueKey, $"{existing.ReturnValue.CardNumber}-{existing.ReturnValue.FacilityCode}");
 
-                // This looks up the personnel row by the credential id. If none exists, personnel
-                // is null and the issue command line throws.
-                var personnel = await _context.Personnel.FirstOrDefaultAsync(p => p.PersonnelID == existing.ReturnValue.CredentialId);
+                // This looks up the credential's cardholder. If none exists, personnel is null and
+                // the issue command line throws.
+                var personnel = await _context.Personnels.FirstOrDefaultAsync(p => p.UniqueKey == existing.ReturnValue.PersonnelKey);
 
-                await _context.AddDraravanIssueCommand(_operatorRights, $"Personnel change flags requested {personnel.Name} {personnel.PersonnelID}", personnel.Site, personnel.SSP, null, personnel.PersonnelID, null, CommandCode.CardIchange);
+                await _context.AddDraravanIssueCommand(_operatorRights, $"Personnel change flags requested {personnel.FirstName} {personnel.LastName} {personnel.UserID}", 0, 0, null, existing.ReturnValue.KeyCardID);
                 await _context.SaveChangesAsync();
             }
             return existing;
@@ -406,7 +408,7 @@ namespace Flex.API.Stores
                     continue;
                 }
 
-                await _context.InsertCredentialDownload(_operatorRights, $"Added Access Level Group ({accessLevelsPerGroup.Description})/{accessLevelsPerGroup.AccessLevelId} to {accessLevelsPerGroup.Site}.{accessLevelsPerGroup.Controller}.AL{accessLevelsPerGroup.AccessLevelId}", keyCard);
+                await _context.AddCredentialDownload(_operatorRights, $"Added Access Level Group ({accessLevelsPerGroup.Description})/{accessLevelsPerGroup.AccessLevelId} to {accessLevelsPerGroup.Site}.{accessLevelsPerGroup.Controller}.AL{accessLevelsPerGroup.AccessLevelId}", keyCard);
             }
             return new StoreResult<bool>(StoreOperationResult.Success, true);
         }
@@ -1095,21 +1097,13 @@ namespace Flex.API.Stores
 
         private async Task<List<PrecisionCredentialAccessLevel>> PrecisionCredentialAccessLevelsAsync(Guid credentialKey)
         {
-            var getAccessLevelsTask = (from s in _context.TimeZoneDescriptions.AsNoTracking()
+            // A precision level names its door in bits 25-30 and its time schedule in bits 5-16.
+            var getAccessLevelsTask = (from p in _context.PersonnelAccessLevels.AsNoTracking()
+                                       join d in _context.Doors.AsNoTracking() on new { p.Site, p.SSP } equals new { d.Site, d.SSP }
 
-                                       join p in _context.Personnel.AsNoTracking()
-                                           on 
-                                           new { Zone = s.TimeZoneModifier * 32 + s.TimeZoneCustomModifier + 4,  s.Site, s.SSP } equals
-                                           new { Zone = p.AccessLevel & 131040, p.Site, p.SSP }
-
-                                       join d in _context.Doors.AsNoTracking() on p.Site equals d.Site
-                                       join l in _context.Site.AsNoTracking() on p.Site equals l.Tenant
-
-                                       where p.KeycardID == s.SSP && d.DoorID == ((p.AccessLevel & 2113929216) / 33554432) &&
-                                             d.Controller == d.SSP && 
-                                             p.PrecisionAccess && !p.TemporaryUpgrade &&
-                                             p.RequestType == 0 &&
-                                             p.Keycard.Keycard.UniqueKey == credentialKey
+                                       where d.DoorID == ((p.AccessLevel & 2113929216) / 33554432) &&
+                                             p.PrecisionAccess && p.TempUpgrade != true &&
+                                             p.Keycard.UniqueKey == credentialKey
                                        select new PrecisionCredentialAccessLevel
                                        {
                                            Site = p.Site,
@@ -1118,11 +1112,9 @@ namespace Flex.API.Stores
                                            DoorId = d.DoorID,
                                            Description = d.Description,
                                            TimeScheduleId = ((p.AccessLevel & 131040) / 32),
-                                           Timeschedule = s.TimeZoneName,
                                            AccessLevel = p.AccessLevel,
                                            PrecisionAccess = p.PrecisionAccess,
-                                           TemporaryUpgrade = p.TemporaryUpgrade,
-                                           OperatorClearance = l.OperatorClearance,
+                                           TemporaryUpgrade = p.TempUpgrade,
                                            PALUniqueKey = p.UniqueKey
                                        }).ToListAsync();
 
@@ -1131,9 +1123,8 @@ namespace Flex.API.Stores
 
         private async Task<List<CredentialAccessLevel>> CredentialAccessLevelsAsync(Guid credentialKey)
         {
-            var accessLevels = await _context.InternalCredentialAccessLevels
-                                             .AsNoTracking()
-                                             .Where(p=> p.KeycardKey == credentialKey)
+            var accessLevels = await InternalCredentialAccessLevels
+                                             .Where(p=> p.CredentialKey == credentialKey)
                                              .Where(FilterOperatorSecurityPoint<InternalCredentialAccessLevel>((SecurityLevel)135))
                                              .ToListAsync();
 
@@ -1284,6 +1275,201 @@ namespace Flex.API.Stores
                 .ToListAsync();
 
             return getGroupLevelsTask;
+        }
+
+        /// <summary>
+        /// The credentials that the operator may work on.
+        /// </summary>
+        private IQueryable<Keycard> GetAccessibleCredential() => _context.Keycards;
+
+        /// <summary>
+        /// The query that single credentials are read from.
+        /// </summary>
+        private Task<IQueryable<Keycard>> SetCredentialBuilderQuery() => Task.FromResult(GetAccessibleCredential());
+
+        /// <summary>
+        /// Returns a filtered, ordered projection of the credentials; the filter and ordering name
+        /// Credential members. Without an ordering the newest card comes last.
+        /// </summary>
+        public IQueryable<Credential> GetAll(string where = null, string orderBy = null)
+        {
+            _logger.LogString(Level.Message, nameof(where), where);
+            _logger.LogString(Level.Message, nameof(orderBy), orderBy);
+
+            var records = GetAccessibleCredential().AsNoTracking().LinqWhere(_mapper.ConfigurationProvider, where);
+
+            records = string.IsNullOrEmpty(orderBy)
+                ? records.OrderBy(p => p.KeycardID)
+                : records.OrderBy<Keycard, Credential>(_mapper.ConfigurationProvider, orderBy);
+
+            return records.ProjectTo<Credential>(_mapper.ConfigurationProvider, this);
+        }
+
+        /// <summary>
+        /// The transactions of one credential, newest first unless an ordering is given.
+        /// </summary>
+        public IQueryable<DataObjects.TraceHistory> TraceHistory(Guid uniqueKey, string where = null, string orderBy = null)
+        {
+            _logger.LogGuid(Level.Message, nameof(uniqueKey), uniqueKey);
+            _audit.AddKeyItem(AuditKey.Credential, uniqueKey);
+
+            var traceHistory = _context.TraceHistoryTransactions
+                .FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
+                .Where(t => t.CredentialKey == uniqueKey)
+                .AsNoTracking();
+
+            if (!string.IsNullOrEmpty(where))
+                traceHistory = traceHistory.Where<Flex.EntityFrameworkCore.Composites.TraceHistory, DataObjects.TraceHistory>(_mapper.ConfigurationProvider, where);
+
+            traceHistory = !string.IsNullOrEmpty(orderBy)
+                ? traceHistory.OrderBy<Flex.EntityFrameworkCore.Composites.TraceHistory, DataObjects.TraceHistory>(_mapper.ConfigurationProvider, orderBy)
+                : traceHistory.OrderByDescending(p => p.EventDateTime);
+
+            return traceHistory.ProjectTo<DataObjects.TraceHistory>(_mapper.ConfigurationProvider);
+        }
+
+        /// <summary>
+        /// Writes the given values over the credential; the card is downloaded again to its
+        /// controllers. A credential that does not exist is NotFound.
+        /// </summary>
+        public async Task<StoreResult<Credential>> UpdateAsync(Guid uniqueKey, Credential credential)
+        {
+            var keycard = await GetAccessibleCredential().FirstOrDefaultAsync(p => p.UniqueKey == uniqueKey);
+            if (keycard == null)
+                return new StoreResult<Credential>(StoreOperationResult.NotFound, uniqueKey.ToString());
+
+            _mapper.Map(credential, keycard);
+            keycard.LastOperator = _operatorRights.Username;
+            _audit.AddKeyItem(AuditKey.Credential, uniqueKey);
+
+            await _context.AddCredentialDownload(_operatorRights, $"Credential updated {keycard.KeyNumber}", keycard);
+            await _context.SaveChangesAsync();
+
+            return new StoreResult<Credential>(StoreOperationResult.Success, _mapper.Map<Credential>(keycard));
+        }
+
+        /// <summary>
+        /// Applies the access levels and then the precision levels of the request; the first
+        /// failure ends the call.
+        /// </summary>
+        public async Task<StoreResult<bool>> ApplyBulkAccessLevelsAsync(Guid credentialKey, BulkAccessLevels bulkAccessLevels)
+        {
+            if (bulkAccessLevels.AccessLevels is { Count: > 0 })
+            {
+                var result = await ApplyAccessLevelsAsync(credentialKey, bulkAccessLevels.AccessLevels);
+                if (result != StoreOperationResult.Success)
+                    return result;
+            }
+
+            if (bulkAccessLevels.PrecisionAccessLevels?.DoorKeys is { Count: > 0 })
+            {
+                return await ApplyPrecisionAccessLevelsAsync(credentialKey, bulkAccessLevels.PrecisionAccessLevels.DoorKeys,
+                    bulkAccessLevels.PrecisionAccessLevels.TimeScheduleId);
+            }
+
+            return new StoreResult<bool>(StoreOperationResult.Success, true);
+        }
+
+        /// <summary>
+        /// The credential's precision levels, one per door, each with the time schedules it holds.
+        /// </summary>
+        private async Task<PrecisionLevels> GetPrecisionAccessLevelsAsync(Guid credentialKey)
+        {
+            var levels = await PrecisionCredentialAccessLevelsAsync(credentialKey);
+            return new PrecisionLevels
+            {
+                PrecisionAccessLevels = levels.GroupBy(p => new { p.Site, p.Controller, p.DoorId })
+                    .Select(p => new PrecisionLevel
+                    {
+                        Site = p.Key.Site,
+                        Controller = p.Key.Controller,
+                        AccessLevel = p.First().AccessLevel,
+                        CredentialKey = credentialKey,
+                        Timeschedules = p.Select(s => new PrecisionLevel { AccessLevel = s.TimeScheduleId }).ToList()
+                    }).ToList()
+            };
+        }
+
+        private sealed class PrecisionLevels
+        {
+            public List<PrecisionLevel> PrecisionAccessLevels { get; set; } = new();
+        }
+
+        private sealed class PrecisionLevel
+        {
+            public int Site { get; set; }
+            public int Controller { get; set; }
+            public int AccessLevel { get; set; }
+            public Guid CredentialKey { get; set; }
+            /// <summary>1 when a schedule grants read (RS) access.</summary>
+            public int RSAccess { get; set; }
+            public List<PrecisionLevel> Timeschedules { get; set; } = new();
+        }
+
+        /// <summary>
+        /// The room amounts (bits 0-14) of a stored level and of a new one.
+        /// </summary>
+        private void RoomCredentialCount(int storedAccessLevel, int accessLevel, out int selectedAmount, out int newAmount)
+        {
+            selectedAmount = storedAccessLevel & 32767;
+            newAmount = accessLevel & 32767;
+        }
+
+        /// <summary>
+        /// A new precision row of the credential for one door, with the given status bits added.
+        /// </summary>
+        private static PersonnelAccessLevel PersonnelAccessLevelSetValues(PrecisionLevel level, int status) => new()
+        {
+            Site = level.Site,
+            SSP = level.Controller,
+            AccessLevel = level.AccessLevel + status,
+            PrecisionAccess = true,
+            UniqueKey = Guid.NewGuid()
+        };
+
+        /// <summary>
+        /// Every access level row of every credential with its description and controller.
+        /// </summary>
+        private IQueryable<InternalCredentialAccessLevel> InternalCredentialAccessLevels =>
+            from p in _context.PersonnelAccessLevels.AsNoTracking()
+            join d in _context.AccessLevelDescriptions.AsNoTracking()
+                on new { p.Site, p.SSP, Level = p.AccessLevel } equals new { d.Site, d.SSP, Level = d.SSPAccessLevel } into descriptions
+            from d in descriptions.DefaultIfEmpty()
+            join c in _context.Controllers.AsNoTracking() on new { p.Site, Controller = p.SSP } equals new { c.Site, Controller = c.Controller1 } into controllers
+            from c in controllers.DefaultIfEmpty()
+            select new InternalCredentialAccessLevel
+            {
+                PALUniqueKey = p.UniqueKey,
+                Site = p.Site,
+                Controller = p.SSP,
+                TenantId = p.TenantID,
+                AccessLevel = p.AccessLevel,
+                PrecisionAccess = p.PrecisionAccess,
+                TemporaryUpgrade = p.TempUpgrade,
+                UpgradeDate = p.UpgDate,
+                UpgradeDuration = p.UpgDuration,
+                UniqueKey = d != null ? d.UniqueKey : p.UniqueKey,
+                Activation = d.Activation,
+                Deactivation = d.Deactivation,
+                EscortCode = d.EscortCode,
+                LevelStatus = d.LevelStatus,
+                Description = d.Description,
+                SSPAccessLevel = p.AccessLevel,
+                AccessLevelType = p.PrecisionAccess ? AccessLevelType.Precision : AccessLevelType.Legacy,
+                RightsMask = d.RightsMask,
+                PackedAddress = d.PackedAddress,
+                ControllerKey = c != null ? c.UniqueKey : Guid.Empty,
+                CredentialKey = p.Keycard.UniqueKey
+            };
+
+        /// <summary>
+        /// Lets through the rows of every point when the operator may change cardholders at that
+        /// security level, else none.
+        /// </summary>
+        private Expression<Func<T, bool>> FilterOperatorSecurityPoint<T>(SecurityLevel securityLevel)
+        {
+            var allowed = _operatorRights[UserRights.ChangeCardholder.ToSecurityLevel(null, securityLevel)].HasPermission();
+            return p => allowed;
         }
     }
 }

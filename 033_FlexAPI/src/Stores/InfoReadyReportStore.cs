@@ -11,7 +11,6 @@ using Flex.API.Stores.Abstraction;
 using Flex.Audit;
 using Flex.Authorization;
 using Flex.Common;
-using static Flex.Common.PackedAddress;
 using Flex.EntityFrameworkCore;
 using Flex.Localization.Liquid;
 using Flex.Liquid;
@@ -39,7 +38,7 @@ namespace Flex.API.Stores
         /// The upper bound on rows for any trace history query. Requests above it are cut down to
         /// it.
         /// </summary>
-        private const int MaxEventCount = 200;
+        internal const int MaxEventCount = 200;
 
         private readonly IMapper _mapper;
         private readonly IFlexAudit _audit;
@@ -164,7 +163,7 @@ namespace Flex.API.Stores
 
                     // Time schedule events are matched on the address built from site, controller
                     // and schedule number, not on the hardware key.
-                    var packedAddress = Encode(
+                    var packedAddress = PackedAddress.Encode(
                         HardwareType.TimeSchedule,
                         resultOf.Site,
                         resultOf.Controller,

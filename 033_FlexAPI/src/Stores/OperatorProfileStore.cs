@@ -612,4 +612,49 @@ public partial class OperatorProfileStore : IOperatorProfileStore
                 break;
         }
     }
+
+    /// <summary>
+    /// Writes the incoming value when there is one and it differs from the stored one.
+    /// </summary>
+    private static void UpdateIfChanged<T>(Func<T> source, Action<T> setter, Func<T> current)
+    {
+        var value = source();
+        if (value is not null && !Same(value, current()))
+            setter(value);
+    }
+
+    /// <summary>
+    /// Writes the incoming value when there is one and it differs from the stored one, which may be
+    /// held in another type (a number for an enumeration).
+    /// </summary>
+    private static void UpdateIfChanged<TValue, TStored>(TValue value, Func<TStored> current, Action<TValue> setter)
+    {
+        if (value is not null && !Same(value, current()))
+            setter(value);
+    }
+
+    private static bool Same(object value, object stored) =>
+        value is null || stored is null || value is string || stored is string
+            ? Equals(value, stored)
+            : Convert.ToDecimal(value) == Convert.ToDecimal(stored);
+
+    /// <summary>
+    /// Returns a query that has not yet run of every profile. As for CountAsync, the where and
+    /// orderBy texts are Dynamic LINQ against the profile entity; without an order the names decide.
+    /// The rights are left empty when excludeRights is set.
+    /// </summary>
+    public IQueryable<OperatorProfile> GetAll(string? where = default, string? orderBy = default, bool excludeRights = false)
+    {
+        _logger.LogString(Level.Debug, nameof(where), where);
+        _logger.LogString(Level.Debug, nameof(orderBy), orderBy);
+
+        IQueryable<DRARAVANOperatorProfile> query = _context.DRARAVANOperatorProfiles.AsNoTracking();
+
+        if (!string.IsNullOrEmpty(where))
+            query = query.Where(where);
+
+        query = string.IsNullOrEmpty(orderBy) ? query.OrderBy(p => p.OperatorProfileName) : query.OrderBy(orderBy);
+
+        return query.ProjectTo<OperatorProfile>(_mapper.ConfigurationProvider, new { excludeRights });
+    }
 }

@@ -236,13 +236,13 @@ public class PhotoStore : IPhotoStore
     /// </summary>
     public async Task<StoreResult<Photo>> SaveAsync(string temporaryFile, int userId)
     {
-        var result = new StoreResult<Photo>(true);
+        var result = new StoreResult<Photo>(StoreOperationResult.Success);
         var imageFormat = ImageHelper.GetImageFormat(_fileSystem, temporaryFile);
 
         if (imageFormat == null)
         {
-            result.ErrorMessage = _liquidLocalizer["Invalid image file."];
-            result.Succeeded = false;
+            result.Message = _liquidLocalizer["Invalid image file."];
+            result.Result = StoreOperationResult.Failed;
             return result;
         }
 
@@ -254,7 +254,7 @@ public class PhotoStore : IPhotoStore
 
         var photos = await _context.Photos.Where(p => p.UserID == userId).ToListAsync();
 
-        var photo = await SaveAsync(temporaryFile, person, photos, imageFormat);
+        var photo = await SaveAsync(temporaryFile, person, photos, imageFormat.Value);
 
         // The new photo always carries Default, so this makes it the single default among the
         // user's photos.
@@ -263,7 +263,7 @@ public class PhotoStore : IPhotoStore
             MakePhotoDefault(photo, photos);
         }
 
-        result.Result = _mapper.Map<Photo>(photo);
+        result.ReturnValue = _mapper.Map<Photo>(photo);
 
         // Saving comes after the mapping, so the flag changes made above are included in the save.
         await _context.SaveChangesAsync();
@@ -319,7 +319,7 @@ public class PhotoStore : IPhotoStore
         }
 
         await _context.SaveChangesAsync();
-        var result = new StoreResult<IEnumerable<Photo>>(true, _mapper.Map<IEnumerable<Photo>>(photos));
+        var result = new StoreResult<IEnumerable<Photo>>(StoreOperationResult.Success, _mapper.Map<IEnumerable<Photo>>(photos));
         await _audit.AuditAsync(this, result, person!.UserID, person.UniqueKey, MethodInfo.GetCurrentMethod()!);
             
         return result;
@@ -337,11 +337,11 @@ public class PhotoStore : IPhotoStore
         var flag = new DRARAVANPhotoFlags(existing.Flags);
 
         //general
-        flag.General = photo.Flags is not null && (photo.Flags & 0b00000001) != 0;
+        flag.Default = photo.Flags is not null && (photo.Flags & 0b00000001) != 0;
         // Each recognised bit is tested and then subtracted, so photo.Flags ends up holding only
         // the bits not recognised here. That leftover value decides which replacement value is
         // written next.
-        if (flag.General) photo.Flags -= 1;
+        if (flag.Default) photo.Flags -= 1;
 
         //signature
         flag.Signature = photo.Flags is not null && (photo.Flags & 0b00000100) != 0;
@@ -355,10 +355,10 @@ public class PhotoStore : IPhotoStore
         flag.Badge = photo.Flags is not null && (photo.Flags & 0b00010000) != 0;
         if (flag.Badge) photo.Flags -= 16;  //Bitmask
 
-        // The General bit alone becomes 3, and only when no other bits remain. If Signature,
+        // The Default bit alone becomes 3, and only when no other bits remain. If Signature,
         // Biometric or Badge was also set, the later assignments overwrite this one, so the last
         // of them set wins.
-        if (flag.General && ((photo.Flags is null) || (photo.Flags == 0)))
+        if (flag.Default && ((photo.Flags is null) || (photo.Flags == 0)))
             photo.Flags = 3;
 
         if (flag.Signature)
@@ -407,12 +407,7 @@ public class PhotoStore : IPhotoStore
 
             if (error.Length > 0)
             {
-                return new StoreResult<Photo>
-                {
-                    Succeeded = false,
-                    ErrorMessage = error,
-                    Result = photo
-                };
+                return new StoreResult<Photo>(StoreOperationResult.Failed, photo, error);
             }
         }
 
@@ -430,9 +425,9 @@ public class PhotoStore : IPhotoStore
             existing.Flags = new DRARAVANPhotoFlags(existing.Flags) { Signature = flag.Signature }.ToInt();
         }
 
-        if (!flag.General)
+        if (!flag.Default)
         {
-            existing.Flags =  new DRARAVANPhotoFlags(existing.Flags) { Default = flag.General }.ToInt();
+            existing.Flags =  new DRARAVANPhotoFlags(existing.Flags) { Default = flag.Default }.ToInt();
         }
 
         var person = await _context.Personnel.FirstOrDefaultAsync(p => p.UserID == existing.UserID);
@@ -441,7 +436,7 @@ public class PhotoStore : IPhotoStore
         var photos = await _context.Photos.Where(p => p.UserID == photo.FkDetails).ToListAsync();
 
         // This tests the rewritten photo.Flags and not the incoming one. A request carrying only
-        // Signature (4) or Biometric (8) leaves bit 0 clear, while General (3) sets it. A value of
+        // Signature (4) or Biometric (8) leaves bit 0 clear, while Default (3) sets it. A value of
         // -1 is excluded from this check.
         if ((photo.Flags != null && photo.Flags != -1) && (photo.Flags & 0b00000001) != 0)
         {
@@ -450,17 +445,17 @@ public class PhotoStore : IPhotoStore
 
         var numberOfRows = await _context.SaveChangesAsync();
 
-        var result = new StoreResult<Photo>(true);
+        var result = new StoreResult<Photo>(StoreOperationResult.Success);
 
         // When SaveChanges writes no rows, the call counts as failed and is not audited.
         if (numberOfRows <= 0)
         {
-            result.Succeeded = false;
-            result.ErrorMessage = _liquidLocalizer["No changes required/possible."];
+            result.Result = StoreOperationResult.Failed;
+            result.Message = _liquidLocalizer["No changes required/possible."];
         }
         else
         {
-            result.Result = photo;
+            result.ReturnValue = photo;
 
             await _audit.AuditAsync(this, result, person!.UserID, person.UniqueKey, MethodInfo.GetCurrentMethod()!);
         }
@@ -474,7 +469,7 @@ public class PhotoStore : IPhotoStore
 
         if (photo == null)
         {
-            return new StoreResult<Photo>();
+            return new StoreResult<Photo>(StoreOperationResult.NotFound);
         }
 
         var personnelKey = await _context.Personnel.Where(d => d.UserID == photo.UserID).Select(d => d.UniqueKey).SingleOrDefaultAsync();
@@ -482,7 +477,7 @@ public class PhotoStore : IPhotoStore
         // then throws.
         var result = await DeleteAsync(personnelKey, photo.PhotoIndex);
 
-        if (result.Succeeded)
+        if (result == StoreOperationResult.Success)
         {
             // A successful delete through this overload is audited twice, once inside the overload
             // it calls and once here.
@@ -499,7 +494,7 @@ public class PhotoStore : IPhotoStore
         var photo = await _context.Photos.FirstOrDefaultAsync(p => p.UserID == userIdAsInt && p.PhotoIndex == photoIndex);
         if (photo == null)
         {
-            return new StoreResult<Photo>();
+            return new StoreResult<Photo>(StoreOperationResult.NotFound);
         }
 
         // Deleting does not renumber the remaining photos, so their indexes can have gaps until
@@ -507,7 +502,7 @@ public class PhotoStore : IPhotoStore
         _context.Remove(photo);
         await _context.SaveChangesAsync();
 
-        var result = new StoreResult<Photo>(true);
+        var result = new StoreResult<Photo>(StoreOperationResult.Success);
         await _audit.AuditAsync(this, result, photo.UserID, personnelKey, MethodInfo.GetCurrentMethod()!);
 
         return result;
@@ -525,14 +520,14 @@ public class PhotoStore : IPhotoStore
         // found for both and keeps its index.
         if (primaryPhoto == null || secondaryPhoto == null)
         {
-            return new StoreResult<IEnumerable<Photo>>(false);
+            return new StoreResult<IEnumerable<Photo>>(StoreOperationResult.Failed);
         }
 
         primaryPhoto.PhotoIndex = secondaryPhotoIndex;
         secondaryPhoto.PhotoIndex = primaryPhotoIndex;
 
         await _context.SaveChangesAsync();
-        var result = new StoreResult<IEnumerable<Photo>>(true, _mapper.Map<IEnumerable<Photo>>(photos.OrderBy(p => p.PhotoIndex)));
+        var result = new StoreResult<IEnumerable<Photo>>(StoreOperationResult.Success, _mapper.Map<IEnumerable<Photo>>(photos.OrderBy(p => p.PhotoIndex)));
         await _audit.AuditAsync(this, result, person!.UserID, person.UniqueKey, MethodInfo.GetCurrentMethod()!);
 
         return result;

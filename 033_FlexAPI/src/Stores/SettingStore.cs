@@ -23,6 +23,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acknowlegement = Flex.EntityFrameworkCore.Acknowlegement;
 using Tenant = Flex.API.DataObjects.Settings.Tenant;
+using SiteDriver = Flex.API.DataObjects.Settings.Station.SiteDriver;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;

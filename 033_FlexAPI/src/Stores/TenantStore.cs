@@ -1,4 +1,5 @@
 using System.Linq.Expressions;
+using System.Linq.DynamicLinq;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Flex.API.DataObjects;
@@ -45,9 +46,9 @@ public class TenantStore : Abstraction.ITenantStore
     {
         try
         {
-            using (_logger.EnterMethod())
+            using (_logger.TrackMethod(Level.Message, this))
             {
-                var query = _context.DRARAVANTenants
+                var query = _context.Tenants
                     .Where(p => p.TenantID != 1)
                     .AsExpandable();
                 if (where != null)
@@ -55,13 +56,13 @@ public class TenantStore : Abstraction.ITenantStore
                     query = query.Where(where);
                 }
                 var result = await query.CountAsync();
-                return new StoreResult<int>(result, StoreOperationResult.Success);
+                return new StoreResult<int>(StoreOperationResult.Success, result);
             }
         }
         catch (Exception ex)
         {
-            _logger.LogError(ex);
-            return new StoreResult<int>(0, StoreOperationResult.Failure, _liquidLocalizer[Localize.StoreOperationFailed]);
+            _logger.LogException(ex);
+            return new StoreResult<int>(StoreOperationResult.Failure, 0, _liquidLocalizer[Localize.StoreOperationFailed]);
         }
     }
 
@@ -69,22 +70,22 @@ public class TenantStore : Abstraction.ITenantStore
     {
         try
         {
-            using (_logger.EnterMethod())
+            using (_logger.TrackMethod(Level.Message, this))
             {
                 // Sorted by name and projected inside the query, so only the mapped columns are
                 // read.
-                var result = await _context.DRARAVANTenants.Where(p => p.TenantID != 1)
+                var result = await _context.Tenants.Where(p => p.TenantID != 1)
                     .OrderBy(p => p.TenantName)
                     .ProjectTo<DataObjects.Tenant>(_mapper.ConfigurationProvider)
                     .ToListAsync();
-                return new StoreResult<IEnumerable<DataObjects.Tenant>>(result, StoreOperationResult.Success);
+                return new StoreResult<IEnumerable<DataObjects.Tenant>>(StoreOperationResult.Success, result);
             }
             
         }
         catch (Exception ex)
         {
-            _logger.LogError(ex);
-            return new StoreResult<IEnumerable<DataObjects.Tenant>>(Enumerable.Empty<DataObjects.Tenant>(), StoreOperationResult.Failure, _liquidLocalizer[Localize.StoreOperationFailed]);
+            _logger.LogException(ex);
+            return new StoreResult<IEnumerable<DataObjects.Tenant>>(StoreOperationResult.Failure, Enumerable.Empty<DataObjects.Tenant>(), _liquidLocalizer[Localize.StoreOperationFailed]);
         }
     }
 }

@@ -1,6 +1,4 @@
 using AutoMapper;
-using Flex.API.Contracts;
-using Flex.API.DataObjects.Common;
 using Flex.API.DataObjects.Composite;
 using Flex.Common;
 using Flex.EntityFrameworkCore;

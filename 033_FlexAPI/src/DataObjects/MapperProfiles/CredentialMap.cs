@@ -1,7 +1,6 @@
 using AutoMapper;
 using System;
 using Flex.API.Helpers;
-using Flex.API.Commands;
 using Microsoft.Extensions.Primitives;
 using Flex.EntityFrameworkCore;
 

@@ -15,7 +15,7 @@ public class DoorAccessLevelUsageMap : Profile
     public DoorAccessLevelUsageMap()
     {
         // Entity Framework -> Api
-        CreateMap<Flex.EntityFrameworkCore.Composites.DoorAccessLevelUsage, API.DataObjects.Shared.DoorAccessLevelUsage>()
+        CreateMap<Flex.EntityFrameworkCore.Composites.DoorAccessLevelUsage, API.DataObjects.DoorAccessLevelUsage>()
             .IgnoreNullValues()
                 .ForMember(p => p.Activation,       m => m.MapFrom(p => p.Activation.GetValueOrDefault(new DateTime(2000, 1, 1))))
                 .ForMember(p => p.Deactivation,     m => m.MapFrom(p => p.Deactivation.GetValueOrDefault(new DateTime(2000, 1, 1))))
@@ -25,7 +25,7 @@ public class DoorAccessLevelUsageMap : Profile
                 .ForMember(p => p.SubGroupType,     m => m.MapFrom(p => p.SubGroupType.GetValueOrDefault(0)));
         
         // Api -> Entity Framework
-        CreateMap<API.DataObjects.Shared.DoorAccessLevelUsage,Flex.EntityFrameworkCore.Composites.DoorAccessLevelUsage>()
+        CreateMap<API.DataObjects.DoorAccessLevelUsage,Flex.EntityFrameworkCore.Composites.DoorAccessLevelUsage>()
             .IgnoreNullValues()
                 .ForMember(p => p.Activation,       m => m.MapFrom(p => p.Activation))
                 .ForMember(p => p.Deactivation,     m => m.MapFrom(p => p.Deactivation))

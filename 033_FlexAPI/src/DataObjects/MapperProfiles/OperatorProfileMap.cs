@@ -1,8 +1,6 @@
 using AutoMapper;
-using Flex.Authorization.Administration;
 using Flex.EntityFrameworkCore;
 using Flex.Privileges;
-using Flex.Services.DTO;
 
 namespace Flex.API.DataObjects.MapperProfiles;
 public class OperatorProfileMap : Profile

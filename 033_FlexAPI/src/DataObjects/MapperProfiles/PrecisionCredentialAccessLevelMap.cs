@@ -4,7 +4,6 @@ using Flex.API.DataObjects.Composite;
 using Flex.API.DataObjects.Enumerations;
 using Flex.API.DataObjects.MapperProfiles.Resolvers;
 using Flex.EntityFrameworkCore;
-using FlexDB.Models;
 
 namespace Flex.API.DataObjects.MapperProfiles
 {

@@ -1,7 +1,5 @@
 using AutoMapper;
 using Flex.EntityFrameworkCore;
-using Flex.Localization.DataObjects.Rest;
-using FlexDB.Models;
 
 namespace Flex.API.DataObjects.MapperProfiles
 {

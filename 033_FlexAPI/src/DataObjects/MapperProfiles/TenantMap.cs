@@ -1,5 +1,4 @@
 using AutoMapper;
-using Flex.API.Controllers.Flex;
 
 namespace Flex.API.DataObjects.MapperProfiles
 {
@@ -9,7 +8,7 @@ namespace Flex.API.DataObjects.MapperProfiles
         {
             // Outgoing mapping: TenantGroup and RightsMask are excluded from source validation so
             // configuration checks pass while they stay hidden from the web form.
-            CreateMap<Flex.EntityFrameworkCore.Tenant, Flex.API.Controllers.Flex.Tenant>()
+            CreateMap<Flex.EntityFrameworkCore.Tenant, Flex.API.DataObjects.Tenant>()
                 .ForSourceMember(p => p.TenantGroup, m => { m.DoNotValidate(); })
                 .ForSourceMember(p => p.RightsMask, m => { m.DoNotValidate(); })
                 .ForMember(p => p.ArchiveProfile, m =>
@@ -33,7 +32,7 @@ namespace Flex.API.DataObjects.MapperProfiles
             // Incoming mapping: TenantID is ignored so a request body can never change which
             // record is updated, and IgnoreNullValues keeps an existing value wherever the
             // incoming field is null.
-            CreateMap<Flex.API.Controllers.Flex.Tenant, Flex.EntityFrameworkCore.Tenant>()
+            CreateMap<Flex.API.DataObjects.Tenant, Flex.EntityFrameworkCore.Tenant>()
                 .ForMember(p => p.ArchProfileName, m =>
                 {
                     m.MapFrom(p => p.ArchiveProfile);

@@ -14,7 +14,6 @@ using System.Reflection;
 using static Flex.API.DataObjects.Settings.Settings;
 using Flex.Privileges;
 using Flex.API.Services;
-using static Flex.API.DataObjects.Helpers.ValidationHelpers.ValidationHelpers;
 using Flex.Common.Validation;
 using ValidationFailure = FluentValidation.Results.ValidationFailure;
 
@@ -868,7 +867,7 @@ namespace Flex.API.DataObjects.Preprocessors
                     .Where(p => p.UniqueKey == uniqueKey)
                     .Select(p => p.TenantID)
                     .FirstOrDefault();
-                if (tenantId != null && settings.Tenants.TryGetValue(tenantId.Value, out Tenant tenant))
+                if (tenantId != null && settings.Tenants.TryGetValue(tenantId.Value, out Settings.Tenant tenant))
                 {
                     def = tenant.DefaultActivation ?? def;
                 }

@@ -4,7 +4,7 @@ namespace Flex.API.DataObjects.Settings;
 
 using Attributes.Settings;
 using Attributes.Settings.Helpers;
-using Helpers.Settings;
+using Flex.API.Helpers.Settings;
 
 /// <summary>
 /// Holds two eight-entry tables, 0 and 1, with identical defaults. Each entry is serialized only

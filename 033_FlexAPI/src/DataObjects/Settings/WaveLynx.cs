@@ -4,7 +4,7 @@ namespace Flex.API.DataObjects.Settings;
 
 using Attributes.Settings;
 using Attributes.Settings.Helpers;
-using Helpers.Settings;
+using Flex.API.Helpers.Settings;
 
 /// <summary>
 /// After PrepareFlexJsonSerialize, a property is written only when it differs from the reference

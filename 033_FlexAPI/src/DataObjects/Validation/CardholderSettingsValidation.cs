@@ -8,7 +8,7 @@ namespace Flex.API.DataObjects.Validation;
 /// Implements <see cref="Security"/> cardholder configuration validation
 /// </summary>
 [EditorBrowsable(EditorBrowsableState.Never)]
-public class CardholderSettingsValidation : AbstractValidator<Cardholder>
+public class CardholderSettingsValidation : AbstractValidator<Settings.Cardholder>
 {
     /// <summary>
     /// Instantiate a new instance of <see cref="CardholderSettingsValidation"/>

@@ -5,11 +5,12 @@ using Flex.API.DataObjects;
 using Flex.API.Enumerations;
 using Flex.Authorization;
 using Flex.Common;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 
 namespace Flex.EntityFrameworkCore
 {
-    public static class DraravanFusionModelExtensions
+    public static partial class DraravanFusionModelExtensions
     {
         public static async Task InsertIssueCommands(this DraravanFusionModel self, IOperatorRightsStore rightsStore, List<CredentialDownload> downloads)
         {
@@ -54,6 +55,25 @@ namespace Flex.EntityFrameworkCore
                 AuditText = auditText
             });
         }
+        /// <summary>
+        /// A direct command that names only its controller (the first variable) and a card number.
+        /// </summary>
+        public static ValueTask<EntityEntry<DRARAVANHardwareControl>> AddDraravanDirectCommand(this DraravanFusionModel self, IOperatorRightsStore rightsStore, string auditText, int site, CommandCode commandCode, int variableQuantity, int draravanVariable1, ulong? states7 = null)
+        {
+            return self.AddDraravanDirectCommand(rightsStore, auditText, site, commandCode, variableQuantity, draravanVariable1, 0, 0, 0, 0, 0, 0, 0, 0, string.Empty, states7);
+        }
+
+        /// <summary>
+        /// The controllers (SSPs) in the operators' SSP lists, unpacked from their addresses
+        /// (site in bits 25 and up, controller in bits 17-24), each once when distinct is set.
+        /// </summary>
+        public static IQueryable<OperatorSspEntry> FilterOperatorSSPs(this DraravanFusionModel self, Guid credentialKey, bool distinct)
+        {
+            var entries = self.DRARAVANOperatorSSPs.AsNoTracking()
+                .Select(p => new OperatorSspEntry { SiteId = p.OperatorSSP / 0x2000000, SspId = (p.OperatorSSP / 0x20000) & 0xFF, OperatorSSPId = p.OperatorSSP });
+            return distinct ? entries.Distinct() : entries;
+        }
+
         public static ValueTask<EntityEntry<DRARAVANHardwareControl>> AddDraravanDirectCommand(this DraravanFusionModel self, IOperatorRightsStore rightsStore, string auditText, int site, CommandCode commandCode, int variableQuantity, int draravanVariable1, int draravanVariable2, int draravanVariable3, int draravanVariable4, int draravanVariable5, int draravanVariable6, int draravanVariable7, int draravanVariable8, int packedAddress, string data, ulong? keyNumber)
         {
             // DNASSP is taken from draravanVariable1, so that variable must hold the controller number.
@@ -85,5 +105,15 @@ namespace Flex.EntityFrameworkCore
                 RequestedBy = rightsStore.Username,
             });
         }
+    }
+
+    /// <summary>
+    /// One controller of an operator SSP list.
+    /// </summary>
+    public class OperatorSspEntry
+    {
+        public int SiteId { get; set; }
+        public int SspId { get; set; }
+        public int OperatorSSPId { get; set; }
     }
 }

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using RightType = Flex.API.DataObjects.RightType;
 
 namespace Flex.Privileges
 {

@@ -10,7 +10,32 @@ public enum StoreOperationResult
     Failed,
     NotFound,
     OperationError,
-    InternalError
+    InternalError,
+
+    // The names the API's stores use, each standing for the outcome it is.
+    Ok = Success,
+    OK = Success,
+    Unchanged = NotModified,
+    Fail = Failed,
+    Failure = Failed,
+    FailedUnknown = Failed,
+    Invalid = Failed,
+    InvalidOperation = Failed,
+    ModelError = Failed,
+    RecordValidationError = Failed,
+    RecordCreationFailure = Failed,
+    IntegrityViolation = Failed,
+    RecordNotFound = NotFound,
+    ObjectNotFound = NotFound,
+    AccessDeniedOrObjectNotExists = NotFound,
+    DatabaseError = OperationError,
+    Transient = OperationError,
+    Error = InternalError,
+    Exception = InternalError,
+    Exceptional = InternalError,
+    FailedException = InternalError,
+    NullReference = InternalError,
+    UnhandledException = InternalError
 }
 
 public interface IStoreResult

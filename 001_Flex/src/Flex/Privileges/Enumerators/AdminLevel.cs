@@ -9,6 +9,7 @@ namespace Flex.Privileges.Enumerators
     {
         None = 0,
         Administrator = 1,
+        Master = 2,
         Tenant = 3
     }
 }

@@ -1,5 +1,6 @@
 using AutoMapper;
 using Flex.EntityFrameworkCore;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Infrastructure;
 using Microsoft.AspNetCore.Mvc.Routing;
 
@@ -8,7 +9,7 @@ namespace Flex.API.DataObjects.MapperProfiles.Resolvers
   /// <summary>
   /// 
   /// </summary>
-  public class PhotoUrlResolver : IValueResolver<Photo, DataObjects.Photo, string>
+  public class PhotoUrlResolver : IValueResolver<Flex.EntityFrameworkCore.Photo, DataObjects.Photo, string>
   {
     private readonly IActionContextAccessor _actionContextAccessor;
     private readonly IUrlHelperFactory _urlHelperFactory;
@@ -32,7 +33,7 @@ namespace Flex.API.DataObjects.MapperProfiles.Resolvers
     /// <param name="destMember"></param>
     /// <param name="context"></param>
     /// <returns></returns>
-    public string Resolve(Photo source, DataObjects.Photo destination, string destMember, ResolutionContext context)
+    public string Resolve(Flex.EntityFrameworkCore.Photo source, DataObjects.Photo destination, string destMember, ResolutionContext context)
     {
       // The URL helper is built from the current action context, so a URL is only made while an
       // MVC action is running.

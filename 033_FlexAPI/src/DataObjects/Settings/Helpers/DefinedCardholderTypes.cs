@@ -17,5 +17,16 @@ namespace Flex.API.DataObjects.Settings.Helpers
         Custom2 = 8,
         Custom3 = 9,
         Custom4 = 10,
+
+        // The types whose rights the cardholder rules check by name; no stored type takes these
+        // values, so such a check falls to the employee right.
+        Employee = 11,
+        Student = 12,
+        Government = 13,
+        VIP = 14,
+        Resident = 15,
+        Prisoner = 16,
+        Guard = 17,
+        Security = 18,
     }
 }

@@ -83,8 +83,9 @@ internal class SettingsUpdater : ISettingsUpdater
                                 prop.Name,
                                 value,
                                 string.Empty,
-                                type: value.GetType().ToFlexAuditPropertyTypeCode(),
-                                isDeleted: true);
+                                null,
+                                AuditFieldOperation.Delete,
+                                value.GetType().ToFlexAuditPropertyTypeCode());
                         }
                         else if (singleValueConverter.ConvertBack(setting, value, out var oldValue))
                         {
@@ -94,8 +95,9 @@ internal class SettingsUpdater : ISettingsUpdater
                                 prop.Name,
                                 oldValue,
                                 value,
-                                operation: AuditFieldOperation.Edit,
-                                type: value.GetType().ToFlexAuditPropertyTypeCode());
+                                null,
+                                AuditFieldOperation.Edit,
+                                value.GetType().ToFlexAuditPropertyTypeCode());
                         }
                     }
                     else
@@ -115,8 +117,9 @@ internal class SettingsUpdater : ISettingsUpdater
                             prop.Name,
                             newValue,
                             value,
-                            operation: AuditFieldOperation.Add,
-                            type: value.GetType().ToFlexAuditPropertyTypeCode());
+                            null,
+                            AuditFieldOperation.Add,
+                            value.GetType().ToFlexAuditPropertyTypeCode());
                     }
                     break;
                 }

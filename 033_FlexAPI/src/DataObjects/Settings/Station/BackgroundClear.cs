@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System.ComponentModel;
 using Flex.API.Attributes.Settings;
+using Flex.API.Attributes.Settings.Helpers;
 
 namespace Flex.API.DataObjects.Settings.Station
 {
@@ -8,7 +9,7 @@ namespace Flex.API.DataObjects.Settings.Station
     /// Settings for one state in sixteen priority slots, PRI0 to PRI15. Each slot is an optional
     /// integer. JSON output can be limited to the slots that differ from a reference instance.
     /// </summary>
-    public class BackgroundClear : Helpers.Settings.IJsonSerialize<BackgroundClear>
+    public class BackgroundClear : Flex.API.Helpers.Settings.IJsonSerialize<BackgroundClear>
     {
         /// <summary>
         /// The reference instance that the ShouldSerialize methods compare against. While it is
@@ -54,52 +55,52 @@ namespace Flex.API.DataObjects.Settings.Station
         /// Null means the slot is unset. The station default of -1 is given by the attribute, not
         /// by the property initialiser.
         /// </summary>
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI0", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI0", DefaultValue = -1)]
         public int? PRI0 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI1", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI1", DefaultValue = -1)]
         public int? PRI1 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI2", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI2", DefaultValue = -1)]
         public int? PRI2 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI3", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI3", DefaultValue = -1)]
         public int? PRI3 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI4", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI4", DefaultValue = -1)]
         public int? PRI4 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI5", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI5", DefaultValue = -1)]
         public int? PRI5 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI6", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI6", DefaultValue = -1)]
         public int? PRI6 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI7", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI7", DefaultValue = -1)]
         public int? PRI7 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI8", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI8", DefaultValue = -1)]
         public int? PRI8 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI9", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI9", DefaultValue = -1)]
         public int? PRI9 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI10", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI10", DefaultValue = -1)]
         public int? PRI10 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI11", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI11", DefaultValue = -1)]
         public int? PRI11 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI12", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI12", DefaultValue = -1)]
         public int? PRI12 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI13", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI13", DefaultValue = -1)]
         public int? PRI13 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI14", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI14", DefaultValue = -1)]
         public int? PRI14 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_CLEAR_PRI15", DefaultValue = -1)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_CLEAR_PRI15", DefaultValue = -1)]
         public int? PRI15 { get; set; } = null;
     } // class BackgroundClear
 } // namespace Flex.API.DataObjects.Settings.Station

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System.ComponentModel;
 using Flex.API.Attributes.Settings;
+using Flex.API.Attributes.Settings.Helpers;
 
 namespace Flex.API.DataObjects.Settings.Station
 {
@@ -8,7 +9,7 @@ namespace Flex.API.DataObjects.Settings.Station
     /// Same layout as BackgroundClear, with TROUBLE keys and a different default. The two classes
     /// are kept in step by hand, so a change to one slot pattern has to be made in both.
     /// </summary>
-    public class BackgroundTrouble : Helpers.Settings.IJsonSerialize<BackgroundTrouble>
+    public class BackgroundTrouble : Flex.API.Helpers.Settings.IJsonSerialize<BackgroundTrouble>
     {
         /// <summary>
         /// The reference instance for the ShouldSerialize methods. While it is null, nothing is
@@ -55,52 +56,52 @@ namespace Flex.API.DataObjects.Settings.Station
         /// Station attribute supplies for every trouble slot. It is read through IntValueConverter
         /// under the key in Name.
         /// </summary>
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI0", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI0", DefaultValue = 16711552)]
         public int? PRI0 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI1", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI1", DefaultValue = 16711552)]
         public int? PRI1 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI2", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI2", DefaultValue = 16711552)]
         public int? PRI2 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI3", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI3", DefaultValue = 16711552)]
         public int? PRI3 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI4", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI4", DefaultValue = 16711552)]
         public int? PRI4 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI5", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI5", DefaultValue = 16711552)]
         public int? PRI5 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI6", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI6", DefaultValue = 16711552)]
         public int? PRI6 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI7", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI7", DefaultValue = 16711552)]
         public int? PRI7 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI8", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI8", DefaultValue = 16711552)]
         public int? PRI8 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI9", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI9", DefaultValue = 16711552)]
         public int? PRI9 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI10", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI10", DefaultValue = 16711552)]
         public int? PRI10 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI11", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI11", DefaultValue = 16711552)]
         public int? PRI11 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI12", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI12", DefaultValue = 16711552)]
         public int? PRI12 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI13", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI13", DefaultValue = 16711552)]
         public int? PRI13 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI14", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI14", DefaultValue = 16711552)]
         public int? PRI14 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(Helpers.IntValueConverter), Name = "AG_BG_TROUBLE_PRI15", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI15", DefaultValue = 16711552)]
         public int? PRI15 { get; set; } = null;
     } // class BackgroundTrouble
 } // namespace Flex.API.DataObjects.Settings.Station

@@ -6,7 +6,7 @@ using Flex.API.DataObjects.Validation;
 namespace Flex.API.DataObjects.Validation.Station
 {
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public class AlarmSettingsValidation : AbstractValidator<Alarm>
+    public class AlarmSettingsValidation : AbstractValidator<Settings.Station.Alarm>
     {
         /// <summary>
         /// Nests attribute, loop and sound validators; each runs only when its property is

@@ -6,7 +6,7 @@ using Flex.API.DataObjects.Validation;
 namespace Flex.API.DataObjects.Validation.Station
 {
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public class DebugSettingsValidation : AbstractValidator<Debug>
+    public class DebugSettingsValidation : AbstractValidator<Settings.Station.Debug>
     {
         /// <summary>
         /// Declares no rules, so every Debug settings instance passes validation.
