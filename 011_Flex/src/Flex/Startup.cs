@@ -2,7 +2,12 @@ using System;
 using System.Threading.Tasks;
 using CorrelationId;
 using CorrelationId.DependencyInjection;
+using Flex.API.Services;
+using Flex.API.Stores;
+using Flex.API.Stores.Abstraction;
 using Flex.Common.MVC;
+using FluentValidation;
+using FluentValidation.AspNetCore;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Utils;
 using Flex.SignalR;
@@ -100,6 +105,29 @@ namespace Flex
                 .AddApplicationPart(typeof(BaseController).Assembly)
                 .AddNewtonsoftJson();
             services.AddHealthChecks();
+
+            // API v2 (033): the settings of the signed-in operator, the stores behind the
+            // controllers and the validators of the data objects, which run as the request body
+            // is bound (ValidateModel answers their failures).
+            services.AddHttpContextAccessor();
+            services.AddScoped<ISettingsService, SettingsService>();
+            services.AddTransient<IAcreMobileStore, AcreMobileStore>();
+            services.AddTransient<IAuditHistoryStore, AuditHistoryStore>();
+            services.AddTransient<IBadgeTemplateStore, BadgeTemplateStore>();
+            services.AddTransient<ICardholderGroupsStore, CardholderGroupsStore>();
+            services.AddTransient<ICardholderStore, CardholderStore>();
+            services.AddTransient<ICompanyStore, CompanyStore>();
+            services.AddTransient<ICredentialStore, CredentialStore>();
+            services.AddTransient<IDraravanEntryStore, DraravanEntryStore>();
+            services.AddTransient<IHostBasedMacroStore, HostBasedMacroStore>();
+            services.AddTransient<IInfoReadyReportStore, InfoReadyReportStore>();
+            services.AddTransient<IOperatorProfileStore, OperatorProfileStore>();
+            services.AddTransient<IOperatorStore, OperatorStore>();
+            services.AddTransient<IPhotoStore, PhotoStore>();
+            services.AddTransient<ISettingStore, SettingStore>();
+            services.AddTransient<ITenantStore, TenantStore>();
+            services.AddValidatorsFromAssembly(typeof(BaseController).Assembly, ServiceLifetime.Scoped);
+            services.AddFluentValidationAutoValidation();
         }
 
         public void Configure(IApplicationBuilder app)
