@@ -39,5 +39,7 @@ public enum AuditArea
     PersonnelCardholder = Personnel,
     PersonnelCredential = Credential,
     Tenant = Tenants,
-    TraceHistory = InfoReadyReport
+    TraceHistory = InfoReadyReport,
+    // The name the reports server audits its reports under.
+    Report = InfoReadyReport
 }
