@@ -53,7 +53,8 @@ namespace Z.EntityFramework.Plus
                 AbsoluteExpirationRelativeToNow = options.AbsoluteExpirationRelativeToNow,
                 SlidingExpiration = options.SlidingExpiration
             };
-            foreach (var tag in tags)
+            // A tag that is null (a scope that was not asked for) tags nothing.
+            foreach (var tag in tags.Where(p => p != null))
                 entry.AddExpirationToken(QueryCacheManager.TagToken(tag));
             QueryCacheManager.Cache.Set(key, items, entry);
             return items;

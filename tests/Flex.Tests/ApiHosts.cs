@@ -1,0 +1,108 @@
+extern alias identity;
+using System.Net;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text.Json;
+using Flex.FileSpecification;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Npgsql;
+using Xunit;
+
+// The hosts of these tests change the process's working directory as they start.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Flex.Tests;
+
+/// <summary>
+/// Flex.Identity as its program starts it on a free loopback port, and Flex.Api as its program
+/// starts it (factory, ./config settings, Dust, Startup) on the in-process test server with its
+/// authority pointed there; an operator with every right, under a profile of its own, seeded for the
+/// run and signed in with a token of Flex.Identity's token endpoint.
+/// </summary>
+public sealed class ApiHosts : IAsyncLifetime
+{
+    const string Password = "Flex-Test-1";
+    public string Profile { get; } = "api-" + Guid.NewGuid().ToString("N")[..12];
+    public Guid OperatorKey { get; } = Guid.NewGuid();
+    public string ConnectionString { get; private set; }
+    public IServiceProvider Services { get; private set; }
+    /// <summary>Signed in as the seeded operator.</summary>
+    public HttpClient Api { get; private set; }
+    /// <summary>Not signed in.</summary>
+    public HttpClient Anonymous { get; private set; }
+
+    public async Task InitializeAsync()
+    {
+        int port;
+        using (var listener = new TcpListener(IPAddress.Loopback, 0))
+        {
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "identity"));
+        identity::Flex.Identity.Program.EnsureDefaultSettings(false);
+        var signIn = new identity::Flex.WebHostServiceFactory(new[] { $"--urls=http://127.0.0.1:{port}" }, builder => builder.ConfigureTestServices(p =>
+        {
+            // mDNS advertising leaves this machine: not in tests.
+            foreach (var advertising in p.Where(d => d.ImplementationType == typeof(identity::Flex.Identity.AdvertisingService)).ToList()) p.Remove(advertising);
+        }));
+        await ((Task<Task>)signIn.StartAsync()).Unwrap();
+
+        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+        var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{port}/identity" }, builder => builder.UseTestServer());
+        await ((Task<Task>)api.StartAsync()).Unwrap();
+        Services = Startup.ServiceProvider;
+        var server = (TestServer)Services.GetRequiredService<IServer>();
+        Api = server.CreateClient();
+        Anonymous = server.CreateClient();
+
+        ConnectionString = Services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultConnection");
+        await Execute("""
+            INSERT INTO dbo."DRARAVANOperatorProfiles" ("OperatorProfileName", "OperatorRights", "OperatorAdminLevel") VALUES (@profile, @rights, 1);
+            INSERT INTO dbo."DRARAVANOperators" ("UniqueKey", "OperatorUserName", "OperatorProfileName", "OperatorPassword", "OperatorFileCheck", "OperatorEnabled")
+            VALUES (@key, @profile, @profile, @password, false, 1);
+            """, ("profile", Profile), ("rights", Enumerable.Repeat((byte)0xFF, 32).ToArray()), ("key", OperatorKey),
+            ("password", "OE3" + OOFile.DraravanStringEncrypt(Password)));
+
+        var token = await new HttpClient().PostAsync($"http://127.0.0.1:{port}/identity/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["grant_type"] = "password", ["client_id"] = "flex.companion.desktop", ["username"] = Profile, ["password"] = Password, ["scope"] = "openid flex_api"
+        }));
+        Api.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer",
+            (await token.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("access_token").GetString());
+    }
+
+    public async Task Execute(string sql, params (string Name, object Value)[] parameters)
+    {
+        await using var connection = new NpgsqlConnection(ConnectionString);
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        foreach (var (name, value) in parameters)
+            command.Parameters.AddWithValue(name, value);
+        await command.ExecuteNonQueryAsync();
+    }
+
+    public Task DisposeAsync() => Execute("""
+        DELETE FROM dbo."DRARAVANOperators" WHERE "UniqueKey" = @key;
+        DELETE FROM dbo."DRARAVANOperatorProfiles" WHERE "OperatorProfileName" = @profile;
+        """, ("key", OperatorKey), ("profile", Profile));
+
+    /// <summary>The JSend body of a response and its data.</summary>
+    public static async Task<JsonElement> Data(HttpResponseMessage response, HttpStatusCode status = HttpStatusCode.OK)
+    {
+        var text = await response.Content.ReadAsStringAsync();
+        Assert.True(status == response.StatusCode, $"{(int)response.StatusCode} {response.RequestMessage?.RequestUri}: {text}");
+        return JsonDocument.Parse(text).RootElement.GetProperty("data");
+    }
+}
+
+[CollectionDefinition("api")]
+public class ApiHostsCollection : ICollectionFixture<ApiHosts>
+{
+}
