@@ -1,3 +1,4 @@
+using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using Xunit;
 
@@ -22,5 +23,26 @@ public class ApiCardholderTests(ApiHosts hosts)
         Assert.Equal("Ida", (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}"))).GetProperty("firstName").GetString());
 
         await ApiHosts.Data(await hosts.Api.DeleteAsync($"/api/v2/cardholder/{key}"));
+    }
+
+    [Fact]
+    public async Task CardholderGetsAPhotoAndAGroup()
+    {
+        var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Pia", lastName = "Photo" })))
+            .GetProperty("uniqueKey").GetGuid();
+
+        var picture = new ByteArrayContent(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Database", "photo.png")));
+        picture.Headers.ContentType = new MediaTypeHeaderValue("image/png");
+        var upload = new MultipartFormDataContent { { picture, "file", "photo.png" } };
+        await ApiHosts.Data(await hosts.Api.PostAsync($"/api/v2/cardholder/{key}/upload", upload));
+        var photo = Assert.Single((await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}/photos"))).EnumerateArray());
+        Assert.True(photo.GetProperty("default").GetBoolean());
+
+        var groupName = "Gr" + Guid.NewGuid().ToString("N")[..10];
+        var group = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder/group", new { name = groupName })))
+            .GetProperty("uniqueKey").GetGuid();
+        await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{key}/groups", new[] { group }));
+        var memberOf = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}/memberof"));
+        Assert.Equal(groupName, Assert.Single(memberOf.EnumerateArray()).GetProperty("name").GetString());
     }
 }

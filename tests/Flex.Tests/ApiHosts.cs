@@ -93,11 +93,11 @@ public sealed class ApiHosts : IAsyncLifetime
         DELETE FROM dbo."DRARAVANOperatorProfiles" WHERE "OperatorProfileName" = @profile;
         """, ("key", OperatorKey), ("profile", Profile));
 
-    /// <summary>The JSend body of a response and its data.</summary>
-    public static async Task<JsonElement> Data(HttpResponseMessage response, HttpStatusCode status = HttpStatusCode.OK)
+    /// <summary>The data of a response's JSend body; the status is a success one unless given.</summary>
+    public static async Task<JsonElement> Data(HttpResponseMessage response, HttpStatusCode? status = null)
     {
         var text = await response.Content.ReadAsStringAsync();
-        Assert.True(status == response.StatusCode, $"{(int)response.StatusCode} {response.RequestMessage?.RequestUri}: {text}");
+        Assert.True(status == null ? response.IsSuccessStatusCode : status == response.StatusCode, $"{(int)response.StatusCode} {response.RequestMessage?.RequestUri}: {text}");
         return JsonDocument.Parse(text).RootElement.GetProperty("data");
     }
 }

@@ -336,7 +336,12 @@ namespace Flex.API.Stores
                 var group = addTo;
 
                 var member = _context.UserGroups.FirstOrDefault(p => p.GroupID == group.GroupID && p.UserID == person.UserID);
+                if (member == null)
+                {
+                    _context.UserGroups.Add(new UserGroup { GroupID = group.GroupID, UserID = person.UserID, TenantID = person.TenantID ?? 0 });
+                }
             }
+            await _context.SaveChangesAsync();
             return new(StoreOperationResult.Ok, (GroupMember)null);
         }
 

@@ -380,7 +380,7 @@ public partial class CardholderStore : ICardholderStore
         var UserId = await _context.Personnels.Where(p => p.UniqueKey == uniqueKey).Select(p => p.UserID)
             .FirstOrDefaultAsync();
 
-        var results = await _context.UserGroups.Where(p => p.UserID == UserId).AsNoTracking()
+        var results = await _context.UserGroups.Where(p => p.UserID == UserId).Select(p => p.Group).AsNoTracking()
             .ProjectTo<CardholderGroup>(_mapper.ConfigurationProvider).ToListAsync();
         _audit.AddKeyItem(AuditKey.PersonnelUniqueKey, uniqueKey);
         return new StoreResult<IEnumerable<CardholderGroup>>(StoreOperationResult.Success, results);
@@ -399,7 +399,7 @@ public partial class CardholderStore : ICardholderStore
 
        // The url helper is passed as a projection parameter so the mapping can build photo links.
        // As above, an unknown cardholder is not reported as missing.
-       var photos = await _context.Photos.Where(p => p.UserID == userId).AsNoTracking().ProjectTo<Photo>(_mapper.ConfigurationProvider, new {url}).ToListAsync();
+       var photos = await _context.Photos.Where(p => p.UserID == userId).AsNoTracking().ProjectTo<Photo>(_mapper.ConfigurationProvider, new { urlHelper = url }).ToListAsync();
 
         _audit.AddKeyItem(AuditKey.PersonnelUniqueKey, uniqueKey);
         return new StoreResult<IEnumerable<Photo>>(StoreOperationResult.Success, photos);

@@ -23,11 +23,14 @@ public class DirectoryService : IDirectoryService
 
     public string BasePath { get; }
 
-    public string CacheDirectory => FileSystem.Path.Combine(BasePath, "Cache");
+    // Each folder is made when it is first asked for, as the stores write into them.
+    public string CacheDirectory => Folder("Cache");
 
-    public string PhotoDirectory => FileSystem.Path.Combine(BasePath, "Photos");
+    public string PhotoDirectory => Folder("Photos");
 
-    public string TemplatesDirectory => FileSystem.Path.Combine(BasePath, "Templates");
+    public string TemplatesDirectory => Folder("Templates");
 
-    public string ReportsDirectory => FileSystem.Path.Combine(BasePath, "Reports");
+    public string ReportsDirectory => Folder("Reports");
+
+    private string Folder(string name) => FileSystem.Directory.CreateDirectory(FileSystem.Path.Combine(BasePath, name)).FullName;
 }
