@@ -1,0 +1,30 @@
+using System.Net.Http.Json;
+using Xunit;
+
+namespace Flex.Tests;
+
+[Collection("api")]
+public class ApiCredentialTests(ApiHosts hosts)
+{
+    [Fact]
+    public async Task CredentialIsAddedToACardholderAndGetsAnAccessLevel()
+    {
+        var level = Random.Shared.Next(100_000, 900_000);
+        var levelKey = Guid.NewGuid();
+        await hosts.Execute("""
+            INSERT INTO dbo."AccessLevelDescriptions" ("Site", "SSP", "SSPAccessLevel", "Description", "AccessLevelID", "LevelStatus", "UniqueKey")
+            VALUES (1, 1, @level, 'Lobby', @level, 0, @key);
+            """, ("level", level), ("key", levelKey));
+        var holder = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Cy", lastName = "Card" })))
+            .GetProperty("uniqueKey").GetGuid();
+
+        var credential = await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential",
+            new { cardNumber = (ulong)level, facilityCode = 10, cardType = 1 }));
+        var key = credential.GetProperty("uniqueKey").GetGuid();
+        Assert.Equal((ulong)level, (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}"))).GetProperty("cardNumber").GetUInt64());
+
+        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}/accesslevels", new[] { levelKey }));
+        var levels = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}/accesslevels"));
+        Assert.Equal("Lobby", Assert.Single(levels.GetProperty("credentialAccessLevels").EnumerateArray()).GetProperty("description").GetString());
+    }
+}
