@@ -1433,7 +1433,7 @@ namespace Flex.API.Stores
         private IQueryable<InternalCredentialAccessLevel> InternalCredentialAccessLevels =>
             from p in _context.PersonnelAccessLevels.AsNoTracking()
             join d in _context.AccessLevelDescriptions.AsNoTracking()
-                on new { p.Site, p.SSP, Level = p.AccessLevel } equals new { d.Site, d.SSP, Level = d.SSPAccessLevel } into descriptions
+                on new { p.Site, p.SSP, Level = p.AccessLevel } equals new { d.Site, d.SSP, Level = d.AccessLevelID } into descriptions
             from d in descriptions.DefaultIfEmpty()
             join c in _context.Controllers.AsNoTracking() on new { p.Site, Controller = p.SSP } equals new { c.Site, Controller = c.Controller1 } into controllers
             from c in controllers.DefaultIfEmpty()
@@ -1454,7 +1454,7 @@ namespace Flex.API.Stores
                 EscortCode = d.EscortCode,
                 LevelStatus = d.LevelStatus,
                 Description = d.Description,
-                SSPAccessLevel = p.AccessLevel,
+                SSPAccessLevel = d != null ? d.SSPAccessLevel : p.AccessLevel,
                 AccessLevelType = p.PrecisionAccess ? AccessLevelType.Precision : AccessLevelType.Legacy,
                 RightsMask = d.RightsMask,
                 PackedAddress = d.PackedAddress,

@@ -8,7 +8,7 @@ INSERT INTO dbo."Keycards" ("KeycardID","TenantID","KeyNumber","UserID","Cardtyp
 INSERT INTO dbo."Keycards" ("KeycardID","TenantID","KeyNumber","UserID","Cardtype","UniqueKey") VALUES (21,0,5678,11,1,'33333333-0000-0000-0000-000000000021');
 INSERT INTO dbo."AccessLevelDescriptions" ("Site","SSP","SSPAccessLevel","Description","AccessLevelID","UniqueKey") VALUES (1,2,5,'Staff',500,'44444444-0000-0000-0000-000000000500');
 INSERT INTO dbo."AccessLevels" ("AccessLevelID","DoorID","TimeSchedule") VALUES (500,3,1);
-INSERT INTO dbo."PersonnelAccessLevels" ("KeycardID","Site","SSP","AccessLevel","TenantID","PrecisionAccess") VALUES (20,1,2,5,0,false);
+INSERT INTO dbo."PersonnelAccessLevels" ("KeycardID","Site","SSP","AccessLevel","TenantID","PrecisionAccess") VALUES (20,1,2,500,0,false);
 INSERT INTO dbo."Groups" ("GroupID","GroupName","UniqueKey") VALUES (7,'Staff group','55555555-0000-0000-0000-000000000007');
 INSERT INTO dbo."AccessLevelGroup" ("GroupID","Site","SSP","SSPAccessLevel","SrcSystem","AccessLevelID") VALUES (7,1,2,5,0,500);
 INSERT INTO dbo."PersonnelGroupAccessLevels" ("GroupID","KeyCardID","DateAdded") VALUES (7,20,LOCALTIMESTAMP);
