@@ -30,6 +30,7 @@ public sealed class ApiHosts : IAsyncLifetime
     public string Profile { get; } = "api-" + Guid.NewGuid().ToString("N")[..12];
     public Guid OperatorKey { get; } = Guid.NewGuid();
     public string ConnectionString { get; private set; }
+    int _identityPort;
     public IServiceProvider Services { get; private set; }
     /// <summary>Signed in as the seeded operator.</summary>
     public HttpClient Api { get; private set; }
@@ -38,16 +39,15 @@ public sealed class ApiHosts : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        int port;
         using (var listener = new TcpListener(IPAddress.Loopback, 0))
         {
             listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            _identityPort = ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
         Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "identity"));
         identity::Flex.Identity.Program.EnsureDefaultSettings(false);
-        var signIn = new identity::Flex.WebHostServiceFactory(new[] { $"--urls=http://127.0.0.1:{port}" }, builder => builder.ConfigureTestServices(p =>
+        var signIn = new identity::Flex.WebHostServiceFactory(new[] { $"--urls=http://127.0.0.1:{_identityPort}" }, builder => builder.ConfigureTestServices(p =>
         {
             // mDNS advertising leaves this machine: not in tests.
             foreach (var advertising in p.Where(d => d.ImplementationType == typeof(identity::Flex.Identity.AdvertisingService)).ToList()) p.Remove(advertising);
@@ -55,7 +55,7 @@ public sealed class ApiHosts : IAsyncLifetime
         await ((Task<Task>)signIn.StartAsync()).Unwrap();
 
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-        var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{port}/identity" }, builder => builder.UseTestServer());
+        var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{_identityPort}/identity" }, builder => builder.UseTestServer());
         await ((Task<Task>)api.StartAsync()).Unwrap();
         Services = Startup.ServiceProvider;
         var server = (TestServer)Services.GetRequiredService<IServer>();
@@ -63,19 +63,24 @@ public sealed class ApiHosts : IAsyncLifetime
         Anonymous = server.CreateClient();
 
         ConnectionString = Services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultConnection");
-        await Execute("""
-            INSERT INTO dbo."DRARAVANOperatorProfiles" ("OperatorProfileName", "OperatorRights", "OperatorAdminLevel") VALUES (@profile, @rights, 1);
-            INSERT INTO dbo."DRARAVANOperators" ("UniqueKey", "OperatorUserName", "OperatorProfileName", "OperatorPassword", "OperatorFileCheck", "OperatorEnabled")
-            VALUES (@key, @profile, @profile, @password, false, 1);
-            """, ("profile", Profile), ("rights", Enumerable.Repeat((byte)0xFF, 32).ToArray()), ("key", OperatorKey),
-            ("password", "OE3" + OOFile.DraravanStringEncrypt(Password)));
+        await Execute("""INSERT INTO dbo."DRARAVANOperatorProfiles" ("OperatorProfileName", "OperatorRights", "OperatorAdminLevel") VALUES (@profile, @rights, 1)""",
+            ("profile", Profile), ("rights", Enumerable.Repeat((byte)0xFF, 32).ToArray()));
+        Api.DefaultRequestHeaders.Authorization = await SignInAsync(Profile, OperatorKey);
+    }
 
-        var token = await new HttpClient().PostAsync($"http://127.0.0.1:{port}/identity/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
+    /// <summary>Seeds an operator of the profile and signs it in at Flex.Identity's token endpoint.</summary>
+    public async Task<AuthenticationHeaderValue> SignInAsync(string userName, Guid key)
+    {
+        await Execute("""
+            INSERT INTO dbo."DRARAVANOperators" ("UniqueKey", "OperatorUserName", "OperatorProfileName", "OperatorPassword", "OperatorFileCheck", "OperatorEnabled")
+            VALUES (@key, @name, @profile, @password, false, 1);
+            """, ("key", key), ("name", userName), ("profile", Profile), ("password", "OE3" + OOFile.DraravanStringEncrypt(Password)));
+
+        var token = await new HttpClient().PostAsync($"http://127.0.0.1:{_identityPort}/identity/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
         {
-            ["grant_type"] = "password", ["client_id"] = "flex.companion.desktop", ["username"] = Profile, ["password"] = Password, ["scope"] = "openid flex_api"
+            ["grant_type"] = "password", ["client_id"] = "flex.companion.desktop", ["username"] = userName, ["password"] = Password, ["scope"] = "openid flex_api"
         }));
-        Api.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer",
-            (await token.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("access_token").GetString());
+        return new AuthenticationHeaderValue("Bearer", (await token.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("access_token").GetString());
     }
 
     public async Task Execute(string sql, params (string Name, object Value)[] parameters)
@@ -89,9 +94,9 @@ public sealed class ApiHosts : IAsyncLifetime
     }
 
     public Task DisposeAsync() => Execute("""
-        DELETE FROM dbo."DRARAVANOperators" WHERE "UniqueKey" = @key;
+        DELETE FROM dbo."DRARAVANOperators" WHERE "OperatorProfileName" = @profile;
         DELETE FROM dbo."DRARAVANOperatorProfiles" WHERE "OperatorProfileName" = @profile;
-        """, ("key", OperatorKey), ("profile", Profile));
+        """, ("profile", Profile));
 
     /// <summary>The data of a response's JSend body; the status is a success one unless given.</summary>
     public static async Task<JsonElement> Data(HttpResponseMessage response, HttpStatusCode? status = null)
