@@ -1,9 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Net.Sockets;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.TestHost;
-using Microsoft.Extensions.DependencyInjection;
 using WaveLynxStandIn;
 using Xunit;
 
@@ -28,9 +25,7 @@ public class ApiAcreTests(ApiHosts hosts)
             new { waveLynx = new { account.Issuer, account.Kid, account.SignKey, credentialUrl = $"http://127.0.0.1:{port}/mc/v1" } }));
         try
         {
-            // The settings rows are cached per operator, so an operator that signs in now reads the stored ones.
-            using var api = ((TestServer)hosts.Services.GetRequiredService<IServer>()).CreateClient();
-            api.DefaultRequestHeaders.Authorization = await hosts.SignInAsync("acre-" + Guid.NewGuid().ToString("N")[..8], Guid.NewGuid());
+            using var api = await hosts.NewOperatorAsync();
 
             var confirmed = await ApiHosts.Data(await api.GetAsync("/api/v2/acremobile/confirm/phone/5550100"));
             var fetched = await ApiHosts.Data(await api.GetAsync("/api/v2/acremobile/credentials"));

@@ -68,8 +68,19 @@ public sealed class ApiHosts : IAsyncLifetime
         Api.DefaultRequestHeaders.Authorization = await SignInAsync(Profile, OperatorKey);
     }
 
+    /// <summary>
+    /// A client signed in as a new operator of the profile. The settings rows are cached per
+    /// operator, so it reads them as they are stored now.
+    /// </summary>
+    public async Task<HttpClient> NewOperatorAsync()
+    {
+        var client = ((TestServer)Services.GetRequiredService<IServer>()).CreateClient();
+        client.DefaultRequestHeaders.Authorization = await SignInAsync("op-" + Guid.NewGuid().ToString("N")[..10], Guid.NewGuid());
+        return client;
+    }
+
     /// <summary>Seeds an operator of the profile and signs it in at Flex.Identity's token endpoint.</summary>
-    public async Task<AuthenticationHeaderValue> SignInAsync(string userName, Guid key)
+    async Task<AuthenticationHeaderValue> SignInAsync(string userName, Guid key)
     {
         await Execute("""
             INSERT INTO dbo."DRARAVANOperators" ("UniqueKey", "OperatorUserName", "OperatorProfileName", "OperatorPassword", "OperatorFileCheck", "OperatorEnabled")

@@ -47,14 +47,8 @@ namespace Flex.API.Attributes.Settings
         /// <returns></returns>
         public override ExpressionStarter<DRARAVANSetting> SearchPredicateForUpdate(string stationName = null, int? tenantId = null, Guid? operatorKey = null)
         {
-            // The station is never filtered on update, so every station row with this name and no
-            // operator key matches.
-            ExpressionStarter<DRARAVANSetting> predicate = CreateBasicPredicate();
-
-            predicate = predicate.And(p => string.Equals(p.SettingName, Name, StringComparison.OrdinalIgnoreCase));
-            predicate = predicate.And(p => p.OperatorKey == null);
-
-            return predicate;
+            // An update touches the row of the station that a load would read.
+            return SearchPredicateForLoad(stationName, tenantId, operatorKey);
         }
     }
 }

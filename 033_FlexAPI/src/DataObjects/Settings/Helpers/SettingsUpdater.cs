@@ -69,7 +69,7 @@ internal class SettingsUpdater : ISettingsUpdater
                     }
 
                     var setting = destination.OrderByDescending(p => p.SettingName)
-                        .FirstOrDefault(attr.SearchPredicateForUpdate(station, tenantId).Compile());
+                        .FirstOrDefault(attr.SearchPredicateForUpdate(station, tenantId, operatorKey).Compile());
 
                     if (setting != null)
                     {
