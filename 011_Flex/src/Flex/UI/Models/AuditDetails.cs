@@ -10,7 +10,7 @@ namespace Flex.UI.Models
     /// </summary>
     public class AuditDetails
     {
-        public Audit Audit { get; set; }
+        public API.DataObjects.Audit Audit { get; set; }
 
         public string TenantId { get; set; }
 
