@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
+using MediatR;
 using Flex.API.DataObjects;
 using Flex.Audit;
 using Flex.SignalR;
@@ -8,7 +9,7 @@ using Microsoft.AspNetCore.SignalR;
 
 namespace Flex.API.Handlers;
 
-public class AuditNotificationHandler 
+public class AuditNotificationHandler : INotificationHandler<AuditNotification>
 {
     private readonly IHubContext<SystemHub> _hubContext;
     private readonly IMapper _mapper;
