@@ -23,6 +23,7 @@ public class ApiCardholderTests(ApiHosts hosts)
         Assert.Equal("Ida", (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}"))).GetProperty("firstName").GetString());
 
         await ApiHosts.Data(await hosts.Api.DeleteAsync($"/api/v2/cardholder/{key}"));
+        Assert.Empty((await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholders?where=LastName == \"{lastName}\""))).EnumerateArray());
     }
 
     [Fact]

@@ -60,6 +60,16 @@ public class OOFileTests
 		var stream = new MemoryStream();
 		file.Save(stream);
 
-		Assert.ThrowsAny<Exception>(() => new OOFile(stream.ToArray()));
+		// A host started earlier in this run (the API tests) sets the default password.
+		var defaultPassword = OOFile.DefaultPassword;
+		OOFile.DefaultPassword = null;
+		try
+		{
+			Assert.ThrowsAny<Exception>(() => new OOFile(stream.ToArray()));
+		}
+		finally
+		{
+			OOFile.DefaultPassword = defaultPassword;
+		}
 	}
 }

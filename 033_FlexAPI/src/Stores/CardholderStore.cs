@@ -1125,15 +1125,16 @@ public partial class CardholderStore : ICardholderStore
     }
 
     /// <summary>
-    /// Returns a filtered, ordered projection of every cardholder. The filter and ordering name
-    /// Cardholder members; without an ordering the last and first names decide.
+    /// Returns a filtered, ordered projection of every cardholder that is not deleted (archived).
+    /// The filter and ordering name Cardholder members; without an ordering the last and first
+    /// names decide.
     /// </summary>
     public IQueryable<Cardholder> GetAll(string where = null, string orderBy = null)
     {
         _logger.LogString(Level.Message, nameof(where), where);
         _logger.LogString(Level.Message, nameof(orderBy), orderBy);
 
-        IQueryable<Personnel> records = _context.Personnels.AsNoTracking();
+        IQueryable<Personnel> records = _context.Personnels.AsNoTracking().Where(p => !p.Archived);
 
         if (!string.IsNullOrEmpty(where))
             records = records.Where<Personnel, Cardholder>(_mapper.ConfigurationProvider, where);
