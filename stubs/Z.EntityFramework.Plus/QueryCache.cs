@@ -23,6 +23,13 @@ namespace Z.EntityFramework.Plus
                     source.Cancel();
         }
 
+        private static CancellationTokenSource _all = new();
+
+        /// <summary>Removes every cached query.</summary>
+        public static void ExpireAll() => Interlocked.Exchange(ref _all, new CancellationTokenSource()).Cancel();
+
+        internal static IChangeToken AllToken() => new CancellationChangeToken(_all.Token);
+
         internal static IChangeToken TagToken(string tag) =>
             new CancellationChangeToken(Tags.GetOrAdd(tag, _ => new CancellationTokenSource()).Token);
 
@@ -53,6 +60,7 @@ namespace Z.EntityFramework.Plus
                 AbsoluteExpirationRelativeToNow = options.AbsoluteExpirationRelativeToNow,
                 SlidingExpiration = options.SlidingExpiration
             };
+            entry.AddExpirationToken(QueryCacheManager.AllToken());
             // A tag that is null (a scope that was not asked for) tags nothing.
             foreach (var tag in tags.Where(p => p != null))
                 entry.AddExpirationToken(QueryCacheManager.TagToken(tag));

@@ -25,10 +25,9 @@ public class ApiAcreTests(ApiHosts hosts)
             new { waveLynx = new { account.Issuer, account.Kid, account.SignKey, credentialUrl = $"http://127.0.0.1:{port}/mc/v1" } }));
         try
         {
-            using var api = await hosts.NewOperatorAsync();
 
-            var confirmed = await ApiHosts.Data(await api.GetAsync("/api/v2/acremobile/confirm/phone/5550100"));
-            var fetched = await ApiHosts.Data(await api.GetAsync("/api/v2/acremobile/credentials"));
+            var confirmed = await ApiHosts.Data(await hosts.Api.GetAsync("/api/v2/acremobile/confirm/phone/5550100"));
+            var fetched = await ApiHosts.Data(await hosts.Api.GetAsync("/api/v2/acremobile/credentials"));
             Assert.Contains(fetched.EnumerateArray(), p => p.GetProperty("uuid").GetString() == confirmed.GetProperty("uuid").GetString()
                                                             && p.GetProperty("credential").GetDecimal() == confirmed.GetProperty("credential").GetDecimal());
         }

@@ -68,10 +68,7 @@ public sealed class ApiHosts : IAsyncLifetime
         Api.DefaultRequestHeaders.Authorization = await SignInAsync(Profile, OperatorKey);
     }
 
-    /// <summary>
-    /// A client signed in as a new operator of the profile. The settings rows are cached per
-    /// operator, so it reads them as they are stored now.
-    /// </summary>
+    /// <summary>A client signed in as a new operator of the profile.</summary>
     public async Task<HttpClient> NewOperatorAsync()
     {
         var client = ((TestServer)Services.GetRequiredService<IServer>()).CreateClient();

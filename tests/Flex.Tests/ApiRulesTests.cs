@@ -32,8 +32,7 @@ public class ApiRulesTests(ApiHosts hosts)
         await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/settings", new { cardholder = new { allowBlankEmployeeId = false } }));
         try
         {
-            using var api = await hosts.NewOperatorAsync();
-            var refused = await api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Eve", lastName = "Blank" });
+            var refused = await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Eve", lastName = "Blank" });
             Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
             Assert.Contains("An Employee ID is required.", await refused.Content.ReadAsStringAsync());
         }
@@ -70,10 +69,9 @@ public class ApiRulesTests(ApiHosts hosts)
             await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/settings?station={station}", new { station = new { debug = new { fileName = station + ".cap" } } }));
         await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/settings?station={first}", new { station = new { debug = new { fileName = "DRARAVANCapture" } } }));
 
-        using var api = await hosts.NewOperatorAsync();
         foreach (var (station, fileName) in new[] { (first, "DRARAVANCapture"), (second, second + ".cap") })
         {
-            var read = await ApiHosts.Data(await api.GetAsync($"/api/v2/settings/station/{station}"));
+            var read = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/settings/station/{station}"));
             Assert.Equal(fileName, read.GetProperty("station").GetProperty("debug").GetProperty("fileName").GetString());
         }
         await using var connection = new NpgsqlConnection(hosts.ConnectionString);

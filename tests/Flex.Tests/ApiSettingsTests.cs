@@ -22,7 +22,7 @@ public class ApiSettingsTests(ApiHosts hosts)
         var code = Random.Shared.Next(1000, 60000);
         var sent = await hosts.Api.PostAsJsonAsync($"/api/v2/settings?station={station}", new { newCredential = new { defaultFacilityCode = code } });
         await ApiHosts.Data(sent);
-        var stored = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/settings/station/{station}-2"));
+        var stored = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/settings/station/{station}"));
         Assert.Equal(code, stored.GetProperty("newCredential").GetProperty("defaultFacilityCode").GetInt32());
 
         var audits = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/audits?page=&where=OperatorName == \"{hosts.Profile}\""));

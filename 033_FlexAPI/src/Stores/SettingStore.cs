@@ -261,6 +261,8 @@ namespace Flex.API.Stores
                 await UpdateCardTypesAsync(sourceSettings);
                 await UpdateAcknowledgmentsAsync(sourceSettings);
                 var result = await _context.SaveChangesAsync();
+                // The settings rows are read from the query cache; what was saved is read from now on.
+                QueryCacheManager.ExpireAll();
                 return new StoreResult<int>(StoreOperationResult.Success, result);
             }
             catch (SqlException ex)
