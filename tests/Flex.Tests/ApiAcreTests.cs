@@ -29,7 +29,8 @@ public class ApiAcreTests(ApiHosts hosts)
             var confirmed = await ApiHosts.Data(await hosts.Api.GetAsync("/api/v2/acremobile/confirm/phone/5550100"));
             var fetched = await ApiHosts.Data(await hosts.Api.GetAsync("/api/v2/acremobile/credentials"));
             Assert.Contains(fetched.EnumerateArray(), p => p.GetProperty("uuid").GetString() == confirmed.GetProperty("uuid").GetString()
-                                                            && p.GetProperty("credential").GetDecimal() == confirmed.GetProperty("credential").GetDecimal());
+                                                            && p.GetProperty("credential").GetDecimal() == confirmed.GetProperty("credential").GetDecimal()
+                                                            && p.GetProperty("Created_at").GetString() != null);
         }
         finally
         {

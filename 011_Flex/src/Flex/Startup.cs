@@ -5,6 +5,8 @@ using CorrelationId.DependencyInjection;
 using Flex.API.Services;
 using Flex.API.Stores;
 using Flex.API.Stores.Abstraction;
+using Flurl.Http;
+using Flurl.Http.Newtonsoft;
 using Flex.Common.MVC;
 using FluentValidation;
 using FluentValidation.AspNetCore;
@@ -129,6 +131,8 @@ namespace Flex
             services.AddTransient<IPhotoStore, PhotoStore>();
             services.AddTransient<ISettingStore, SettingStore>();
             services.AddTransient<ITenantStore, TenantStore>();
+            // The ACRE cloud's answers are read through Newtonsoft.Json, as their data objects name them.
+            FlurlHttp.Clients.WithDefaults(p => p.WithSettings(s => s.JsonSerializer = new NewtonsoftJsonSerializer()));
             services.AddValidatorsFromAssembly(typeof(BaseController).Assembly, ServiceLifetime.Scoped);
             services.AddFluentValidationAutoValidation();
         }
