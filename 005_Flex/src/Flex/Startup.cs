@@ -58,6 +58,8 @@ namespace Flex
             services.AddFlexAudits(Configuration);
             services.AddAutoMapper(p => { }, typeof(BaseController).Assembly);
             services.AddMediatR(p => p.RegisterServicesFromAssembly(typeof(BaseController).Assembly));
+            // The audit notification handler pushes each audit to the system hub's clients (none here).
+            services.AddSignalR();
             services.AddFlexReports(Configuration);
             services.AddUserInterfaceServices();
             // Announces the reports server on the network (mDNS) while it runs.
