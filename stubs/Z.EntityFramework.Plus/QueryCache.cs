@@ -23,6 +23,13 @@ namespace Z.EntityFramework.Plus
                     source.Cancel();
         }
 
+        private static CancellationTokenSource _all = new();
+
+        /// <summary>Removes every cached query.</summary>
+        public static void ExpireAll() => Interlocked.Exchange(ref _all, new CancellationTokenSource()).Cancel();
+
+        internal static IChangeToken AllToken() => new CancellationChangeToken(_all.Token);
+
         internal static IChangeToken TagToken(string tag) =>
             new CancellationChangeToken(Tags.GetOrAdd(tag, _ => new CancellationTokenSource()).Token);
 
@@ -53,7 +60,9 @@ namespace Z.EntityFramework.Plus
                 AbsoluteExpirationRelativeToNow = options.AbsoluteExpirationRelativeToNow,
                 SlidingExpiration = options.SlidingExpiration
             };
-            foreach (var tag in tags)
+            entry.AddExpirationToken(QueryCacheManager.AllToken());
+            // A tag that is null (a scope that was not asked for) tags nothing.
+            foreach (var tag in tags.Where(p => p != null))
                 entry.AddExpirationToken(QueryCacheManager.TagToken(tag));
             QueryCacheManager.Cache.Set(key, items, entry);
             return items;
@@ -64,6 +73,10 @@ namespace Z.EntityFramework.Plus
     {
         /// <summary>Deletes the rows that the query selects in one statement and returns their count.</summary>
         public static Task<int> DeleteAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) where T : class =>
+            query.ExecuteDeleteAsync(cancellationToken);
+
+        /// <summary>The older name of <see cref="DeleteAsync{T}"/>.</summary>
+        public static Task<int> BatchDeleteAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) where T : class =>
             query.ExecuteDeleteAsync(cancellationToken);
     }
 }

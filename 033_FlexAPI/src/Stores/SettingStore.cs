@@ -23,6 +23,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acknowlegement = Flex.EntityFrameworkCore.Acknowlegement;
 using Tenant = Flex.API.DataObjects.Settings.Tenant;
+using SiteDriver = Flex.API.DataObjects.Settings.Station.SiteDriver;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
@@ -260,6 +261,8 @@ namespace Flex.API.Stores
                 await UpdateCardTypesAsync(sourceSettings);
                 await UpdateAcknowledgmentsAsync(sourceSettings);
                 var result = await _context.SaveChangesAsync();
+                // The settings rows are read from the query cache; what was saved is read from now on.
+                QueryCacheManager.ExpireAll();
                 return new StoreResult<int>(StoreOperationResult.Success, result);
             }
             catch (SqlException ex)
