@@ -5,6 +5,9 @@ using CorrelationId.DependencyInjection;
 using Flex.Common.MVC;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Utils;
+using Flex.Mqtt;
+using Flex.NamedPipe;
+using Flex.Relay.Messages;
 using Flex.SignalR;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Diagnostics.HealthChecks;
@@ -16,6 +19,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using MQTTnet.Client;
 
 namespace Flex
 {
@@ -100,6 +104,16 @@ namespace Flex
                 .AddApplicationPart(typeof(BaseController).Assembly)
                 .AddNewtonsoftJson();
             services.AddHealthChecks();
+
+            // The relay (023): its caches, the DRARAVAN driver's pipe and the MQTT client with the
+            // topics that the relay hands on to the driver, the pipe and the vendors' queues.
+            services.AddRelay();
+            services.AddPipeServer(Configuration["Relay:PipeName"]);
+            services.AddFlexMqtt(Configuration, p => p
+                .WithInteropSubscription("driver", e => new DriverMessage(e.ApplicationMessage))
+                .WithInteropSubscription("queue", e => new RelayQueueMessage(e.ApplicationMessage))
+                .WithInteropSubscription("pipe", e => new DraravanPipeMessage(e.ApplicationMessage))
+                .WithInteropSubscription("license", e => new LicenseMessage(e.ApplicationMessage)));
         }
 
         public void Configure(IApplicationBuilder app)

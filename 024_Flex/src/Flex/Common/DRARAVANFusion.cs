@@ -3,7 +3,7 @@ using Microsoft.Win32;
 
 namespace Flex.Common
 {
-    public class DRARAVANFusion
+    public partial class DRARAVANFusion
     {
         /// <summary>
         /// Uninstall registry key of the setup, read through the 32-bit registry view.

@@ -8,6 +8,8 @@ using System.IO;
 using System.Text;
 using System.Security.Cryptography;
 using CodexMicroORM.Core.Collections;
+using Flex.API.Enumerations;
+using Flex.Privileges.Enumerators;
 
 namespace Flex.Relay.Interop;
 

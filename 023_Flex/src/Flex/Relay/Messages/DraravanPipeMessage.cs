@@ -3,7 +3,6 @@ using MediatR;
 using MQTTnet;
 using Newtonsoft.Json;
 using System.Text;
-using Flex.Messaging.Serialization;
 
 
 namespace Flex.Relay.Messages

@@ -128,6 +128,7 @@ namespace Flex.Relay.Services
             {
                 return propName switch
                 {
+                    "Index" => Index,
                     "Address" => Address,
                     "UniqueKey" => UniqueKey,
                     "Type" => Type,

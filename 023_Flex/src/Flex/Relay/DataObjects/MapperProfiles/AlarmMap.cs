@@ -8,6 +8,7 @@ using AutoMapper;
 using Flex.Common;
 using Z.EntityFramework.Plus;
 using Event = Flex.Relay.Interop.Event;
+using AlarmStatus = Flex.Relay.DataObjects.Enumerations.AlarmStatus;
 
 namespace Flex.Relay.DataObjects.MapperProfiles
 {
@@ -120,7 +121,7 @@ namespace Flex.Relay.DataObjects.MapperProfiles
 			// Live device events become Alarm objects. UniqueId and CardholderKey are each
 			// configured twice; AutoMapper keeps the later ForMember, so CardholderKey is mapped
 			// from the event rather than ignored.
-			CreateMap<Event, Alarm>()
+			CreateMap<Interop.Event, Alarm>()
 				.ForMember(p => p.UniqueId, m => m.MapFrom(p => p.AlarmId))
 				.ForMember(p => p.CardholderKey, m => m.Ignore())
 				.ForMember(p => p.CameraId, m => m.MapFrom((source, target, dest) => { return source.CameraId != -1 && source.CameraId != 0 ? ((source.CameraId >> 10) & 0x07FF) : -1; }))

@@ -1,0 +1,6 @@
+namespace Flex.Relay.DataObjects.Enumerations;
+
+public enum HardwareState
+{
+    Unknown = 0,
+}
