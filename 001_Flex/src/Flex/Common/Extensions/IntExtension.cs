@@ -11,10 +11,10 @@ public static class IntExtension
         PackedAddress.Decode(packedAddress, out HardwareType hardwareType, out _, out _, out _, out _);
         return hardwareType switch
         {
-            HardwareType.Panel or HardwareType.Controller => "0:Controller",
+            HardwareType.Server => "0:Controller",
             HardwareType.Door => "0:Door",
             HardwareType.ElevatorReader => "0:Elevator",
-            HardwareType.Reader => "0:Reader",
+            HardwareType.Reader or HardwareType.HidReader => "0:Reader",
             HardwareType.InputPoint => "0:Input",
             HardwareType.OutputPoint => "0:Output",
             HardwareType.MonitorPointGroup => "0:MonitorPointGroup",
