@@ -7,6 +7,12 @@ namespace Flex.Common;
 /// </summary>
 public static class PackedAddress
 {
+    /// <summary>
+    /// The camera number of an alarm's display code (bits 10-20); -1 for none (0 or -1).
+    /// </summary>
+    public static int DecodeCameraNumber(long displayCode) =>
+        displayCode == -1 || displayCode == 0 ? -1 : (int)((displayCode >> 10) & 0x07FF);
+
     /// <summary>The hardware types whose address names a door.</summary>
     public static readonly HardwareType[] DoorTypes = { HardwareType.Reader, HardwareType.Door, HardwareType.ElevatorReader, HardwareType.HidReader };
 
