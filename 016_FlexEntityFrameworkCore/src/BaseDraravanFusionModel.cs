@@ -142,6 +142,14 @@ namespace Flex.EntityFrameworkCore
         public virtual DbSet<Composites.Hardware> Hardware { get; set; }
 
         /// <summary>
+        /// The row of dbo.FlexV2_OperatorExplicitFilterSet(profile) / dbo.FlexV2_TenantExplicitFilterSet(profile),
+        /// read through FromSqlInterpolated.
+        /// </summary>
+        public virtual DbSet<ExplicitFilterSet> UseExplicitOperatorFiltering { get; set; }
+
+        public virtual DbSet<ExplicitFilterSet> UseExplicitTenantFiltering { get; set; }
+
+        /// <summary>
         /// Rows of dbo.FlexV2_AccessLevelsByGroupId(group), read through FromSqlInterpolated.
         /// </summary>
         public virtual DbSet<AccessLevelGroupLevel> AccessLevelGroupLevels { get; set; }
@@ -277,6 +285,7 @@ namespace Flex.EntityFrameworkCore
 
             // Result sets read only through raw SQL: no key and no table of their own.
             modelBuilder.Entity<FilterType>().HasNoKey().ToTable((string)null);
+            modelBuilder.Entity<ExplicitFilterSet>().HasNoKey().ToTable((string)null);
             foreach (var resultType in new[] { typeof(AccessLevelGroupLevel), typeof(TraceHistory), typeof(HasAccessTo), typeof(DoorAccess), typeof(DoorNoAccess), typeof(DoorAccessLevelUsage),
                          typeof(AccessAreaTimeframe), typeof(ControllerTimeframe), typeof(DoorTimeframe), typeof(InputPointTimeframe), typeof(MacrosTimeframe),
                          typeof(MonitorPointGroupTimeframe), typeof(OutputPointTimeframe), typeof(SubControllerTimeframe), typeof(TimeScheduleTimeframe), typeof(TransactionTimeframe) })

@@ -7,7 +7,7 @@ namespace Flex.Audit;
 /// Stored in FlexV2.Audits.AuditAction; the same values as the client's AuditHistory.AuditAction
 /// that reads them back.
 /// </summary>
-[JsonConverter(typeof(StringEnumConverter))]
+[JsonConverter(typeof(DeclaredNameEnumConverter))]
 public enum AuditAction
 {
     None = 0,
@@ -31,7 +31,17 @@ public enum AuditAction
     Retreive = Retrieve,
     Show = Retrieve,
     Update = Edit,
-    View = Retrieve
+    View = Retrieve,
+    // The names the hardware part (002) audits its actions under.
+    CREATE = Add,
+    Command = Execute,
+    Edited = Edit,
+    MODIFY = Edit,
+    Other = None,
+    READ = Retrieve,
+    TimeScheduleGroupCreate = Add,
+    UPDATE = Edit,
+    Unlock = Execute
 }
 
 /// <summary>

@@ -7,7 +7,7 @@ namespace Flex.Audit;
 /// Stored in FlexV2.Audits.AuditArea; the same values as the client's AuditHistory.AuditArea that
 /// reads them back.
 /// </summary>
-[JsonConverter(typeof(StringEnumConverter))]
+[JsonConverter(typeof(DeclaredNameEnumConverter))]
 [Flags]
 public enum AuditArea
 {
@@ -41,5 +41,13 @@ public enum AuditArea
     Tenant = Tenants,
     TraceHistory = InfoReadyReport,
     // The name the reports server audits its reports under.
-    Report = InfoReadyReport
+    Report = InfoReadyReport,
+    // The names the hardware part (002) audits its actions under.
+    AccessLevelGroup = AccessLevels,
+    DeviceControl = Hardware,
+    DirectCommand = Hardware,
+    Event = Hardware,
+    General = None,
+    Groups = AccessLevels,
+    TIM = Hardware
 }

@@ -22,6 +22,12 @@ public class FlexAuditAttribute : ActionFilterAttribute, IFlexAuditSettings
 
     public bool SaveAuditFieldsOnDeletes { get; set; } = true;
 
+    /// <summary>
+    /// An area alone: the action is none.
+    /// </summary>
+    public FlexAuditAttribute(AuditArea area)
+        : this(area, AuditAction.None){}
+
     public FlexAuditAttribute(AuditArea area, AuditAction action, bool forceHttpGetMinimalAudit
         , params Type[] typeMaps)
     {

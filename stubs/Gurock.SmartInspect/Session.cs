@@ -7,7 +7,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Gurock.SmartInspect
 {
-    public enum Level { Debug, Verbose, Message, Warning, Error, Fatal, Control, Profiler, Default }
+    public enum Level { Debug, Verbose, Message, Warning, Error, Fatal, Control, Profiler, Profile, Default }
 
     public enum SourceId { Html, JavaScript, VbScript, Perl, Sql, Ini, Python, Xml }
 
@@ -44,6 +44,7 @@ namespace Gurock.SmartInspect
         IDisposable TrackMethod(Level level, [CallerMemberName] string name = "");
         IDisposable TrackMethod(object instance, [CallerMemberName] string name = "");
         IDisposable TrackMethod(Level level, object instance, [CallerMemberName] string name = "");
+        IDisposable TraceMethodInOut<T>([CallerMemberName] string name = "");
         void LogMessage(string message, params object[] args);
         void LogVerbose(string message, params object[] args);
         void LogDebug(string message, params object[] args);
@@ -112,7 +113,7 @@ namespace Gurock.SmartInspect
             var logLevel = level switch
             {
                 Level.Debug => LogLevel.Debug,
-                Level.Verbose or Level.Profiler => LogLevel.Trace,
+                Level.Verbose or Level.Profiler or Level.Profile => LogLevel.Trace,
                 Level.Warning => LogLevel.Warning,
                 Level.Error => LogLevel.Error,
                 Level.Fatal => LogLevel.Critical,
@@ -165,6 +166,8 @@ namespace Gurock.SmartInspect
             EnterMethod(level, instance, name);
             return new Tracker(() => LeaveMethod(level, instance, name));
         }
+
+        public IDisposable TraceMethodInOut<T>([CallerMemberName] string name = "") => TrackMethod(name);
 
         public void LogMessage(string message, params object[] args) => Write(Level.Message, Format(message, args));
         public void LogVerbose(string message, params object[] args) => Write(Level.Verbose, Format(message, args));

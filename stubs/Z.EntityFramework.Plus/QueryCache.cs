@@ -78,5 +78,9 @@ namespace Z.EntityFramework.Plus
         /// <summary>The older name of <see cref="DeleteAsync{T}"/>.</summary>
         public static Task<int> BatchDeleteAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) where T : class =>
             query.ExecuteDeleteAsync(cancellationToken);
+
+        /// <summary>The name of <see cref="DeleteAsync{T}"/> in the library's extensions.</summary>
+        public static Task<int> DeleteFromQueryAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) where T : class =>
+            query.ExecuteDeleteAsync(cancellationToken);
     }
 }

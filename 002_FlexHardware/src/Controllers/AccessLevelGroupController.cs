@@ -5,9 +5,7 @@ using System.Linq;
 using FluentValidation;
 using Flex.API.Extensions;
 using Flex.Audit;
-using Flex.Audit.DataObjects;
 using Flex.Authorization;
-using Flex.Authorization.Requirements;
 using Flex.Privileges;
 using Flex.Hardware.DataObjects.Preprocessors;
 using MediatR;
@@ -397,7 +395,7 @@ namespace Flex.Hardware.Controllers
 		/// <param name="uniqueKey">The unique key of the credential</param>
 		/// <returns></returns>
 		[HttpGet("credential/{uniqueKey:guid}/accesslevel/groups", Name = "CredentialAssignedAccessLevelGroups")]
-		[FlexAudit(AuditArea.General, AuditAction.READ, messageAuditing:true)]
+		[FlexAudit(AuditArea.General, AuditAction.READ, forceHttpGetMinimalAudit:true)]
 		[Preprocess(Rule = typeof(CredentialPreprocess), Method = nameof(CredentialPreprocess.OnGetAccessLevelGroups))]
 		public async Task<ActionResult<IEnumerable<AccessLevelGroup>>> GetAccessLevelGroupsAsync(Guid uniqueKey)
 		{

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
-using Flex.API.Models;
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.Stores;
 using Flex.Localization;
@@ -17,6 +15,7 @@ using Flex.SignalR;
 using Gurock.SmartInspect;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Flex.Common.Mvc;
 
 namespace Flex.Hardware.Controllers
 {

@@ -1,6 +1,4 @@
-using Flex.API.Models;
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
 using Flex.Common.Stores;

@@ -15,6 +15,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Flex.Localization;
 using Flex.Localization.Liquid;
+using Flex.Common.Mvc;
 
 namespace Flex.Hardware.Controllers
 {

@@ -5,8 +5,6 @@ using Flex.Common.JSend.Mvc;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.DataObjects.Enumerations;
 using Flex.Hardware.Hubs.Clients;
-using Flex.Hardware.Models.Converter;
-using Flex.Hardware.Models.Resource;
 using Flex.Hardware.Stores.Abstraction;
 using Flex.Localization;
 using Flex.Localization.Liquid;

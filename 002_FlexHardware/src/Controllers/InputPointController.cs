@@ -1,11 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Flex.Authorization.Extensions;
 using Flex.Audit;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
 using Flex.Common.Stores;
-using Flex.EntityFrameworkCore.Extensions;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Hubs.Clients;
 using Flex.Hardware.Stores.Abstraction;
@@ -16,6 +14,8 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using static Microsoft.AspNetCore.Http.StatusCodes;
+using Flex.Common.Mvc;
+using Flex.Localization;
 
 namespace Flex.Hardware.Controllers
 {

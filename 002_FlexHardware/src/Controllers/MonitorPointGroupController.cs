@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Flex.Audit;
-using Flex.Authorization.Extensions;
 using Flex.Common.MVC;
-using Flex.EntityFrameworkCore.Extensions;
 using Microsoft.AspNetCore.Mvc;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.DataObjects.Enumerations;
@@ -17,6 +15,8 @@ using Flex.Common.JSend.Mvc;
 using Flex.Common.Stores;
 using Microsoft.EntityFrameworkCore;
 using static Microsoft.AspNetCore.Http.StatusCodes;
+using Flex.Common.Mvc;
+using Flex.Localization;
 
 namespace Flex.Hardware.Controllers
 {

@@ -6,7 +6,6 @@ using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
-using Flex.EntityFrameworkCore.Extensions;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Hubs.Clients;
 using Flex.Hardware.Stores.Abstraction;
@@ -17,8 +16,11 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Flex.Audit;
-using Flex.Authorization.Extensions;
 using static Microsoft.AspNetCore.Http.StatusCodes;
+using Flex.Common.Mvc;
+using TimeSchedule = Flex.Hardware.DataObjects.TimeSchedule;
+using TimeScheduleSet = Flex.Hardware.DataObjects.TimeScheduleSet;
+using Flex.Localization;
 
 namespace Flex.Hardware.Controllers
 {

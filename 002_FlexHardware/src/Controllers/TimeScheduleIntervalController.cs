@@ -3,7 +3,6 @@ using Flex.Audit;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
 using Flex.Common.Stores;
-using Flex.Extensions;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Hubs.Clients;
 using Flex.Hardware.Stores.Abstraction;
@@ -18,6 +17,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using FluentValidation.AspNetCore;
 using Flex.Localization.Liquid;
+using Flex.Common.Mvc;
+using Microsoft.AspNetCore.Authorization;
 
 namespace Flex.Hardware.Controllers
 {

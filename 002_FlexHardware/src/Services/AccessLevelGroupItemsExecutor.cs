@@ -12,6 +12,8 @@ using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Services.Abstractions;
 using Gurock.SmartInspect;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
+using DRARAVANFusion = Flex.Common.License.DRARAVANFusion;
 
 namespace Flex.Hardware.Services;
 

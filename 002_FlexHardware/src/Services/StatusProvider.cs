@@ -1,10 +1,7 @@
 using CodexMicroORM.Core;
-using CodexMicroORM.Core.TypeHandlers;
 using Flex.Hardware.Interop;
 using Flex.Shared.CodexMicro.Collections;
-using Flex.Shared.CodexMicro.Formatter;
 using Gurock.SmartInspect;
-using Gurock.SmartInspect.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -187,7 +184,7 @@ namespace Flex.Hardware.Services
                 if (statuses.Any())
                 {
                     if (!statuses.Any(p => p.Type == "0:TimeSchedule"))
-                        result.SafeAdd(statuses.FirstDynamic());
+                        result.SafeAdd(statuses.FirstOrDefault());
                 }
             }
             else

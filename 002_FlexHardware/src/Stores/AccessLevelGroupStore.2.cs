@@ -8,7 +8,6 @@ using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Composites;
 using Flex.Hardware.DataObjects;
-using Flex.Hardware.Extensions;
 using Flex.Hardware.Services;
 using Flex.Hardware.Stores.Abstraction;
 using Flex.Localization;
@@ -26,6 +25,7 @@ using System.Linq.Expressions;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Z.EntityFramework.Plus;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
 namespace Flex.Hardware.Stores;
 

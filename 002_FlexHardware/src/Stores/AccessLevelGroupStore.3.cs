@@ -2,13 +2,11 @@ using AutoMapper;
 using Flex.API;
 using Flex.API.DataObjects;
 using Flex.API.Services;
-using Flex.API.Services.Exceptions;
 using Flex.Audit;
 using Flex.Common.Extensions;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Composites;
-using Flex.EntityFrameworkCore.Interfaces;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Services;
 using Flex.Hardware.Stores.Abstraction;
@@ -25,7 +23,7 @@ using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
 using Group = Flex.EntityFrameworkCore.Group;
-using TimeSchedule = Flex.API.DataObjects.TimeSchedule;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
 namespace Flex.Hardware.Stores
 {
@@ -210,7 +208,7 @@ namespace Flex.Hardware.Stores
             // A missing row or a null value means tenant filtering is treated as off.
             return result?.IsSet ?? false;
         }
-        private async Task<bool> GetOperatorFiltering()
+        private async Task<bool> ViewAccessAssignable()
         {
             // This runs the same query as GetUseExplicitOperatorFiltering and returns the same
             // value for the same profile name.
@@ -220,7 +218,7 @@ namespace Flex.Hardware.Stores
                                        .FirstOrDefaultAsync();
             return result?.IsSet ?? false;
         }
-        private async Task<bool> GetTenantFiltering()
+        private async Task<bool> ViewAccessTenantAssignable()
         {
             // This runs the same query as GetUseExplicitTenantFiltering and returns the same value
             // for the same profile name.

@@ -1,11 +1,9 @@
 using AutoMapper;
 using Flex.API.DataObjects;
 using Flex.API.DataObjects.Enumerations;
-using Flex.API.DataObjects.Security;
 using Flex.API.Services;
 using Flex.Audit;
 using Flex.Authorization;
-using Flex.Common.Helpers;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
@@ -13,27 +11,24 @@ using Flex.Hardware.Stores.Abstraction;
 using Flex.Localization;
 using Flex.Privileges;
 using Flex.Privileges.Extensions;
-using Flex.Relay.Extensions;
 using Z.EntityFramework.Plus;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using Flex.Mqtt;
-using Flex.Relay.Contracts;
 using System.Diagnostics.CodeAnalysis;
 using Flex.API.DataObjects.Settings;
 using System.Linq.Expressions;
 using LinqKit;
 using Microsoft.Extensions.DependencyInjection;
 using CodexMicroORM.Core.Collections;
-using Flex.Hardware.Exceptions;
 using System.ComponentModel.DataAnnotations;
 using FluentValidation;
 using Flex.Common;
-using Flex.API.DataObjects.Persons;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
 namespace Flex.Hardware.Stores
 {

@@ -12,17 +12,13 @@ using Flex.API.DataObjects;
 using Flex.API.DataObjects.Enumerations;
 using Flex.API.Enumerations;
 using Flex.API.Extensions;
-using Flex.API.Requests;
 using Flex.API.Services;
 using Flex.Audit;
 using Flex.Authorization;
 using Flex.Common.Services.Abstractions;
 using Flex.Common.Stores;
-using Flex.Common.Utilities;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Composites;
-using Flex.Hardware.Extensions;
-using Flex.Hardware.Pipelines.CustomRequests;
 using Flex.Hardware.Services;
 using Flex.Hardware.Stores.Abstraction;
 using Flex.Localization.Liquid;
@@ -32,7 +28,7 @@ using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using LocalizeEnum = Flex.Localization.Localize;
-using ValidationResult = Flex.API.Utilities.ValidationResult;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
 namespace Flex.Hardware.Stores;
 
@@ -78,7 +74,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
         {
             // The query delegate is invoked here, inside the try, so failures thrown while it
             // starts are turned into error results like those raised while it is awaited.
-            return await GetUserAccessGroups(accessLevels(), new UserAccessLevelGroupsRequest(includeItems));
+            return await RetrieveByCriteria(accessLevels, includeItems);
         }
         catch (SqlException e)
         {
@@ -147,7 +143,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
         {
             _logger.LogGuid(nameof(uniqueKey), uniqueKey);
 
-            var storeResult = await Get(() => (_context.Groups.Where(q => q.GroupType == (int)GroupType.AccessLevelGroup && q.UniqueKey == uniqueKey && (q.SubGroupType == (int)AccessLevelType.Main || q.SubGroupType == (int)AccessLevelType.Assets)).OrderBy(q => q.GroupName).ProjectTo<AccessLevelGroup>(_mapper.ConfigurationProvider)).AsNoTracking().FirstOrDefaultAsync());
+            var storeResult = await RetrieveByUniqueKey(() => (_context.Groups.Where(q => q.GroupType == (int)GroupType.AccessLevelGroup && q.UniqueKey == uniqueKey && (q.SubGroupType == (int)AccessLevelType.Main || q.SubGroupType == (int)AccessLevelType.Assets)).OrderBy(q => q.GroupName).ProjectTo<AccessLevelGroup>(_mapper.ConfigurationProvider)).AsNoTracking().FirstOrDefaultAsync());
             return storeResult;
         }
         catch (SqlException e)
@@ -225,80 +221,46 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
     }
 
     /// <summary>
-    /// Loads visible groups of type 3 with their access rows, one InternalGroups per group key,
-    /// sub-type, name and unique key.
+    /// The groups that the operator profile's own routes admit (AccessLevelGroupStore.7).
     /// </summary>
-    private async Task<IEnumerable<InternalGroups>> OperatorExplicitGroups()
+    private Task<IEnumerable<InternalGroups>> OperatorExplicitGroups()
     {
-        using var task = _logger.TraceMethodInOut<IEnumerable<InternalGroups>>();
-
-        // The join and grouping are materialised with ToListAsync before items are built, so the
-        // item projection runs in memory.
-        var query = await _context.Groups.Where(q => q.IsHidden == false && q.GroupType == 3)
-                                  .Join(_context.Accesses, q => q.ItemId, k => k.GroupId,
-                                   (group, access) => new
-                                   {
-                                       GroupName = group.GroupName,
-                                       TypeOf = group.SubGroupType,
-                                       GroupKey = access.GroupId,
-                                       AccessKey = access.ItemId,
-                                       AccessSubGroup = access.SubGroupType,
-                                       Name = access.GroupName,
-                                       GroupUniqueKey = group.UniqueKey
-                                   })
-                                  .GroupBy(p => new
-                                  {
-                                      p.GroupKey,
-                                      p.TypeOf,
-                                      p.GroupName,
-                                      p.GroupUniqueKey
-                                   })
-                                   .ToListAsync();
-
-        return query.Select(accessLevelGroup => new InternalGroups((AccessLevelType)accessLevelGroup.Key.TypeOf,
-                     accessLevelGroup.Select(p => new AccessLevelGroupItem
-                     {
-                         Name = p.Name,
-                         Key = p.AccessKey,
-                         AccessType = p.AccessSubGroup == 1 ? Enumerations.AccessType.AllOn : Enumerations.AccessType.Off
-                     }), accessLevelGroup.Key.GroupName, accessLevelGroup.Key.GroupUniqueKey));
+        return GetUsableGroups();
     }
 
     /// <summary>
-    /// Runs the same query and projection as OperatorExplicitGroups.
+    /// The groups that the routes of the operator profile's tenants admit (AccessLevelGroupStore.8).
     /// </summary>
-    private async Task<IEnumerable<InternalGroups>> TenantExplicitGroups()
+    private Task<IEnumerable<InternalGroups>> TenantExplicitGroups()
     {
-        using var task = _logger.TraceMethodInOut<IEnumerable<InternalGroups>>();
+        return GetAccessLevelGroupList();
+    }
 
-        var query = await _context.Groups.Where(q => q.IsHidden == false && q.GroupType == 3)
-                                  .Join(_context.Accesses, q => q.ItemId, k => k.GroupId,
-                                   (group, access) => new
-                                   {
-                                       GroupName = group.GroupName,
-                                       TypeOf = group.SubGroupType,
-                                       GroupKey = access.GroupId,
-                                       AccessKey = access.ItemId,
-                                       AccessSubGroup = access.SubGroupType,
-                                       Name = access.GroupName,
-                                       GroupUniqueKey = group.UniqueKey
-                                   })
-                                  .GroupBy(p => new
-                                  {
-                                      p.GroupKey,
-                                      p.TypeOf,
-                                      p.GroupName,
-                                      p.GroupUniqueKey
-                                   })
-                                   .ToListAsync();
+    /// <summary>
+    /// The groups that the segregation settings make assignable: those of the operator's routes and
+    /// of its tenants' routes.
+    /// </summary>
+    private async Task<IEnumerable<InternalGroups>> GetAssignableGroups()
+    {
+        return (await GetUsableGroups()).Concat(await GetAccessLevelGroupList());
+    }
 
-        return query.Select(accessLevelGroup => new InternalGroups((AccessLevelType)accessLevelGroup.Key.TypeOf,
-                     accessLevelGroup.Select(p => new AccessLevelGroupItem
-                     {
-                         Name = p.Name,
-                         Key = p.AccessKey,
-                         AccessType = p.AccessSubGroup == 1 ? Enumerations.AccessType.AllOn : Enumerations.AccessType.Off
-                     }), accessLevelGroup.Key.GroupName, accessLevelGroup.Key.GroupUniqueKey));
+    /// <summary>
+    /// One entry a group, however many routes admit it.
+    /// </summary>
+    private static IEnumerable<InternalGroups> GetSystemGroups(IEnumerable<InternalGroups> groups)
+    {
+        return groups.DistinctBy(p => p.UniqueKey);
+    }
+
+    /// <summary>
+    /// The main and asset access level groups that the credential is a member of.
+    /// </summary>
+    private Task<List<AccessLevelGroup>> CredentialAccessLevelsAsync(Guid credentialKey)
+    {
+        return _context.Groups.Where(q => q.GroupType == (int)GroupType.AccessLevelGroup && (q.SubGroupType == (int)AccessLevelType.Main || q.SubGroupType == (int)AccessLevelType.Assets)
+                && _context.PersonnelGroupAccessLevels.Any(p => p.GroupID == q.GroupID && p.Keycard.UniqueKey == credentialKey))
+            .OrderBy(q => q.GroupName).ProjectTo<AccessLevelGroup>(_mapper.ConfigurationProvider).AsNoTracking().ToListAsync();
     }
 
     /// <summary>

@@ -14,10 +14,14 @@ using System.ComponentModel.DataAnnotations;
 using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
-using Flex.API.Protocol;
 using Flex.Common.Stores;
-using Flex.Common.Utility;
 using Flex.Hardware.Services.Abstractions;
+using Flex.Authorization;
+using Flex.EntityFrameworkCore;
+using Flex.Hardware.Stores.Abstraction;
+using Flex.Localization;
+using Flex.Localization.Liquid;
+using Flex.Privileges;
 
 namespace Flex.Hardware.Stores;
 
@@ -177,7 +181,7 @@ public partial class AlarmStore : IAlarmStore
         // Must run before ExplicitFilteringEnabled and the device sets are read below.
         await _filteredService.Initialize();
 
-        IQueryable<DataObjects.Alarm> alarmQuery;
+        IQueryable<FlexV2Alarm> alarmQuery;
 
         // Alarm queries will parse a particular HdwUniqueKey, integrate it into
         // the filtering allowing the operator's workstation filters to apply

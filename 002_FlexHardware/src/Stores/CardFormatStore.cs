@@ -15,6 +15,7 @@ using System.Data.Common;
 using System.Linq.DynamicLinq;
 using static Flex.Common.Globals;
 using static Flex.Localization.Localize;
+using CardFormat = Flex.Hardware.DataObjects.CardFormat;
 
 namespace Flex.Hardware.Stores;
 

@@ -6,7 +6,6 @@ using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.DataObjects.Enumerations;
-using Flex.Hardware.DataObjects.Internal;
 using Flex.Hardware.Services.Abstractions;
 using Flex.Hardware.Stores.Abstraction;
 using Flex.Localization;
@@ -71,7 +70,7 @@ namespace Flex.Hardware.Stores
 			{
 				var eventIds = _context.EventDescriptions
 							.Where(q => filter.GroupIDs().Contains(q.EventTypeIndex))
-							.Select(q => q.EventTypeIndex);
+							.Select(q => (int?)q.EventTypeIndex);
 				// eventIds stays an IQueryable, so this Contains becomes a subquery in the same
 				// SQL statement rather than a list loaded into memory.
 				predicate.And(q => eventIds.Contains(q.EventTypeIndex));
@@ -88,7 +87,7 @@ namespace Flex.Hardware.Stores
 			{
 				var nextId = _context.EventDescriptions
 					            .AsNoTracking()
-					            .Max(p => p.EventTypeIndex) ?? 0;
+					            .Max(p => (int?)p.EventTypeIndex) ?? 0;
 
 				// Ids below 100 are never handed out: an empty table (Max yields null, coalesced
 				// to 0) or a highest id under 100 both give 100; otherwise the highest id plus
@@ -334,7 +333,7 @@ namespace Flex.Hardware.Stores
 
 			try
 			{
-				var nextId = _context.EventGroups.Max(p => p.Group) ?? 0;
+				var nextId = _context.EventGroups.Max(p => (int?)p.Group) ?? 0;
 				// Same numbering rule as event descriptions: the first group gets 100, later ones
 				// the highest Group plus one, e.g. 104 gives 105.
 				nextId = nextId < 100 ? 100 : ++nextId;

@@ -10,7 +10,6 @@ using Microsoft.Extensions.Localization;
 using Flex.Localization;
 using Flex.Audit;
 using CodexMicroORM.Core;
-using Flex.Audit.Messages;
 using Flex.Localization.Liquid;
 using Flex.Authorization;
 

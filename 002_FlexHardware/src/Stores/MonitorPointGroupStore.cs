@@ -9,7 +9,6 @@ using Flex.Localization;
 using Flex.Audit;
 using Flex.Hardware.DataObjects.Enumerations;
 using CodexMicroORM.Core;
-using Flex.Audit.Messages;
 using Flex.Localization.Liquid;
 using Flex.Hardware.Messages;
 using Flex.Authorization;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Linq.Expressions;
 using Flex.EntityFrameworkCore;
 using CodexMicroORM.Core;
-using Flex.Audit.Messages;
 using MediatR;
 using Gurock.SmartInspect;
 using Microsoft.Extensions.Localization;
@@ -14,7 +13,6 @@ using Flex.Hardware.DataObjects.Enumerations;
 using Flex.Localization.Liquid;
 using Flex.Authorization;
 using Flex.Audit;
-using Flex.Audit.DataObjects.Enumerations;
 
 namespace Flex.Hardware.Stores;
 

@@ -7,7 +7,6 @@ using Flex.Hardware.DataObjects;
 using Flex.Hardware.Stores.Abstraction;
 using Flex.Localization;
 using Flex.Localization.Liquid;
-using Flex.Validation;
 using Gurock.SmartInspect;
 using MediatR;
 using Microsoft.Data.SqlClient;
@@ -19,7 +18,6 @@ using Flex.Common.Stores;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using Z.EntityFramework.Plus;
-using EFBulkExtensions = Z.BulkOperations.BulkOperationExtensions;
 using FlexEFCore = Flex.EntityFrameworkCore;
 using System.Threading.Tasks;
 

@@ -275,7 +275,7 @@ namespace Flex.Privileges.Extensions
   /// A non-null dataContext always overrides the securityLevel argument. Only the listed rights
   /// have level variants; every other right, and Normal level, returns the right unchanged.
   /// </summary>
-  public static UserRights ToSecurityLevel(this UserRights userRight, object dataContext, SecurityLevel securityLevel = SecurityLevel.Normal)
+  public static UserRights ToSecurityLevel(this UserRights userRight, object dataContext = null, SecurityLevel securityLevel = SecurityLevel.Normal)
   {
    var sLevel = securityLevel;
    if (dataContext != null)

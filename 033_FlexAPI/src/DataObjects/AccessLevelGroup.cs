@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Flex.API.DataObjects.Enumerations;
 using Flex.EntityFrameworkCore;
 using Flex.Privileges.Enumerators;
@@ -49,6 +50,16 @@ namespace Flex.API.DataObjects
         public DateTime? Activation { get; set; }
 
         public DateTime? Deactivation { get; set; }
+
+        /// <summary>
+        /// The time schedule (set 0) that the rights mask names; the hardware part's store fills it.
+        /// </summary>
+        public Guid DefaultTimeSchedule { get; set; }
+
+        /// <summary>
+        /// The group's hardware items, as the vendors' item services of the hardware part give them.
+        /// </summary>
+        public IEnumerable<object> Items { get; set; }
 
     }
 }

@@ -62,5 +62,11 @@ namespace Flex.API.Enumerations
         /// </summary>
         AccessLevel = 116,
         ElevatorAccessLevel = 502,
+
+        // The names the hardware part (002) gives its door commands and the removal of a card.
+        DoorMode = AcrMode,
+        DoorOverrideMode = AcrModeOverride,
+        DoorModeOverride = AcrModeOverride,
+        DraravanKit_KeyCardsMarkedAsDeletedBitRemoved = CardDeleteI64,
     }
 }

@@ -8,6 +8,10 @@ namespace Flex.API.Hubs
         None = 0,
         Added,
         Deleted,
-        Edited
+        Edited,
+
+        // The names the hardware part (002) notifies under.
+        New = Added,
+        UPDATED = Edited
     }
 }

@@ -17,5 +17,8 @@ public enum HardwareType
     InputPoint,
     OutputPoint,
     MonitorPointGroup,
-    IsonasController
+    IsonasController,
+
+    // The controller (panel) as the hardware part (002) names it.
+    Panel = Server
 }

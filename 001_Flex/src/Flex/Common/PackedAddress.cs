@@ -28,6 +28,12 @@ public static class PackedAddress
         site = (int)(address >> 25);
     }
 
+    /// <summary>
+    /// An address beyond the 32 bits of this layout (or negative), which other source systems write:
+    /// it is not decoded.
+    /// </summary>
+    public static bool IsExtended(long address) => address < 0 || address > int.MaxValue;
+
     /// <summary>The address as "site.controller.point.port".</summary>
     public static string ToString(long address)
     {

@@ -4,6 +4,7 @@ using Flex.Common;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects.Enumerations;
 using Flex.Hardware.Helpers;
+using AlarmStatus = Flex.Hardware.DataObjects.Enumerations.AlarmStatus;
 
 namespace Flex.Hardware.DataObjects.MapperProfiles
 {
@@ -15,7 +16,7 @@ namespace Flex.Hardware.DataObjects.MapperProfiles
     {
         public AlarmMap()
         {
-            CreateMap<Flex.EntityFrameworkCore.Alarm, Hardware.Alarm>()
+            CreateMap<Flex.EntityFrameworkCore.Alarm, DataObjects.Alarm>()
                 .ForMember(p => p.Status, m => m.MapFrom(p => IntToAlarmStatus(p.AlarmStatus)))
                 .ForMember(p => p.HardwareAddress, m => m.MapFrom(p => p.HdwAddress.Trim()))
                 .ForMember(p => p.CameraId, m => m.MapFrom(p => PackedAddress.DecodeCameraNumber(p.DisplayCode ?? -1)))
@@ -29,7 +30,7 @@ namespace Flex.Hardware.DataObjects.MapperProfiles
                 .ForMember(p => p.Transaction, m => m.MapFrom(p => p.SSPDateTime ?? DateTime.Now))
                 .ForMember(p => p.HardwareType, m => m.Ignore())
                 .ForMember(p => p.CardholderKey, m => m.MapFrom(p => p.Personnel.UniqueKey));
-            CreateMap<FlexV2Alarm, Hardware.Alarm>()
+            CreateMap<FlexV2Alarm, DataObjects.Alarm>()
                 .ForMember(p => p.Status, m => m.MapFrom(p => IntToAlarmStatus(p.AlarmStatus)))
                 .ForMember(p => p.HardwareAddress, m => m.MapFrom(p => p.HdwAddress.Trim()))
                 .ForMember(p => p.CameraId, m => m.MapFrom(p => PackedAddress.DecodeCameraNumber(p.DisplayCode ?? -1)))

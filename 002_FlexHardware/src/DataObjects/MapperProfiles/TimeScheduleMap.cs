@@ -4,6 +4,8 @@ using Flex.Hardware.DataObjects.Enumerations;
 
 namespace Flex.Hardware.DataObjects.MapperProfiles
 {
+  using TimeSchedule = Flex.EntityFrameworkCore.TimeSchedule;
+
   /// <summary>
   /// AutoMapper profile for mapping between the TimeSchedule entity and the equivalent custom type.
   /// </summary>

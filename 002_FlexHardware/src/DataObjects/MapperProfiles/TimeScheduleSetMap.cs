@@ -3,6 +3,8 @@ using Flex.EntityFrameworkCore;
 
 namespace Flex.Hardware.DataObjects.MapperProfiles
 {
+  using TimeScheduleSet = Flex.EntityFrameworkCore.TimeScheduleSet;
+
   /// <summary>
   /// Auto Mapper configuration for mapping between the custom TimeScheduleSet type and the TimeScheduleSet database entity.
   /// </summary>

@@ -8,7 +8,6 @@ using Flex.EntityFrameworkCore;
 using Flex.Hardware.Services;
 using Flex.Privileges;
 using Flex.Privileges.Extensions;
-using Flex.Relay.DataGrid.GroupBy;
 using Gurock.SmartInspect;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -16,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Group = Flex.EntityFrameworkCore.Group;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
 namespace Flex.Hardware.DataObjects.Preprocessors
 {
@@ -118,7 +118,7 @@ namespace Flex.Hardware.DataObjects.Preprocessors
 
                 List<ValidationFailure> result = new List<ValidationFailure>();
 
-                Group group = await _context.Groups.FirstOrDefaultAsync(p => p.GroupType == (int)GroupTypes.AccessLevelGroup && p.UniqueKey == uniqueKey);
+                Group group = await _context.Groups.FirstOrDefaultAsync(p => p.GroupType == (int)GroupType.AccessLevelGroup && p.UniqueKey == uniqueKey);
 
                 if (group == null)
                 {
@@ -155,7 +155,7 @@ namespace Flex.Hardware.DataObjects.Preprocessors
 
                 List<ValidationFailure> result = new List<ValidationFailure>();
 
-                Group group = await _context.Groups.FirstOrDefaultAsync(p => p.GroupType == (int)GroupTypes.AccessLevelGroup && p.UniqueKey == uniqueKey);
+                Group group = await _context.Groups.FirstOrDefaultAsync(p => p.GroupType == (int)GroupType.AccessLevelGroup && p.UniqueKey == uniqueKey);
 
                 if (group == null)
                 {
@@ -200,7 +200,7 @@ namespace Flex.Hardware.DataObjects.Preprocessors
         {
             List<ValidationFailure> result = new List<ValidationFailure>();
 
-            Group group = await _context.Groups.FirstOrDefaultAsync(p => p.GroupType == (int)GroupTypes.AccessLevelGroup && p.UniqueKey == uniqueKey);
+            Group group = await _context.Groups.FirstOrDefaultAsync(p => p.GroupType == (int)GroupType.AccessLevelGroup && p.UniqueKey == uniqueKey);
 
             if (group == null)
             {
@@ -275,7 +275,7 @@ namespace Flex.Hardware.DataObjects.Preprocessors
         /// </summary>
         private async Task<ValidationFailure> EnsureSameNameDoesNotExist(Guid uniqueKey, CreateAccessLevelGroup group)
         {
-            bool result = await _context.Groups.AnyAsync(p => p.GroupName == group.Name && p.GroupType == (int)GroupTypes.AccessLevelGroup && p.UniqueKey != uniqueKey);
+            bool result = await _context.Groups.AnyAsync(p => p.GroupName == group.Name && p.GroupType == (int)GroupType.AccessLevelGroup && p.UniqueKey != uniqueKey);
             if (result)
             {
                 return Failure("Name", $"An access level group already exists with the same name [{group.Name}]");
@@ -285,7 +285,7 @@ namespace Flex.Hardware.DataObjects.Preprocessors
 
         private async Task<ValidationFailure> EnsureSameNameDoesNotExist(CreateAccessLevelGroup group)
         {
-            bool result = await _context.Groups.AnyAsync(p => p.GroupName == group.Name && p.GroupType == (int)GroupTypes.AccessLevelGroup);
+            bool result = await _context.Groups.AnyAsync(p => p.GroupName == group.Name && p.GroupType == (int)GroupType.AccessLevelGroup);
             if (result)
             {
                 return Failure("Name", $"An access level group already exists with the same name [{group.Name}]");

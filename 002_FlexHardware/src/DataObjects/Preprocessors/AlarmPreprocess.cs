@@ -12,6 +12,7 @@ using Microsoft.EntityFrameworkCore;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AlarmStatus = Flex.Hardware.DataObjects.Enumerations.AlarmStatus;
 
 namespace Flex.Hardware.DataObjects.Preprocessors
 {

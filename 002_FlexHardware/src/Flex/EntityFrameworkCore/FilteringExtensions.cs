@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Flex.EntityFrameworkCore
 {
-    public static class FilteringExtensions
+    public static partial class FilteringExtensions
     {
         /// <summary>
         /// An empty or null profileName skips all filtering, including the source-system filter,

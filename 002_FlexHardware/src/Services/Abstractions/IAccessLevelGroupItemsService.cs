@@ -8,13 +8,10 @@ using Z.EntityFramework.Plus;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Flex.API.DataObjects.Managers;
-using Flex.API.Stores.Abstractions;
 using Flex.Common.License;
 using Microsoft.Extensions.DependencyInjection;
-using Flex.EntityFrameworkCore.ExtensionMethods;
-using Flex.Extensions;
 using static Flex.Common.Stores.StoreResult;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
 namespace Flex.Hardware.Services.Abstractions
 {

@@ -1,13 +1,7 @@
-using Flex.API.Security;
-using Flex.Auxiliary;
-using Flex.Common.CSVLibrary;
-using Flex.Common.MicroORM.ExtensionMethods;
 using Flex.EntityFrameworkCore;
-using Flex.Extensions;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Interop;
 using Flex.Localization;
-using Flex.Validation;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;

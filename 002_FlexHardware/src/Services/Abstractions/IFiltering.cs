@@ -1,5 +1,3 @@
-using Flex.Auxiliary;
-using Flex.EntityFrameworkCore.ExtensionMethods;
 using Flex.Hardware.DataObjects;
 using System.Threading.Tasks;
 

@@ -1,29 +1,18 @@
-using Flex.API.DataObjects.ExtensionMethods;
 using Flex.EntityFrameworkCore;
-using Flex.EntityFrameworkCore.ExtensionMethods;
 using Flex.Hardware.Services;
 using Flex.Hardware.Stores.Abstraction;
-using Flex.Mqtt.Abstractions;
-using Flex.SignalR.Cache;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using Flex.Extensions;
 using Flex.Hardware.Interop;
 using Flex.Hardware.Services.Abstractions;
 using LinqKit;
-using Flex.Auxiliary;
-using Flex.Common.LinqKitCore;
 using System.Linq.Expressions;
-using Flex.Common.MicroORM.ExtensionMethods;
 using Flex.Common.License;
-using Flex.API.Security.Managers;
-using Flex.Auxiliary.DataObjects;
 using Z.EntityFramework.Plus;
 using Flex.API.Stores;
-using Flex.Common.DateTimeService;
 
 namespace Flex.Hardware.Services.Abstractions
 {

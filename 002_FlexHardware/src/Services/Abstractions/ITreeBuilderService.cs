@@ -7,10 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Flex.Extensions;
 using Flex.Hardware.Services.Abstractions;
-using Flex.EntityFrameworkCore.ExtensionMethods;
-using Flex.Common.DateTimeService;
 
 namespace Flex.Hardware.Services.Abstractions
 {

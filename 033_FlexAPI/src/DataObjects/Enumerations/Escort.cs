@@ -18,6 +18,11 @@ namespace Flex.API.DataObjects.Enumerations
         /// <summary>
         /// This personnel must have an escort before they can open a door which requires an escort.
         /// </summary>
-        RequiresAnEscort = 2
+        RequiresAnEscort = 2,
+
+        /// <summary>
+        /// The escort setting of a new access level group that gives none (002).
+        /// </summary>
+        NotRequired = NotAnEscort
     }
 }

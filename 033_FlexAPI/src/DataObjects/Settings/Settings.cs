@@ -47,6 +47,12 @@ public class Settings : IJsonSerialize<Settings>
     [Attributes.Settings.Settings(ValueConverter = typeof(BoolValueConverter), Name = "Use Operator SSP Lists", DefaultValue = false)]
     public bool? UseOperatorSSPLists { get; set; }
 
+    /// <summary>
+    /// Whether alarms clear themselves; while it is on, acknowledging asks for a dispatch text (002).
+    /// </summary>
+    [Attributes.Settings.Settings(ValueConverter = typeof(IntValueConverter), Name = "Auto Alarm Clear", DefaultValue = 0)]
+    public int? AutoAlarmClear { get; set; }
+
     public Dictionary<int, Tenant> Tenants { get; set; } = new();
 
     public List<CardholderType> CardholderTypes { get; set; } = new();

@@ -35,7 +35,21 @@ public enum StoreOperationResult
     Exceptional = InternalError,
     FailedException = InternalError,
     NullReference = InternalError,
-    UnhandledException = InternalError
+    UnhandledException = InternalError,
+
+    // The names the hardware part's (002) stores use.
+    NoRecordsFound = NotFound,
+    DoesNotExist = NotFound,
+    Unauthorized = Failed,
+    Database = OperationError,
+    DataAccessError = OperationError,
+    DbError = OperationError,
+    DbException = OperationError,
+    DbFailure = OperationError,
+    PersistenceError = OperationError,
+    SqlException = OperationError,
+    GeneralError = InternalError,
+    UnknownError = InternalError
 }
 
 public interface IStoreResult

@@ -17,5 +17,10 @@ namespace Flex.Common.Validation
             : base(propertyName, errorMessage, attemptedValue)
         {
         }
+
+        /// <summary>
+        /// Values that name what failed (the key of the item that cannot be assigned, ...).
+        /// </summary>
+        public Dictionary<string, object> AdditionalData { get; } = new();
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace System.Collections.Generic
 {
-    public static class EnumerableExtension
+    public static partial class EnumerableExtension
     {
         /// <summary>
         /// Items are awaited one after another, and the loop stops at the first true without

@@ -30,7 +30,7 @@ namespace Flex.Hardware.DataObjects.MapperProfiles.Resolvers
       // undecoded events apart.
       if (source.SrcSystem == 0 && !Flex.Common.PackedAddress.IsExtended(packedAddress))
       {
-        Flex.Common.PackedAddress.Decode(packedAddress, ref hwType, ref site, ref ctrlr, ref subCtrlr, ref point);
+        Flex.Common.PackedAddress.Decode(packedAddress, out hwType, out site, out ctrlr, out subCtrlr, out point);
       }
 
       return hwType;

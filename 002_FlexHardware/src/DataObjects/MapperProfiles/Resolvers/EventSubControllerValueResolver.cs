@@ -29,7 +29,7 @@ namespace Flex.Hardware.DataObjects.MapperProfiles.Resolvers
       // Sub-controller stays 0 for other source systems or extended addresses.
       if (source.SrcSystem == 0 && !Flex.Common.PackedAddress.IsExtended(packedAddress))
       {
-        Flex.Common.PackedAddress.Decode(packedAddress, ref hwType, ref site, ref ctrlr, ref subCtrlr, ref point);
+        Flex.Common.PackedAddress.Decode(packedAddress, out hwType, out site, out ctrlr, out subCtrlr, out point);
       }
 
       return subCtrlr;

@@ -6,7 +6,7 @@ using Flex.Hardware.Stores.Abstraction;
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    public static class IServiceCollectionExtension
+    public static partial class IServiceCollectionExtension
     {
         /// <summary>
         /// Hardware services/mappers that could be shared between apis

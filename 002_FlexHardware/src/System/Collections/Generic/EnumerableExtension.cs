@@ -6,7 +6,7 @@ namespace System.Collections.Generic
     /// <summary>
     /// Lazy depth-first flattening; nothing runs until the result is enumerated.
     /// </summary>
-    public static class EnumerableExtension
+    public static partial class EnumerableExtension
     {
         /// <summary>
         /// Flattens an IEnumerable of HardwareTreeItem. Adapted from https://stackoverflow.com/questions/3737787/recursively-flatten-net-collection-properties-into-another-collection

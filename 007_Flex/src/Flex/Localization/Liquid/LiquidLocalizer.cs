@@ -13,6 +13,13 @@ public interface ILiquidStringLocalizer : IStringLocalizer
     LocalizedString this[string key, params Expression<Func<string, object>>[] args] { get; }
     LocalizedString this[Localize localize, params Expression<Func<string, object>>[] args] { get; }
 
+    /// <summary>
+    /// Each entry supplies one named placeholder value for the template. Preferred over the
+    /// expressions when the call gives a target-typed new() of entries.
+    /// </summary>
+    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
+    LocalizedString this[Localize localize, Dictionary<string, object> args] { get; }
+
     Dictionary<string, LocalizedString> ToDictionary(Dictionary<Localize, Expression<Func<string, object>>[]> args);
     Dictionary<string, LocalizedString> ToDictionary(params string[] keys);
     Dictionary<string, LocalizedString> ToDictionary(params Localize[] localizes);
@@ -71,6 +78,14 @@ public class LiquidStringLocalizer : ILiquidStringLocalizer
     /// may differ.
     /// </summary>
     public virtual LocalizedString this[Localize localize, params Expression<Func<string, object>>[] args] => this[localize.AsString(), args];
+
+    public virtual LocalizedString this[Localize localize, Dictionary<string, object> args] => this[localize.AsString(), Placeholders(args)];
+
+    /// <summary>
+    /// The entries as the expressions the template render takes: each named by its key, giving its value.
+    /// </summary>
+    internal static Expression<Func<string, object>>[] Placeholders(Dictionary<string, object> args)
+        => args.Select(p => Expression.Lambda<Func<string, object>>(Expression.Constant(p.Value, typeof(object)), Expression.Parameter(typeof(string), p.Key))).ToArray();
 
     /// <summary>
     /// A null argument array per entry is treated as no arguments.
@@ -188,6 +203,8 @@ public class LiquidStringLocalizer<TResourceSource> : ILiquidStringLocalizer<TRe
     }
 
     public virtual LocalizedString this[Localize localize, params Expression<Func<string, object>>[] args] => this[localize.AsString(), args];
+
+    public virtual LocalizedString this[Localize localize, Dictionary<string, object> args] => this[localize.AsString(), LiquidStringLocalizer.Placeholders(args)];
 
     public virtual Dictionary<string, LocalizedString> ToDictionary(Dictionary<Localize, Expression<Func<string, object>>[]> args)
         => args.Select(p => new
