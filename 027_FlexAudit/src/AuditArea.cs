@@ -49,5 +49,7 @@ public enum AuditArea
     Event = Hardware,
     General = None,
     Groups = AccessLevels,
-    TIM = Hardware
+    TIM = Hardware,
+    // The name the UI (029) audits its views of a cardholder's record under.
+    Master = Personnel
 }

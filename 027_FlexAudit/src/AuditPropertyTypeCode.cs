@@ -14,5 +14,7 @@ public enum AuditPropertyTypeCode
     Guid = 5,
     Json = 6,
     TaskId = 7,
+    // The name the UI's audit view (029) gives the details of scheduled tasks.
+    ScheduledTask = TaskId,
     Password = 8
 }

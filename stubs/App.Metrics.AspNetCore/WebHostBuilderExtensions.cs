@@ -1,5 +1,6 @@
 // Stand-in for App.Metrics.AspNetCore (not served here): UseMetrics puts a metrics root built by
-// the served App.Metrics core into the container, unless the application registered its own.
+// the served App.Metrics core into the container, unless the application registered its own, and
+// adds the request tracking and the metrics endpoints that the application registered.
 using App.Metrics;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
@@ -15,6 +16,7 @@ namespace App.Metrics.AspNetCore
             {
                 services.TryAddSingleton<IMetricsRoot>(_ => AppMetrics.CreateDefaultBuilder().Build());
                 services.TryAddSingleton<IMetrics>(p => p.GetRequiredService<IMetricsRoot>());
+                services.AddTransient<IStartupFilter, MetricsStartupFilter>();
             });
         }
     }

@@ -16,6 +16,9 @@ using Flex.Mqtt;
 using Flex.NamedPipe;
 using Flex.Relay.Messages;
 using Flex.SignalR;
+using Flex.Common.Services.Abstractions;
+using Flex.UI.Dashboard;
+using Flex.UI.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Diagnostics.HealthChecks;
 using Microsoft.AspNetCore.Hosting;
@@ -149,6 +152,28 @@ namespace Flex
                 .WithInteropSubscription("queue", e => new RelayQueueMessage(e.ApplicationMessage))
                 .WithInteropSubscription("pipe", e => new DraravanPipeMessage(e.ApplicationMessage))
                 .WithInteropSubscription("license", e => new LicenseMessage(e.ApplicationMessage)));
+
+            // The UI's endpoints (029): the cardholder search store, the dashboard's widget builders
+            // and the executor that runs them; the metrics (028), reported to the system hub.
+            services.AddTransient<Flex.UI.Stores.Abstraction.ICardholderStore, Flex.UI.Stores.CardholderStore>();
+            services.AddTransient<IDashboardBuilderExecutor, DashboardBuilderExecutor>();
+            services.AddDashboardBuilderService<AccessAreaTimeframe>();
+            services.AddDashboardBuilderService<AuditEvent>();
+            services.AddDashboardBuilderService<ControllerTimeframe>();
+            services.AddDashboardBuilderService<DirectCommands>();
+            services.AddDashboardBuilderService<DoorTimeframe>();
+            services.AddDashboardBuilderService<EventsTimeframe>();
+            services.AddDashboardBuilderService<InputPointTimeframe>();
+            services.AddDashboardBuilderService<MacrosTimeframe>();
+            services.AddDashboardBuilderService<MonitorPointGroupTimeframe>();
+            services.AddDashboardBuilderService<OutputPointTimeframe>();
+            services.AddDashboardBuilderService<RecentAccess>();
+            services.AddDashboardBuilderService<RecentAlarms>();
+            services.AddDashboardBuilderService<SubControllerTimeframe>();
+            services.AddDashboardBuilderService<SystemMonitoring>();
+            services.AddDashboardBuilderService<TimeScheduleTimeframe>();
+            services.AddDashboardBuilderService<TransactionHistory>();
+            services.AddFlexMetrics(() => ServiceProvider);
         }
 
         public void Configure(IApplicationBuilder app)

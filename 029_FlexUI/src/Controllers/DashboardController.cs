@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
 using Flex.Common.Stores;
-using Flex.UI.DataObjects.Dashboard;
 using Flex.Common.Mvc;
 using Flex.Common.JSend.Mvc;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
-using Flex.Common.Types;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Engage;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Flex.API;
 using Flex.API.DataObjects;
-using Flex.API.Mappers;
 using Flex.API.Stores.Abstraction;
 using Flex.Authorization;
 using Flex.Common.JSend.Mvc.ActionResults;
@@ -24,7 +23,7 @@ namespace Flex.UI.Controllers
     [AuthorizeForOnlyPrilaRio]
     [ApiExplorerSettings(IgnoreApi = true)]
     [Route("UI/DraravanEntry")]
-    [RequiresOperatorPermission(with: UserRights.IntegrationAdminPerm)]
+    [RequiresOperatorPermission(UserRights.IntegrationAdminPerm)]
     public class DraravanEntryController : BaseController
     {
         private readonly ISession<DraravanEntryController> _logger;

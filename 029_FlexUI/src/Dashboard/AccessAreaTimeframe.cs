@@ -6,8 +6,6 @@ using System.Transactions;
 using Flex.Common.Services.Abstractions;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Composites;
-using Flex.Extensions;
-using Flex.Profile.Logging;
 using Gurock.SmartInspect;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;

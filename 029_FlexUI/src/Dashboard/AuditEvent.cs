@@ -7,8 +7,6 @@ using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Flex.Common.Services.Abstractions;
 using Flex.EntityFrameworkCore;
-using Flex.Extensions;
-using Flex.Profile.Logging;
 using Gurock.SmartInspect;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;

@@ -12,6 +12,7 @@ using Microsoft.Extensions.Caching.Memory;
 using Newtonsoft.Json;
 
 using System.Transactions;
+using Alarm = Flex.Hardware.DataObjects.Alarm;
 
 namespace Flex.UI.Dashboard
 {

@@ -9,7 +9,7 @@ namespace Flex.UI.DataObjects
 	/// </summary>
 	public class AuditDetails
 	{
-		public Audit Audit { get; set; }
+		public API.DataObjects.Audit Audit { get; set; }
 		public string TenantId { get; set; }
 		public string AuditActionTimeSpan { get; set; }
 		public List<(Guid, string)> AuditChildActions { get; set; }

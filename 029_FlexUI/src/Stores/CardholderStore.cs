@@ -54,9 +54,8 @@ public class CardholderStore : ICardholderStore
     }
 
     /// <summary>
-    /// Builds the full cardholder view: record, groups, credentials, photo, last operator and the
-    /// latest property values. Database failures map to SqlError and anything else maps to
-    /// GeneralError. None of them are rethrown.
+    /// Builds the full cardholder view: record, company, groups and credentials. Database failures
+    /// map to SqlError and anything else maps to GeneralError. None of them are rethrown.
     /// </summary>
     public async Task<StoreResult<CardholderDetails?>> DetailsAsync(Guid uniqueKey)
     {
@@ -85,200 +84,14 @@ public class CardholderStore : ICardholderStore
                     resourceIdentifier);
             }
 
-            // The credential and access-group queries are started here and awaited further down,
-            // so the group and picture work runs while they are pending. Both use the same
-            // DbContext.
-            var getIdenTask =
-                _context.Credentials.Where(p => person.Keycards.Select(p1 => p1.UniqueKey).Contains(p.UniqueKey))
-                    .ApplyExtendLocalizationToCredentials(_operatorRights.ProfileName)
-                    .ToArrayAsync();
-
-            var getGroupsTask = _context.PersonnelGroupAccessLevels
-                .Where(p => p.SiID == person.UserID)
-                .GroupBy(p => p.KeyCardID)
-                .Select(p => new Credential { UniqueKey = _context.Credentials.First(a => a.KeyCardID == p.Key).UniqueKey, AssignedAccessLevelGroups = p.Select(g => g.GroupID).ToArray() })
-                .ApplyExtendLocalizationToCredentials(_operatorRights.ProfileName)
-                .ToArrayAsync();
-
-            var usergroups = person.UserGroups.Select(p => p.Group.UniqueKey).ToArray();
-
-            var groupNames = new List<string>();
-            // Each group name is loaded through GroupStore one at a time, so this costs one round
-            // trip per group. Groups the operator cannot see return no Nugget and are left out of
-            // the list.
-            foreach (var Id in usergroups)
-            {
-                var groupDetailsResults =
-                    await new GroupStore(_context, _logger, _audit, _liquidLocalizer, _operatorRights).DetailsAsync(Id);
-                if (groupDetailsResults.Nugget is not null)
-                    groupNames.Add(groupDetailsResults.Nugget.GroupName);
-            }
-
-            string picture = string.Empty;
-            if (person.BLOBPicture is not null)
-            {
-                // The first 64 bytes of the stored picture are dropped and only the rest is
-                // encoded. A picture shorter than 64 bytes throws here, and the general handler
-                // below turns that into a GeneralError result.
-                var data = person.BLOBPicture[64..] ;
-                picture = $"data:image/jpg;base64,{Convert.ToBase64String(data)}";
-            }
-            
-            // LastOperator is parsed as a Guid. A null or non-Guid value throws before any query
-            // is started, and that lands in the general catch.
-            var getLastOperatorBasicsTask =
-                new OperatorStore(_context, _logger, _audit, _liquidLocalizer, _operatorRights).BasicAsync(Guid.Parse(person.LastOperator!));
-
-            var credentials = await getIdenTask;
-            var assignedGroups = await getGroupsTask;
-
-            var lastOperatorDetailsResult = await getLastOperatorBasicsTask;
-            var lastOperatorName = lastOperatorDetailsResult.Nugget?.FirstName;
-
-            var allProps = await _context.PersonnelProperties.AsNoTracking()
-                .Include(p => p.PropertyGuidNavigation)
-                .Where(p => p.SiID == person.UserID && p.IsActive)
-                .AsSplitQuery()
-                .ToListAsync();
-
-            var distinctPropertyGuids =
-                allProps.Select(p => p.PropertyGuidNavigation.UniqueKey).Distinct().ToList();
-
-            var assignedProperties = new Dictionary<string, string>();
-
-            // Only the newest active row per property is kept, ordered by DateTime. For example,
-            // rows dated the 1st and the 5th for one property give the value from the 5th.
-            foreach (var propertyGuid in distinctPropertyGuids)
-            {
-                var latestProp = allProps
-                    .Where(p => p.PropertyGuidNavigation.UniqueKey == propertyGuid)
-                    .OrderByDescending(p => p.DateTime)
-                    .Select(p => new { key = p.PropertyGuidNavigation.Name, value = p.PropertyData })
-                    .FirstOrDefault();
-
-                // The dictionary is keyed by property Name, not by the Guid. Two distinct
-                // properties with the same Name make Add throw.
-                if (latestProp is not null) assignedProperties.Add(latestProp.key, latestProp.value);
-            }
-
-            // A person with no credentials gets a placeholder with KeyCardID 0 and a fresh random
-            // UniqueKey. That key is different on every call and points at no stored credential.
-            var credential =
-                credentials.FirstOrDefault() ?? new Flex.API.DataObjects.Credential
-                {
-                    KeyCardID = 0,
-                    UniqueKey = Guid.NewGuid(),
-                    AssignedAccessLevelGroups = [],
-                    AssignedEventsGroups = [],
-                    AssignedEventsTimezones = [],
-                    AssignedTimezones = [],
-                    CustomFormat = string.Empty,
-                    KeyAdhoc = true,
-                    KeyBan = false,
-                    KeyCardType = string.Empty,
-                    KeyCodes = [],
-                    KeyCoordinates = [],
-                    KeyDeluxe = true,
-                    KeyMedical = true,
-                    KeyMonetary = true,
-                    KeyNumber = 0,
-                    KeyOnlyNoTwo = true,
-                    KeyOverride = true,
-                    KeyPerpetual = true,
-                    KeyPin = 0,
-                    KeySite = 0,
-                    KeyStartDate = DateTime.MinValue,
-                    KeyStop = DateTime.MinValue,
-                    KeyStopMonetary = DateTime.MinValue,
-                    KeyToggle = true
-                };
-
+            // The view the client reads (its DetailResult): the cardholder, its company, groups and
+            // credentials as the API's data objects; the access level dictionaries stay empty.
             var result = new CardholderDetails
             {
-                FirstName = person.FirstName,
-                MiddleName = person.MiddleName,
-                LastName = person.LastName,
-                CardholderKey = person.UniqueKey,
-                Cardholder = new Flex.API.DataObjects.Cardholder
-                {
-                    FirstName = person.FirstName,
-                    MiddleName = person.MiddleName,
-                    LastName = person.LastName,
-                    UserID = person.UserID,
-                    PersonalPIN = person.PersonalPIN,
-                    ActivationDate = person.ActivationDate,
-                    ExpirationDate = person.ExpirationDate,
-                    LocationID = person.LocationID,
-                    UseDaylightSaving = person.UseDaylightSaving,
-
-                    Address = person.AddressPart1,
-                    Address2 = person.AddressPart2,
-                    Department = person.Department,
-                    Email = person.EmailAddress,
-                    PhotoId = new Picture { UniqueKey = person.UniqueKey, Data = picture },
-                    Telephone1 = person.Telephone1,
-                    Telephone2 = person.Telephone2,
-                    City = person.City,
-                    State = person.StateProvince,
-                    CompanyId = person.Company,
-                    TenantId = person.TenantID,
-                    LocationName = person.Location,
-                    Title = person.Title,
-                    JobTitle = person.JobTitle,
-                    PostalCode = person.PostalCode,
-                    Country = person.Country,
-                    OfflineDownloadTimestamp = person.LastOperatorWS,
-                    DateLastModified = person.LastChangeDate,
-                    DateCreated = person.CreateDate,
-                    LastModifiedHost = person.LastWorkstation,
-                    ClientTimezone = person.ClientTimezone,
-                    CardholderType = person.PersonnelType,
-                    Notes = person.Notes,
-                    AssignedAccessLevelGroups = assignedGroups.Select(p => p.AssignedAccessLevelGroups).FirstOrDefault(),
-                    LastModifiedBy = lastOperatorName,
-                    DefaultCredential = credential
-
-                },
-                PhotoId = new Picture { UniqueKey = person.UniqueKey, Data = picture },
-                Groups = assignedGroups.Select(p => p.AssignedAccessLevelGroups).FirstOrDefault(),
-                ActivationDate = person.ActivationDate,
-                ExpirationDate = person.ExpirationDate,
-                IsEnforcedAntiPassBack = person.AntiPassBackViolationEnforced,
-                IsAdhoc = person.Adhoc,
-                FacilityCode = person.Site.ToString(),
-                CardholderTypeKey = person.PersonnelType.ToGuid(),
-                IsCompanyAdmin = person.CompanyAdmin,
-                AccessControlGroups = groupNames,
-                Notes = person.Notes,
-                IsOverrideAntiPassBack = person.AntiPassBackViolationOverride,
-                IsChangeNextEvent = person.ChangeNextEvent,
-                TimezonesSync = person.LocalOfflineVersion,
-                CredentialsSync = person.CredentialOfflineVersion,
-                AccessControlSync = new DateTime(2001, 1, 1),
-                CompanyId = person.Company.ToString(),
-                CarIdentifier = string.Empty,
-                DisableTimezone = person.DisableAutoTimezoneTracking,
-                IsElevated = person.CompanyAdmin,
-                LocationId = person.LocationID,
-                NextTimezone = person.NextTimezone,
-                Photo = picture,
-                TenantId = person.TenantID,
-                LastModifiedBy = lastOperatorName,
-                DateLastModified = person.LastChangeDate,
-                CreateDate = person.CreateDate,
-                Department = person.Department,
-                Email = person.EmailAddress,
-                ClientTimezone = person.ClientTimezone,
-                CompanyName = person.Company,
-                LocationName = person.Location,
-                DefaultCredential = credential,
-                JobTitle = person.JobTitle,
-                Properties = assignedProperties,
-                Picture = new Picture
-                {
-                    UniqueKey = person.UniqueKey,
-                    Data = picture
-                }
+                Cardholder = _mapper.Map<Flex.API.DataObjects.Cardholder>(person),
+                Company = person.CompanyInformation is null ? null : _mapper.Map<Flex.API.DataObjects.Company>(person.CompanyInformation),
+                PersonnelGroups = _mapper.Map<List<CardholderGroup>>(person.UserGroups.Select(p => p.Group)),
+                Credentials = _mapper.Map<List<Flex.API.DataObjects.Credential>>(person.Keycards)
             };
             
             return new StoreResult<CardholderDetails?>(StoreOperationResult.Success, result);
@@ -401,12 +214,12 @@ public class CardholderStore : ICardholderStore
         // as a cardholder survive the join.
         var query = _context.FilterTypes.FromSqlRaw(
                 "SELECT * FROM [dbo].[FlexV2_FilterTypes]({0})", _operatorRights.ProfileName)
-            .Join(_context.Credentials.AsNoTracking()
-                    .Include(p => p.AdditionalPersonnel)
-                    .Where(p => p.KeyNumber == long.Parse(value)),
+            .Join(_context.Keycards.AsNoTracking()
+                    .Include(p => p.Personnel)
+                    .Where(p => p.KeyNumber == ulong.Parse(value)),
                 fp => (int?)fp.Id, p => (int?)(p.Flags / 2097152 & 31), (fp, p) => new { p, fp })
             .Where(p => p.fp.Cardholder)
-            .Select(p => p.p.AdditionalPersonnel);
+            .Select(p => p.p.Personnel);
 
         if (groupId != Guid.Empty)
         {
@@ -602,7 +415,7 @@ public class CardholderStore : ICardholderStore
         var instanceFiltering = await _filtering.RetrieveOptionsAsync();
         var query = _context.FilterTypes.FromSqlRaw(
                 "SELECT * FROM [dbo].[FlexV2_FilterTypes]({0})", _operatorRights.ProfileName)
-            .Join(_context.Personnels.AsNoTracking().Where(p => p.ExpirationDate == value),
+            .Join(_context.Personnels.AsNoTracking().Where(p => p.Keycards.Any(k => k.StopDate == value)),
                 fp => (int?)fp.Id, p => p.Flags / 2097152 & 31, (fp, p) => new { p, fp })
             .Where(p => p.fp.Cardholder)
             .Select(p => p.p);

@@ -14,6 +14,10 @@ namespace Flex.API.Enumerations
         Operator = 3,
         AccessDenied = 4,
         AccessGranted = 5,
-        DoorEvents = 6
+        DoorEvents = 6,
+
+        // The names the UI's recent access widget (029) gives the denied and granted events.
+        Event = AccessDenied,
+        AccessGrantedtoPerson = AccessGranted
     }
 }

@@ -11,5 +11,11 @@ namespace Flex.Hardware.DataObjects.Enumerations
         Axis = 5,
         Isonas = 9,
         Engage = 13,
+
+        // The names the UI's recent access widget (029) gives the sources of a door's events:
+        // network readers (Isonas), OSDP devices (Engage), the others (the core system).
+        Network = Isonas,
+        OSDPDevice = Engage,
+        Unknown = Mercury,
     }
 }

@@ -49,7 +49,12 @@ public enum StoreOperationResult
     PersistenceError = OperationError,
     SqlException = OperationError,
     GeneralError = InternalError,
-    UnknownError = InternalError
+    UnknownError = InternalError,
+
+    // The names the UI's cardholder store (029) answers with.
+    Successful = Success,
+    ReferenceNotFound = NotFound,
+    SqlError = OperationError
 }
 
 public interface IStoreResult

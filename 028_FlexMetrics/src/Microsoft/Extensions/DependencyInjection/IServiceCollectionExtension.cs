@@ -27,7 +27,7 @@ namespace Microsoft.Extensions.DependencyInjection
 	/// Registers the metrics cache, the App.Metrics reporters and the health checks on the service
 	/// collection in one call.
 	/// </summary>
-	public static class IServiceCollectionExtension
+	public static partial class IServiceCollectionExtension
 	{
 		public static IServiceCollection AddFlexMetrics(this IServiceCollection services, Func<IServiceProvider> provider)
         {

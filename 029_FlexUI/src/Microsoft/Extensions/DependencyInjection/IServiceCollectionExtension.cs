@@ -5,7 +5,7 @@ namespace Microsoft.Extensions.DependencyInjection
     /// <summary>
     /// Lives in the DI namespace so the extension shows up without an extra using.
     /// </summary>
-    public static class IServiceCollectionExtension
+    public static partial class IServiceCollectionExtension
     {
         /// <summary>
         /// Register a dashboard that implements <see cref="IDashboardBuilder"/>.
