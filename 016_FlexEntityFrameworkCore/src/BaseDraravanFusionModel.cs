@@ -283,8 +283,10 @@ namespace Flex.EntityFrameworkCore
                 }
             }
 
-            // Result sets read only through raw SQL: no key and no table of their own.
-            modelBuilder.Entity<FilterType>().HasNoKey().ToTable((string)null);
+            // Result sets read only through raw SQL: no table of their own, and no key but the type
+            // id of a filter type (one row a type), by which a query that joins it can project collections.
+            modelBuilder.Entity<FilterType>().HasKey(p => p.Id);
+            modelBuilder.Entity<FilterType>().ToTable((string)null);
             modelBuilder.Entity<ExplicitFilterSet>().HasNoKey().ToTable((string)null);
             foreach (var resultType in new[] { typeof(AccessLevelGroupLevel), typeof(TraceHistory), typeof(HasAccessTo), typeof(DoorAccess), typeof(DoorNoAccess), typeof(DoorAccessLevelUsage),
                          typeof(AccessAreaTimeframe), typeof(ControllerTimeframe), typeof(DoorTimeframe), typeof(InputPointTimeframe), typeof(MacrosTimeframe),

@@ -1,0 +1,42 @@
+using System.Text.Json;
+using App.Metrics;
+using Flex.Metrics.Services.Abstractions;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Http.Connections;
+using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Flex.Tests;
+
+/// <summary>
+/// The metrics (028) as Flex.Api registers them: a flush of the reporters sends the snapshot to the
+/// clients of the system hub and keeps it in the metrics cache.
+/// </summary>
+[Collection("api")]
+public class MetricsTests(ApiHosts hosts)
+{
+    [Fact]
+    public async Task TheReporterSendsTheMetricsToTheSystemHub()
+    {
+        var server = (TestServer)hosts.Services.GetRequiredService<IServer>();
+        await using var hub = new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
+        {
+            p.Transports = HttpTransportType.LongPolling;
+            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
+            p.AccessTokenProvider = () => Task.FromResult(hosts.Api.DefaultRequestHeaders.Authorization!.Parameter);
+        }).Build();
+        var received = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
+        hub.On<JsonElement>("OnMetrics", p => received.TrySetResult(p));
+        await hub.StartAsync();
+        // A request is timed by the tracking middleware, so the snapshot has a context.
+        await hosts.Api.GetAsync("/api/v2/settings/global");
+
+        await Task.WhenAll(hosts.Services.GetRequiredService<IMetricsRoot>().ReportRunner.RunAllAsync());
+
+        var snapshot = await received.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Contains(snapshot.GetProperty("contexts").EnumerateArray(), p => p.GetProperty("context").GetString() == "Application.HttpRequests");
+        Assert.Contains(hosts.Services.GetRequiredService<IMetricCache>().Cache, p => p.Name == "Application.HttpRequests" && p.Timers.Any(t => t.Name.StartsWith("Transactions")));
+    }
+}
