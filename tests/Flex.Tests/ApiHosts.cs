@@ -55,7 +55,9 @@ public sealed class ApiHosts : IAsyncLifetime
         await ((Task<Task>)signIn.StartAsync()).Unwrap();
 
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-        var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{_identityPort}/identity" }, builder => builder.UseTestServer());
+        // The tests' own observers of the notifications that the API publishes (MediatR handlers of this assembly).
+        var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{_identityPort}/identity" }, builder => builder.UseTestServer()
+            .ConfigureTestServices(p => p.AddMediatR(c => c.RegisterServicesFromAssembly(typeof(ApiHosts).Assembly))));
         await ((Task<Task>)api.StartAsync()).Unwrap();
         Services = Startup.ServiceProvider;
         var server = (TestServer)Services.GetRequiredService<IServer>();

@@ -12,6 +12,7 @@ using FluentValidation;
 using FluentValidation.AspNetCore;
 using Flex.EntityFrameworkCore;
 using Flex.EntityFrameworkCore.Utils;
+using Flex.Hardware.Notifications.Transactions;
 using Flex.Mqtt;
 using Flex.NamedPipe;
 using Flex.Relay.Messages;
@@ -27,6 +28,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MQTTnet.Client;
+using StatusMessage = Flex.Hardware.Notifications.Status.Message;
 
 namespace Flex
 {
@@ -109,7 +111,8 @@ namespace Flex
             services.AddSingleton<IActionContextAccessor, ActionContextAccessor>();
             services.AddDefaultCorrelationId();
             services.AddCors();
-            services.AddSignalR();
+            // The hub protocol of Newtonsoft.Json, as the client speaks it: a status's extension data goes out with it.
+            services.AddSignalR().AddNewtonsoftJsonProtocol();
             services.AddControllersWithViews()
                 .AddApplicationPart(typeof(BaseController).Assembly)
                 .AddNewtonsoftJson();
@@ -149,6 +152,20 @@ namespace Flex
                 .WithInteropSubscription("queue", e => new RelayQueueMessage(e.ApplicationMessage))
                 .WithInteropSubscription("pipe", e => new DraravanPipeMessage(e.ApplicationMessage))
                 .WithInteropSubscription("license", e => new LicenseMessage(e.ApplicationMessage)));
+
+            // The hardware core (002): its stores and services, and the relay's topics whose statuses,
+            // alarms and events go out on the system hub (flex/<source>/<hardware>/<key>/status,
+            // flex/<source>/Driver/status, flex/<type parts>/<key>/alarm and .../event).
+            services.AddFlex2Hardware();
+            services.AddFlexMqtt(Configuration, p => p
+                .WithSubscription("flex/+/+/+/status", e => new StatusMessage(e.ApplicationMessage))
+                .WithSubscription("flex/+/Driver/status", e => new StatusMessage(e.ApplicationMessage))
+                .WithSubscription("flex/+/+/+/alarm", e => new AlarmMessage(e.ApplicationMessage))
+                .WithSubscription("flex/+/+/alarm", e => new AlarmMessage(e.ApplicationMessage))
+                .WithSubscription("flex/+/alarm", e => new AlarmMessage(e.ApplicationMessage))
+                .WithSubscription("flex/+/+/+/event", e => new EventMessage(e.ApplicationMessage))
+                .WithSubscription("flex/+/+/event", e => new EventMessage(e.ApplicationMessage))
+                .WithSubscription("flex/+/event", e => new EventMessage(e.ApplicationMessage)));
         }
 
         public void Configure(IApplicationBuilder app)

@@ -766,5 +766,264 @@ namespace Flex.Privileges
         [Description("Integration administration")]
         IntegrationAdminPerm,
         #endregion
+
+        #region Direct commands (one right a command, named by its DirectCommandID)
+        [Offset(183, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 1")]
+        DirectCmds_1,
+        [Offset(184, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 2")]
+        DirectCmds_2,
+        [Offset(185, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 3")]
+        DirectCmds_3,
+        [Offset(186, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 4")]
+        DirectCmds_4,
+        [Offset(187, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 5")]
+        DirectCmds_5,
+        [Offset(188, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 6")]
+        DirectCmds_6,
+        [Offset(189, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 7")]
+        DirectCmds_7,
+        [Offset(190, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 8")]
+        DirectCmds_8,
+        [Offset(191, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 9")]
+        DirectCmds_9,
+        [Offset(192, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 10")]
+        DirectCmds_10,
+        [Offset(193, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 11")]
+        DirectCmds_11,
+        [Offset(194, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 12")]
+        DirectCmds_12,
+        [Offset(195, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 13")]
+        DirectCmds_13,
+        [Offset(196, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 14")]
+        DirectCmds_14,
+        [Offset(197, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 15")]
+        DirectCmds_15,
+        [Offset(198, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 16")]
+        DirectCmds_16,
+        [Offset(199, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 17")]
+        DirectCmds_17,
+        [Offset(200, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 18")]
+        DirectCmds_18,
+        [Offset(201, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 19")]
+        DirectCmds_19,
+        [Offset(202, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 20")]
+        DirectCmds_20,
+        [Offset(203, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 21")]
+        DirectCmds_21,
+        [Offset(204, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 22")]
+        DirectCmds_22,
+        [Offset(205, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 23")]
+        DirectCmds_23,
+        [Offset(206, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 24")]
+        DirectCmds_24,
+        [Offset(207, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 25")]
+        DirectCmds_25,
+        [Offset(208, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 26")]
+        DirectCmds_26,
+        [Offset(209, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 27")]
+        DirectCmds_27,
+        [Offset(210, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 28")]
+        DirectCmds_28,
+        [Offset(211, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 29")]
+        DirectCmds_29,
+        [Offset(212, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 30")]
+        DirectCmds_30,
+        [Offset(213, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 31")]
+        DirectCmds_31,
+        [Offset(214, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 32")]
+        DirectCmds_32,
+        [Offset(215, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 33")]
+        DirectCmds_33,
+        [Offset(216, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 34")]
+        DirectCmds_34,
+        [Offset(217, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 35")]
+        DirectCmds_35,
+        [Offset(218, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 36")]
+        DirectCmds_36,
+        [Offset(219, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 37")]
+        DirectCmds_37,
+        [Offset(220, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 38")]
+        DirectCmds_38,
+        [Offset(221, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 39")]
+        DirectCmds_39,
+        [Offset(222, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 40")]
+        DirectCmds_40,
+        [Offset(223, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 41")]
+        DirectCmds_41,
+        [Offset(224, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 42")]
+        DirectCmds_42,
+        [Offset(225, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 43")]
+        DirectCmds_43,
+        [Offset(226, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 44")]
+        DirectCmds_44,
+        [Offset(227, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 45")]
+        DirectCmds_45,
+        [Offset(228, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 46")]
+        DirectCmds_46,
+        [Offset(229, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 47")]
+        DirectCmds_47,
+        [Offset(230, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 48")]
+        DirectCmds_48,
+        [Offset(231, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 49")]
+        DirectCmds_49,
+        [Offset(232, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 50")]
+        DirectCmds_50,
+        [Offset(233, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 51")]
+        DirectCmds_51,
+        [Offset(234, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 52")]
+        DirectCmds_52,
+        [Offset(235, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 53")]
+        DirectCmds_53,
+        [Offset(236, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 54")]
+        DirectCmds_54,
+        [Offset(237, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 55")]
+        DirectCmds_55,
+        [Offset(238, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 56")]
+        DirectCmds_56,
+        [Offset(239, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 57")]
+        DirectCmds_57,
+        [Offset(240, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 58")]
+        DirectCmds_58,
+        [Offset(241, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 59")]
+        DirectCmds_59,
+        [Offset(242, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 60")]
+        DirectCmds_60,
+        [Offset(243, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 61")]
+        DirectCmds_61,
+        [Offset(244, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 62")]
+        DirectCmds_62,
+        [Offset(245, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 63")]
+        DirectCmds_63,
+        [Offset(246, 1)]
+        [Tree(@"Hardware\Direct Commands", ControlType.CheckBox, "hardware.png")]
+        [Description("Direct command 64")]
+        DirectCmds_64
+        #endregion
     }
 }
