@@ -31,11 +31,18 @@ public class HardwareRulesTests(ApiHosts hosts)
             SELECT @name, 1, 0, 1048577, gen_random_uuid() WHERE NOT EXISTS (SELECT 1 FROM dbo."Groups" WHERE "GroupName" = @name)
             """, ("name", ExistingGroup));
 
-        var response = await hosts.Api.SendAsync(new HttpRequestMessage(new HttpMethod(method), url) { Content = new StringContent(body, Encoding.UTF8, "application/json") });
-        var text = await response.Content.ReadAsStringAsync();
-        Assert.True(response.StatusCode == HttpStatusCode.BadRequest, text);
-        Assert.Contains("\"fail\"", text);
-        Assert.Contains(message, text);
+        try
+        {
+            var response = await hosts.Api.SendAsync(new HttpRequestMessage(new HttpMethod(method), url) { Content = new StringContent(body, Encoding.UTF8, "application/json") });
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.BadRequest, text);
+            Assert.Contains("\"fail\"", text);
+            Assert.Contains(message, text);
+        }
+        finally
+        {
+            await hosts.Execute("""DELETE FROM dbo."Groups" WHERE "GroupName" = @name""", ("name", ExistingGroup));
+        }
     }
 
     /// <summary>The legacy codes 1, 9, 17 and 25, else the alarm status bits (alarm 0x8000, acknowledged 0x2000, back to normal 0x4000).</summary>

@@ -29,13 +29,7 @@ public class HardwareTests(ApiHosts hosts)
     {
         var api = await hosts.NewOperatorAsync();
         var key = Guid.NewGuid();
-        var server = (TestServer)hosts.Services.GetRequiredService<IServer>();
-        await using var hub = new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
-        {
-            p.Transports = HttpTransportType.LongPolling;
-            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
-            p.AccessTokenProvider = () => Task.FromResult(api.DefaultRequestHeaders.Authorization!.Parameter);
-        }).Build();
+        await using var hub = HubConnection(api);
         var pushed = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
         hub.On<JsonElement>("OnStatus", statuses =>
         {
@@ -44,14 +38,32 @@ public class HardwareTests(ApiHosts hosts)
         });
         await hub.StartAsync();
 
-        using var broker = new MqttClientFactory().CreateMqttClient();
-        await broker.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).Build());
-        await broker.PublishAsync(new MqttApplicationMessageBuilder().WithTopic($"flex/0/Door/{key}/status")
-            .WithPayload($"{{\"type\":\"0:Door\",\"uniqueKey\":\"{key}\",\"mode\":4}}").Build());
+        await PublishAsync($"flex/0/Door/{key}/status", $"{{\"type\":\"0:Door\",\"uniqueKey\":\"{key}\",\"mode\":4}}");
 
         Assert.Equal(4, (await pushed.Task.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("mode").GetInt32());
         var held = await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/status/{key}"));
         Assert.Equal("0:Door", held[0].GetProperty("type").GetString());
+    }
+
+    /// <summary>The relay's alarm and event topics: its type's parts, then the hardware key.</summary>
+    [Theory]
+    [InlineData("flex/0/Door/{0}/alarm", "OnAlarm")]
+    [InlineData("flex/Unknown/{0}/event", "OnEvent")]
+    public async Task AnAlarmOrEventOnTheBrokerReachesTheSystemHub(string topic, string method)
+    {
+        var api = await hosts.NewOperatorAsync();
+        var key = Guid.NewGuid();
+        await using var hub = HubConnection(api);
+        var pushed = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
+        hub.On<JsonElement>(method, transaction =>
+        {
+            if (transaction.GetProperty("hardwareUniqueKey").GetString() == key.ToString()) pushed.TrySetResult(transaction);
+        });
+        await hub.StartAsync();
+
+        await PublishAsync(string.Format(topic, key), $"{{\"UniqueId\":7,\"HardwareUniqueKey\":\"{key}\",\"HardwareDescription\":\"Front Door\"}}");
+
+        Assert.Equal("Front Door", (await pushed.Task.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("hardwareDescription").GetString());
     }
 
     [Fact]
@@ -179,6 +191,24 @@ public class HardwareTests(ApiHosts hosts)
         {
             await hosts.Execute("""DELETE FROM dbo."Groups" WHERE "UniqueKey" = @key""", ("key", key));
         }
+    }
+
+    private HubConnection HubConnection(HttpClient api)
+    {
+        var server = (TestServer)hosts.Services.GetRequiredService<IServer>();
+        return new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
+        {
+            p.Transports = HttpTransportType.LongPolling;
+            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
+            p.AccessTokenProvider = () => Task.FromResult(api.DefaultRequestHeaders.Authorization!.Parameter);
+        }).Build();
+    }
+
+    private static async Task PublishAsync(string topic, string payload)
+    {
+        using var broker = new MqttClientFactory().CreateMqttClient();
+        await broker.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).Build());
+        await broker.PublishAsync(new MqttApplicationMessageBuilder().WithTopic(topic).WithPayload(payload).Build());
     }
 
     private async Task<object> Scalar(string sql, params (string Name, object Value)[] parameters)
