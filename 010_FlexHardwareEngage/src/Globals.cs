@@ -12,6 +12,13 @@ namespace Flex.Hardware.Engage
         /// </summary>
         public static readonly string DoorType = $"{Globals.SourceSystem}:Door";
 
+        public static readonly string EngageControllerType = $"{Globals.SourceSystem}:Controller";
+
         public static readonly string GatewayType = $"{Globals.SourceSystem}:Gateway";
+
+        /// <summary>
+        /// The security of a filtering that asks no right of its own.
+        /// </summary>
+        public static readonly Flex.Privileges.UserRights DefaultSecurity = default;
     }
 }

@@ -41,7 +41,12 @@ public enum AuditAction
     READ = Retrieve,
     TimeScheduleGroupCreate = Add,
     UPDATE = Edit,
-    Unlock = Execute
+    Unlock = Execute,
+    // The names the door vendors (010, 013, 025, 036) audit their actions under.
+    FactoryReset = Execute,
+    Invoke = Execute,
+    Modify = Edit,
+    Remove = Delete
 }
 
 /// <summary>

@@ -49,5 +49,11 @@ public enum AuditArea
     Event = Hardware,
     General = None,
     Groups = AccessLevels,
-    TIM = Hardware
+    TIM = Hardware,
+    // The names the door vendors (010, 013, 025, 036) audit their actions under.
+    Controller = Hardware,
+    Devices = Hardware,
+    Doors = Hardware,
+    HardwareControllers = Hardware,
+    Other = None
 }

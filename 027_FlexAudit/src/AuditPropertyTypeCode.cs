@@ -14,5 +14,7 @@ public enum AuditPropertyTypeCode
     Guid = 5,
     Json = 6,
     TaskId = 7,
-    Password = 8
+    Password = 8,
+    // A text that informs (the door vendors' audit texts).
+    Information = String
 }

@@ -44,6 +44,17 @@ namespace Flex.Hardware.DataObjects
         public Guid? TimeScheduleKey { get; set; }
 
         /// <summary>
+        /// What the request says of the item (the door vendors name it in their failures).
+        /// </summary>
+        public string Description { get; set; }
+        public string Address { get; set; }
+
+        /// <summary>
+        /// The time schedules that the request already holds for each door; empty when it holds none.
+        /// </summary>
+        public IEnumerable<AccessLevelGroupItemTimeSchedule> SupportedTimeScheduleKeys { get; set; } = Array.Empty<AccessLevelGroupItemTimeSchedule>();
+
+        /// <summary>
         /// Lets a bare GUID string stand for an item with no time schedule. Unparseable text yields
         /// null rather than throwing.
         /// </summary>
@@ -72,9 +83,19 @@ namespace Flex.Hardware.DataObjects
         public Guid? TimeScheduleSetKey { get; set; }
         public bool? CanAssign { get; set; }
         public SecurityLevel SecurityLevel { get; set; }
+        public int AuxFunction { get; set; }
         
         [System.Text.Json.Serialization.JsonIgnore]
         [JsonIgnore]
         [JsonExtensionData] public Dictionary<string, JToken> AdditionalData { get; set; } = new Dictionary<string, JToken>();
+    }
+
+    /// <summary>
+    /// A time schedule that a door of an access level group request holds.
+    /// </summary>
+    public class AccessLevelGroupItemTimeSchedule
+    {
+        public Guid? DoorKey { get; set; }
+        public Guid? TimeScheduleKey { get; set; }
     }
 }

@@ -10,6 +10,11 @@ namespace Flex.Hardware.DataObjects
         public bool TenantsFiltering { get; set; }
         public bool ExplicitTenantFiltering { get; set; }
         public bool ExplicitOperatorFiltering { get; set; }
+
+        /// <summary>
+        /// The right that filtering asks of the operator; unset (the first right) when it asks none.
+        /// </summary>
+        public Flex.Privileges.UserRights Security { get; set; }
     }
 
 }

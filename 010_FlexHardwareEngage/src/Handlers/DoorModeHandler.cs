@@ -1,7 +1,6 @@
 using Flex.Audit;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.Engage.Commands;
-using Flex.Hardware.Engage.Context;
 using Flex.Hardware.Messages;
 using Flex.Mqtt;
 using Gurock.SmartInspect;
@@ -38,7 +37,7 @@ public class DoorModeHandler : INotificationHandler<DoorMode>
 
     public async Task Handle(DoorMode notification, CancellationToken cancellationToken)
     {
-        using var _ = this._logger.TrackMethod(args: this);
+        using var _ = this._logger.TrackMethod(this);
 
         this._logger.LogObject("notification", notification);
 

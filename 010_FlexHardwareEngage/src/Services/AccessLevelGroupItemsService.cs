@@ -12,6 +12,8 @@ using Flex.Audit;
 using Flex.EntityFrameworkCore;
 using Gurock.SmartInspect;
 using Flex.Common.Validation;
+using FluentValidation;
+using Flex.Hardware.Engage.Extensions;
 using Humanizer;
 using Flex.Privileges;
 using Flex.Privileges.Extensions;
@@ -21,7 +23,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using MQTTnet.Extensions.ManagedClient;
 using MQTTnet;
-using MQTTnet.Server;
 using Z.EntityFramework.Plus;
 using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 
@@ -134,6 +135,65 @@ namespace Flex.Hardware.Engage.Services
             }
         }
 
+
+        /// <summary>
+        /// The doors of the group's Engage level, each with its time schedule. Doors the operator
+        /// may not assign, for lack of rights or through filtering, are marked so. A group without
+        /// an Engage link or level has no Engage doors.
+        /// </summary>
+        public async Task<IEnumerable<AccessLevelGroupItem>> GetItems(AccessLevelGroup accessLevelGroup)
+        {
+            using (_logger.TrackMethod())
+            {
+                var link = await _context.AccessLevelGroups
+                    .AsNoTracking()
+                    .FirstOrDefaultAsync(p => p.GroupID == accessLevelGroup.GroupId && p.SrcSystem == Globals.SourceSystem);
+                var level = link == null ? null : await _context.EngageLevels.AsNoTracking().FirstOrDefaultAsync(p => p.ID == link.SSPAccessLevel);
+                if (level == null)
+                {
+                    return Array.Empty<AccessLevelGroupItem>();
+                }
+
+                var records = await (from l in _context.EngageLevelsDoors
+                                     join d in _context.EngageDoors on l.DoorReference equals d.DeviceReference
+                                     where l.LevelKey == level.UniqueKey
+                                     let t = _context.TimeSchedules.FirstOrDefault(t => t.TimeScheduleSet == d.TimeScheduleSet && t.TimeSchedule1 == l.TimeZoneId)
+                                     select new AccessLevelGroupItem
+                                     {
+                                         Address = $"{d.Site}.G{d.GatewayID}.D{d.DoorId}",
+                                         Type = Globals.DoorType,
+                                         Description = d.Description,
+                                         UniqueKey = d.UniqueKey,
+                                         SecurityLevel = (SecurityLevel)d.SecLevel,
+                                         CanAssign = true,
+                                         TimeScheduleKey = t == null ? null : t.UniqueKey,
+                                         TimeScheduleDescription = t == null ? null : t.Description
+                                     })
+                    .AsNoTracking()
+                    .ToArrayAsync();
+
+                foreach (var item in records)
+                {
+                    var required = UserRights.HardwareFull.ToSecurityLevel(SecurityGroup.Hardware, item.SecurityLevel);
+                    if (!_operatorRights[required].HasPermission())
+                    {
+                        item.CanAssign = false;
+                    }
+                }
+
+                var filteringOptions = await _filtering.RetrieveOptionsAsync();
+                if (filteringOptions.Operator || filteringOptions is { TenantsEnabled: true, TenantsFiltering: true })
+                {
+                    var supportedItems = await _filtering.AllowedItemsAsync();
+                    foreach (var item in records.Where(p => supportedItems.All(s => s.UniqueKey != p.UniqueKey)))
+                    {
+                        item.CanAssign = false;
+                    }
+                }
+
+                return records;
+            }
+        }
 
         /// <summary>
         /// Updates the time schedule of doors that are already in the group's access level. Doors
@@ -743,8 +803,7 @@ namespace Flex.Hardware.Engage.Services
                     .GroupBy(p => p.DoorKey, p => p.TimeScheduleKey)
                     .ToArray();
 
-                // map[key] yields groupings of schedule keys, so p is a grouping and
-                // p?.TimeScheduleKey is resolved on the grouping, not on one schedule key.
+                // map[key] yields the groupings of the door's schedule keys.
                 var map = grouping.ToLookup(p => p.Key, p => p);
 
                 var failures = new List<ValidationFailure>();
@@ -767,7 +826,7 @@ namespace Flex.Hardware.Engage.Services
                         continue;
                     }
 
-                    var needsSync = map[item.UniqueKey].Any(p => p?.TimeScheduleKey != item.TimeScheduleKey);
+                    var needsSync = map[item.UniqueKey].SelectMany(p => p).Any(p => p != item.TimeScheduleKey);
                     if (!needsSync)
                     {
                         continue;

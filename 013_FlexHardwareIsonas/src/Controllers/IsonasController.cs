@@ -1,4 +1,3 @@
-using Flex.Authorization.Controllers.Abstraction;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
 using Flex.Common.Stores;
@@ -15,7 +14,6 @@ using Flex.Authorization;
 using Microsoft.AspNetCore.Mvc.ApplicationModels;
 using Microsoft.AspNetCore.Mvc.Authorization;
 using Microsoft.AspNetCore.Mvc.Controllers;
-using Flex.Audit.Features.Audit;
 
 using Gurock.SmartInspect;
 

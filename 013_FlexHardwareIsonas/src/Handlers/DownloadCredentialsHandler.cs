@@ -48,7 +48,7 @@ public class DownloadCredentialsHandler : INotificationHandler<Flex.API.Messages
 
     public async Task Handle(Flex.API.Messages.DownloadCredentials notification, CancellationToken cancellationToken)
     {
-        using var _ = _logger.TrackMethod(Gurock.SmartInspect.Level.Verbose, this);
+        using var method = _logger.TrackMethod(Gurock.SmartInspect.Level.Verbose, this);
         await using var context = await _factory.CreateDbContextAsync(cancellationToken);
         try
         {

@@ -9,8 +9,6 @@ using Flex.Hardware.Services.Abstractions;
 using Flex.Hardware.Isonas.Commands;
 using MQTTnet;
 using MQTTnet.Extensions.ManagedClient;
-using Flex.Localization.AutoMapper;
-using Flex.Localization.Validation;
 using Flex.Mqtt;
 using Flex.Privileges;
 using Flex.Privileges.Enumerators;
@@ -22,8 +20,9 @@ using Flex.Common.License;
 using static Flex.Hardware.Extensions.AccessLevelGroupDoorExtension;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
-using Flex.Localization.FluentValidation;
 using Flex.Common.Extensions;
+using DraravanFusionArea = Flex.Audit.AuditArea;
+using FlexAuditAction = Flex.Audit.AuditAction;
 using Z.EntityFramework.Plus;
 
 namespace Flex.Hardware.Isonas.Services;
@@ -737,7 +736,7 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
             SecurityLevel = (SecurityLevel)p.SecLevel,
             CanAssign = null,
             TimeScheduleKey = p.TimeScheduleSet == 0 ? (Guid?)null : _context.TimeScheduleSets.AsNoTracking().Where(t => t.TimeScheduleSet1 == p.TimeScheduleSet).Select(t => t.UniqueKey).Single(),
-            TimeScheduleDescription = _context.TimeScheduleSets.AsNoTracking().Where(t => t.TimeScheduleSet1 == p.TimeScheduleSet).Select(t => t.Description).Single(),
+            TimeScheduleDescription = _context.TimeScheduleSets.AsNoTracking().Where(t => t.TimeScheduleSet1 == p.TimeScheduleSet).Select(t => t.SetDescription).Single(),
             Description = p.Name
         }).ToListAsync();
 

@@ -5,6 +5,8 @@ using Flex.Hardware.DataObjects;
 using Flex.Hardware.Isonas.TreeBuilder;
 using Flex.Hardware.Services.Abstractions;
 using Gurock.SmartInspect;
+using ISession = Gurock.SmartInspect.ISession;
+using Door = Flex.Hardware.Isonas.TreeBuilder.Door;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using System.Linq.Expressions;
@@ -60,7 +62,7 @@ public partial class TreeBuilderService : ITreeBuilderService
         // An unlicensed install gets an empty door list, so the tree has no Isonas branch. Only
         // enabled controllers whose site the operator may read as doors reach the filter.
         var doorTask = IsLicensed() == false ? Task.FromResult(new List<Door>()) :
-            FilterDoorsAsync(_context.IsonasControllers
+            FilterDoorsAsync(_context.IsonasControllers.AsNoTracking().AsEnumerable()
                 .Where(p => _operatorRights.AllowRead(p.Site, Globals.DoorType))
                 .Where(p => p.Enabled),
             filtering, uniqueKey, query);

@@ -3,7 +3,6 @@ using System.Data.Common;
 using System.Threading.Tasks;
 using Flex.Audit;
 using Flex.Common.Stores;
-using Flex.EntityFrameworkCore.Extensions;
 using Flex.Hardware.Isonas.Commands;
 using Flex.Hardware.Isonas.Stores.Abstraction;
 using Flex.Localization;
@@ -15,7 +14,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using MQTTnet;
 using MQTTnet.Extensions.ManagedClient;
-using static Flex.EntityFrameworkCore.UpsertExtensions;
 
 namespace Flex.Hardware.Isonas.Stores
 {

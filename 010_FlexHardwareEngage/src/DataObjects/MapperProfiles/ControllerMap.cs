@@ -1,6 +1,8 @@
 using System.Linq;
 using AutoMapper;
 using Flex.Hardware.Engage.TreeBuilder;
+using Controller = Flex.Hardware.Engage.TreeBuilder.Controller;
+using Door = Flex.Hardware.Engage.TreeBuilder.Door;
 using Flex.Hardware.DataObjects;
 using Flex.EntityFrameworkCore;
 

@@ -1,5 +1,7 @@
 using AutoMapper;
 using Flex.Hardware.Engage.TreeBuilder;
+using Controller = Flex.Hardware.Engage.TreeBuilder.Controller;
+using Door = Flex.Hardware.Engage.TreeBuilder.Door;
 using Flex.Hardware.DataObjects;
 using Flex.EntityFrameworkCore;
 

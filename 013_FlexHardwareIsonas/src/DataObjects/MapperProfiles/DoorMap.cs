@@ -2,6 +2,7 @@ using AutoMapper;
 
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.Isonas.TreeBuilder;
+using Door = Flex.Hardware.Isonas.TreeBuilder.Door;
 
 namespace Flex.Hardware.Isonas.DataObjects.MapperProfiles;
 

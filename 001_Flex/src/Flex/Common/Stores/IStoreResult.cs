@@ -49,7 +49,18 @@ public enum StoreOperationResult
     PersistenceError = OperationError,
     SqlException = OperationError,
     GeneralError = InternalError,
-    UnknownError = InternalError
+    UnknownError = InternalError,
+
+    // The names the door vendors' (010, 013, 025, 036) stores use.
+    Updated = Success,
+    NoChanges = NotModified,
+    Conflict = Failed,
+    OperationFailed = Failed,
+    NoRecord = NotFound,
+    RecordNotFoundError = NotFound,
+    DatabaseProcessingError = OperationError,
+    SqlFailure = OperationError,
+    StoreError = InternalError
 }
 
 public interface IStoreResult

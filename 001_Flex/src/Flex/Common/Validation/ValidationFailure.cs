@@ -9,6 +9,10 @@ namespace Flex.Common.Validation
         public const string ERROR_MESSAGE = "ErrorMessage";
         public const string WARNING_MESSAGE = "WarningMessage";
 
+        public ValidationFailure()
+        {
+        }
+
         public ValidationFailure(string propertyName, string errorMessage) : base(propertyName, errorMessage)
         {
         }
@@ -22,5 +26,10 @@ namespace Flex.Common.Validation
         /// Values that name what failed (the key of the item that cannot be assigned, ...).
         /// </summary>
         public Dictionary<string, object> AdditionalData { get; } = new();
+
+        /// <summary>
+        /// The value that the message asks about (the time schedule to sync to, ...).
+        /// </summary>
+        public object FormattedMessageArguments { get; set; }
     }
 }

@@ -1,0 +1,20 @@
+using System;
+using Flex.Relay;
+
+namespace Flex.Hardware.Engage.Commands
+{
+    /// <summary>
+    /// Remove the access level from the doors; UniqueKey is the access level's key.
+    /// </summary>
+    [OverrideMessageType("Command.RemoveAccessLevel")]
+    public class RemoveAccessLevel : IMessage
+    {
+        public string[] DoorReferences { get; set; }
+        public int UniqueKey { get; set; }
+        public DateTime? Expires { get; set; }
+        public int Station { get; set; }
+        public int Tag { get; set; }
+        public string BackgroundTaskJobId { get; set; }
+        public string CorrelationId { get; set; }
+    }
+}
