@@ -64,7 +64,8 @@ namespace Flex.Hardware.Engage.Stores
                 // "doorsettings" stays one word because it has no separators.
                 _audit.AddActionDescription($"Download {download.Humanize()}");
 
-                switch (download)
+                // The client names them in camel case ("doorSettings", "timeSchedules").
+                switch (download.ToLowerInvariant())
                 {
                     // Downloading all
 
@@ -115,7 +116,7 @@ namespace Flex.Hardware.Engage.Stores
                         });
                         break;
 
-                    case "timeschedule":
+                    case "timeschedules":
                         await _client.EnqueueAsync(p =>
                         {
                             p.SendQueueMessage<DownloadTimeSchedules>(

@@ -149,6 +149,25 @@ namespace Flex
                 .WithInteropSubscription("queue", e => new RelayQueueMessage(e.ApplicationMessage))
                 .WithInteropSubscription("pipe", e => new DraravanPipeMessage(e.ApplicationMessage))
                 .WithInteropSubscription("license", e => new LicenseMessage(e.ApplicationMessage)));
+
+            // The door vendors, Engage (010), Isonas (013), AXIS (025) and ASSA (036): their stores,
+            // tree builders and access level services (MediatR and AutoMapper find their handlers
+            // and maps in the library). Their commands go out on the vendors' MQTT queues.
+            services.AddTransient<Hardware.Engage.Stores.Abstraction.IEngageStore, Hardware.Engage.Stores.EngageStore>();
+            services.AddTreeBuilderService<Hardware.Engage.Services.TreeBuilderService>();
+            services.AddAccessLevelGroupItemService<Hardware.Engage.Services.AccessLevelGroupItemsService>();
+            services.AddTransient<Hardware.Isonas.Stores.Abstraction.IIsonasStore, Hardware.Isonas.Stores.IsonasStore>();
+            services.AddTreeBuilderService<Hardware.Isonas.Services.TreeBuilderService>();
+            services.AddAccessLevelGroupItemService<Hardware.Isonas.Services.AccessLevelGroupItemsService>();
+            services.AddTransient<Hardware.Axis.Stores.Abstraction.IControllerStore, Hardware.Axis.Stores.ControllerStore>();
+            services.AddTransient<Hardware.Axis.Stores.Abstraction.IInputStore, Hardware.Axis.Stores.InputStore>();
+            services.AddTransient<Hardware.Axis.Stores.Abstraction.IReaderStore, Hardware.Axis.Stores.ReaderStore>();
+            services.AddTransient<Hardware.Axis.Stores.Abstraction.IAccessLevelStore, Hardware.Axis.Stores.AccessLevelStore>();
+            services.AddTreeBuilderService<Hardware.Axis.Services.TreeBuilderService>();
+            services.AddAccessLevelGroupItemService<Hardware.Axis.Services.AccessLevelGroupItemsService>();
+            services.AddAccessLevelPersonnelCredentialItemService<Hardware.Axis.Services.AccessLevelPersonnelCredentialListService>();
+            services.AddTransient<Hardware.Assa.Stores.Abstraction.ICardFormatStore, Hardware.Assa.Stores.CardFormatStore>();
+            services.AddTreeBuilderService<Hardware.Assa.Services.TreeBuilderService>();
         }
 
         public void Configure(IApplicationBuilder app)

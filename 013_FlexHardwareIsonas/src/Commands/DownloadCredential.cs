@@ -8,7 +8,7 @@ namespace Flex.Hardware.Isonas.Commands
     [OverrideMessageType("Command.DownloadCredential")]
     public class DownloadCredential : IsonasBaseMessage
     {
-        public long KeycardId { get; set; }
+        public int KeycardId { get; set; }
         public int OriginalPIN { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using Flex.Hardware.DataObjects.Conversion;
 using Flex.Hardware.DataObjects.Enumerations;
 using tblPanel = Flex.EntityFrameworkCore.Controller;
 

@@ -33,7 +33,7 @@ public class ControllerValidation : AbstractValidator<Controller>
             .WhenNotNull();
 
         RuleFor(p => p.CardFormats)
-            .CardFormats(serviceProvider)
+            .CardFormats(serviceProvider, false)
             .WhenNotNull();
 
         // Time and Communication are checked by their own validators, so their rules apply only

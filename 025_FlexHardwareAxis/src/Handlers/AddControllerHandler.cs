@@ -1,5 +1,4 @@
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Hardware.Axis.Commands;
 using Flex.Hardware.Axis.Messages;
 using Flex.Relay;
@@ -64,7 +63,7 @@ namespace Flex.Hardware.Axis.Handlers
                     // The same text goes to the audit record and the log so the two can be
                     // matched.
                     var message = $"Adding Axis controller {notification.Controller}";
-                    this._audit.AddAuditDetail("Audit Text", message);
+                    this._audit.AddAuditDetail("Audit Text", message, AuditPropertyTypeCode.String);
                     this._logger.LogVerbose(message);
 
                     // Reset and Connect are passed through from the request unchanged; the panel

@@ -1,6 +1,5 @@
 using Flex.API.Messages;
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Hardware.Axis.Commands;
 using Flex.Relay;
 using Gurock.SmartInspect;

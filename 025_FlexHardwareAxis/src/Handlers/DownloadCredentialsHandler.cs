@@ -1,6 +1,5 @@
 using Flex.API.Messages;
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Hardware.Axis.Commands;
 using Flex.Relay;
 using Gurock.SmartInspect;
@@ -10,6 +9,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Flex.Mqtt;
+using DownloadCredentials = Flex.API.Messages.DownloadCredentials;
 
 namespace Flex.Hardware.Axis.Handlers
 {

@@ -1,5 +1,4 @@
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Hardware.Axis.Messages;
 using Flex.Relay;
 using Gurock.SmartInspect;
@@ -15,7 +14,7 @@ namespace Flex.Hardware.Axis.Handlers
     /// The <see cref="MessageQueueHandler"/> class.
     /// </summary>
     /// <seealso cref="MediatR.INotificationHandler{Flex.Hardware.Axis.Messages.MessageQueue}" />
-    public class MessageQueueHandler : INotificationHandler<MessageQueue>
+    public class MessageQueueHandler : INotificationHandler<MessageQueue>, IRequestHandler<MessageQueue, string>
     {
         /// <summary>
         /// Applications Session
@@ -59,7 +58,7 @@ namespace Flex.Hardware.Axis.Handlers
                 {
                     // Uses the message's ToString for the audit text.
                     var message = $"Sending command to Axis Driver {notification.Message}";
-                    this._audit.AddAuditDetail("Audit Text", message);
+                    this._audit.AddAuditDetail("Audit Text", message, AuditPropertyTypeCode.String);
                     this._logger.LogVerbose(message);
 
                     // attach the correlation id to the message
@@ -79,6 +78,16 @@ namespace Flex.Hardware.Axis.Handlers
                     throw;
                 }
             }
+        }
+
+        /// <summary>
+        /// Sent as a request (as the controller store sends it), the message is queued the same
+        /// way and its correlation id is the answer.
+        /// </summary>
+        async Task<string> IRequestHandler<MessageQueue, string>.Handle(MessageQueue request, CancellationToken cancellationToken)
+        {
+            await this.Handle(request, cancellationToken);
+            return request.Message.CorrelationId;
         }
     }
 }

@@ -1,5 +1,4 @@
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Hardware.Axis.Commands;
 using Flex.Hardware.Axis.Messages;
 using Flex.Relay;
@@ -61,7 +60,7 @@ namespace Flex.Hardware.Axis.Handlers
                 try
                 {
                     var message = $"Removing Axis controller {notification.Controller}";
-                    this._audit.AddAuditDetail("Audit Text", message);
+                    this._audit.AddAuditDetail("Audit Text", message, AuditPropertyTypeCode.String);
                     this._logger.LogVerbose(message);
 
                     // Only the controller key is needed to remove it; tag and station zero mark a

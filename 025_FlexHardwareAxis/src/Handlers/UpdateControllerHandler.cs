@@ -1,5 +1,4 @@
 using Flex.Audit;
-using Flex.Common.Exceptions;
 using Flex.Hardware.Axis.Commands;
 using Flex.Hardware.Axis.Messages;
 using Flex.Relay;
@@ -59,7 +58,7 @@ namespace Flex.Hardware.Axis.Handlers
                 try
                 {
                     var message = $"Updating Axis controller {notification.Controller}";
-                    this._audit.AddAuditDetail("Audit Text", message);
+                    this._audit.AddAuditDetail("Audit Text", message, AuditPropertyTypeCode.String);
                     this._logger.LogVerbose(message);
 
                     // Only the key is sent; the driver must read the current settings itself.

@@ -1,3 +1,23 @@
+using Flex.API.DataObjects;
+using Flex.Audit;
+using Flex.Authorization;
+using Flex.Common.License;
+using Flex.Common.Validation;
+using Flex.EntityFrameworkCore;
+using Flex.Hardware.Axis.Commands;
+using Flex.Hardware.DataObjects;
+using Flex.Hardware.Services.Abstractions;
+using Flex.Mqtt;
+using Flex.Privileges;
+using Flex.Privileges.Enumerators;
+using Flex.Privileges.Extensions;
+using Gurock.SmartInspect;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Memory;
+using MQTTnet.Extensions.ManagedClient;
+using Z.EntityFramework.Plus;
+using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
+
 namespace Flex.Hardware.Axis.Services;
 
 public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
@@ -498,8 +518,8 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
         _logger.LogEnumerable(Level.Debug, "Supported Items", supportedItems);
         foreach (var item in supportedItems)
         {
-            var security = UserRights.Operators.ToSecurityLevel(null, item.SecurityLevel);
-            var bKeepAccessLevel = _operatorRights[security].HasPermission();
+            var itemSecurity = UserRights.Operators.ToSecurityLevel(null, item.SecurityLevel);
+            var bKeepAccessLevel = _operatorRights[itemSecurity].HasPermission();
             if (!bKeepAccessLevel)
                 item.CanAssign = false;
         }

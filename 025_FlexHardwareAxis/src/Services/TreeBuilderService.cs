@@ -5,6 +5,7 @@ using Flex.Hardware.DataObjects;
 using Flex.Hardware.Services.Abstractions;
 using Flex.Hardware.Axis.TreeBuilder;
 using Gurock.SmartInspect;
+using ISession = Gurock.SmartInspect.ISession;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 

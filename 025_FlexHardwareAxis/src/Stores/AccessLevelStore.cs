@@ -9,6 +9,7 @@ using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using System.Linq;
 using Flex.Hardware.Axis.DataObjects;
+using Door = Flex.Hardware.Axis.DataObjects.Door;
 using Gurock.SmartInspect;
 using Flex.Localization.Liquid;
 using Flex.Localization;
@@ -97,6 +98,36 @@ namespace Flex.Hardware.Axis.Stores
                 _logger.LogException(message, ex);
                 return new StoreResult<IEnumerable<Door>>(StoreOperationResult.Error, message);
             }
+        }
+
+        /// <summary>
+        /// The credentials of the group's AXIS levels, with their cardholders; an unknown group or
+        /// one without credentials has none.
+        /// </summary>
+        public StoreResult<IEnumerable<AccessLevelGroupCredentialMember>> LookupPersonnelCredentialMembers(Guid groupKey)
+        {
+            var members = (from G in _context.Groups
+                           where G.UniqueKey == groupKey
+                           from ALG in _context.AccessLevelGroups
+                           where ALG.GroupID == G.GroupID && ALG.SrcSystem == Globals.SourceSystem
+                           from AL in _context.AxisLevels
+                           where AL.ID == ALG.SSPAccessLevel
+                           from LC in AL.Credentials
+                           select new AccessLevelGroupCredentialMember
+                           {
+                               Active = LC.Keycard.Active,
+                               CardType = LC.Keycard.Cardtype ?? 0,
+                               Department = LC.Keycard.Personnel.Department,
+                               FirstName = LC.Keycard.Personnel.FirstName,
+                               LastName = LC.Keycard.Personnel.LastName,
+                               LegacyCardNumber = LC.Keycard.KeyNumber == null ? null : LC.Keycard.KeyNumber.ToString(),
+                               Location = LC.Keycard.Personnel.Location,
+                               CardholderType = LC.Keycard.Personnel.PersonnelType,
+                               PersonnelKey = LC.Keycard.Personnel.UniqueKey,
+                               CredentialKey = LC.Keycard.UniqueKey
+                           }).ToList();
+
+            return new StoreResult<IEnumerable<AccessLevelGroupCredentialMember>>(StoreOperationResult.OK, members);
         }
     }
 }

@@ -80,7 +80,7 @@ public class ControllerStore : Abstraction.IControllerStore
         {
             case 1:
             {
-                return await _context.Controllers.CountAsync();
+                return await _context.AxisControllers.CountAsync();
             }
 
             default:

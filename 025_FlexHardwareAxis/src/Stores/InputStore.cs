@@ -9,6 +9,7 @@ using AutoMapper.QueryableExtensions;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.Axis.DataObjects;
+using InputPoint = Flex.Hardware.Axis.DataObjects.InputPoint;
 using Flex.Hardware.Axis.Extensions;
 using Flex.Hardware.Axis.Stores.Abstraction;
 using Gurock.SmartInspect;

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.Axis.DataObjects;
+using Reader = Flex.Hardware.Axis.DataObjects.Reader;
 using Flex.Hardware.Axis.Stores.Abstraction;
 using Gurock.SmartInspect;
 using MediatR;

@@ -11,9 +11,10 @@ using Gurock.SmartInspect;
 using Flex.Localization;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
-using Extensions = AutoMapper.QueryableExtensions.Extensions;
-
 namespace Flex.Hardware.Assa.Stores;
+
+// Inside the namespace, so that it is not hidden by the namespace Flex.Hardware.Extensions.
+using Extensions = AutoMapper.QueryableExtensions.Extensions;
 
 public class CardFormatStore : ICardFormatStore
 {

@@ -1,0 +1,9 @@
+namespace Flex.Hardware.Axis.DataObjects.Enumerations
+{
+    /// <summary>
+    /// The full duplex RS-485 protocol of a reader, as the controller's settings store its number.
+    /// </summary>
+    public enum Rs485FdProtocol
+    {
+    }
+}
