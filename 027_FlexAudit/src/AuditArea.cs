@@ -50,6 +50,12 @@ public enum AuditArea
     General = None,
     Groups = AccessLevels,
     TIM = Hardware,
+    // The names the door vendors (010, 013, 025, 036) audit their actions under.
+    Controller = Hardware,
+    Devices = Hardware,
+    Doors = Hardware,
+    HardwareControllers = Hardware,
+    Other = None,
     // The name the UI (029) audits its views of a cardholder's record under.
     Master = Personnel
 }

@@ -16,5 +16,7 @@ public enum AuditPropertyTypeCode
     TaskId = 7,
     // The name the UI's audit view (029) gives the details of scheduled tasks.
     ScheduledTask = TaskId,
-    Password = 8
+    Password = 8,
+    // A text that informs (the door vendors' audit texts).
+    Information = String
 }

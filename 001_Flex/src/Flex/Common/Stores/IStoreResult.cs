@@ -51,6 +51,17 @@ public enum StoreOperationResult
     GeneralError = InternalError,
     UnknownError = InternalError,
 
+    // The names the door vendors' (010, 013, 025, 036) stores use.
+    Updated = Success,
+    NoChanges = NotModified,
+    Conflict = Failed,
+    OperationFailed = Failed,
+    NoRecord = NotFound,
+    RecordNotFoundError = NotFound,
+    DatabaseProcessingError = OperationError,
+    SqlFailure = OperationError,
+    StoreError = InternalError,
+
     // The names the UI's cardholder store (029) answers with.
     Successful = Success,
     ReferenceNotFound = NotFound,
