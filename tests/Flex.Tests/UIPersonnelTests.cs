@@ -1,0 +1,57 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Xunit;
+
+namespace Flex.Tests;
+
+/// <summary>
+/// The UI's endpoints (029) as Flex.Api serves them: the cardholder search of UI/Personnel on
+/// cardholders added through API v2, and the client's settings and the licence, which need no sign-in.
+/// </summary>
+[Collection("api")]
+public class UIPersonnelTests(ApiHosts hosts)
+{
+    [Theory]
+    [InlineData("last", "Love{0}", "Ada,Alan")]
+    [InlineData("first", "Alan{0}", "Alan")]
+    [InlineData("full", "Ada{0}", "Ada")]
+    [InlineData("department", "Engines{0}", "Alan")]
+    [InlineData("card", "{1}", "Ada")]
+    [InlineData("unknown", "Love{0}", "")]
+    public async Task PersonnelSearchFindsCardholdersAddedThroughTheApi(string field, string search, string expected)
+    {
+        var (suffix, card) = (Guid.NewGuid().ToString("N")[..8], Random.Shared.Next(100_000, 2_000_000_000));
+        var ada = await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Ada" + suffix, lastName = "Love" + suffix }));
+        await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Alan" + suffix, lastName = "Love" + suffix, department = "Engines" + suffix }));
+        await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{ada.GetProperty("uniqueKey").GetGuid()}/credential",
+            new { cardNumber = (ulong)card, facilityCode = 10, cardType = 1 }));
+
+        var found = await ApiHosts.Data(await hosts.Api.GetAsync($"/UI/Personnel?field={field}&search={string.Format(search, suffix, card)}"));
+
+        // A field that names no search finds nobody: an empty page.
+        var data = found.GetProperty("result").GetProperty("data");
+        Assert.Equal(field, found.GetProperty("searchType").GetString());
+        Assert.Equal(expected, data.ValueKind == JsonValueKind.Null ? "" : string.Join(",", data.EnumerateArray()
+            .Select(p => p.GetProperty("firstName").GetString()!.Replace(suffix, "")).Order()));
+    }
+
+    [Fact]
+    public async Task AnOperatorWithEveryRightHasEverySearch()
+    {
+        var searches = await ApiHosts.Data(await hosts.Api.GetAsync("/UI/Personnel/AvailableSearches"));
+
+        Assert.Equal(new[] { "full", "first", "last", "location", "department", "card", "expiration" },
+            searches.EnumerateArray().Select(p => p.GetProperty("token").GetString()));
+    }
+
+    [Theory]
+    [InlineData("/appsettings.json", HttpStatusCode.OK, """{"BackgroundWorker":false}""")]
+    [InlineData("/License", HttpStatusCode.NotFound, "Unable to load license")]
+    public async Task ClientSettingsAndLicenceNeedNoSignIn(string path, HttpStatusCode status, string body)
+    {
+        var response = await hosts.Anonymous.GetAsync(path);
+
+        Assert.Equal((status, body), (response.StatusCode, await response.Content.ReadAsStringAsync()));
+    }
+}
