@@ -21,13 +21,14 @@ public class UIPersonnelTests(ApiHosts hosts)
     [InlineData("unknown", "Love{0}", "")]
     public async Task PersonnelSearchFindsCardholdersAddedThroughTheApi(string field, string search, string expected)
     {
+        await using var ui = await UIOperator.SignInAsync(hosts);
         var (suffix, card) = (Guid.NewGuid().ToString("N")[..8], Random.Shared.Next(100_000, 2_000_000_000));
-        var ada = await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Ada" + suffix, lastName = "Love" + suffix }));
-        await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Alan" + suffix, lastName = "Love" + suffix, department = "Engines" + suffix }));
-        await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{ada.GetProperty("uniqueKey").GetGuid()}/credential",
+        var ada = await ApiHosts.Data(await ui.Client.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Ada" + suffix, lastName = "Love" + suffix }));
+        await ApiHosts.Data(await ui.Client.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Alan" + suffix, lastName = "Love" + suffix, department = "Engines" + suffix }));
+        await ApiHosts.Data(await ui.Client.PostAsJsonAsync($"/api/v2/cardholder/{ada.GetProperty("uniqueKey").GetGuid()}/credential",
             new { cardNumber = (ulong)card, facilityCode = 10, cardType = 1 }));
 
-        var found = await ApiHosts.Data(await hosts.Api.GetAsync($"/UI/Personnel?field={field}&search={string.Format(search, suffix, card)}"));
+        var found = await ApiHosts.Data(await ui.Client.GetAsync($"/UI/Personnel?field={field}&search={string.Format(search, suffix, card)}"));
 
         // A field that names no search finds nobody: an empty page.
         var data = found.GetProperty("result").GetProperty("data");
@@ -39,7 +40,8 @@ public class UIPersonnelTests(ApiHosts hosts)
     [Fact]
     public async Task AnOperatorWithEveryRightHasEverySearch()
     {
-        var searches = await ApiHosts.Data(await hosts.Api.GetAsync("/UI/Personnel/AvailableSearches"));
+        await using var ui = await UIOperator.SignInAsync(hosts);
+        var searches = await ApiHosts.Data(await ui.Client.GetAsync("/UI/Personnel/AvailableSearches"));
 
         Assert.Equal(new[] { "full", "first", "last", "location", "department", "card", "expiration" },
             searches.EnumerateArray().Select(p => p.GetProperty("token").GetString()));
