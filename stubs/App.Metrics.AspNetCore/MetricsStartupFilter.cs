@@ -46,10 +46,16 @@ namespace App.Metrics.AspNetCore
             next(app);
         };
 
-        private static System.Threading.Tasks.Task Write(HttpContext context, IMetricsRoot metrics, Formatters.IMetricsOutputFormatter formatter)
+        /// <summary>
+        /// The formatters write synchronously (and may close the stream), so the snapshot is
+        /// formatted in memory first.
+        /// </summary>
+        private static async System.Threading.Tasks.Task Write(HttpContext context, IMetricsRoot metrics, Formatters.IMetricsOutputFormatter formatter)
         {
+            using var buffer = new System.IO.MemoryStream();
+            await formatter.WriteAsync(buffer, metrics.Snapshot.Get(), context.RequestAborted);
             context.Response.ContentType = formatter.MediaType.ContentType;
-            return formatter.WriteAsync(context.Response.Body, metrics.Snapshot.Get(), context.RequestAborted);
+            await context.Response.Body.WriteAsync(buffer.ToArray(), context.RequestAborted);
         }
     }
 }
