@@ -511,8 +511,7 @@ namespace Flex.Hardware.Engage.Services
                         SrcSystem = Globals.SourceSystem,
                         UniqueKey = Guid.NewGuid()
                     };
-                    // The link and the level are only tracked here; they reach the database in the
-                    // single SaveChangesAsync below, together with the door rows.
+                    // The link is only tracked here; it reaches the database with the next save.
                     await _context.AccessLevelGroups.AddAsync(link);
                 }
 
@@ -529,12 +528,14 @@ namespace Flex.Hardware.Engage.Services
                         ValidTo = Flex.Common.Globals.DefaultDateTime,
                     };
                     await _context.EngageLevels.AddAsync(level);
+                    // Saved now, so that the level's UniqueKey, which keys its door rows and the
+                    // download, is the one the database gives it.
+                    await _context.SaveChangesAsync();
                 }
 
-                // This filters LevelKey by the level id (SSPAccessLevel), while new rows below
-                // store level.UniqueKey. EditItems and DeleteItems match on UniqueKey.
+                // Door rows are keyed by the level's UniqueKey, as EditItems and DeleteItems match them.
                 var accessLevels = await _context.EngageLevelsDoors
-                    .Where(p => p.LevelKey == link.SSPAccessLevel)
+                    .Where(p => p.LevelKey == level.UniqueKey)
                     .Select(p => p.DoorReference)
                     .ToListAsync();
                 var downloads = new List<string>();
@@ -566,8 +567,6 @@ namespace Flex.Hardware.Engage.Services
                         TimeScheduleKey = time.UniqueKey,
                     });
 
-                    // level.UniqueKey is read before saving. For a newly created level it holds
-                    // whatever value the entity has before insert.
                     await _context.EngageLevelsDoors.AddAsync(new EngageLevelsDoor
                     {
                         LevelKey = level.UniqueKey,
@@ -576,8 +575,7 @@ namespace Flex.Hardware.Engage.Services
                     });
                 }
 
-                // Nothing is saved or queued when every door was skipped and no link or level had
-                // to be created.
+                // Nothing more is saved or queued when every door was skipped.
                 if (!_context.HasChanges())
                 {
                     return Array.Empty<AccessLevelGroupItem>();
