@@ -32,9 +32,10 @@ ON CONFLICT DO NOTHING;
 INSERT INTO dbo."Axis.Doors" ("UniqueKey", "Name", "Description", "Controller", "ID")
 VALUES ('a1000000-0000-4000-8000-000000002501', 'Axis Door', 'Axis Door', 'a1000000-0000-4000-8000-000000002401', 1)
 ON CONFLICT DO NOTHING;
-INSERT INTO dbo."DSR.DSR" ("ID", "Description", "Status", "Version", "UniqueKey")
-VALUES (1, 'Sample Door Service Router', 0, '1.0', 'a1000000-0000-4000-8000-000000002601')
-ON CONFLICT DO NOTHING;
-INSERT INTO dbo."DSR.AccessPoint" ("ID", "DSRID", "Description", "Confirmed", "UniqueKey")
-VALUES (1, 1, 'Assa Door', 1, 'a1000000-0000-4000-8000-000000002701')
-ON CONFLICT DO NOTHING;
+-- The router and its access point are numbered by the database.
+INSERT INTO dbo."DSR.DSR" ("Description", "Status", "Version", "UniqueKey")
+SELECT 'Sample Door Service Router', 0, '1.0', 'a1000000-0000-4000-8000-000000002601'
+WHERE NOT EXISTS (SELECT 1 FROM dbo."DSR.DSR" WHERE "UniqueKey" = 'a1000000-0000-4000-8000-000000002601');
+INSERT INTO dbo."DSR.AccessPoint" ("DSRID", "Description", "Confirmed", "UniqueKey")
+SELECT "ID", 'Assa Door', 1, 'a1000000-0000-4000-8000-000000002701' FROM dbo."DSR.DSR" WHERE "UniqueKey" = 'a1000000-0000-4000-8000-000000002601'
+AND NOT EXISTS (SELECT 1 FROM dbo."DSR.AccessPoint" WHERE "UniqueKey" = 'a1000000-0000-4000-8000-000000002701');

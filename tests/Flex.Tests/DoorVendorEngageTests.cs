@@ -3,7 +3,6 @@ using System.Net.Http.Json;
 using Flex.Common.Validation;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Engage.Services;
-using Flex.Hardware.Messages;
 using FluentValidation;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -27,7 +26,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
         var door = await SeedAsync();
         await using var queue = await DoorVendors.QueueAsync(hosts, "engage-system");
 
-        await DoorVendors.PublishAsync(hosts, new DoorMode { DoorKey = door.Key, Mode = mode });
+        await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsJsonAsync($"/api/v2/hardware/door/{door.Key}/mode", mode));
 
         var message = await queue.NextAsync(p => (string)p["Params"]["UniqueKey"] == door.Key.ToString());
         Assert.Equal(command, (string)message["MessageType"]);
@@ -40,7 +39,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
         var door = await SeedAsync();
         await using var queue = await DoorVendors.QueueAsync(hosts, "engage-system");
 
-        await DoorVendors.PublishAsync(hosts, new MomentaryUnlockDoor { DoorKey = door.Key });
+        await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsync($"/api/v2/hardware/door/{door.Key}/momentaryunlock", null));
 
         var message = await queue.NextAsync(p => (string)p["Params"]["UniqueKey"] == door.Key.ToString());
         Assert.Equal("Command.MomentaryUnlock", (string)message["MessageType"]);
@@ -94,14 +93,14 @@ public class DoorVendorEngageTests(ApiHosts hosts)
         try
         {
             using (var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts)))
-                Assert.Single(await DoorVendors.Create<AccessLevelGroupItemsService>(scope)
+                Assert.Single(await ActivatorUtilities.CreateInstance<AccessLevelGroupItemsService>(scope.ServiceProvider)
                     .AddItems(group, new[] { new AccessLevelGroupAddItem { UniqueKey = door.Key, TimeScheduleKey = schedule } }, false));
 
             var message = await queue.NextAsync(p => (string)p["Params"]["DoorReferences"]?[0] == door.Key.ToString());
             Assert.Equal("Command.DownloadAccessLevel", (string)message["MessageType"]);
             using (var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts)))
             {
-                var item = Assert.Single(await DoorVendors.Create<AccessLevelGroupItemsService>(scope).GetItems(group));
+                var item = Assert.Single(await ActivatorUtilities.CreateInstance<AccessLevelGroupItemsService>(scope.ServiceProvider).GetItems(group));
                 Assert.Equal((door.Key, "13:Door", schedule, "Engage hours", true), (item.UniqueKey, item.Type, item.TimeScheduleKey.Value, item.TimeScheduleDescription, item.CanAssign));
             }
         }
@@ -130,7 +129,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
             new AccessLevelGroupAddItem { UniqueKey = Guid.NewGuid(), TimeScheduleKey = second, SupportedTimeScheduleKeys = new[] { new AccessLevelGroupItemTimeSchedule { DoorKey = door, TimeScheduleKey = second } } },
         };
 
-        var failures = (await DoorVendors.Create<AccessLevelGroupItemsService>(scope).ValidateTimeSchedules(items)).Cast<ValidationFailure>().ToArray();
+        var failures = (await ActivatorUtilities.CreateInstance<AccessLevelGroupItemsService>(scope.ServiceProvider).ValidateTimeSchedules(items)).Cast<ValidationFailure>().ToArray();
 
         Assert.Equal(new[] { (Severity.Error, (string)null), (Severity.Info, "TimeScheduleSync") }, failures.Select(p => (p.Severity, p.ErrorCode)));
         Assert.Equal(first, failures[1].FormattedMessageArguments);

@@ -1,8 +1,8 @@
 using System.Net.Http.Json;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Isonas.Services;
-using Flex.Hardware.Messages;
 using Npgsql;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using Door = Flex.Hardware.Isonas.TreeBuilder.Door;
 using IsonasController = Flex.EntityFrameworkCore.IsonasController;
@@ -26,7 +26,7 @@ public class DoorVendorIsonasTests(ApiHosts hosts)
         var (key, site) = await SeedAsync();
         await using var queue = await DoorVendors.QueueAsync(hosts, "isonas-system");
 
-        await DoorVendors.PublishAsync(hosts, new DoorMode { DoorKey = key, Mode = mode });
+        await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsJsonAsync($"/api/v2/hardware/door/{key}/mode", mode));
 
         var message = await queue.NextAsync(p => (int?)p["Params"]["Site"] == site);
         Assert.Equal(command, (string)message["MessageType"]);
@@ -69,7 +69,7 @@ public class DoorVendorIsonasTests(ApiHosts hosts)
     public async Task TreeHoldsTheAllowedEnabledDoorsThatTheFilterTakes()
     {
         using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
-        var service = DoorVendors.Create<TreeBuilderService>(scope);
+        var service = ActivatorUtilities.CreateInstance<TreeBuilderService>(scope.ServiceProvider);
         IsonasController lobby = new() { Site = 1, ID = 1, Name = "Lobby", UniqueKey = Guid.NewGuid() }, dock = new() { Site = 1, ID = 2, Name = "Dock", UniqueKey = Guid.NewGuid() };
         var allowed = new[] { new FilteredItem { UniqueKey = lobby.UniqueKey } };
 

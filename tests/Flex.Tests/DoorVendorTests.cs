@@ -1,8 +1,5 @@
 using System.Runtime.CompilerServices;
 using System.Security.Claims;
-using Flex.Hardware.Services;
-using Flex.Hardware.Services.Abstractions;
-using MediatR;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using MQTTnet.Extensions.ManagedClient;
@@ -12,8 +9,7 @@ namespace Flex.Tests;
 
 /// <summary>
 /// What the door vendors' tests share: a recording subscriber of a vendor's queue once the host's
-/// relay listens, the host's services in a scope of their own, and a vendor service made as the
-/// host makes it with the hardware core's filtering.
+/// relay listens, and an operator of their own, signed in or as a request's scope.
 /// </summary>
 internal static class DoorVendors
 {
@@ -26,12 +22,6 @@ internal static class DoorVendors
         for (var i = 0; i < 100 && !client.IsConnected; i++)
             await Task.Delay(100);
         return await RelayTests.SubscribeAsync(queue);
-    }
-
-    public static async Task PublishAsync(ApiHosts hosts, INotification notification)
-    {
-        using var scope = hosts.Services.CreateScope();
-        await scope.ServiceProvider.GetRequiredService<IMediator>().Publish(notification);
     }
 
     private static readonly ConditionalWeakTable<ApiHosts, Task<(HttpClient Api, Guid Key)>> Operators = new();
@@ -68,34 +58,28 @@ internal static class DoorVendors
         };
         return scope;
     }
-
-    /// <summary>
-    /// A vendor's service of the scope, given the hardware core's filtering.
-    /// </summary>
-    public static T Create<T>(IServiceScope scope)
-    {
-        var filtering = ActivatorUtilities.CreateInstance<Filtering>(scope.ServiceProvider);
-        return ActivatorUtilities.CreateInstance<T>(scope.ServiceProvider, filtering);
-    }
 }
 
 /// <summary>
 /// The door vendors' tree builders keep their licence check: without a licence file their branch of
-/// the tree stays empty, whatever doors the database holds.
+/// the hardware tree stays empty, whatever doors the database holds.
 /// </summary>
 [Collection("api")]
 public class DoorVendorTreeTests(ApiHosts hosts)
 {
-    [Theory]
-    [InlineData(typeof(Flex.Hardware.Engage.Services.TreeBuilderService))]
-    [InlineData(typeof(Flex.Hardware.Isonas.Services.TreeBuilderService))]
-    [InlineData(typeof(Flex.Hardware.Axis.Services.TreeBuilderService))]
-    [InlineData(typeof(Flex.Hardware.Assa.Services.TreeBuilderService))]
-    public async Task TreeBuilderGivesNoBranchWithoutALicence(Type builder)
+    [Fact]
+    public async Task TreeHasNoDoorVendorBranchWithoutALicence()
     {
-        using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
-        var service = (ITreeBuilderService)ActivatorUtilities.CreateInstance(scope.ServiceProvider, builder, ActivatorUtilities.CreateInstance<Filtering>(scope.ServiceProvider));
+        var name = "tree-" + Guid.NewGuid().ToString("N")[..10];
+        await hosts.Execute("""
+            INSERT INTO dbo."Isonas.Controller" ("Site", "ID", "Name", "Description", ip_packet_timeout) VALUES (1, @id, @name, @name, 0);
+            INSERT INTO dbo."Axis.Controller" ("UniqueKey", "Name", "Description", "ID") VALUES (gen_random_uuid(), @name, @name, @id);
+            INSERT INTO dbo."DSR.DSR" ("Description", "Status", "Version") VALUES (@name, 0, '1.0');
+            INSERT INTO dbo."Engage.Sites" ("SiteNumber", "SiteKey", "SiteName", "SiteReference") VALUES (@id, 'tree', @name, @name);
+            """, ("id", Random.Shared.Next(100_000, 900_000)), ("name", name));
 
-        Assert.Empty(await service.BuildTreeAsync(new HashSet<string>(), false, "", Guid.Empty, new QueryCollection()));
+        var tree = await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).GetAsync($"/api/v2/hardware/tree?filter={name}"));
+
+        Assert.Empty(tree.EnumerateArray());
     }
 }
