@@ -57,11 +57,10 @@ public class AccessLevelGroupItemsExecutor
             
             var license = _licenseService.GetLicense<DRARAVANFusion>();
 
-            // Without a license no module runs (a module's LicenseCheck takes no null license).
             // Only modules whose LicenseCheck passes for the current license run, in ascending
             // Order, so a lower Order module always contributes its items first in the returned
             // list.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderBy(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderBy(p => p.Order))
             {
                 try
                 {
@@ -118,7 +117,7 @@ public class AccessLevelGroupItemsExecutor
 
             // Unlike the other list methods this one takes no input, so every licensed module is
             // always asked.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderBy(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderBy(p => p.Order))
             {
                 try
                 {
@@ -164,7 +163,7 @@ public class AccessLevelGroupItemsExecutor
 
             // Each module reports its own items for the group; the result is their concatenation
             // in module order, with no merging of duplicates.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderBy(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderBy(p => p.Order))
             {
                 try
                 {
@@ -210,7 +209,7 @@ public class AccessLevelGroupItemsExecutor
 
             // Adds run in ascending Order, the reverse of Delete and DeleteItems, so modules with
             // a lower Order add their items before those that may depend on them.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderBy(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderBy(p => p.Order))
             {                
                 try
                 {
@@ -266,7 +265,7 @@ public class AccessLevelGroupItemsExecutor
 
             // Deletion runs in descending Order, the reverse of AddItems, so modules with a higher
             // Order remove their data before those with a lower Order.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderByDescending(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderByDescending(p => p.Order))
             {
                 try
                 {
@@ -317,7 +316,7 @@ public class AccessLevelGroupItemsExecutor
             var license = _licenseService.GetLicense<DRARAVANFusion>();
 
             // Items are removed in descending Order, matching Delete.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderByDescending(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderByDescending(p => p.Order))
             {    
                 try
                 {
@@ -369,7 +368,7 @@ public class AccessLevelGroupItemsExecutor
             var license = _licenseService.GetLicense<DRARAVANFusion>();
             
             // Edits run in ascending Order, matching AddItems.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderBy(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderBy(p => p.Order))
             {
                 try
                 {
@@ -424,7 +423,7 @@ public class AccessLevelGroupItemsExecutor
             
             // Validation failures from all licensed modules are combined; an empty list means no
             // module reported a problem.
-            foreach (var service in _services.Where(p => license != null && p.LicenseCheck(license)).OrderBy(p => p.Order))
+            foreach (var service in _services.Where(p => p.LicenseCheck(license)).OrderBy(p => p.Order))
             {
                 try
                 {
