@@ -21,14 +21,16 @@ public class HardwareRulesTests(ApiHosts hosts)
     [Theory]
     [InlineData("POST", "/api/v2/hardware/accesslevel/group", """{"name":"No level"}""", "'Security Level' must not be empty.")]
     [InlineData("POST", "/api/v2/hardware/accesslevel/group", """{"name":"Backwards","securityLevel":1,"activation":"2030-01-02","deactivation":"2030-01-01"}""", "Activation cannot be greater than deactivation date.")]
-    [InlineData("POST", "/api/v2/hardware/accesslevel/group", """{"name":"Hardware rules group","securityLevel":1}""", "An access level group already exists with the same name")]
+    [InlineData("PUT", "/api/v2/hardware/accesslevel/group/00000000-0000-0000-0000-00000000bbbb", """{"name":"Hardware rules group"}""", "A group name with 'Hardware rules group' already exists.")]
     [InlineData("DELETE", "/api/v2/hardware/accesslevel/group/00000000-0000-0000-0000-00000000aaaa", "", "Access level group does not exist")]
-    [InlineData("PUT", "/api/v2/hardware/accesslevel/group/00000000-0000-0000-0000-00000000aaaa/items", "[]", "Access level group does not exist")]
     public async Task AccessLevelGroupRequestIsRefusedWithTheRulesMessage(string method, string url, string body, string message)
     {
+        // Two groups: the name of the one, and the one whose name is changed (...bbbb).
         await hosts.Execute("""
             INSERT INTO dbo."Groups" ("GroupName", "GroupType", "SubGroupType", "RightsMask", "UniqueKey")
-            SELECT @name, 1, 0, 1048577, gen_random_uuid() WHERE NOT EXISTS (SELECT 1 FROM dbo."Groups" WHERE "GroupName" = @name)
+            SELECT @name, 1, 0, 1048577, gen_random_uuid() WHERE NOT EXISTS (SELECT 1 FROM dbo."Groups" WHERE "GroupName" = @name);
+            INSERT INTO dbo."Groups" ("GroupName", "GroupType", "SubGroupType", "RightsMask", "UniqueKey")
+            SELECT @name || ' renamed', 1, 0, 1048577, '00000000-0000-0000-0000-00000000bbbb' WHERE NOT EXISTS (SELECT 1 FROM dbo."Groups" WHERE "UniqueKey" = '00000000-0000-0000-0000-00000000bbbb');
             """, ("name", ExistingGroup));
 
         try
@@ -41,7 +43,7 @@ public class HardwareRulesTests(ApiHosts hosts)
         }
         finally
         {
-            await hosts.Execute("""DELETE FROM dbo."Groups" WHERE "GroupName" = @name""", ("name", ExistingGroup));
+            await hosts.Execute("""DELETE FROM dbo."Groups" WHERE "GroupName" = @name OR "UniqueKey" = '00000000-0000-0000-0000-00000000bbbb'""", ("name", ExistingGroup));
         }
     }
 

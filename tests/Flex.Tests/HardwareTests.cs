@@ -166,26 +166,36 @@ public class HardwareTests(ApiHosts hosts)
         }
     }
 
+    /// <summary>
+    /// A group as an installation holds it is listed and edited; making, filling and deleting one go
+    /// through the vendors' item services, which refuse without a licence.
+    /// </summary>
     [Fact]
-    public async Task AnAccessLevelGroupIsMadeGivenItemsListedEditedAndDeleted()
+    public async Task AnAccessLevelGroupIsListedAndEditedAndItsItemsWaitForTheLicence()
     {
         var api = await hosts.NewOperatorAsync();
-        var name = "hw-" + Guid.NewGuid().ToString("N")[..10];
-        var made = await ApiHosts.Data(await api.PostAsJsonAsync("/api/v2/hardware/accesslevel/group", new { name, description = "Made by the hardware tests", securityLevel = 1 }));
-        var key = made.GetProperty("uniqueKey").GetGuid();
+        var (key, name) = (Guid.NewGuid(), "hw-" + Guid.NewGuid().ToString("N")[..10]);
+        await hosts.Execute("""
+            INSERT INTO dbo."Groups" ("GroupName", "GroupDescription", "GroupType", "SubGroupType", "RightsMask", "UniqueKey") VALUES (@name, 'Held by the installation', 1, 0, 1048577, @key)
+            """, ("name", name), ("key", key));
         try
         {
-            await ApiHosts.Data(await api.PostAsJsonAsync($"/api/v2/hardware/accesslevel/group/{key}/items", Array.Empty<object>()));
             var listed = await ApiHosts.Data(await api.GetAsync("/api/v2/hardware/accesslevel/groups"));
             Assert.True(listed.EnumerateArray().Single(p => p.GetProperty("uniqueKey").GetGuid() == key).GetProperty("canAssign").GetBoolean());
 
-            await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/hardware/accesslevel/group/{key}", new { description = "Edited by the hardware tests" }));
-            var group = await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/accesslevel/group/{key}"));
-            Assert.Equal((name, "Edited by the hardware tests"), (group.GetProperty("name").GetString(), group.GetProperty("description").GetString()));
-            Assert.Equal(0, (await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/accesslevel/group/{key}/items"))).GetArrayLength());
+            var edited = await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/hardware/accesslevel/group/{key}", new { description = "Edited by the hardware tests" }));
+            Assert.Equal((name, "Edited by the hardware tests"), (edited.GetProperty("name").GetString(), edited.GetProperty("description").GetString()));
 
-            await ApiHosts.Data(await api.DeleteAsync($"/api/v2/hardware/accesslevel/group/{key}"));
-            await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/accesslevel/group/{key}"), HttpStatusCode.NotFound);
+            foreach (var refused in new[]
+                     {
+                         await api.PostAsJsonAsync("/api/v2/hardware/accesslevel/group", new { name = name + "b", securityLevel = 1 }),
+                         await api.PostAsJsonAsync($"/api/v2/hardware/accesslevel/group/{key}/items", new[] { new { uniqueKey = Guid.NewGuid() } }),
+                         await api.DeleteAsync($"/api/v2/hardware/accesslevel/group/{key}")
+                     })
+            {
+                Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+                Assert.Contains("\"ParamName\":\"license\"", await refused.Content.ReadAsStringAsync());
+            }
         }
         finally
         {

@@ -113,7 +113,8 @@ namespace Flex
             services.AddCors();
             // The hub protocol of Newtonsoft.Json, as the client speaks it: a status's extension data goes out with it.
             services.AddSignalR().AddNewtonsoftJsonProtocol();
-            services.AddControllersWithViews()
+            // Plain text bodies (the dispatch text of an alarm's acknowledgement, 002) besides JSON.
+            services.AddControllersWithViews(p => p.InputFormatters.Add(new Flex.Common.Formatter.TextPlainInputFormatter()))
                 .AddApplicationPart(typeof(BaseController).Assembly)
                 .AddNewtonsoftJson();
             services.AddHealthChecks();
