@@ -21,6 +21,7 @@ namespace Flex.EntityFrameworkCore
         public virtual DbSet<AccessArea> AccessAreas { get; set; }
         public virtual DbSet<AccessLevelDescription> AccessLevelDescriptions { get; set; }
         public virtual DbSet<AccessLevelGroup> AccessLevelGroups { get; set; }
+        public virtual DbSet<AccessLevel> AccessLevels { get; set; }
         public virtual DbSet<Acknowlegement> Acknowlegements { get; set; }
         public virtual DbSet<Alarm> Alarms { get; set; }
         public virtual DbSet<AxisConfig> AxisConfigs { get; set; }
@@ -88,6 +89,7 @@ namespace Flex.EntityFrameworkCore
         public virtual DbSet<KoneCardCallType> KoneCardCallTypes { get; set; }
         public virtual DbSet<KoneDOP> KoneDOPs { get; set; }
         public virtual DbSet<KoneFloorGroup> KoneFloorGroups { get; set; }
+        public virtual DbSet<KoneLevelFloorGroup> KoneLevelFloorGroups { get; set; }
         public virtual DbSet<MPGDetail> MPGDetails { get; set; }
         public virtual DbSet<MPG> MPGs { get; set; }
         public virtual DbSet<OutputPoint> OutputPoints { get; set; }

@@ -41,7 +41,19 @@ public enum AuditAction
     READ = Retrieve,
     TimeScheduleGroupCreate = Add,
     UPDATE = Edit,
-    Unlock = Execute
+    Unlock = Execute,
+    // The names Mercury (014) audits its actions under.
+    Change = Edit,
+    Control = Execute,
+    Download = Retrieve,
+    Get = Retrieve,
+    Modify = Edit,
+    Open = Retrieve,
+    Query = Retrieve,
+    SelectOne = Retrieve,
+    Set = Execute,
+    Trace = Retrieve,
+    TraceHistoryRetrieve = Retrieve
 }
 
 /// <summary>

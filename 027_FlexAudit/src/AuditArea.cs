@@ -49,5 +49,22 @@ public enum AuditArea
     Event = Hardware,
     General = None,
     Groups = AccessLevels,
-    TIM = Hardware
+    TIM = Hardware,
+    // The names Mercury (014) audits its actions under.
+    AccessLevelGroupItem = AccessLevels,
+    Cards = Credential,
+    Control = Hardware,
+    Doors = Hardware,
+    Elevator = Hardware,
+    HardwareMercury = Hardware,
+    HardwareMercuryInputPointSoftwareTrace = InfoReadyReport,
+    HardwareMercuryMonitorPointGroupSoftwareTrace = InfoReadyReport,
+    Keycard = Credential,
+    Logging = InfoReadyReport,
+    Mercury = Hardware,
+    OutputPoint = Hardware,
+    QcMsrStep = Hardware,
+    Remote = Hardware,
+    TimeSchedules = Hardware,
+    Traces = InfoReadyReport
 }

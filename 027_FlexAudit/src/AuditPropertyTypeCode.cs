@@ -14,5 +14,8 @@ public enum AuditPropertyTypeCode
     Guid = 5,
     Json = 6,
     TaskId = 7,
-    Password = 8
+    Password = 8,
+    // The names Mercury's (014) handlers give their audit texts.
+    AUDIT_STRUCT_STRING = String,
+    ActivityReference = String
 }

@@ -18,6 +18,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Z.EntityFramework.Plus;
 using Gurock.SmartInspect;
+using Controller = Flex.Hardware.Mercury.DataObjects.Controller;
 
 namespace Flex.Hardware.Mercury.Controllers
 {

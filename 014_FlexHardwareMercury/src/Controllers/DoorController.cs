@@ -68,13 +68,13 @@ namespace Flex.Hardware.Mercury.Controllers
 					return JSendInternalServerError(
 										exception: ex,
 										message: _liquidLocalizer[Localize.CountRecordsError,
-																	new { recordType = Localize.Doors, exception = ex }]);
+																	recordType => Localize.Doors, exception => ex]);
 				}
 			}
 		}
 
 		[HttpGet("doors")]
-		[FlexAuditAttribute(AuditArea.Cards, AuditAction.Get, addAppliedFilters: true)]
+		[FlexAuditAttribute(AuditArea.Cards, AuditAction.Get, true)]
 		public async Task<ActionResult<IEnumerable<Door>>> GetAsync(Guid? controllerKey,
 																	[FromQuery] int? page = 1,
 																	[FromQuery] int pageSize = 10,
@@ -111,13 +111,13 @@ namespace Flex.Hardware.Mercury.Controllers
 					return JSendInternalServerError(
 										exception: ex,
 										message: _liquidLocalizer[Localize.RetrieveRecordError,
-																	new { recordType = Localize.Doors, param = new { where, orderBy }, exception = ex }]);
+																	recordType => Localize.Doors, param => new { where, orderBy }, exception => ex]);
 				}
 			}
 		}
 
 		[HttpGet("door/{uniqueKey:guid}", Name = "DoorGet")]
-		[FlexAuditAttribute(AuditArea.Cards, AuditAction.Get, addAppliedFilters: true)]
+		[FlexAuditAttribute(AuditArea.Cards, AuditAction.Get, true)]
 		public async Task<ActionResult<Door>> GetAsync(Guid uniqueKey)
 		{
 			using (_logger.TrackMethod(Level.Message, this))
@@ -135,7 +135,7 @@ namespace Flex.Hardware.Mercury.Controllers
 					return JSendInternalServerError(
 										exception: ex,
 										message: _liquidLocalizer[Localize.RetrieveRecordError,
-																	new { recordType = Localize.Doors, recordId = uniqueKey, exception = ex }]);
+																	recordType => Localize.Doors, recordId => uniqueKey, exception => ex]);
 				}
 			}
 		}
@@ -172,7 +172,7 @@ namespace Flex.Hardware.Mercury.Controllers
 					return JSendInternalServerError(
 										exception: ex,
 										message: _liquidLocalizer[Localize.RetrieveRecordError,
-																	new { recordType = Localize.Doors, param = new { page, pageSize, where, orderBy }, exception = ex }]);
+																	recordType => Localize.Doors, param => new { page, pageSize, where, orderBy }, exception => ex]);
 				}
 			}
 		}

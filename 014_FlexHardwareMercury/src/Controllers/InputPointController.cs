@@ -1,5 +1,4 @@
 using Flex.Audit;
-using Flex.Common.Helpers;
 using Flex.Common.MVC;
 using Flex.Common.Stores;
 using Flex.Hardware.Mercury.DataObjects;
@@ -152,7 +151,7 @@ namespace Flex.Hardware.Mercury.Controllers
         /// </param>
         ///
         [HttpGet("inputpoints", Name = "InputPointGetPaged")]
-        [FlexAudit(AuditArea.HardwareMercury, AuditAction.Read, getRecord: true)]
+        [FlexAudit(AuditArea.HardwareMercury, AuditAction.Read, true)]
         public async Task<ActionResult<IEnumerable<InputPoint>>> GetAsync(Guid? subControllerKey
                                                                             , [FromQuery] int? page = 1
                                                                             , [FromQuery] int pageSize = 10

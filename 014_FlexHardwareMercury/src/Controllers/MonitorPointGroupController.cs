@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Flex.Audit;
-using Flex.Common.Helpers;
 using Flex.Common.MVC;
 using Flex.Common.Stores;
 using Flex.Hardware.Mercury.DataObjects;
@@ -158,7 +157,7 @@ namespace Flex.Hardware.Mercury.Controllers
         /// </param>
         ///
         [HttpGet("monitorpointgroups", Name = "MonitorPointGroupsGetPaged")]
-        [FlexAudit(AuditArea.HardwareMercury, AuditAction.Read, getRecord: true)]
+        [FlexAudit(AuditArea.HardwareMercury, AuditAction.Read, true)]
         public async Task<ActionResult<IEnumerable<MPG>>> GetAsync(Guid? controllerKey
                                                    , [FromQuery] int? page = 1
                                                    , [FromQuery] int pageSize = 10

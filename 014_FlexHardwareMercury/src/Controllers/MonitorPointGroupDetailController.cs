@@ -1,4 +1,3 @@
-using Flex.Authorization.Stores.Abstraction;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
 using Flex.Hardware.Mercury.DataObjects;

@@ -1,12 +1,10 @@
 using Flex.API.DataObjects;
-using Flex.Authorization.Stores.Abstraction;
 using Flex.Common.JSend.Mvc;
 using Flex.Common.MVC;
 using Flex.Hardware.Mercury.DataObjects;
 using Flex.Hardware.Mercury.Stores.Abstraction;
 using Flex.Localization;
 using Flex.Localization.Liquid;
-using Flex.Privileges.Stores.Abstraction;
 using Gurock.SmartInspect;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

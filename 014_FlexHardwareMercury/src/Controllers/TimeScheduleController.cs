@@ -18,6 +18,8 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
+using TimeSchedule = Flex.Hardware.DataObjects.TimeSchedule;
+using TimeScheduleSet = Flex.Hardware.DataObjects.TimeScheduleSet;
 
 namespace Flex.Hardware.Mercury.Controllers
 {

@@ -91,7 +91,7 @@ namespace Flex.Hardware.Mercury.Handlers
                     // number prints as 0.
                     var message = $"MPG {mpg.Site}.{mpg.Controller}.MPG{mpg.MPGNumber ?? 0} CONTROLLED ({cp.Message}) by {op} : Flex";
 
-                    _audit.AddAuditDetail("Audit Text", message);
+                    _audit.AddAuditDetail("Audit Text", message, AuditPropertyTypeCode.String);
                     context.Add(new DRARAVANHardwareControl
                     {
                         AuditText = message,

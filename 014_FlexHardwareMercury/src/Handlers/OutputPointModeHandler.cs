@@ -65,7 +65,7 @@ namespace Flex.Hardware.Mercury.Handlers
                     // command use the combined number.
                     var message = $"Control Point {op.Site}.{op.Controller}.O{op.PointNumber} set to Mode {notification.Mode} by {operatorName} : Flex";
 
-                    _audit.AddAuditDetail("Audit Text", message);
+                    _audit.AddAuditDetail("Audit Text", message, AuditPropertyTypeCode.String);
                     context.Add(new DRARAVANHardwareControl
                     {
                         AuditText = message,

@@ -1,14 +1,10 @@
-using Flex.EntityFrameworkCore.Joins;
 using LinqKit;
 using Flex.Hardware.Services.Abstractions;
-using Flex.Hardware.Utility;
 using Flex.Privileges.Enumerators;
 using System.Linq.Expressions;
-using Flex.Common.Utility;
 using Flex.Hardware.DataObjects;
 using Newtonsoft.Json.Linq;
 using Microsoft.EntityFrameworkCore;
-using Z.EntityFramework.Extensions;
 
 namespace Flex.Hardware.Mercury.Services;
 

@@ -24,10 +24,10 @@ namespace Flex.Hardware.Mercury.Services
         /// <summary>
         /// Adds doors and elevators to the access level group, one packed access level per
         /// controller. Returns only the items queued for download, or an empty array when nothing
-        /// matched or nothing changed.
+        /// matched or nothing changed. The force flag is not read.
         /// </summary>
         public async Task<IEnumerable<AccessLevelGroupItem>> AddItems(Flex.API.DataObjects.AccessLevelGroup accessLevelGroup,
-            IEnumerable<AccessLevelGroupAddItem> items)
+            IEnumerable<AccessLevelGroupAddItem> items, bool force)
         {
             using var tracker = this._logger.TrackMethod(Level.Verbose, this, nameof(AddItems));
 
@@ -58,8 +58,8 @@ namespace Flex.Hardware.Mercury.Services
                 where doorKeys.Contains(d.UniqueKey)
                 select new
                 {
-                    // TimeScheduleSet is loaded from the controller's QtyTimezones; the mapping
-                    // below turns that count into a set index.
+                    // The controller's QtyTimezones is its time schedule set; the mapping below
+                    // turns it into ExtendedTimeSchedules.
                     d.Site,
                     Controller = d.SSP,
                     d.DoorID,

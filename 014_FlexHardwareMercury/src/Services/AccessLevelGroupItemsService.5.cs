@@ -1,19 +1,14 @@
 using System.Diagnostics;
 using AutoMapper;
 using Flex.Audit;
-using Flex.Authorization.Services;
-using Flex.Authorization.Services.Abstractions;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Services.Abstractions;
-using Flex.Hardware.Services.Mappers;
-using Flex.MapperProfiles;
 using Gurock.SmartInspect;
 using Microsoft.EntityFrameworkCore;
 using Flex.Privileges;
 using Flex.Privileges.Enumerators;
 using Flex.Privileges.Extensions;
-using Status = Flex.Hardware.Common.Enumerators.Status;
 
 namespace Flex.Hardware.Mercury.Services;
 
@@ -23,8 +18,8 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
     /// Removes the given doors from the group's per-controller access levels and returns the
     /// removed entries; a null key array returns an empty result without touching the database.
     /// </summary>
-    public async Task<IEnumerable<AccessLevelGroupItem>> DeleteItems(DataObjects.AccessLevelGroup accessLevelGroup,
-        Guid[] items)
+    public async Task<IEnumerable<AccessLevelGroupItem>> DeleteItems(Flex.API.DataObjects.AccessLevelGroup accessLevelGroup,
+        IEnumerable<Guid> items)
     {
         using var track = _logger.TrackMethod(Level.Verbose, this, nameof(DeleteItems));
         if (items is null) return Array.Empty<AccessLevelGroupItem>();

@@ -6,7 +6,6 @@ using Flex.Audit;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Services.Abstractions;
-using Flex.Localization.Abstractions;
 using Flex.Privileges;
 using Flex.Privileges.Extensions;
 using Gurock.SmartInspect;
@@ -16,7 +15,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Newtonsoft.Json.Linq;
 using Z.EntityFramework.Plus;
-using static Flex.Hardware.Mercury.ModelExtensions;
 using AccessLevelGroup = Flex.API.DataObjects.AccessLevelGroup;
 using FilteredItem = Flex.Hardware.DataObjects.FilteredItem;
 

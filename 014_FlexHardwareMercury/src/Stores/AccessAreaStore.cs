@@ -78,7 +78,7 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (SqlException exception)
             {
-                var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError,
+                var error = _liquidLocalizer[Localize.API_Error_DatabaseSqlException,
                     operation => Localize.Count,
                     exception => exception,
                     param => new { controller = controllerKey }
@@ -90,7 +90,7 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (DbException exception)
             {
-                var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError_DbException,
+                var error = _liquidLocalizer[Localize.API_Error_DatabaseException,
                     operation => Localize.Count,
                     exception => exception,
                     param => new { controller = controllerKey }
@@ -100,7 +100,7 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (Exception exception)
             {
-                var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError_UnexpectedException,
+                var error = _liquidLocalizer[Localize.API_Error_Exception,
                     operation => Localize.Count,
                     exception => exception,
                     param => new { controller = controllerKey }
@@ -156,8 +156,8 @@ namespace Flex.Hardware.Mercury.Stores
                 // not an exception.
                 if (dataObject == null)
                 {
-                    var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_RecordNotFound,
-                        recordType => Localize._Web.Stores.AccessArea,
+                    var error = _liquidLocalizer[Localize.RecordNotFoundFormatter,
+                        recordType => Localize.AccessArea,
                         recordId => uniqueKey
                         ];
                     return new StoreResult<DataObjects.AccessArea>(StoreOperationResult.ObjectNotFound, null, error);
@@ -167,8 +167,8 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (SqlException exception)
             {
-                var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError,
-                    operation => Localize._Web.Actions.Lookup,
+                var error = _liquidLocalizer[Localize.API_Error_DatabaseSqlException,
+                    operation => Localize.Lookup,
                     exception => exception,
                     param => new { uniqueKey }
                     ];
@@ -177,8 +177,8 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (DbException exception)
             {
-                var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError_DbException,
-                    operation => Localize._Web.Actions.Lookup,
+                var error = _liquidLocalizer[Localize.API_Error_DatabaseException,
+                    operation => Localize.Lookup,
                     exception => exception,
                     param => new { uniqueKey }
                     ];
@@ -187,8 +187,8 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (Exception exception)
             {
-                var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError_UnexpectedException,
-                    operation => Localize._Web.Actions.Lookup,
+                var error = _liquidLocalizer[Localize.API_Error_Exception,
+                    operation => Localize.Lookup,
                     exception => exception,
                     param => new { uniqueKey }
                     ];

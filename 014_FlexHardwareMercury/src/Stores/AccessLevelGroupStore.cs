@@ -9,11 +9,8 @@ using AutoMapper.QueryableExtensions;
 
 using AutoMapper;
 using Flex.Authorization;
-using Flex.Hardware.Mercury.Operator.Queries.Filter;
 using LinqKit;
-using Flex.Hardware.Mercury.DataObjects.HardwareTreeItems;
 using Microsoft.EntityFrameworkCore.Diagnostics;
-using Flex.Hardware.Mercury.DataObjects.HardwareTreeItems.GroupItems;
 using Flex.Localization.Liquid;
 using Microsoft.Data.SqlClient;
 using Flex.Localization;
@@ -23,8 +20,8 @@ using Flex.API.Services;
 namespace Flex.Hardware.Mercury.Stores
 {
     /// <summary>
-    /// Holds settings, operator rights and filtering services for access level groups; no queries
-    /// are defined on it.
+    /// Holds settings, operator rights and filtering services for access level groups; it lists the
+    /// personnel credentials that a group is given to.
     /// </summary>
     public class AccessLevelGroupStore : IAccessLevelGroupStore
     {
@@ -48,6 +45,35 @@ namespace Flex.Hardware.Mercury.Stores
             _settings = settings;
             _operatorRights = operatorRights;
             _filtering = filtering;
+        }
+
+        /// <summary>
+        /// The credentials given the group (PersonnelGroupAccessLevels) with their cardholders; an
+        /// unknown group has none.
+        /// </summary>
+        public StoreResult<IEnumerable<AccessLevelPersonnelCredentialMember>> LookupPersonnelCredentialMembers(Guid groupKey)
+        {
+            _logger.LogGuid(Gurock.SmartInspect.Level.Debug, "groupKey", groupKey);
+
+            var members = _context.PersonnelGroupAccessLevels.AsNoTracking()
+                .Where(p => _context.Groups.Any(g => g.UniqueKey == groupKey && g.GroupID == p.GroupID))
+                .Select(p => new AccessLevelPersonnelCredentialMember
+                {
+                    Active = p.Keycard.Active,
+                    CardType = p.Keycard.Cardtype ?? 0,
+                    CredentialId = p.Keycard.KeycardID,
+                    Department = p.Keycard.Personnel.Department,
+                    FirstName = p.Keycard.Personnel.FirstName,
+                    LastName = p.Keycard.Personnel.LastName,
+                    LegacyCardNumber = p.Keycard.KeyNumber == null ? null : p.Keycard.KeyNumber.ToString(),
+                    Location = p.Keycard.Personnel.Location,
+                    CardholderType = p.Keycard.Personnel.PersonnelType,
+                    PersonnelKey = p.Keycard.Personnel.UniqueKey,
+                    CredentialKey = p.Keycard.UniqueKey
+                })
+                .ToList();
+
+            return new StoreResult<IEnumerable<AccessLevelPersonnelCredentialMember>>(StoreOperationResult.Success, members);
         }
     }
 }

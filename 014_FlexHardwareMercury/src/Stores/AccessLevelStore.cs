@@ -60,8 +60,8 @@ namespace Flex.Hardware.Mercury.Stores
 
                 if (dataObject == null)
                 {
-                    var error = _liquidLocalizer[Localize._Web.API.Errors.Exception_RecordNotFound,
-                        recordType => Localize._Web.Stores.AccessLevel,
+                    var error = _liquidLocalizer[Localize.RecordNotFoundFormatter,
+                        recordType => Localize.AccessLevel,
                         recordId => uniqueKey
                         ];
                     // This passes the error without the explicit null data argument used in
@@ -74,8 +74,8 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (SqlException exception)
             {
-                string error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError,
-                    operation => Localize._Web.Actions.Lookup,
+                string error = _liquidLocalizer[Localize.API_Error_DatabaseSqlException,
+                    operation => Localize.Lookup,
                     exception => exception,
                     param => new { uniqueKey }
                     ];
@@ -85,8 +85,8 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (DbException exception)
             {
-                string error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError_DbException,
-                    operation => Localize._Web.Actions.Lookup,
+                string error = _liquidLocalizer[Localize.API_Error_DatabaseException,
+                    operation => Localize.Lookup,
                     exception => exception,
                     param => new { uniqueKey }
                     ];
@@ -96,8 +96,8 @@ namespace Flex.Hardware.Mercury.Stores
             }
             catch (Exception exception)
             {
-                string error = _liquidLocalizer[Localize._Web.API.Errors.Exception_OperationError_UnexpectedException,
-                    operation => Localize._Web.Actions.Lookup,
+                string error = _liquidLocalizer[Localize.API_Error_Exception,
+                    operation => Localize.Lookup,
                     exception => exception,
                     param => new { uniqueKey }
                     ];

@@ -424,4 +424,46 @@ public class ControllerStore : IControllerStore
 
         return result.ProjectTo<AccessLevel>(_mapper.ConfigurationProvider);
     }
+
+    /// <summary>
+    /// The doors and elevators of the controller's access levels: a door with its time schedule (of the
+    /// controller's set), an elevator with its floor group, both kept in the level's TimeSchedule. The
+    /// where and orderBy texts are written against AccessLevelMember.
+    /// </summary>
+    public IQueryable<AccessLevelMember> LookupAccessLevelsMembers(Guid uniqueKey, string where, string orderBy)
+    {
+        _logger.LogGuid(Level.Message, "uniqueKey", uniqueKey);
+        _logger.LogString(Level.Message, "where", where);
+        _logger.LogString(Level.Message, "orderBy", orderBy);
+
+        var filteringOptions = _filtering.RetrieveOptions();
+
+        var controllers = _context.Controllers
+            .ApplyFiltering(_context, _operatorRights, filteringOptions)
+            .Where(p => p.UniqueKey == uniqueKey);
+
+        var query =
+            from controller in controllers
+            join description in _context.AccessLevelDescriptions on new { controller.Site, SSP = controller.Controller1 } equals new { description.Site, description.SSP }
+            join level in _context.AccessLevels on description.AccessLevelID equals level.AccessLevelID
+            join door in _context.Doors on new { description.Site, description.SSP, level.DoorID } equals new { door.Site, door.SSP, door.DoorID }
+            select new AccessLevelMember
+            {
+                ControllerKey = controller.UniqueKey,
+                DoorKey = door.UniqueKey,
+                Elevator = level.Elevator,
+                Description = description.Description,
+                FloorGroup = level.Elevator ? level.TimeSchedule : null,
+                TimeScheduleKey = level.Elevator ? null : _context.TimeSchedules
+                    .Where(t => t.TimeScheduleSet == controller.QtyTimezones && t.TimeSchedule1 == level.TimeSchedule)
+                    .Select(t => (Guid?)t.UniqueKey).FirstOrDefault()
+            };
+
+        if (!string.IsNullOrEmpty(where))
+        {
+            query = query.Where(where);
+        }
+
+        return string.IsNullOrEmpty(orderBy) ? query.OrderBy(p => p.Description).ThenBy(p => p.DoorKey) : query.OrderBy(orderBy);
+    }
 }

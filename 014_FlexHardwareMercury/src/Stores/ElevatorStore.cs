@@ -31,6 +31,7 @@ using Flex.Localization;
 using Flex.Localization.Liquid;
 
 using TraceHistoryTransaction = Flex.EntityFrameworkCore.Composites.TraceHistory;
+using Door = Flex.EntityFrameworkCore.Door;
 
 namespace Flex.Hardware.Mercury.Stores
 {

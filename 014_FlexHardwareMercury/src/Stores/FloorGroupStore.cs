@@ -19,6 +19,7 @@ using Flex.EntityFrameworkCore;
 using Flex.Hardware.Mercury.DataObjects;
 using Flex.Hardware.Mercury.Stores.Abstraction;
 using Flex.Localization.Liquid;
+using FloorGroup = Flex.Hardware.Mercury.DataObjects.FloorGroup;
 
 namespace Flex.Hardware.Mercury.Stores
 {

@@ -269,7 +269,7 @@ namespace Flex.Hardware.Mercury.TreeBuilder
         /// <param name="flatten">if set to <c>true</c> [flatten].</param>
         /// <param name="query">The query.</param>
         /// <param name="filtering">The filtering.</param>
-        public override void SetFiltering(HashSet<string> filter, bool flatten, IQueryCollection query, Services.Abstractions.IFiltering filtering)
+        public override void SetFiltering(HashSet<string> filter, bool flatten, IQueryCollection query, Hardware.Services.Abstractions.IFiltering filtering)
         {
             // The state is stored before the null check, so a channel with no controllers still
             // keeps its filter settings.

@@ -68,5 +68,9 @@ namespace Flex.API.Enumerations
         DoorOverrideMode = AcrModeOverride,
         DoorModeOverride = AcrModeOverride,
         DraravanKit_KeyCardsMarkedAsDeletedBitRemoved = CardDeleteI64,
+
+        // The names Mercury (014) gives the door masks.
+        MasterForced = ForcedOpenMask,
+        MasterHeld = HeldOpenMask,
     }
 }

@@ -20,6 +20,8 @@ public class DownloadCredentials : INotification
         AccessLevelGroupApplied,
         CredentialAdded,
         CredentialUpdated,
-        Unknown
+        Unknown,
+        // The credentials came from a remote system, which has downloaded them (Mercury, 014).
+        Remote
     }
 }

@@ -20,5 +20,11 @@ public enum HardwareType
     IsonasController,
 
     // The controller (panel) as the hardware part (002) names it.
-    Panel = Server
+    Panel = Server,
+
+    // The names Mercury's (014) handlers give the points they address.
+    Controller = Server,
+    Port = Door,
+    Monitor = InputPoint,
+    Output = OutputPoint
 }

@@ -14,5 +14,13 @@ namespace Flex.Hardware.DataObjects.Enumerations
         SecuredAreaArm = 6,
         SecuredAreaDisarm = 7,
         SecuredAreaConditionallyArm = 8,
+
+        // The names of Mercury's (014) handler; the last three are modes that only it knows.
+        Armed = Arm,
+        Standard = StandardArm,
+        ConditionalArm = SecuredAreaConditionallyArm,
+        Conditional = 9,
+        Condition = 10,
+        OverrideReset = 11,
     }
 }

@@ -11,5 +11,9 @@ namespace Flex.Hardware.DataObjects.Enumerations
         Axis = 5,
         Isonas = 9,
         Engage = 13,
+
+        // The names Mercury's (014) maps give the source system of its doors and elevators.
+        FlexCore = Mercury,
+        Undefined = -1,
     }
 }

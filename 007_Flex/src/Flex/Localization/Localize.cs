@@ -16,6 +16,7 @@ public enum Localize
     API_Error_DatabaseSqlException,
     API_Error_Exception,
     Access,
+    AccessArea,
     AccessLevel,
     AccessLevelGroup,
     AccessLevels,

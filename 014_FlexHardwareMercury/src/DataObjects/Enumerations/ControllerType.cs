@@ -1,5 +1,4 @@
 using AutoMapper;
-using Flex.MapperProfiles;
 
 namespace Flex.Hardware.Mercury.DataObjects.Enumerations
 {

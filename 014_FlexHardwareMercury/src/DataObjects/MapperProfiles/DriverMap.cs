@@ -10,7 +10,7 @@ public class DriverMap : Profile
     public DriverMap()
     {
         // Address is the site prefixed with "Driver: ", so site 3 gives "Driver: 3".
-        CreateMap<SiteDriver, Driver>().IgnoreNullValues()
+        CreateMap<SiteDriver, DataObjects.Driver>().IgnoreNullValues()
             .ForMember(p => p.Address, m => m.MapFrom(p => $"Driver: {p.Site}"))
             .ForMember(p => p.Name, m => m.MapFrom(p => p.SiteName))
             .ForMember(p => p.UniqueKey, m => m.MapFrom(p => p.UniqueKey))

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.Mercury.TreeBuilder;
-using Flex.MapperProfiles;
 using System;
 
 namespace Flex.Hardware.Mercury.DataObjects.MapperProfiles
@@ -16,21 +15,21 @@ namespace Flex.Hardware.Mercury.DataObjects.MapperProfiles
         {
             CreateMap<Flex.EntityFrameworkCore.InputPoint, Flex.Hardware.Mercury.DataObjects.InputPoint>()
                 .ForMember(p => p.UniqueKey, m => m.MapFrom(p => p.UniqueKey))
-                .ForMember(p => p.Address, m => m.MapFrom(p => String.Format("{0}.{1}.{2}.I{3}", p.Site, p.Controller, p.Subcontroller, p.PointNumber)))
+                .ForMember(p => p.Address, m => m.MapFrom(p => String.Format("{0}.{1}.{2}.I{3}", new object[] { p.Site, p.Controller, p.Subcontroller, p.PointNumber })))
                 .ForMember(p => p.Description, m => m.MapFrom(p => p.Description))
                 .ForMember(p => p.ControllerKey, m => m.MapFrom(p => p.ControllerRecord.UniqueKey))
                 .ForMember(p => p.SubControllerKey, m => m.MapFrom(p => p.SubcontrollerRecord.UniqueKey))
                 .IgnoreNullValues();
 
             CreateMap<Flex.EntityFrameworkCore.InputPoint, Flex.Hardware.Mercury.TreeBuilder.SubcontrollerInput>()
-                .ForMember(p => p.Address, m => m.MapFrom(p => String.Format("{0}.{1}.{2}.I{3}", p.Site, p.Controller, p.Subcontroller, p.PointNumber)))
+                .ForMember(p => p.Address, m => m.MapFrom(p => String.Format("{0}.{1}.{2}.I{3}", new object[] { p.Site, p.Controller, p.Subcontroller, p.PointNumber })))
                 .ForMember(p => p.Description, m => m.MapFrom(p => p.Description))
                 .ForMember(p => p.Type, m => m.Ignore())
                 .ForMember(p => p.UniqueKey, m => m.MapFrom(p => p.UniqueKey))
                 .IgnoreNullValues();
 
             CreateMap<Flex.EntityFrameworkCore.InputPoint, Flex.Hardware.Mercury.TreeBuilder.Input>()
-                .ForMember(p => p.Address, m => m.MapFrom(p => String.Format("{0}.{1}.{2}.I{3}", p.Site, p.Controller, p.Subcontroller, p.PointNumber)))
+                .ForMember(p => p.Address, m => m.MapFrom(p => String.Format("{0}.{1}.{2}.I{3}", new object[] { p.Site, p.Controller, p.Subcontroller, p.PointNumber })))
                 .ForMember(p => p.Description, m => m.MapFrom(p => p.Description))
                 .ForMember(p => p.Type, m => m.Ignore())
                 .ForMember(p => p.UniqueKey, m => m.MapFrom(p => p.UniqueKey))

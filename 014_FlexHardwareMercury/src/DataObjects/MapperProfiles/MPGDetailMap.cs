@@ -1,7 +1,6 @@
 using AutoMapper;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.Mercury.TreeBuilder;
-using Flex.MapperProfiles;
 
 namespace Flex.Hardware.Mercury.DataObjects.MapperProfiles
 {

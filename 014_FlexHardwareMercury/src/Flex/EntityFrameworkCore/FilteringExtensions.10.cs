@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security;
 using Flex.Authorization;
 using Flex.Hardware.DataObjects;
-using Flex.ViewTypes;
 using Microsoft.EntityFrameworkCore;
 
 namespace Flex.EntityFrameworkCore
@@ -12,7 +11,7 @@ namespace Flex.EntityFrameworkCore
     /// Extension methods that narrow access-level queries to what the signed-in operator may see;
     /// each filter stays in the query so it is translated with the rest of it.
     /// </summary>
-    public static class FilteringExtensions
+    public static partial class FilteringExtensions
     {
         public static IQueryable<AccessLevelDescription> ApplyFiltering(
             this IQueryable<AccessLevelDescription> self, DraravanFusionModel context,

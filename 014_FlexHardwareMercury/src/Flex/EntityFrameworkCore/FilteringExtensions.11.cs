@@ -9,7 +9,7 @@ namespace Flex.EntityFrameworkCore;
 /// Every filter is scoped by operatorStore.ProfileName, so results depend on the signed-in operator
 /// at query time.
 /// </summary>
-public static class FilteringExtensions
+public static partial class FilteringExtensions
 {
     /// <summary>
     ///     Adds filtering to queries based upon the state of the logged in <see cref="Operator" />.

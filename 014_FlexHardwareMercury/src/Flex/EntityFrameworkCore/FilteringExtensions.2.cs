@@ -4,7 +4,7 @@ using LinqKit;
 
 namespace Flex.EntityFrameworkCore
 {
-  public static class FilteringExtensions
+  public static partial class FilteringExtensions
   {
     /// <summary>
     /// Narrows subcontrollers by operator or tenant route assignments. Branches are checked in a

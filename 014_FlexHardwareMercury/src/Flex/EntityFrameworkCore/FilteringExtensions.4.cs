@@ -6,7 +6,7 @@ using LinqKit;
 
 namespace Flex.EntityFrameworkCore
 {
-    public static class FilteringExtensions
+    public static partial class FilteringExtensions
     {
         public static IQueryable<MPG> ApplyFiltering(this IQueryable<MPG> self, DraravanFusionModel context,
             Authorization.IOperatorRightsStore operatorStore, FilteringOptions filteringOptions)

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Data.SqlTypes;
-using Z.EntityFramework.Extensions;
 using Microsoft.EntityFrameworkCore;
 using Z.EntityFramework.Plus;
 using LinqKit;
@@ -52,7 +51,7 @@ namespace Flex.EntityFrameworkCore
                 predicate = predicate.Or(p => context.RouteDefinitions
                     .Where(definition =>
                         filteringOptions.Operator &&
-                        definition.FilterType == (int)FilterType.Operator &&
+                        definition.FilterType == (int)RouteFilterType.Operator &&
                         definition.OperatorProfileName == operatorStore.ProfileName)
                     .Join(context.RoutingTables, definition => definition.RouteID, j => j.RouteID,
                         (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => q == p.ControllerRecord.UniqueKey));
@@ -118,7 +117,7 @@ namespace Flex.EntityFrameworkCore
                     context.RouteDefinitions
                         .Where(definition =>
                             filteringOptions.Operator &&
-                            definition.FilterType == (int)FilterType.Operator && 
+                            definition.FilterType == (int)RouteFilterType.Operator && 
                             definition.OperatorProfileName == operatorStore.ProfileName)
                         .Join(context.RoutingTables, definition => definition.RouteID,
                             j => j.RouteID,
@@ -139,7 +138,7 @@ namespace Flex.EntityFrameworkCore
                 // table for that route.
                 filterQuery = filterQuery.Where(p => context.RouteDefinitions
                     .Where(definition =>
-                        filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == (int)FilterType.Tenant &&
+                        filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == (int)RouteFilterType.Tenant &&
                         context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName &&
                                                             t.OperatorTenant == definition.TenantID))
                     .Join(context.RoutingTables, definition => definition.RouteID, j => j.RouteID,

@@ -7,7 +7,7 @@ using Flex.Hardware.DataObjects;
 
 namespace Flex.EntityFrameworkCore
 {
-    public static class FilteringExtensions
+    public static partial class FilteringExtensions
     {
         /// <summary>
         /// Narrows readers to those reachable through route definitions the operator may use. Only

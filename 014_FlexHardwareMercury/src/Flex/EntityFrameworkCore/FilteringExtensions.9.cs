@@ -6,7 +6,7 @@ using LinqKit;
 
 namespace Flex.EntityFrameworkCore
 {
-    public static class FilteringExtensions
+    public static partial class FilteringExtensions
     {
         public static IQueryable<Group> ApplyFiltering(this IQueryable<Group> self, DraravanFusionModel context,
             IOperatorRightsStore operatorStore, FilteringOptions filteringOptions)

@@ -8,7 +8,7 @@ namespace Flex.EntityFrameworkCore
     /// Narrows a controller query to the ones visible to the current operator, judged by route
     /// definitions joined to routing tables on RouteID and matched on UniqueKey.
     /// </summary>
-    public static class FilteringExtensions
+    public static partial class FilteringExtensions
     {
         public static IQueryable<Controller> ApplyFiltering(
                     this IQueryable<Controller> self,

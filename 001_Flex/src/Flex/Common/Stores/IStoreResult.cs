@@ -49,7 +49,27 @@ public enum StoreOperationResult
     PersistenceError = OperationError,
     SqlException = OperationError,
     GeneralError = InternalError,
-    UnknownError = InternalError
+    UnknownError = InternalError,
+
+    // The names Mercury's (014) stores use.
+    NoError = Success,
+    Succeeded = Success,
+    NoChange = NotModified,
+    Not_Found = NotFound,
+    OperationFailed = Failed,
+    AccessError = OperationError,
+    DataAccessLayerError = OperationError,
+    DataException = OperationError,
+    Misc_Storage_Exception = OperationError,
+    RepositoryException = OperationError,
+    SQLError = OperationError,
+    StoreDependencyFailure = OperationError,
+    GeneralException = InternalError,
+    StoreCorruptedFailure = InternalError,
+    SystemError = InternalError,
+    UnexpectedError = InternalError,
+    UnhandledError = InternalError,
+    Unknown_Exception = InternalError
 }
 
 public interface IStoreResult

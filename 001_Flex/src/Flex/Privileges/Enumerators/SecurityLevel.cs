@@ -9,6 +9,17 @@ namespace Flex.Privileges.Enumerators
         Normal = 0,
         Low = 1,
         Medium = 2,
-        High = 3
+        High = 3,
+
+        // The names Mercury (014) gives the security level of a door (the low bits 8, 4 and 2 of
+        // its distribution mask, else none).
+        None = Normal,
+        Unclassified = Normal,
+        Visitor = Low,
+        Standard = Low,
+        Employee = Medium,
+        Intermediate = Medium,
+        Resident = High,
+        Privileged = High
     }
 }

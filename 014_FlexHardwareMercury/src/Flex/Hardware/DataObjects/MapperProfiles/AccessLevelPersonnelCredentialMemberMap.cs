@@ -1,6 +1,5 @@
 using AutoMapper;
 using Flex.Hardware.Mercury.DataObjects;
-using Flex.MapperProfiles;
 
             namespace Flex.Hardware.DataObjects.MapperProfiles;
 
