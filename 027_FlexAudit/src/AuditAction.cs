@@ -42,12 +42,16 @@ public enum AuditAction
     TimeScheduleGroupCreate = Add,
     UPDATE = Edit,
     Unlock = Execute,
+    // The names the door vendors (010, 013, 025, 036) audit their actions under.
+    FactoryReset = Execute,
+    Invoke = Execute,
+    Modify = Edit,
+    Remove = Delete,
     // The names Mercury (014) audits its actions under.
     Change = Edit,
     Control = Execute,
     Download = Retrieve,
     Get = Retrieve,
-    Modify = Edit,
     Open = Retrieve,
     Query = Retrieve,
     SelectOne = Retrieve,

@@ -50,11 +50,16 @@ public enum AuditArea
     General = None,
     Groups = AccessLevels,
     TIM = Hardware,
+    // The names the door vendors (010, 013, 025, 036) audit their actions under.
+    Controller = Hardware,
+    Devices = Hardware,
+    Doors = Hardware,
+    HardwareControllers = Hardware,
+    Other = None,
     // The names Mercury (014) audits its actions under.
     AccessLevelGroupItem = AccessLevels,
     Cards = Credential,
     Control = Hardware,
-    Doors = Hardware,
     Elevator = Hardware,
     HardwareMercury = Hardware,
     HardwareMercuryInputPointSoftwareTrace = InfoReadyReport,

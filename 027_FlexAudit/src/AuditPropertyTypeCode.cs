@@ -15,6 +15,8 @@ public enum AuditPropertyTypeCode
     Json = 6,
     TaskId = 7,
     Password = 8,
+    // A text that informs (the door vendors' audit texts).
+    Information = String,
     // The names Mercury's (014) handlers give their audit texts.
     AUDIT_STRUCT_STRING = String,
     ActivityReference = String

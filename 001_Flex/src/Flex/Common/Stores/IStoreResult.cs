@@ -51,12 +51,21 @@ public enum StoreOperationResult
     GeneralError = InternalError,
     UnknownError = InternalError,
 
+    // The names the door vendors' (010, 013, 025, 036) stores use.
+    Updated = Success,
+    NoChanges = NotModified,
+    Conflict = Failed,
+    OperationFailed = Failed,
+    NoRecord = NotFound,
+    RecordNotFoundError = NotFound,
+    DatabaseProcessingError = OperationError,
+    SqlFailure = OperationError,
+    StoreError = InternalError,
     // The names Mercury's (014) stores use.
     NoError = Success,
     Succeeded = Success,
     NoChange = NotModified,
     Not_Found = NotFound,
-    OperationFailed = Failed,
     AccessError = OperationError,
     DataAccessLayerError = OperationError,
     DataException = OperationError,
