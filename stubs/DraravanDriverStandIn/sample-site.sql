@@ -15,8 +15,8 @@ ON CONFLICT DO NOTHING;
 INSERT INTO dbo."Controllers" ("Site", "Controller", "Description", "PollDelay", "ControllerType", "ChannelID", "QtyTimezones", "UniqueKey")
 SELECT 1, 1, 'Main Controller', 100, 1, "ChannelID", 1, 'a1000000-0000-4000-8000-000000000101'::uuid FROM dbo."Channels" WHERE "Site" = 1 AND "Channel" = 1
 ON CONFLICT DO NOTHING;
-INSERT INTO dbo."Subcontrollers" ("Site", "Controller", "Subcontroller", "Description", "UniqueKey")
-VALUES (1, 1, 1, 'Door Module 1', 'a1000000-0000-4000-8000-000000000201')
+INSERT INTO dbo."Subcontrollers" ("Site", "Controller", "Subcontroller", "Description", "Model", "UniqueKey")
+VALUES (1, 1, 1, 'Door Module 1', 84, 'a1000000-0000-4000-8000-000000000201')
 ON CONFLICT DO NOTHING;
 INSERT INTO dbo."Doors" ("Site", "SSP", "DoorID", "Elevator", "Name", "Description", "DistributionMask", "DefaultMode", "OfflineMode", "UniqueKey")
 VALUES (1, 1, 1, false, 'Front Door', 'Front Door', 255, 3, 3, 'a1000000-0000-4000-8000-000000000301'),

@@ -29,6 +29,8 @@ public sealed class ApiHosts : IAsyncLifetime
     const string Password = "Flex-Test-1";
     public string Profile { get; } = "api-" + Guid.NewGuid().ToString("N")[..12];
     public Guid OperatorKey { get; } = Guid.NewGuid();
+    /// <summary>The relay's pipe for the DRARAVAN driver, of this run alone.</summary>
+    public string PipeName { get; } = "api-test-" + Guid.NewGuid().ToString("N");
     public string ConnectionString { get; private set; }
     int _identityPort;
     public IServiceProvider Services { get; private set; }
@@ -56,7 +58,7 @@ public sealed class ApiHosts : IAsyncLifetime
 
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         // The tests' own observers of the notifications that the API publishes (MediatR handlers of this assembly).
-        var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{_identityPort}/identity" }, builder => builder.UseTestServer()
+        var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{_identityPort}/identity", $"--Relay:PipeName={PipeName}" }, builder => builder.UseTestServer()
             .ConfigureTestServices(p => p.AddMediatR(c => c.RegisterServicesFromAssembly(typeof(ApiHosts).Assembly))));
         await ((Task<Task>)api.StartAsync()).Unwrap();
         Services = Startup.ServiceProvider;

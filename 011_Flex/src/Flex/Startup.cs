@@ -167,6 +167,31 @@ namespace Flex
                 .WithSubscription("flex/+/+/event", e => new EventMessage(e.ApplicationMessage))
                 .WithSubscription("flex/+/event", e => new EventMessage(e.ApplicationMessage)));
 
+            // Mercury (014): the stores of api/v2/hardware/mercury, the hardware that an operator may see
+            // (the tree and the events read it), and Mercury's part of the hardware tree, of the access
+            // level groups' items and of their members' credentials. MediatR (above) takes its handlers,
+            // which write the DRARAVAN driver's command rows.
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IAccessAreaStore, Hardware.Mercury.Stores.AccessAreaStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IAccessLevelGroupStore, Hardware.Mercury.Stores.AccessLevelGroupStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IAccessLevelStore, Hardware.Mercury.Stores.AccessLevelStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IChannelStore, Hardware.Mercury.Stores.ChannelStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IControllerStore, Hardware.Mercury.Stores.ControllerStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IDoorStore, Hardware.Mercury.Stores.DoorStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IDriverStore, Hardware.Mercury.Stores.DriverStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IElevatorStore, Hardware.Mercury.Stores.ElevatorStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IFloorGroupStore, Hardware.Mercury.Stores.FloorGroupStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IInputPointStore, Hardware.Mercury.Stores.InputPointStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IMPGDetailStore, Hardware.Mercury.Stores.MPGDetailStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IMPGStore, Hardware.Mercury.Stores.MPGStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IOutputPointStore, Hardware.Mercury.Stores.OutputPointStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.IReaderStore, Hardware.Mercury.Stores.ReaderStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.ISubControllerStore, Hardware.Mercury.Stores.SubControllerStore>();
+            services.AddTransient<Hardware.Mercury.Stores.Abstraction.ITimeScheduleStore, Hardware.Mercury.Stores.TimeScheduleStore>();
+            services.AddScoped<Hardware.Services.Abstractions.ITreeBuilderFilteredService, Hardware.Mercury.Services.TreeBuilderFilteredService>();
+            services.AddTreeBuilderService<Hardware.Mercury.Services.TreeBuilderService>();
+            services.AddAccessLevelGroupItemService<Hardware.Mercury.Services.AccessLevelGroupItemsService>();
+            services.AddAccessLevelPersonnelCredentialItemService<Hardware.Mercury.Services.AccessLevelPersonnelCredentialListService>();
+
             // The door vendors, Engage (010), Isonas (013), AXIS (025) and ASSA (036): their stores,
             // tree builders and access level services (MediatR and AutoMapper find their handlers
             // and maps in the library). Their commands go out on the vendors' MQTT queues.

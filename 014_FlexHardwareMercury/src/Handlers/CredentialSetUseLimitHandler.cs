@@ -10,7 +10,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Flex.Hardware.Mercury.Handlers
 {
-    public class CredentialSetUseLimitHandler : NotificationHandler<CredentialSetUseLimit>
+    public class CredentialSetUseLimitHandler : INotificationHandler<CredentialSetUseLimit>
     {
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
         private readonly ISession<CredentialSetUseLimitHandler> _logger;
@@ -25,10 +25,10 @@ namespace Flex.Hardware.Mercury.Handlers
         }
 
         /// <summary>
-        /// Because this is async void, the caller does not wait for the save. An exception rethrown
-        /// here does not return to whoever published the notification.
+        /// The publisher waits for the save, and an exception rethrown here returns to whoever
+        /// published the notification.
         /// </summary>
-        protected override async void Handle(CredentialSetUseLimit notification)
+        public async Task Handle(CredentialSetUseLimit notification, CancellationToken cancellationToken)
         {
             using (_logger.TrackMethod(Level.Verbose, this, nameof(Handle)))
             {

@@ -12,7 +12,7 @@ namespace Flex.Hardware.Mercury.Handlers
 	/// <summary>
 	/// Queues one masked or unmasked Forced or Held alarm command for a single door.
 	/// </summary>
-	public class DoorMaskHandler : NotificationHandler<FlexHardwareMessages.DoorMask>
+	public class DoorMaskHandler : INotificationHandler<FlexHardwareMessages.DoorMask>
 	{
 		private readonly IFlexAudit _audit;
 		private readonly IDbContextFactory<DraravanFusionModel> _factory;
@@ -27,10 +27,10 @@ namespace Flex.Hardware.Mercury.Handlers
 		}
 
 		/// <summary>
-		/// This is async void, so callers cannot await it. An exception rethrown here does not
-		/// reach the publisher, and the save may finish after publishing returns.
+		/// The publisher awaits it, so the row is saved before publishing returns and an exception
+		/// rethrown here reaches the publisher.
 		/// </summary>
-		protected override async void Handle(FlexHardwareMessages.DoorMask notification)
+		public async Task Handle(FlexHardwareMessages.DoorMask notification, CancellationToken cancellationToken)
 		{
 			using var method = _logger.TrackMethod(Level.Verbose, this, "Handle");
 			_logger.LogObject("notification", notification);

@@ -15,7 +15,7 @@ namespace Flex.Hardware.Mercury.Handlers
 	/// Queues a door mode or timed override command for a single door after checking the mode name
 	/// against DoorMode.
 	/// </summary>
-	public class DoorModeHandler : NotificationHandler<FlexHardwareMessages.DoorMode>
+	public class DoorModeHandler : INotificationHandler<FlexHardwareMessages.DoorMode>
 	{
 		private readonly IDbContextFactory<DraravanFusionModel> _factory;
 		private readonly ISession<DoorModeHandler> _logger;
@@ -29,10 +29,10 @@ namespace Flex.Hardware.Mercury.Handlers
 		}
 
 		/// <summary>
-		/// This is async void, so callers cannot await it or see its exceptions. Nothing in this
-		/// method saves the audit; it only adds entries.
+		/// The publisher awaits it and sees its exceptions. Nothing in this method saves the audit;
+		/// it only adds entries.
 		/// </summary>
-		protected override async void Handle(FlexHardwareMessages.DoorMode notification)
+		public async Task Handle(FlexHardwareMessages.DoorMode notification, CancellationToken cancellationToken)
 		{
 			using var method = _logger.TrackMethod(Level.Verbose, this, "Handle");
 			_logger.LogObject("notification", notification);

@@ -12,7 +12,7 @@ namespace Flex.Hardware.Mercury.Handlers
     /// Turns an ElevatorMode notification into one pending hardware control record for the
     /// elevator, with a matching audit entry.
     /// </summary>
-    public class ElevatorModeHandler : NotificationHandler<Flex.Hardware.Messages.ElevatorMode>
+    public class ElevatorModeHandler : INotificationHandler<Flex.Hardware.Messages.ElevatorMode>
     {
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
         private readonly ISession<Flex.Hardware.Mercury.Handlers.ElevatorModeHandler> _logger;
@@ -29,7 +29,7 @@ namespace Flex.Hardware.Mercury.Handlers
             _audit = audit;
         }
 
-        protected override async void Handle(Messages.ElevatorMode notification)
+        public async Task Handle(Messages.ElevatorMode notification, CancellationToken cancellationToken)
         {
 
             using (_logger.TrackMethod(Level.Verbose, this))
@@ -101,8 +101,7 @@ namespace Flex.Hardware.Mercury.Handlers
                     catch (Exception ex)
                     {
                         _logger.LogException(ex);
-                        // The rethrow escapes an async void method, so it cannot be awaited by the
-                        // publisher and is raised on the synchronization context instead.
+                        // The rethrow reaches the publisher, which awaits this handler.
                         throw;
                     }
 

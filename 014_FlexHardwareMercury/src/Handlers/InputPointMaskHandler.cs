@@ -11,7 +11,7 @@ namespace Flex.Hardware.Mercury.Handlers
     /// Turns an InputPointMask notification into one pending hardware control record for a monitor
     /// point, with a matching audit entry.
     /// </summary>
-    public class InputPointMaskHandler : NotificationHandler<Flex.Hardware.Messages.InputPointMask>
+    public class InputPointMaskHandler : INotificationHandler<Flex.Hardware.Messages.InputPointMask>
     {
         private readonly Flex.Audit.IFlexAudit _audit;
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
@@ -32,7 +32,7 @@ namespace Flex.Hardware.Mercury.Handlers
             _audit = audit;
         }
 
-        protected override async void Handle(Flex.Hardware.Messages.InputPointMask notification)
+        public async Task Handle(Flex.Hardware.Messages.InputPointMask notification, CancellationToken cancellationToken)
         {
             using (_logger.TrackMethod(Level.Verbose, this))
             {

@@ -11,7 +11,7 @@ namespace Flex.Hardware.Mercury.Handlers
     /// Turns a MomentaryUnlockDoor notification into one pending command 311 record for the door,
     /// with a matching audit entry.
     /// </summary>
-    public class MomentaryUnlockDoor : NotificationHandler<Flex.Hardware.Messages.MomentaryUnlockDoor>
+    public class MomentaryUnlockDoor : INotificationHandler<Flex.Hardware.Messages.MomentaryUnlockDoor>
     {
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
         private readonly ISession<Flex.Hardware.Mercury.Handlers.MomentaryUnlockDoor> _logger;
@@ -27,7 +27,7 @@ namespace Flex.Hardware.Mercury.Handlers
             _audit = audit;
         }
 
-        protected override async void Handle(Messages.MomentaryUnlockDoor notification)
+        public async Task Handle(Messages.MomentaryUnlockDoor notification, CancellationToken cancellationToken)
         {
 
             using (_logger.TrackMethod(Level.Verbose, this))

@@ -11,7 +11,7 @@ namespace Flex.Hardware.Mercury.Handlers
     /// Turns a MomentaryUnlockFloors notification into one command 311 record per requested floor
     /// that exists on the elevator's site and SSP.
     /// </summary>
-    public class MomentaryUnlockFloorHandler : NotificationHandler<Flex.Hardware.Messages.MomentaryUnlockFloors>
+    public class MomentaryUnlockFloorHandler : INotificationHandler<Flex.Hardware.Messages.MomentaryUnlockFloors>
     {
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
         private readonly ISession<Flex.Hardware.Mercury.Handlers.MomentaryUnlockFloorHandler> _logger;
@@ -27,7 +27,7 @@ namespace Flex.Hardware.Mercury.Handlers
             _audit = audit;
         }
 
-        protected override async void Handle(Messages.MomentaryUnlockFloors notification)
+        public async Task Handle(Messages.MomentaryUnlockFloors notification, CancellationToken cancellationToken)
         {
 
             using (_logger.TrackMethod(Level.Verbose, this))

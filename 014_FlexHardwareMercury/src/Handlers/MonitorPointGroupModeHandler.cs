@@ -12,7 +12,7 @@ using System.Linq;
 
 namespace Flex.Hardware.Mercury.Handlers
 {
-    public class MonitorPointGroupModeHandler : NotificationHandler<MonitorPointGroupMode>
+    public class MonitorPointGroupModeHandler : INotificationHandler<MonitorPointGroupMode>
     {
         private readonly IFlexAudit _audit;
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
@@ -45,7 +45,7 @@ namespace Flex.Hardware.Mercury.Handlers
             _ => null
         };
 
-        protected override async void Handle(MonitorPointGroupMode notification)
+        public async Task Handle(MonitorPointGroupMode notification, CancellationToken cancellationToken)
         {
             using var methodScope = _logger.TrackMethod(Level.Verbose, this);
 

@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace Flex.Hardware.Mercury.Handlers
 {
-    public class OutputPointModeHandler : NotificationHandler<OutputPointMode>
+    public class OutputPointModeHandler : INotificationHandler<OutputPointMode>
     {
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
         private readonly ISession<OutputPointModeHandler> _logger;
@@ -25,7 +25,7 @@ namespace Flex.Hardware.Mercury.Handlers
             _audit = audit;
         }
 
-        protected override async void Handle(OutputPointMode notification)
+        public async Task Handle(OutputPointMode notification, CancellationToken cancellationToken)
         {
             using var methodScope = _logger.TrackMethod(Level.Verbose, this);
 

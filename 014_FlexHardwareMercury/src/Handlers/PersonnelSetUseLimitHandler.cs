@@ -12,7 +12,7 @@ namespace Flex.Hardware.Mercury.Handlers;
 /// Handles a change to a person's use limit by queuing one SetUserCounter command per card for
 /// every controller, then saving the whole batch in one call.
 /// </summary>
-public class PersonnelSetUseLimitHandler : NotificationHandler<PersonnelSetUseLimit>
+public class PersonnelSetUseLimitHandler : INotificationHandler<PersonnelSetUseLimit>
 {
     private readonly IFlexAudit _audit;
     private readonly IDbContextFactory<DraravanFusionModel> _factory;
@@ -31,10 +31,9 @@ public class PersonnelSetUseLimitHandler : NotificationHandler<PersonnelSetUseLi
     }
 
     /// <summary>
-    /// This is async void, so the rethrow in the catch block does not reach the caller that
-    /// published the notification.
+    /// The rethrow in the catch block reaches the caller that published the notification.
     /// </summary>
-    protected override async void Handle(PersonnelSetUseLimit notification)
+    public async Task Handle(PersonnelSetUseLimit notification, CancellationToken cancellationToken)
     {
         using var tracker = _logger.TrackMethod(Level.Verbose, this, nameof(Handle));
         _logger.LogObject(nameof(notification), notification);
@@ -157,8 +156,7 @@ public class PersonnelSetUseLimitHandler : NotificationHandler<PersonnelSetUseLi
         }
         catch (Exception e)
         {
-            // The exception is logged before it is rethrown, because in an async void method it
-            // may never be observed anywhere else.
+            // The exception is logged before it is rethrown to the publisher.
             _logger.LogException(e);
             throw;
         }
