@@ -46,7 +46,18 @@ public enum AuditAction
     FactoryReset = Execute,
     Invoke = Execute,
     Modify = Edit,
-    Remove = Delete
+    Remove = Delete,
+    // The names Mercury (014) audits its actions under.
+    Change = Edit,
+    Control = Execute,
+    Download = Retrieve,
+    Get = Retrieve,
+    Open = Retrieve,
+    Query = Retrieve,
+    SelectOne = Retrieve,
+    Set = Execute,
+    Trace = Retrieve,
+    TraceHistoryRetrieve = Retrieve
 }
 
 /// <summary>

@@ -55,5 +55,21 @@ public enum AuditArea
     Devices = Hardware,
     Doors = Hardware,
     HardwareControllers = Hardware,
-    Other = None
+    Other = None,
+    // The names Mercury (014) audits its actions under.
+    AccessLevelGroupItem = AccessLevels,
+    Cards = Credential,
+    Control = Hardware,
+    Elevator = Hardware,
+    HardwareMercury = Hardware,
+    HardwareMercuryInputPointSoftwareTrace = InfoReadyReport,
+    HardwareMercuryMonitorPointGroupSoftwareTrace = InfoReadyReport,
+    Keycard = Credential,
+    Logging = InfoReadyReport,
+    Mercury = Hardware,
+    OutputPoint = Hardware,
+    QcMsrStep = Hardware,
+    Remote = Hardware,
+    TimeSchedules = Hardware,
+    Traces = InfoReadyReport
 }

@@ -16,5 +16,8 @@ public enum AuditPropertyTypeCode
     TaskId = 7,
     Password = 8,
     // A text that informs (the door vendors' audit texts).
-    Information = String
+    Information = String,
+    // The names Mercury's (014) handlers give their audit texts.
+    AUDIT_STRUCT_STRING = String,
+    ActivityReference = String
 }

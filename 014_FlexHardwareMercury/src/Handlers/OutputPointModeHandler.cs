@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace Flex.Hardware.Mercury.Handlers
 {
-    public class OutputPointModeHandler : NotificationHandler<OutputPointMode>
+    public class OutputPointModeHandler : INotificationHandler<OutputPointMode>
     {
         private readonly IDbContextFactory<DraravanFusionModel> _factory;
         private readonly ISession<OutputPointModeHandler> _logger;
@@ -25,7 +25,7 @@ namespace Flex.Hardware.Mercury.Handlers
             _audit = audit;
         }
 
-        protected override async void Handle(OutputPointMode notification)
+        public async Task Handle(OutputPointMode notification, CancellationToken cancellationToken)
         {
             using var methodScope = _logger.TrackMethod(Level.Verbose, this);
 
@@ -65,7 +65,7 @@ namespace Flex.Hardware.Mercury.Handlers
                     // command use the combined number.
                     var message = $"Control Point {op.Site}.{op.Controller}.O{op.PointNumber} set to Mode {notification.Mode} by {operatorName} : Flex";
 
-                    _audit.AddAuditDetail("Audit Text", message);
+                    _audit.AddAuditDetail("Audit Text", message, AuditPropertyTypeCode.String);
                     context.Add(new DRARAVANHardwareControl
                     {
                         AuditText = message,
