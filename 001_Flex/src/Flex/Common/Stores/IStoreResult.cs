@@ -60,7 +60,25 @@ public enum StoreOperationResult
     RecordNotFoundError = NotFound,
     DatabaseProcessingError = OperationError,
     SqlFailure = OperationError,
-    StoreError = InternalError
+    StoreError = InternalError,
+    // The names Mercury's (014) stores use.
+    NoError = Success,
+    Succeeded = Success,
+    NoChange = NotModified,
+    Not_Found = NotFound,
+    AccessError = OperationError,
+    DataAccessLayerError = OperationError,
+    DataException = OperationError,
+    Misc_Storage_Exception = OperationError,
+    RepositoryException = OperationError,
+    SQLError = OperationError,
+    StoreDependencyFailure = OperationError,
+    GeneralException = InternalError,
+    StoreCorruptedFailure = InternalError,
+    SystemError = InternalError,
+    UnexpectedError = InternalError,
+    UnhandledError = InternalError,
+    Unknown_Exception = InternalError
 }
 
 public interface IStoreResult
