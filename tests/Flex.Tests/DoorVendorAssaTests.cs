@@ -12,6 +12,7 @@ public class DoorVendorAssaTests(ApiHosts hosts)
     public async Task CardFormatsRouteGivesNoneFirstThenTheFormatsTheCriteriaTake()
     {
         var type = Random.Shared.Next(100_000, 900_000);
+        await using var seeded = new DoorVendors.Seeded(hosts, """DELETE FROM dbo."DSR.CardFormats" WHERE "DSRCredentialType" = @type""", ("type", type));
         await hosts.Execute("""
             INSERT INTO dbo."DSR.CardFormats" ("DSRCredentialType", "Description", "MaxCardValue", "MaxFacValue", "DefFacCode") VALUES (@type, @description, 65535, 255, 12)
             """, ("type", type), ("description", $"Assa {type}"));

@@ -16,7 +16,8 @@ public class DoorVendorAxisTests(ApiHosts hosts)
     [Fact]
     public async Task ControllerDownloadGoesOutOnTheAxisQueueAnsweredByItsCorrelation()
     {
-        var (_, id) = await SeedControllerAsync();
+        await using var seeded = await SeedControllerAsync();
+        var id = seeded.Id;
         await using var queue = await DoorVendors.QueueAsync(hosts, "axis-system");
         using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
         var store = scope.ServiceProvider.GetRequiredService<IControllerStore>();
@@ -31,7 +32,8 @@ public class DoorVendorAxisTests(ApiHosts hosts)
     [Fact]
     public async Task UpdatedControllerIsStoredAndTheDriverTold()
     {
-        var (key, id) = await SeedControllerAsync();
+        await using var seeded = await SeedControllerAsync();
+        var (key, id) = (seeded.Key, seeded.Id);
         await using var queue = await DoorVendors.QueueAsync(hosts, "axis-system");
         using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
         var store = scope.ServiceProvider.GetRequiredService<IControllerStore>();
@@ -48,8 +50,12 @@ public class DoorVendorAxisTests(ApiHosts hosts)
     [Fact]
     public async Task GroupMembersAreTheDoorsOfItsAxisLevels()
     {
-        var (controller, id) = await SeedControllerAsync();
+        await using var seeded = await SeedControllerAsync();
+        var (controller, id) = (seeded.Key, seeded.Id);
         var (group, groupKey, door) = (Random.Shared.Next(100_000, 900_000), Guid.NewGuid(), Guid.NewGuid());
+        await using var rows = new DoorVendors.Seeded(hosts, """
+            DELETE FROM dbo."Axis.Levels" WHERE "ID" = @group; DELETE FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group; DELETE FROM dbo."Groups" WHERE "GroupID" = @group;
+            """, ("group", group));
         await hosts.Execute("""
             INSERT INTO dbo."Groups" ("GroupID", "GroupName", "UniqueKey") VALUES (@group, 'Axis test group', @groupKey);
             INSERT INTO dbo."AccessLevelGroup" ("GroupID", "SSPAccessLevel", "SrcSystem") VALUES (@group, @group, 5);
@@ -66,12 +72,20 @@ public class DoorVendorAxisTests(ApiHosts hosts)
         Assert.Equal(StoreOperationResult.NotFound, store.LookupMembers(Guid.NewGuid()).Result);
     }
 
-    private async Task<(Guid Key, int Id)> SeedControllerAsync()
+    private record AxisController(Guid Key, int Id, DoorVendors.Seeded Rows) : IAsyncDisposable
+    {
+        public ValueTask DisposeAsync() => Rows.DisposeAsync();
+    }
+
+    private async Task<AxisController> SeedControllerAsync()
     {
         var (key, id) = (Guid.NewGuid(), Random.Shared.Next(100_000, 900_000));
         await hosts.Execute("""
             INSERT INTO dbo."Axis.Controller" ("UniqueKey", "Name", "Description", "Address", "ID", "PanelType") VALUES (@key, @name, 'Axis test controller', 'http://127.0.0.1', @id, 1)
             """, ("key", key), ("name", $"Axis {id}"), ("id", id));
-        return (key, id);
+        return new AxisController(key, id, new DoorVendors.Seeded(hosts, """
+            DELETE FROM dbo."Axis.Levels.Doors" WHERE "DoorKey" IN (SELECT "UniqueKey" FROM dbo."Axis.Doors" WHERE "Controller" = @key);
+            DELETE FROM dbo."Axis.Doors" WHERE "Controller" = @key; DELETE FROM dbo."Axis.Controller" WHERE "UniqueKey" = @key;
+            """, ("key", key)));
     }
 }

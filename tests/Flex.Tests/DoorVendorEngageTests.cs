@@ -23,7 +23,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
     [InlineData("removelockdown", "Command.RemoveLockDown")]
     public async Task DoorModeGoesOutOnTheEngageQueue(string mode, string command)
     {
-        var door = await SeedAsync();
+        await using var door = await SeedAsync();
         await using var queue = await DoorVendors.QueueAsync(hosts, "engage-system");
 
         await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsJsonAsync($"/api/v2/hardware/door/{door.Key}/mode", mode));
@@ -36,7 +36,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
     [Fact]
     public async Task MomentaryUnlockTakesTheDoorsStrikeTime()
     {
-        var door = await SeedAsync();
+        await using var door = await SeedAsync();
         await using var queue = await DoorVendors.QueueAsync(hosts, "engage-system");
 
         await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsync($"/api/v2/hardware/door/{door.Key}/momentaryunlock", null));
@@ -57,7 +57,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
     [InlineData("gateway", "refreshsitestatus", null, "Command.RefreshSiteStatus")]
     public async Task ClientRouteSendsItsRequestOnTheEngageQueue(string item, string action, string body, string command)
     {
-        var door = await SeedAsync();
+        await using var door = await SeedAsync();
         var key = item == "door" ? door.Key : door.Gateway;
         await using var queue = await DoorVendors.QueueAsync(hosts, "engage-system");
 
@@ -84,7 +84,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
     [Fact]
     public async Task AddedDoorIsDownloadedAndIsAmongTheGroupsDoors()
     {
-        var door = await SeedAsync();
+        await using var door = await SeedAsync();
         var group = new API.DataObjects.AccessLevelGroup { GroupId = Random.Shared.Next(100_000, 900_000), Description = "Engage test group" };
         var schedule = Guid.NewGuid();
         await hosts.Execute("""INSERT INTO dbo."TimeSchedules" ("TimeSchedule", "TimeScheduleSet", "Description", "UniqueKey") VALUES (2, @set, 'Engage hours', @schedule)""",
@@ -107,9 +107,10 @@ public class DoorVendorEngageTests(ApiHosts hosts)
         finally
         {
             await hosts.Execute("""
+                DELETE FROM dbo."Engage.Levels.Doors" WHERE "DoorReference" = @reference;
                 DELETE FROM dbo."Engage.Levels" WHERE "ID" IN (SELECT "SSPAccessLevel" FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group AND "SrcSystem" = 13);
                 DELETE FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group AND "SrcSystem" = 13;
-                """, ("group", group.GroupId));
+                """, ("group", group.GroupId), ("reference", door.Key.ToString()));
         }
     }
 
@@ -135,7 +136,12 @@ public class DoorVendorEngageTests(ApiHosts hosts)
         Assert.Equal(first, failures[1].FormattedMessageArguments);
     }
 
-    private record EngageDoor(Guid Key, int Site, Guid Gateway, string SiteReference);
+    private record EngageDoor(Guid Key, int Site, Guid Gateway, string SiteReference) : IAsyncDisposable
+    {
+        public DoorVendors.Seeded Rows { get; init; }
+
+        public ValueTask DisposeAsync() => Rows.DisposeAsync();
+    }
 
     /// <summary>
     /// A site of its own with a gateway and a door on it; the door's and the gateway's device
@@ -156,6 +162,12 @@ public class DoorVendorEngageTests(ApiHosts hosts)
                 false, 0, false, false, false, 0, 0, false, 0, false, false, false, false, false, false, false, false, false, false, false, false, 0, @siteReference, @reference, false, false);
             """, ("site", door.Site), ("siteReference", door.SiteReference), ("gateway", door.Gateway), ("gatewayReference", door.Gateway.ToString()),
             ("door", door.Key), ("reference", door.Key.ToString()));
-        return door;
+        return door with
+        {
+            Rows = new DoorVendors.Seeded(hosts, """
+                DELETE FROM dbo."Engage.Door" WHERE "Site" = @site; DELETE FROM dbo."Engage.Gateway" WHERE "Site" = @site; DELETE FROM dbo."Engage.Sites" WHERE "SiteNumber" = @site;
+                DELETE FROM dbo."TimeSchedules" WHERE "TimeScheduleSet" = @site;
+                """, ("site", door.Site))
+        };
     }
 }

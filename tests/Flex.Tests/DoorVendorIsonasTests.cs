@@ -23,7 +23,8 @@ public class DoorVendorIsonasTests(ApiHosts hosts)
     [InlineData("removelockdown", "Command.RemoveLockDown")]
     public async Task DoorModeGoesOutOnTheIsonasQueue(string mode, string command)
     {
-        var (key, site) = await SeedAsync();
+        await using var door = await SeedAsync();
+        var (key, site) = (door.Key, door.Site);
         await using var queue = await DoorVendors.QueueAsync(hosts, "isonas-system");
 
         await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsJsonAsync($"/api/v2/hardware/door/{key}/mode", mode));
@@ -36,7 +37,8 @@ public class DoorVendorIsonasTests(ApiHosts hosts)
     [Fact]
     public async Task RebootRouteGoesOutOnTheIsonasQueue()
     {
-        var (key, site) = await SeedAsync();
+        await using var door = await SeedAsync();
+        var (key, site) = (door.Key, door.Site);
         await using var queue = await DoorVendors.QueueAsync(hosts, "isonas-system");
 
         await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsync($"/api/v2/hardware/isonas/door/{key}/reboot", null));
@@ -47,7 +49,8 @@ public class DoorVendorIsonasTests(ApiHosts hosts)
     [Fact]
     public async Task DecommissionedDoorIsToldAndMarked()
     {
-        var (key, site) = await SeedAsync();
+        await using var door = await SeedAsync();
+        var (key, site) = (door.Key, door.Site);
         await using var queue = await DoorVendors.QueueAsync(hosts, "isonas-system");
 
         Assert.True((await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsJsonAsync($"/api/v2/hardware/isonas/door/{key}/decommission", true))).GetBoolean());
@@ -83,13 +86,18 @@ public class DoorVendorIsonasTests(ApiHosts hosts)
         Assert.Empty(service.BuildTree(doors, new HashSet<string>(), "0:door", false));
     }
 
-    private async Task<(Guid Key, int Site)> SeedAsync()
+    private record IsonasDoor(Guid Key, int Site, DoorVendors.Seeded Rows) : IAsyncDisposable
+    {
+        public ValueTask DisposeAsync() => Rows.DisposeAsync();
+    }
+
+    private async Task<IsonasDoor> SeedAsync()
     {
         var (key, site) = (Guid.NewGuid(), Random.Shared.Next(100_000, 900_000));
         await hosts.Execute("""
             INSERT INTO dbo."Isonas.Controller" ("Site", "ID", "Name", "Description", strike_time, ip_packet_timeout, "UniqueKey")
             VALUES (@site, 1, 'Isonas test door', 'Isonas test door', 5, 0, @key)
             """, ("site", site), ("key", key));
-        return (key, site);
+        return new IsonasDoor(key, site, new DoorVendors.Seeded(hosts, """DELETE FROM dbo."Isonas.Controller" WHERE "UniqueKey" = @key""", ("key", key)));
     }
 }

@@ -14,6 +14,15 @@ namespace Flex.Tests;
 internal static class DoorVendors
 {
     /// <summary>
+    /// Rows a test seeded, deleted when it ends: the vendors' handlers reach every controller the
+    /// database holds (a credential download goes to each Isonas controller).
+    /// </summary>
+    public sealed class Seeded(ApiHosts hosts, string delete, params (string Name, object Value)[] parameters) : IAsyncDisposable
+    {
+        public ValueTask DisposeAsync() => new(hosts.Execute(delete, parameters));
+    }
+
+    /// <summary>
     /// Subscribes to the queue once the host's client (which hands the queued commands on) is connected.
     /// </summary>
     public static async Task<RelayTests.Subscriber> QueueAsync(ApiHosts hosts, string queue)
@@ -71,6 +80,10 @@ public class DoorVendorTreeTests(ApiHosts hosts)
     public async Task TreeHasNoDoorVendorBranchWithoutALicence()
     {
         var name = "tree-" + Guid.NewGuid().ToString("N")[..10];
+        await using var seeded = new DoorVendors.Seeded(hosts, """
+            DELETE FROM dbo."Isonas.Controller" WHERE "Name" = @name; DELETE FROM dbo."Axis.Controller" WHERE "Name" = @name;
+            DELETE FROM dbo."DSR.DSR" WHERE "Description" = @name; DELETE FROM dbo."Engage.Sites" WHERE "SiteName" = @name;
+            """, ("name", name));
         await hosts.Execute("""
             INSERT INTO dbo."Isonas.Controller" ("Site", "ID", "Name", "Description", ip_packet_timeout) VALUES (1, @id, @name, @name, 0);
             INSERT INTO dbo."Axis.Controller" ("UniqueKey", "Name", "Description", "ID") VALUES (gen_random_uuid(), @name, @name, @id);
