@@ -18,5 +18,8 @@ public enum AuditPropertyTypeCode
     ScheduledTask = TaskId,
     Password = 8,
     // A text that informs (the door vendors' audit texts).
-    Information = String
+    Information = String,
+    // The names Mercury's (014) handlers give their audit texts.
+    AUDIT_STRUCT_STRING = String,
+    ActivityReference = String
 }
