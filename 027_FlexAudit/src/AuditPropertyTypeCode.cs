@@ -14,5 +14,8 @@ public enum AuditPropertyTypeCode
     Guid = 5,
     Json = 6,
     TaskId = 7,
-    Password = 8
+    Password = 8,
+
+    // The name the Schindler handler gives a removed card's keycard id, an integer.
+    KeycardKeypress = Integer
 }

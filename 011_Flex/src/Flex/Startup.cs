@@ -149,6 +149,18 @@ namespace Flex
                 .WithInteropSubscription("queue", e => new RelayQueueMessage(e.ApplicationMessage))
                 .WithInteropSubscription("pipe", e => new DraravanPipeMessage(e.ApplicationMessage))
                 .WithInteropSubscription("license", e => new LicenseMessage(e.ApplicationMessage)));
+
+            // The elevator vendors: the credential profile stores of Otis (018), Mitsubishi (026) and
+            // Schindler (034) through their own AddFlex2*Hardware, and the stores behind the
+            // ThyssenKrupp (035) and KONE (012) routes.
+            services.AddFlex2OtisHardware();
+            services.AddFlex2MitsubishiHardware();
+            services.AddFlex2SchindlerHardware();
+            services.AddTransient<Hardware.ThyssenKrupp.Stores.Abstraction.IThyssenKruppStore, Hardware.ThyssenKrupp.Stores.ThyssenKruppStore>();
+            services.AddTransient<Hardware.ThyssenKrupp.Stores.Abstraction.IFloorGroupStore, Hardware.ThyssenKrupp.Stores.FloorGroupStore>();
+            services.AddTransient<Hardware.ThyssenKrupp.Stores.Abstraction.IFloorStore, Hardware.ThyssenKrupp.Stores.FloorStore>();
+            services.AddTransient<Hardware.Kone.Stores.Abstraction.IFloorGroupStore, Hardware.Kone.Stores.FloorGroupStore>();
+            services.AddTransient<Hardware.Kone.Stores.Abstraction.ICallTypeStore, Hardware.Kone.Stores.CallTypeStore>();
         }
 
         public void Configure(IApplicationBuilder app)

@@ -10,6 +10,7 @@ using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Flex.Common.Stores;
 using Flex.Localization;
+using FloorGroup = Flex.Hardware.Kone.DataObjects.FloorGroup;
 
 namespace Flex.Hardware.Kone.Stores
 {

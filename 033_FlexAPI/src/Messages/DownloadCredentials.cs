@@ -20,6 +20,12 @@ public class DownloadCredentials : INotification
         AccessLevelGroupApplied,
         CredentialAdded,
         CredentialUpdated,
-        Unknown
+        Unknown,
+
+        // The names the elevator vendors' stores publish a changed credential profile under.
+        Change = CredentialUpdated,
+        CredentialUpdate = CredentialUpdated,
+        Modify = CredentialUpdated,
+        Update = CredentialUpdated
     }
 }

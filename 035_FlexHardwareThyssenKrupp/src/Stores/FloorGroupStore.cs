@@ -18,6 +18,7 @@ using AutoMapper;
 using static Flex.Localization.Localize;
 using LogLevel = Gurock.SmartInspect.Level;
 using Flex.Common.Stores;
+using FloorGroup = Flex.Hardware.ThyssenKrupp.DataObjects.FloorGroup;
 
 namespace Flex.Hardware.ThyssenKrupp.Stores
 {
@@ -55,13 +56,13 @@ namespace Flex.Hardware.ThyssenKrupp.Stores
             {
                 var message = _liquidLocalizer[SqlGeneralError, operation => Retrieve, exception => ex];
                 this._logger.LogException(message, ex);
-                return new StoreResult<IEnumerable<FloorGroup>>(DatabaseError, message);
+                return new StoreResult<IEnumerable<FloorGroup>>(StoreOperationResult.DatabaseError, message);
             }
             catch (DbException ex)
             {
                 var message = _liquidLocalizer[GenericDatabaseError, operation => Retrieve, exception => ex];
                 this._logger.LogException(message, ex);
-                return new StoreResult<IEnumerable<FloorGroup>>(DatabaseError, message);
+                return new StoreResult<IEnumerable<FloorGroup>>(StoreOperationResult.DatabaseError, message);
             }
             catch (Exception ex)
             {

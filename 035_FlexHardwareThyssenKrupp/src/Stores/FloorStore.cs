@@ -18,6 +18,7 @@ using AutoMapper;
 using static Flex.Localization.Localize;
 using LogLevel = Gurock.SmartInspect.Level;
 using Flex.Common.Stores;
+using Floor = Flex.Hardware.ThyssenKrupp.DataObjects.Floor;
 
 namespace Flex.Hardware.ThyssenKrupp.Stores
 {
@@ -59,13 +60,13 @@ namespace Flex.Hardware.ThyssenKrupp.Stores
             {
                 var message = _liquidLocalizer[SqlGeneralError, operation => Retrieve, exception => ex];
                 this._logger.LogException(message, ex);
-                return new StoreResult<IEnumerable<Floor>>(DatabaseError, message);
+                return new StoreResult<IEnumerable<Floor>>(StoreOperationResult.DatabaseError, message);
             }
             catch (DbException ex)
             {
                 var message = _liquidLocalizer[GenericDatabaseError, operation => Retrieve, exception => ex];
                 this._logger.LogException(message, ex);
-                return new StoreResult<IEnumerable<Floor>>(DatabaseError, message);
+                return new StoreResult<IEnumerable<Floor>>(StoreOperationResult.DatabaseError, message);
             }
             catch (Exception ex)
             {

@@ -143,13 +143,13 @@ namespace Flex.Hardware.ThyssenKrupp.Stores
             {
                 var message = _liquidLocalizer[SqlGeneralError, operation => Update, exception => ex, param => new { uniqueKey, profile }];
                 this._logger.LogException(message, ex);
-                return new StoreResult<CredentialProfile>(DatabaseError, message);
+                return new StoreResult<CredentialProfile>(StoreOperationResult.DatabaseError, message);
             }
             catch (DbException ex)
             {
                 var message = _liquidLocalizer[GenericDatabaseError, operation => Update, exception => ex, param => new { uniqueKey, profile }];
                 this._logger.LogException(message, ex);
-                return new StoreResult<CredentialProfile>(DatabaseError, message);
+                return new StoreResult<CredentialProfile>(StoreOperationResult.DatabaseError, message);
             }
             catch (Exception ex)
             {

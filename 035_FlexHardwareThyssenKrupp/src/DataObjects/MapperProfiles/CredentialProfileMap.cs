@@ -12,8 +12,8 @@ namespace Flex.Hardware.ThyssenKrupp.DataObjects.MapperProfiles
         {
             // Reads flags EFlag1-6 and values EVal2-5 into the profile, with null source values
             // ignored. DefaultFloorKey comes from the linked ThyssenKruppFloor, not from EVal1.
-            // FloorSide is BACK only when EVal2 is 2; any other value, such as 0 or 1, reads as
-            // FRONT.
+            // FloorSide is Rear only when EVal2 is 2; any other value, such as 0 or 1, reads as
+            // Front.
             CreateMap<FlexDev.Keycard, CredentialProfile>()
                 .IgnoreNullValues()
                     .ForMember(p => p.Service1, m => m.MapFrom(p => p.EFlag1))
@@ -23,14 +23,14 @@ namespace Flex.Hardware.ThyssenKrupp.DataObjects.MapperProfiles
                     .ForMember(p => p.CodeBlue, m => m.MapFrom(p => p.EFlag5))
                     .ForMember(p => p.Express, m => m.MapFrom(p => p.EFlag6))
                     .ForMember(p => p.DefaultFloorKey, m => m.MapFrom(p => p.ThyssenKruppFloor.UniqueKey))
-                    .ForMember(p => p.FloorSide, m => m.MapFrom(p => p.EVal2 == 2 ? FloorSide.BACK : FloorSide.FRONT))
+                    .ForMember(p => p.FloorSide, m => m.MapFrom(p => p.EVal2 == 2 ? FloorSide.Rear : FloorSide.Front))
                     .ForMember(p => p.WalkTime, m => m.MapFrom(p => p.EVal3))
                     .ForMember(p => p.CarPreference, m => m.MapFrom(p => p.EVal4))
                     .ForMember(p => p.SubGroup, m => m.MapFrom(p => p.EVal5));
 
 
             // Writes the profile back onto the keycard, with nulls ignored so existing values are
-            // kept. DefaultFloorKey goes into EVal1. FloorSide is stored as 2 for BACK and 1
+            // kept. DefaultFloorKey goes into EVal1. FloorSide is stored as 2 for Rear and 1
             // otherwise, so a keycard read as FRONT from 0 is written back as 1.
             CreateMap<CredentialProfile, FlexDev.Keycard>()
                 .IgnoreNullValues()
@@ -41,7 +41,7 @@ namespace Flex.Hardware.ThyssenKrupp.DataObjects.MapperProfiles
                     .ForMember(p => p.EFlag5, m => m.MapFrom(p => p.CodeBlue))
                     .ForMember(p => p.EFlag6, m => m.MapFrom(p => p.Express))
                     .ForMember(p => p.EVal1, m => m.MapFrom(p => p.DefaultFloorKey))
-                    .ForMember(p => p.EVal2, m => m.MapFrom(p => p.FloorSide == FloorSide.BACK ? 2 : 1))
+                    .ForMember(p => p.EVal2, m => m.MapFrom(p => p.FloorSide == FloorSide.Rear ? 2 : 1))
                     .ForMember(p => p.EVal3, m => m.MapFrom(p => p.WalkTime))
                     .ForMember(p => p.EVal4, m => m.MapFrom(p => p.CarPreference))
                     .ForMember(p => p.EVal5, m => m.MapFrom(p => p.SubGroup));

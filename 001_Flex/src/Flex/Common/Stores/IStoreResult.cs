@@ -49,7 +49,18 @@ public enum StoreOperationResult
     PersistenceError = OperationError,
     SqlException = OperationError,
     GeneralError = InternalError,
-    UnknownError = InternalError
+    UnknownError = InternalError,
+
+    // The names the elevator vendors' (012, 018, 026, 034, 035) stores use.
+    Missing = NotFound,
+    NoChanges = NotModified,
+    NoChangesMade = NotModified,
+    NothingModified = NotModified,
+    LogicalError = Failed,
+    ValidationFailed = Failed,
+    DatabaseAccessError = OperationError,
+    ApplicationError = InternalError,
+    SystemError = InternalError
 }
 
 public interface IStoreResult

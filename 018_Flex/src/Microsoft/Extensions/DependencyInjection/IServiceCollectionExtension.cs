@@ -4,7 +4,7 @@ using Microsoft.Extensions.DependencyInjection.Extensions;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
-public static class IServiceCollectionExtension
+public static partial class IServiceCollectionExtension
 {
     public static IServiceCollection AddFlex2OtisHardware(this IServiceCollection services)
     {

@@ -4,7 +4,7 @@ using Flex.Hardware.Mitsubishi.Stores.Abstraction;
 
 namespace Microsoft.Extensions.DependencyInjection
 {    
-    public static class IServiceCollectionExtension
+    public static partial class IServiceCollectionExtension
     {
         /// <summary>
         /// Registers the elevator profile store; TryAdd keeps any IMitsubishiStore registered

@@ -7,6 +7,7 @@ using Flex.Authorization;
 using Flex.Common.Stores;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.Mitsubishi.DataObjects;
+using Flex.Localization;
 using Flex.Localization.Liquid;
 using MediatR;
 using Microsoft.EntityFrameworkCore;

@@ -1,0 +1,13 @@
+namespace Flex.Hardware.Mitsubishi.DataObjects.Enumerations
+{
+    /// <summary>
+    /// The passenger type of a credential, one of the keycard's EFlag1..4.
+    /// </summary>
+    public enum Passenger
+    {
+        Normal,
+        Handicapped,
+        Vip,
+        Management
+    }
+}
