@@ -15,7 +15,8 @@ public enum AuditPropertyTypeCode
     Json = 6,
     TaskId = 7,
     Password = 8,
-
+    // A text that informs (the door vendors' audit texts).
+    Information = String,
     // The name the Schindler handler gives a removed card's keycard id, an integer.
     KeycardKeypress = Integer
 }

@@ -51,9 +51,19 @@ public enum StoreOperationResult
     GeneralError = InternalError,
     UnknownError = InternalError,
 
+    // The names the door vendors' (010, 013, 025, 036) stores use.
+    Updated = Success,
+    NoChanges = NotModified,
+    Conflict = Failed,
+    OperationFailed = Failed,
+    NoRecord = NotFound,
+    RecordNotFoundError = NotFound,
+    DatabaseProcessingError = OperationError,
+    SqlFailure = OperationError,
+    StoreError = InternalError,
+
     // The names the elevator vendors' (012, 018, 026, 034, 035) stores use.
     Missing = NotFound,
-    NoChanges = NotModified,
     NoChangesMade = NotModified,
     NothingModified = NotModified,
     LogicalError = Failed,
