@@ -88,6 +88,8 @@ namespace Flex.EntityFrameworkCore
         public virtual DbSet<KoneCardCallType> KoneCardCallTypes { get; set; }
         public virtual DbSet<KoneDOP> KoneDOPs { get; set; }
         public virtual DbSet<KoneFloorGroup> KoneFloorGroups { get; set; }
+        public virtual DbSet<KoneAccessLevel> KoneAccessLevels { get; set; }
+        public virtual DbSet<KoneLevelFloorGroup> KoneLevelFloorGroups { get; set; }
         public virtual DbSet<MPGDetail> MPGDetails { get; set; }
         public virtual DbSet<MPG> MPGs { get; set; }
         public virtual DbSet<OutputPoint> OutputPoints { get; set; }

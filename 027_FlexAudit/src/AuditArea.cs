@@ -55,5 +55,7 @@ public enum AuditArea
     Devices = Hardware,
     Doors = Hardware,
     HardwareControllers = Hardware,
-    Other = None
+    Other = None,
+    // The name the KONE service (012) audits its access level group items under.
+    AccessLevelGroups = AccessLevels
 }

@@ -61,3 +61,24 @@ VALUES (1, 1, 1, false, 'a1000000-0000-4000-8000-000000001011'),
        (1, 2, 2, false, 'a1000000-0000-4000-8000-000000001012'),
        (1, 3, 1, true, 'a1000000-0000-4000-8000-000000001013')
 ON CONFLICT DO NOTHING;
+-- The elevator vendors' lists that a credential profile names: ThyssenKrupp floors and a floor group,
+-- KONE call types and a floor group, a Schindler interface (on this machine) and its master group.
+INSERT INTO dbo."TKE.Floors" ("FloorNo", "FloorName", "HasRear", "UniqueKey")
+VALUES (1, 'Lobby', 1, 'a1000000-0000-4000-8000-000000001201'),
+       (2, 'Floor 2', 0, 'a1000000-0000-4000-8000-000000001202')
+ON CONFLICT DO NOTHING;
+INSERT INTO dbo."TKE.FloorGroups" ("Id", "Name", "UniqueKey")
+VALUES (1, 'All floors', 'a1000000-0000-4000-8000-000000001211')
+ON CONFLICT DO NOTHING;
+INSERT INTO dbo."Kone.CallTypes" ("Id", "Description", "UniqueKey")
+VALUES (1, 'Normal call', 'a1000000-0000-4000-8000-000000001221'),
+       (2, 'Freight', 'a1000000-0000-4000-8000-000000001222')
+ON CONFLICT DO NOTHING;
+INSERT INTO dbo."Kone.FloorGroups" ("Id", "Name", "DefaultTZ", "UniqueKey")
+VALUES (1, 'All floors', 1, 'a1000000-0000-4000-8000-000000001231')
+ON CONFLICT DO NOTHING;
+INSERT INTO dbo."Schindler.Settings" ("InterfaceID", "Name", "IPAddress", "Port", "DefaultMasterGroup", "RetrySeconds", "MaxAckSeconds", "ImAliveSeconds")
+VALUES (1, 'Schindler interface', '127.0.0.1', 6050, 1, 30, 10, 60)
+ON CONFLICT DO NOTHING;
+INSERT INTO dbo."Schindler.MasterGroup" ("GroupName", "InterfaceId")
+SELECT 'Staff', 1 WHERE NOT EXISTS (SELECT FROM dbo."Schindler.MasterGroup" WHERE "InterfaceId" = 1);

@@ -1,8 +1,12 @@
 using System.Net;
+using System.Security.Claims;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Flex.API.Messages;
+using Flex.Hardware.DataObjects;
+using Flex.Hardware.Services.Abstractions;
 using MediatR;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using Xunit;
@@ -68,6 +72,7 @@ public class ElevatorVendorTests(ApiHosts hosts)
             Assert.Equal($"{floor}", groups.EnumerateArray().Single(p => p.GetProperty("uniqueKey").GetGuid() == floorKey).GetProperty("address").GetString());
 
             var (key, keycard) = await CredentialAsync();
+            Assert.Equal(JsonValueKind.Null, (await ApiHosts.Data(await api.GetAsync($"/api/v2/credential/{key}/thyssenkrupp"))).GetProperty("defaultFloorKey").ValueKind);
             await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/thyssenkrupp",
                 new { service1 = true, defaultFloorKey = floorKey, floorSide = 1, walkTime = 5 }));
 
@@ -154,7 +159,7 @@ public class ElevatorVendorTests(ApiHosts hosts)
     private async Task<(Guid Key, int Keycard)> CredentialAsync()
     {
         var api = await _api;
-        var holder = (await ApiHosts.Data(await api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Eli", lastName = "Vator" })))
+        var holder = (await ApiHosts.Data(await api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Eli", lastName = "Vator", employeeId = "EV" + Guid.NewGuid().ToString("N")[..10] })))
             .GetProperty("uniqueKey").GetGuid();
         var number = (ulong)Random.Shared.NextInt64(1_000_000, 999_999_999);
         var key = (await ApiHosts.Data(await api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential",

@@ -25,5 +25,12 @@ namespace Flex.Hardware.DataObjects
         [System.Text.Json.Serialization.JsonIgnore]
         [JsonIgnore]
         [JsonExtensionData] public Dictionary<string, JToken> AdditionalData { get; set; } = new Dictionary<string, JToken>();
+
+        /// <summary>
+        /// Values a service keeps with the item for itself (the KONE service carries Mercury's on).
+        /// </summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        [JsonIgnore]
+        public Dictionary<string, JToken> KeyValues { get; set; }
     }
 }

@@ -11,13 +11,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Flex.Privileges;
 using Flex.Privileges.Enumerators;
 using Flex.Privileges.Extensions;
-using Flex.Privileges.ViewModel;
 
 namespace Flex.Hardware.Kone.Services
 {
 	public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
 	{
-		public async Task<IEnumerable<AccessLevelGroupAvailableItem>> AvailableItemsAsync()
+		public async Task<IEnumerable<AccessLevelGroupAvailableItem>> AvailableItems()
 		{
 			// Left join of each panel to the door whose PackedAddress equals its DoorId; a panel
 			// with no matching door still yields one entry, with no parent key and status
@@ -36,13 +35,13 @@ namespace Flex.Hardware.Kone.Services
 								h.k.GroupId,
 								h.k.FloorId,
 								h.k.Id)
-							: string.Format("{0}.{1}.{2} ({3}.{4}.D{5})",
+							: string.Format("{0}.{1}.{2} ({3}.{4}.D{5})", new object[] {
 								h.k.GroupId,
 								h.k.FloorId,
 								h.k.Id,
 								d.Site,
 								d.SSP,
-								d.DoorID),
+								d.DoorID }),
 						Description = d == null ? h.k.Description : d.Description,
 						UniqueKey = h.k.UniqueKey,
 						ParentKey = d == null ? (Guid?)null : (Guid?)d.UniqueKey,

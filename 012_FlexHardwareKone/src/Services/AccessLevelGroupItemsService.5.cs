@@ -7,14 +7,11 @@ using Flex.API.DataObjects;
 using Flex.Audit;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
-using Flex.Hardware.Enumerators;
-using Flex.Hardware.Exceptions;
 using Flex.Hardware.Services.Abstractions;
 using Flex.Privileges;
 using Flex.Privileges.Enumerators;
 using Flex.Privileges.Extensions;
 using Gurock.SmartInspect;
-using Gurock.SmartInspect.Extensions;
 using Microsoft.EntityFrameworkCore;
 
 
@@ -22,7 +19,7 @@ namespace Flex.Hardware.Kone.Services
 {
   public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
   {
-    public async Task<IEnumerable<AccessLevelGroupItem>> DeleteItems(IEnumerable<Guid> items, API.DataObjects.AccessLevelGroup accessLevelGroup)
+    public async Task<IEnumerable<AccessLevelGroupItem>> DeleteItems(API.DataObjects.AccessLevelGroup accessLevelGroup, IEnumerable<Guid> items)
     {
       using var session = _logger.TrackMethod(Level.Verbose, this);
 

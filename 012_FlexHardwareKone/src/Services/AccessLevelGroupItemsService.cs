@@ -6,7 +6,6 @@ using Flex.Authorization;
 using Flex.Common.Validation;
 using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
-using Flex.Hardware.Mercury.Commands;
 using Flex.Hardware.Services.Abstractions;
 using Flex.Mqtt;
 using Gurock.SmartInspect;
@@ -21,23 +20,23 @@ namespace Flex.Hardware.Kone.Services;
 
 public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
 {
-    private readonly DraravanFusionModel context;
-    private readonly IOperatorRightsStore operatorRights;
-    private readonly IFiltering filtering;
-    private readonly Gurock.SmartInspect.ISession logger;
-    private readonly Audit.IFlexAudit audit;
-    private readonly Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService mercuryService;
-    private readonly MQTTnet.Extensions.ManagedClient.IManagedMqttClient client;
+    private readonly DraravanFusionModel _context;
+    private readonly IOperatorRightsStore _operatorRights;
+    private readonly IFiltering _filtering;
+    private readonly Gurock.SmartInspect.ISession _logger;
+    private readonly Audit.IFlexAudit _audit;
+    private readonly Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService _mercuryService;
+    private readonly MQTTnet.Extensions.ManagedClient.IManagedMqttClient _client;
 
     public AccessLevelGroupItemsService(Gurock.SmartInspect.ISession<AccessLevelGroupItemsService> logger, DraravanFusionModel context, IOperatorRightsStore operatorRights, IFiltering filtering, Audit.IFlexAudit audit, Mercury.Services.AccessLevelGroupItemsService mercuryService, MQTTnet.Extensions.ManagedClient.IManagedMqttClient client)
     {
-        this.logger = logger;
-        this.context = context;
-        this.operatorRights = operatorRights;
-        this.filtering = filtering;
-        this.audit = audit;
-        this.mercuryService = mercuryService;
-        this.client = client;
+        _logger = logger;
+        _context = context;
+        _operatorRights = operatorRights;
+        _filtering = filtering;
+        _audit = audit;
+        _mercuryService = mercuryService;
+        _client = client;
     }
 
     /// <summary>
@@ -58,7 +57,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
     public async Task<IEnumerable<AccessLevelGroupItem>> CannotAssign(IEnumerable<Guid> items)
     {
-        var mercuryCannotAssign = await mercuryService.CannotAssign(items);
+        var mercuryCannotAssign = await _mercuryService.CannotAssign(items);
         // Items that Mercury cannot assign come back with no floor group and an empty description.
         return mercuryCannotAssign.Select(p => new ElevatorAccessLevelGroupItem()
         {
@@ -73,107 +72,45 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
     public async Task<IEnumerable<AccessLevelGroupItem>> GetItems(Flex.API.DataObjects.AccessLevelGroup accessLevelGroup)
     {
+        // The group's DOPs are the KONE level rows of its link (source system 12), joined to their
+        // DOP by the packed DOP id that AddItems writes, and to their floor group if it exists.
+        var level = (await _context.AccessLevelGroups.AsNoTracking()
+            .FirstOrDefaultAsync(p => p.GroupID == accessLevelGroup.GroupId && p.SrcSystem == Globals.SourceSystem))?.SSPAccessLevel;
         var query =
-            from item in context.AccessLevelGroupItems
-            join floorGroup in context.AccessLevelGroupItemsFloorGroups on item.UniqueKey equals
-                floorGroup.AccessLevelGroupItemKey into floorGroups
+            from item in _context.KoneLevelFloorGroups
+            join dop in _context.KoneDOPs on item.DOPId equals 16777216 | (dop.GroupId * 65536) | (dop.FloorId * 256) | dop.Id
+            join floorGroup in _context.KoneFloorGroups on item.FloorGroupId equals
+                floorGroup.Id into floorGroups
             from floorGroup in floorGroups.DefaultIfEmpty()
-            where item.AccessLevelGroupUniqueKey == accessLevelGroup.UniqueKey
-            orderby item.Description
-            select new ElevatorAccessLevelGroupItem()
-            {
-                Description = item.Description,
-                UniqueKey = item.UniqueKey,
-                SecurityLevel = item.SecurityLevel,
-                FloorGroupKey = item.UniqueKey,
-                FloorGroupDescription = floorGroup.FloorGroup == null ? "" : floorGroup.FloorGroup.Description
-            };
+            where item.LevelKey == level
+            orderby dop.Description
+            select new { dop.GroupId, dop.FloorId, dop.Id, dop.Description, dop.UniqueKey, FloorGroupKey = (Guid?)floorGroup.UniqueKey, FloorGroupDescription = floorGroup.Name };
 
-        return await query.ToArrayAsync();
-    }
-
-    public async Task<IEnumerable<AccessLevelGroupAvailableItem>> AvailableItems()
-    {
-        var query =
-            from p in context.KoneDOPs
-            where p.LostConnection == false
-             && p.Available == true
-             && p.SecurityLevel + p.DeviceKey + p.GroupHoursKey + p.HolidayGroupKey != 0
-             && context.Privileges.Any(s => s.OperatorKey == operatorRights.OperatorKey && ((s.SecurityLevel & p.SecurityLevel) == p.SecurityLevel))
-             && context.FilteredDOPs.Any(s => s.OperatorKey == operatorRights.OperatorKey && s.UniqueKey == p.UniqueKey)
-            orderby p.GroupNo, p.Door
-            select new MapItem(
-                            p.GroupNo,
-                            p.FloorNo,
-                            p.KioskNo,
-                            p.Module.Board.Site.Number,
-                            p.Module.Board.Number,
-                            p.Door,
-                            p.PackedAddress,
-                            p.UniqueKey,
-                            p.Module.UniqueKey,
-                            null, null, null,
-                            p.SecurityLevel,
-                            p.Description
-                        );
-
-        var mapItems = await query.ToArrayAsync();
-        // CanAssign is always true here, since it is MapItem's default and the query never changes
-        // it.
-        return mapItems.Select(p => new ElevatorAccessLevelGroupAvailableItem()
+        return (await query.ToArrayAsync()).Select(p => new ElevatorAccessLevelGroupItem()
         {
-            UniqueKey = p.UniqueKey,
+            Address = $"{p.GroupId}.{p.FloorId}.{p.Id}",
+            Type = Globals.KioskType,
             Description = p.Description,
-            Address = p.Address,
-            SecurityLevel = p.SecurityLevel,
-            CanAssign = p.CanAssign,
+            UniqueKey = p.UniqueKey,
+            FloorGroupKey = p.FloorGroupKey,
+            FloorGroupDescription = p.FloorGroupDescription ?? ""
         }).ToArray();
-    }
-
-    public async Task<IEnumerable<AccessLevelGroupItem>> AddItems(Flex.API.DataObjects.AccessLevelGroup accessLevelGroup, IEnumerable<AccessLevelGroupAddItem> items, bool force)
-    {
-        try
-        {
-            var result = await mercuryService.AddItems(accessLevelGroup, items, force);
-
-            // Saves the changes staged by the Mercury service, so those rows are stored before the
-            // result is mapped.
-            await context.SaveChangesAsync();
-
-            return result.Select(p =>
-            {
-                return new ElevatorAccessLevelGroupItem()
-                {
-                    UniqueKey = p.UniqueKey,
-                    Description = p.Description,
-                    FloorGroupDescription = null,
-                    FloorGroupKey = null,
-                    SecurityLevel = p.SecurityLevel,
-                    CanAssign = p.CanAssign,
-                    KeyValues = p.KeyValues
-                };
-            }).ToArray();
-        }
-        catch (Exception ex)
-        {
-            // Logs the exception and rethrows it, so callers still see the failure.
-            logger.LogException(ex);
-            throw;
-        }
     }
 
     public async Task<IEnumerable<AccessLevelGroupItem>> Delete(Flex.API.DataObjects.AccessLevelGroup accessLevelGroup)
     {
-        var deleted = await mercuryService.Delete(accessLevelGroup);
+        var deleted = await _mercuryService.Delete(accessLevelGroup);
 
+        var level = (await _context.AccessLevelGroups.AsNoTracking()
+            .FirstOrDefaultAsync(p => p.GroupID == accessLevelGroup.GroupId && p.SrcSystem == Globals.SourceSystem))?.SSPAccessLevel;
         var query =
-             from p in context.AccessLevelGroupItemsFloorGroups
-             where p.AccessLevelGroupItemKey == accessLevelGroup.UniqueKey
+             from p in _context.KoneLevelFloorGroups
+             where p.LevelKey == level
              select p;
 
         // Only marks the floor-group rows for removal. Nothing here calls SaveChanges, so they are
         // removed only when the context is next saved.
-        context.AccessLevelGroupItemsFloorGroups.RemoveRange(query);
+        _context.KoneLevelFloorGroups.RemoveRange(query);
         return deleted.Select(p =>
         {
             return new ElevatorAccessLevelGroupItem()
@@ -189,33 +126,6 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
         }).ToArray();
     }
 
-    public async Task<IEnumerable<AccessLevelGroupItem>> DeleteItems(Flex.API.DataObjects.AccessLevelGroup accessLevelGroup, IEnumerable<Guid> items)
-    {
-        var deleted = await mercuryService.DeleteItems(accessLevelGroup, items);
-
-        var query =
-            from p in context.AccessLevelGroupItemsFloorGroups
-            where p.AccessLevelGroupItemKey == accessLevelGroup.UniqueKey
-            select p;
-
-        // Same as Delete: rows are matched on the group key and are only marked. Changes need a
-        // later SaveChanges.
-        context.AccessLevelGroupItemsFloorGroups.RemoveRange(query);
-        return deleted.Select(p =>
-         {
-             return new ElevatorAccessLevelGroupItem()
-             {
-                 UniqueKey = p.UniqueKey,
-                 Description = p.Description,
-                 FloorGroupDescription = null,
-                 FloorGroupKey = null,
-                 SecurityLevel = p.SecurityLevel,
-                 CanAssign = p.CanAssign,
-                 KeyValues = p.KeyValues
-             };
-         }).ToArray();
-    }
-
     public Task<IEnumerable<AccessLevelGroupItem>> EditItems(Flex.API.DataObjects.AccessLevelGroup accessLevelGroup, IEnumerable<AccessLevelGroupAddItem> items)
     {
         // Editing is not supported for elevator panels. Any call throws.
@@ -224,16 +134,16 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
     public async Task<IEnumerable<ValidationFailure>> ValidateTimeSchedules(IEnumerable<AccessLevelGroupAddItem> items)
     {
-        using var method = logger.TrackMethod(Level.Verbose, this, nameof(ValidateTimeSchedules));
+        using var method = _logger.TrackMethod(Level.Verbose, this, nameof(ValidateTimeSchedules));
         var doorKeys = items.Select(p => p.UniqueKey).ToArray();
         // An empty input returns no failures without querying the database.
         if (!doorKeys.Any())
             return Array.Empty<ValidationFailure>();
-        var supportedItems = await context.KoneDOPs.Where(p => doorKeys.Contains(p.UniqueKey)).ToArrayAsync();
-        logger.LogEnumerable(Level.Debug, "Supported Items", supportedItems);
+        var supportedItems = await _context.KoneDOPs.Where(p => doorKeys.Contains(p.UniqueKey)).ToArrayAsync();
+        _logger.LogEnumerable(Level.Debug, "Supported Items", supportedItems);
         if (!supportedItems.Any())
             return Array.Empty<ValidationFailure>();
-        var floorGroups = await context.KoneFloorGroups.Select(p => p.UniqueKey).ToArrayAsync();
+        var floorGroups = await _context.KoneFloorGroups.Select(p => p.UniqueKey).ToArrayAsync();
 
         var result = new List<ValidationFailure>();
         // Only items that match a Kone DOP are checked. Other item types pass with no failures,
@@ -266,8 +176,8 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
     private async Task UpdateFloorGroup(Audit.IFlexAudit audit, Guid accessLevelKey)
     {
-        using var _ = logger.TrackMethod(Level.Verbose, this, nameof(UpdateFloorGroup));
-        logger.LogGuid(Level.Debug, nameof(accessLevelKey), accessLevelKey);
+        using var _ = _logger.TrackMethod(Level.Verbose, this, nameof(UpdateFloorGroup));
+        _logger.LogGuid(Level.Debug, nameof(accessLevelKey), accessLevelKey);
         try
         {
             var message = new Commands.UpdateFloorGroup()
@@ -279,13 +189,13 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
             // Tag and Station are zero, and the CorrelationId links the command to this audit. The
             // audit is saved only after the message is queued, so a queueing failure leaves the
             // audit unsaved.
-            await client.EnqueueAsync(p => p.SendQueueMessage("oo.kone.cmds", message));
+            await _client.EnqueueAsync(p => p.SendQueueMessage("oo.kone.cmds", message));
             await audit.SaveChangesAsync();
         }
         catch (Exception ex)
         {
             // Logs and rethrows so callers see queueing or audit failures.
-            logger.LogException(ex);
+            _logger.LogException(ex);
             throw;
         }
     }
@@ -351,5 +261,11 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
          SecurityLevel SecurityLevel)
     {
         public bool CanAssign { get; set; } = true;
+
+        /// <summary>
+        /// Null Site, Controller or Door print as empty text, so the door part can read like
+        /// "(..D)".
+        /// </summary>
+        public string Address => $"{GroupNo}.{FloorNo}.{KioskNo} ({Site}.{Controller}.D{Door})";
     }
 }

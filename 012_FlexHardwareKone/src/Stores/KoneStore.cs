@@ -23,6 +23,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Localization;
 using Microsoft.Data.SqlClient;
+using Z.EntityFramework.Plus;
 
 namespace Flex.Hardware.Kone.Stores
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
-using AutoMapper.QueryableExtensions;
 using Flex.Common.Stores;
 using Flex.Hardware.ThyssenKrupp.DataObjects;
 using Flex.Localization;
@@ -18,7 +17,8 @@ namespace Flex.Hardware.ThyssenKrupp.Stores
     {
         /// <summary>
         /// Reads the elevator part of a keycard's profile, as UpdateCredentialProfileDetails reads it
-        /// back; an unknown keycard gives LogicalError, as the update does.
+        /// back; an unknown keycard gives LogicalError, as the update does. The default floor is
+        /// read on its own, since a keycard without one (EVal1 0, the "None" floor) has no floor row.
         /// </summary>
         public async Task<StoreResult<CredentialProfile>> GetCredentialProfileDetails(Guid uniqueKey)
         {
@@ -26,19 +26,16 @@ namespace Flex.Hardware.ThyssenKrupp.Stores
 
             try
             {
-                var result = await _context.Keycards
-                    .AsNoTracking()
-                    .Where(p => p.UniqueKey == uniqueKey)
-                    .ProjectTo<CredentialProfile>(_mapper.ConfigurationProvider)
-                    .FirstOrDefaultAsync();
+                var existing = await _context.Keycards.AsNoTracking().FirstOrDefaultAsync(p => p.UniqueKey == uniqueKey);
 
-                if (result == null)
+                if (existing == null)
                 {
                     var message = _liquidLocalizer[NotFoundSingle, recordType => Localize.CredentialProfile, param => new { uniqueKey }];
                     return new StoreResult<CredentialProfile>(LogicalError, message);
                 }
 
-                return new StoreResult<CredentialProfile>(Success, result);
+                existing.ThyssenKruppFloor = await _context.TKEFloors.AsNoTracking().FirstOrDefaultAsync(p => p.FloorNo == existing.EVal1);
+                return new StoreResult<CredentialProfile>(Success, _mapper.Map<CredentialProfile>(existing));
             }
             catch (SqlException ex)
             {

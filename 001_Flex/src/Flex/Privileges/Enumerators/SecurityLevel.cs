@@ -9,6 +9,21 @@ namespace Flex.Privileges.Enumerators
         Normal = 0,
         Low = 1,
         Medium = 2,
-        High = 3
+        High = 3,
+
+        // The names the KONE service (012) gives them, by the low four bits of a door's
+        // DistributionMask: 8, 4 and 2 are Low, Medium and High, any other Normal.
+        Partial = Normal,
+        Sysadmins = Normal,
+        UnAssigned = Normal,
+        Restricted = Low,
+        Partner = Low,
+        AssignedEffective = Low,
+        Public = Medium,
+        Operators = Medium,
+        AssignedPending = Medium,
+        Both = High,
+        Administrators = High,
+        AssignedExpired = High
     }
 }
