@@ -21,6 +21,7 @@ namespace Flex.EntityFrameworkCore
         public virtual DbSet<AccessArea> AccessAreas { get; set; }
         public virtual DbSet<AccessLevelDescription> AccessLevelDescriptions { get; set; }
         public virtual DbSet<AccessLevelGroup> AccessLevelGroups { get; set; }
+        public virtual DbSet<AccessLevel> AccessLevels { get; set; }
         public virtual DbSet<Acknowlegement> Acknowlegements { get; set; }
         public virtual DbSet<Alarm> Alarms { get; set; }
         public virtual DbSet<AxisConfig> AxisConfigs { get; set; }

@@ -56,6 +56,22 @@ public enum AuditArea
     Doors = Hardware,
     HardwareControllers = Hardware,
     Other = None,
+    // The names Mercury (014) audits its actions under.
+    AccessLevelGroupItem = AccessLevels,
+    Cards = Credential,
+    Control = Hardware,
+    Elevator = Hardware,
+    HardwareMercury = Hardware,
+    HardwareMercuryInputPointSoftwareTrace = InfoReadyReport,
+    HardwareMercuryMonitorPointGroupSoftwareTrace = InfoReadyReport,
+    Keycard = Credential,
+    Logging = InfoReadyReport,
+    Mercury = Hardware,
+    OutputPoint = Hardware,
+    QcMsrStep = Hardware,
+    Remote = Hardware,
+    TimeSchedules = Hardware,
+    Traces = InfoReadyReport,
     // The name the KONE service (012) audits its access level group items under.
     AccessLevelGroups = AccessLevels
 }

@@ -17,6 +17,9 @@ public enum AuditPropertyTypeCode
     Password = 8,
     // A text that informs (the door vendors' audit texts).
     Information = String,
+    // The names Mercury's (014) handlers give their audit texts.
+    AUDIT_STRUCT_STRING = String,
+    ActivityReference = String,
     // The name the Schindler handler gives a removed card's keycard id, an integer.
     KeycardKeypress = Integer
 }

@@ -115,8 +115,9 @@ public class ElevatorVendorTests(ApiHosts hosts)
             Assert.Equal("Staff", Assert.Single(profiles.EnumerateArray()).GetProperty("profileName").GetString());
             Assert.Equal(1, await ScalarAsync<int>("""SELECT "Operation" FROM dbo."ExternalSystemDownload" WHERE "KeycardId" = @id AND "SrcSystem" = 14""", keycard));
 
-            await hosts.Services.CreateScope().ServiceProvider.GetRequiredService<IMediator>()
-                .Publish(new DeleteCredentials { Credentials = new[] { new Flex.API.DataObjects.Credential { KeyCardID = keycard } } });
+            // Schindler's handler of DeleteCredentials, as MediatR takes it (Mercury's handler of it writes driver rows).
+            await hosts.Services.CreateScope().ServiceProvider.GetServices<INotificationHandler<DeleteCredentials>>().OfType<Flex.Hardware.Schindler.Handlers.DeletedCredentialsHandler>().Single()
+                .Handle(new DeleteCredentials { Credentials = new[] { new Flex.API.DataObjects.Credential { KeyCardID = keycard } } }, CancellationToken.None);
             Assert.Equal(0, await ScalarAsync<long>("""SELECT count(*) FROM dbo."Schindler.Cards" WHERE "KeyCardId" = @id""", keycard));
             Assert.Equal(1, await ScalarAsync<long>("""SELECT count(*) FROM dbo."ExternalSystemDownload" WHERE "KeycardId" = @id AND "SrcSystem" = 14 AND "Operation" = 2""", keycard));
         }

@@ -21,6 +21,8 @@ public class DownloadCredentials : INotification
         CredentialAdded,
         CredentialUpdated,
         Unknown,
+        // The credentials came from a remote system, which has downloaded them (Mercury, 014).
+        Remote,
 
         // The names the elevator vendors' stores publish a changed credential profile under.
         Change = CredentialUpdated,

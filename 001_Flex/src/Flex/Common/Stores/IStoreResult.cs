@@ -61,6 +61,24 @@ public enum StoreOperationResult
     DatabaseProcessingError = OperationError,
     SqlFailure = OperationError,
     StoreError = InternalError,
+    // The names Mercury's (014) stores use.
+    NoError = Success,
+    Succeeded = Success,
+    NoChange = NotModified,
+    Not_Found = NotFound,
+    AccessError = OperationError,
+    DataAccessLayerError = OperationError,
+    DataException = OperationError,
+    Misc_Storage_Exception = OperationError,
+    RepositoryException = OperationError,
+    SQLError = OperationError,
+    StoreDependencyFailure = OperationError,
+    GeneralException = InternalError,
+    StoreCorruptedFailure = InternalError,
+    SystemError = InternalError,
+    UnexpectedError = InternalError,
+    UnhandledError = InternalError,
+    Unknown_Exception = InternalError,
 
     // The names the elevator vendors' (012, 018, 026, 034, 035) stores use.
     Missing = NotFound,
@@ -69,8 +87,7 @@ public enum StoreOperationResult
     LogicalError = Failed,
     ValidationFailed = Failed,
     DatabaseAccessError = OperationError,
-    ApplicationError = InternalError,
-    SystemError = InternalError
+    ApplicationError = InternalError
 }
 
 public interface IStoreResult

@@ -11,6 +11,17 @@ namespace Flex.Privileges.Enumerators
         Medium = 2,
         High = 3,
 
+        // The names Mercury (014) gives the security level of a door (the low bits 8, 4 and 2 of
+        // its distribution mask, else none).
+        None = Normal,
+        Unclassified = Normal,
+        Visitor = Low,
+        Standard = Low,
+        Employee = Medium,
+        Intermediate = Medium,
+        Resident = High,
+        Privileged = High,
+
         // The names the KONE service (012) gives them, by the low four bits of a door's
         // DistributionMask: 8, 4 and 2 are Low, Medium and High, any other Normal.
         Partial = Normal,
