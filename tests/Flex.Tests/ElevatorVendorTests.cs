@@ -88,6 +88,94 @@ public class ElevatorVendorTests(ApiHosts hosts)
     }
 
     /// <summary>
+    /// KONE's call type of a credential is one row of Kone.CardCallTypes, replaced on each update;
+    /// its read answers not found, as its store's GetCredentialProfileDetails is written.
+    /// </summary>
+    [Fact]
+    public async Task KoneCallTypeOfACredentialIsItsOneCardCallTypeRow()
+    {
+        var api = await _api;
+        var id = Random.Shared.Next(100_000, 900_000);
+        var callType = Guid.NewGuid();
+        await hosts.Execute("""
+            INSERT INTO dbo."Kone.CallTypes" ("Id", "Description", "UniqueKey") VALUES (@id, 'Freight', @key);
+            INSERT INTO dbo."Kone.FloorGroups" ("Id", "Name", "DefaultTZ", "UniqueKey") VALUES (@id, 'Lobby floors', 1, @key);
+            """, ("id", id), ("key", callType));
+        try
+        {
+            var callTypes = (await ApiHosts.Data(await api.GetAsync("/api/v2/hardware/kone/calltypes"))).EnumerateArray().ToList();
+            Assert.Equal("None", callTypes[0].GetProperty("description").GetString());
+            Assert.Contains(callTypes, p => p.GetProperty("uniqueKey").GetGuid() == callType);
+            var groups = await ApiHosts.Data(await api.GetAsync("/api/v2/hardware/kone/floorgroups"));
+            Assert.Equal($"{id}", groups.EnumerateArray().Single(p => p.GetProperty("uniqueKey").GetGuid() == callType).GetProperty("address").GetString());
+
+            var (key, keycard) = await CredentialAsync();
+            await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/kone", new { callType }));
+            await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/kone", new { callType }));
+            Assert.Equal(id, await ScalarAsync<int>("""SELECT "CallType" FROM dbo."Kone.CardCallTypes" WHERE "KeyCardId" = @id""", keycard));
+            var unknown = await api.PutAsJsonAsync($"/api/v2/credential/{key}/kone", new { callType = Guid.NewGuid() });
+            Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await api.GetAsync($"/api/v2/credential/{key}/kone")).StatusCode);
+        }
+        finally
+        {
+            await hosts.Execute("""DELETE FROM dbo."Kone.CallTypes" WHERE "Id" = @id; DELETE FROM dbo."Kone.FloorGroups" WHERE "Id" = @id""", ("id", id));
+        }
+    }
+
+    /// <summary>
+    /// A KONE DOP added to an access level group becomes a row of its KONE level with its floor
+    /// group, and the elevator system is told on oo.kone.cmds; removing it does both again. The
+    /// service is reached as the hosts register it (without a licence the executor passes it by),
+    /// as a signed-in operator of the test's own.
+    /// </summary>
+    [Fact]
+    public async Task KoneDopOfAnAccessLevelGroupIsKeptAndTheElevatorsAreTold()
+    {
+        var n = Random.Shared.Next(100, 250);
+        var (dop, door, floorGroup, operatorKey) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        var packed = 70_000_000 + n;
+        await hosts.Execute("""
+            INSERT INTO dbo."Kone.FloorGroups" ("Id", "Name", "DefaultTZ", "UniqueKey") VALUES (@n, 'Penthouse', 1, @floorGroup);
+            INSERT INTO dbo."Kone.DOP" ("GroupId", "FloorId", "Id", "Description", "DoorSrc", "DoorId", "OpenTime", "HostMacro", "UniqueKey") VALUES (@n, 1, 1, 'Lobby DOP', 0, @packed, 5, 0, @dop);
+            INSERT INTO dbo."Doors" ("Site", "SSP", "DoorID", "Description", "DistributionMask", "PackedAddress", "UniqueKey") VALUES (@n, 1, 1, 'Lobby DOP door', 8, @packed, @door);
+            INSERT INTO dbo."DRARAVANOperators" ("UniqueKey", "OperatorUserName", "OperatorProfileName", "OperatorFileCheck", "OperatorEnabled") VALUES (@operator, @name, @profile, false, 1);
+            """, ("n", n), ("floorGroup", floorGroup), ("packed", packed), ("dop", dop), ("door", door), ("operator", operatorKey), ("name", $"kone-{operatorKey:N}"[..20]), ("profile", hosts.Profile));
+        var group = new Flex.API.DataObjects.AccessLevelGroup { GroupId = 900_000 + n, UniqueKey = Guid.NewGuid(), Description = "KONE test group" };
+        try
+        {
+            await using var queue = await RelayTests.SubscribeAsync("oo.kone.cmds");
+            using var scope = hosts.Services.CreateScope();
+            scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext
+            {
+                RequestServices = scope.ServiceProvider,
+                User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim("sub", operatorKey.ToString()) }, "test"))
+            };
+            var kone = scope.ServiceProvider.GetServices<IAccessLevelGroupItemsService>().OfType<Flex.Hardware.Kone.Services.AccessLevelGroupItemsService>().Single();
+
+            var added = await kone.AddItems(group, new[] { new AccessLevelGroupAddItem { UniqueKey = dop, AdditionalData = { ["FloorGroupKey"] = floorGroup.ToString() } } }, false);
+            Assert.Equal($"{n}.1.1 ({n}.1.D1)", Assert.Single(added).Address);
+            Assert.Equal("UpdateFloorGroup", (string)(await queue.NextAsync(p => true))["MessageType"]);
+            var item = Assert.Single(await kone.GetItems(group));
+            Assert.Equal((dop, floorGroup.ToString()), (item.UniqueKey, (string)item.AdditionalData["FloorGroupKey"]));
+
+            Assert.Single(await kone.DeleteItems(group, new[] { dop }));
+            Assert.Equal("UpdateFloorGroup", (string)(await queue.NextAsync(p => true))["MessageType"]);
+            Assert.Empty(await kone.GetItems(group));
+        }
+        finally
+        {
+            await hosts.Execute("""
+                DELETE FROM dbo."Kone.LevelFloorGroups" WHERE "LevelKey" IN (SELECT "SSPAccessLevel" FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group AND "SrcSystem" = 12);
+                DELETE FROM dbo."Kone.AccessLevel" WHERE "ID" IN (SELECT "SSPAccessLevel" FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group AND "SrcSystem" = 12);
+                DELETE FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group;
+                DELETE FROM dbo."Kone.FloorGroups" WHERE "Id" = @n; DELETE FROM dbo."Kone.DOP" WHERE "GroupId" = @n; DELETE FROM dbo."Doors" WHERE "Site" = @n;
+                DELETE FROM dbo."DRARAVANOperators" WHERE "UniqueKey" = @operator;
+                """, ("group", group.GroupId), ("n", n), ("operator", operatorKey));
+        }
+    }
+
+    /// <summary>
     /// Schindler's profiles replace the keycard's, and the change is queued for the vendor's
     /// interface as an ExternalSystemDownload row (source system 14); a removed credential is queued
     /// as a deletion by the handler of DeleteCredentials.

@@ -223,6 +223,10 @@ namespace Flex
             services.AddTransient<Hardware.ThyssenKrupp.Stores.Abstraction.IFloorStore, Hardware.ThyssenKrupp.Stores.FloorStore>();
             services.AddTransient<Hardware.Kone.Stores.Abstraction.IFloorGroupStore, Hardware.Kone.Stores.FloorGroupStore>();
             services.AddTransient<Hardware.Kone.Stores.Abstraction.ICallTypeStore, Hardware.Kone.Stores.CallTypeStore>();
+            services.AddTransient<Hardware.Kone.Stores.Abstraction.IKoneStore, Hardware.Kone.Stores.KoneStore>();
+            // The KONE DOPs of access level groups: its service wraps Mercury's, which it takes as itself.
+            services.AddTransient<Hardware.Mercury.Services.AccessLevelGroupItemsService>();
+            services.AddAccessLevelGroupItemService<Hardware.Kone.Services.AccessLevelGroupItemsService>();
         }
 
         public void Configure(IApplicationBuilder app)
