@@ -14,9 +14,9 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// The elevator vendors' routes on Flex.Api: the credential profiles of Otis, Mitsubishi, Schindler
-/// and ThyssenKrupp, read and updated on a credential added through the API, and the vendors'
-/// lists on seeded rows.
+/// The elevator vendors on Flex.Api: the credential profiles of Otis, Mitsubishi, ThyssenKrupp,
+/// Schindler and KONE, read and updated through their routes on a credential added through the API,
+/// the vendors' lists on seeded rows, and KONE's DOPs of access level groups.
 /// </summary>
 [Collection("api")]
 public class ElevatorVendorTests(ApiHosts hosts)
@@ -124,8 +124,8 @@ public class ElevatorVendorTests(ApiHosts hosts)
     }
 
     /// <summary>
-    /// A KONE DOP added to an access level group becomes a row of its KONE level with its floor
-    /// group, and the elevator system is told on oo.kone.cmds; removing it does both again. The
+    /// A KONE DOP must name a known floor group; added to an access level group it becomes a row of
+    /// its KONE level with its floor group, and the elevator system is told on oo.kone.cmds; removing it does both again. The
     /// service is reached as the hosts register it (without a licence the executor passes it by),
     /// as a signed-in operator of the test's own.
     /// </summary>
@@ -152,6 +152,13 @@ public class ElevatorVendorTests(ApiHosts hosts)
                 User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim("sub", operatorKey.ToString()) }, "test"))
             };
             var kone = scope.ServiceProvider.GetServices<IAccessLevelGroupItemsService>().OfType<Flex.Hardware.Kone.Services.AccessLevelGroupItemsService>().Single();
+
+            var refused = await kone.ValidateTimeSchedules(new[]
+            {
+                new AccessLevelGroupAddItem { UniqueKey = dop },
+                new AccessLevelGroupAddItem { UniqueKey = dop, AdditionalData = { ["FloorGroupKey"] = Guid.NewGuid().ToString() } }
+            });
+            Assert.Equal(new[] { "12:Kiosk requires a floor group specified", "Selected floor group is not available to '12:Kiosk'" }, refused.Select(p => p.ErrorMessage));
 
             var added = await kone.AddItems(group, new[] { new AccessLevelGroupAddItem { UniqueKey = dop, AdditionalData = { ["FloorGroupKey"] = floorGroup.ToString() } } }, false);
             Assert.Equal($"{n}.1.1 ({n}.1.D1)", Assert.Single(added).Address);
