@@ -71,5 +71,7 @@ public enum AuditArea
     QcMsrStep = Hardware,
     Remote = Hardware,
     TimeSchedules = Hardware,
-    Traces = InfoReadyReport
+    Traces = InfoReadyReport,
+    // The name the KONE service (012) audits its access level group items under.
+    AccessLevelGroups = AccessLevels
 }

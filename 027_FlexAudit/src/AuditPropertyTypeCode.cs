@@ -19,5 +19,7 @@ public enum AuditPropertyTypeCode
     Information = String,
     // The names Mercury's (014) handlers give their audit texts.
     AUDIT_STRUCT_STRING = String,
-    ActivityReference = String
+    ActivityReference = String,
+    // The name the Schindler handler gives a removed card's keycard id, an integer.
+    KeycardKeypress = Integer
 }

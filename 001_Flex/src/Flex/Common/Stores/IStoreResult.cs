@@ -78,7 +78,16 @@ public enum StoreOperationResult
     SystemError = InternalError,
     UnexpectedError = InternalError,
     UnhandledError = InternalError,
-    Unknown_Exception = InternalError
+    Unknown_Exception = InternalError,
+
+    // The names the elevator vendors' (012, 018, 026, 034, 035) stores use.
+    Missing = NotFound,
+    NoChangesMade = NotModified,
+    NothingModified = NotModified,
+    LogicalError = Failed,
+    ValidationFailed = Failed,
+    DatabaseAccessError = OperationError,
+    ApplicationError = InternalError
 }
 
 public interface IStoreResult
