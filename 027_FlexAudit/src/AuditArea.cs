@@ -73,5 +73,7 @@ public enum AuditArea
     TimeSchedules = Hardware,
     Traces = InfoReadyReport,
     // The name the UI (029) audits its views of a cardholder's record under.
-    Master = Personnel
+    Master = Personnel,
+    // The name the KONE service (012) audits its access level group items under.
+    AccessLevelGroups = AccessLevels
 }

@@ -11,9 +11,7 @@ using Flex.Hardware.Kone.Stores.Abstraction;
 using Flex.Hardware.Mercury.DataObjects;
 using Flex.Localization;
 using Flex.Localization.Liquid;
-using Flex.MapperProfiles;
 using Flex.Mqtt;
-using Flex.Mqtt.Attribute;
 using Flex.Privileges;
 using Gurock.SmartInspect;
 using MediatR;
@@ -25,6 +23,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Localization;
 using Microsoft.Data.SqlClient;
+using Z.EntityFramework.Plus;
 
 namespace Flex.Hardware.Kone.Stores
 {

@@ -22,6 +22,12 @@ public class DownloadCredentials : INotification
         CredentialUpdated,
         Unknown,
         // The credentials came from a remote system, which has downloaded them (Mercury, 014).
-        Remote
+        Remote,
+
+        // The names the elevator vendors' stores publish a changed credential profile under.
+        Change = CredentialUpdated,
+        CredentialUpdate = CredentialUpdated,
+        Modify = CredentialUpdated,
+        Update = CredentialUpdated
     }
 }

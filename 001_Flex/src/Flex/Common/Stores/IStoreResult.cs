@@ -83,7 +83,15 @@ public enum StoreOperationResult
     // The names the UI's cardholder store (029) answers with.
     Successful = Success,
     ReferenceNotFound = NotFound,
-    SqlError = OperationError
+    SqlError = OperationError,
+    // The names the elevator vendors' (012, 018, 026, 034, 035) stores use.
+    Missing = NotFound,
+    NoChangesMade = NotModified,
+    NothingModified = NotModified,
+    LogicalError = Failed,
+    ValidationFailed = Failed,
+    DatabaseAccessError = OperationError,
+    ApplicationError = InternalError
 }
 
 public interface IStoreResult
