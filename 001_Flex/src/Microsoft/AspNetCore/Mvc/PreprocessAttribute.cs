@@ -118,9 +118,9 @@ namespace Microsoft.AspNetCore.Mvc
                         }
 
                         // A string argument is parsed as JSON into the parameter type, since
-                        // nearly every type is a value type or a class; a string parameter
-                        // therefore needs quoted JSON.
-                        if (arguments[index] is String json && (methodParameters[index].ParameterType.IsValueType || methodParameters[index].ParameterType.IsClass))
+                        // nearly every type is a value type or a class; a string parameter takes
+                        // the string as it is (a plain text body, as an alarm's dispatch text).
+                        if (arguments[index] is String json && methodParameters[index].ParameterType != typeof(string) && (methodParameters[index].ParameterType.IsValueType || methodParameters[index].ParameterType.IsClass))
                         {
                             parameters[index] = JsonConvert.DeserializeObject(json, methodParameters[index].ParameterType);
                             continue;
