@@ -35,9 +35,7 @@ namespace Flex.Client.Components.Layout
             builder.AddAttribute(4, "ChildContent", (RenderFragment)(navbar =>
             {
                 navbar.OpenComponent<BSNavbarToggler>(5);
-                // This passes the literal string "OnSidebarToggleClick", not the
-                // OnSidebarToggleClick parameter.
-                navbar.AddAttribute(6, "Clicked", "OnSidebarToggleClick");
+                navbar.AddAttribute(6, "Clicked", OnSidebarToggleClick);
                 navbar.CloseComponent();
                 navbar.AddMarkupContent(7, "\r\n\r\n\t");
                 navbar.OpenComponent<BSNavbarBrand>(8);
