@@ -158,9 +158,9 @@ namespace Flex.Client.ViewModels
 					}
 					
 					var url = "/ui/personnel"
-						.SetQueryParams(new { type = SelectedSearchType!.Token, criteria = search, page = ActivePageIndex + 1 }, NullValueHandling.Remove);
-					// An empty group key means no group filter, so no groupId is sent.
-					if (SelectedPersonnelGroup!.UniqueKey != Guid.Empty)
+						.SetQueryParams(new { field = SelectedSearchType!.Token, search, page = ActivePageIndex + 1 }, NullValueHandling.Remove);
+					// No group, or an empty group key, means no group filter, so no groupId is sent.
+					if (SelectedPersonnelGroup is not null && SelectedPersonnelGroup.UniqueKey != Guid.Empty)
 					{
 						url.SetQueryParam("groupId", SelectedPersonnelGroup!.UniqueKey, NullValueHandling.Remove);
 					}

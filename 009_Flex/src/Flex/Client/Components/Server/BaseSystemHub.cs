@@ -75,6 +75,12 @@ public class BaseSystemHub : ComponentBase
         StartSignalRConnection();
     }
 
+    /// <summary>
+    /// Alarms and the most recent events are loaded once; the render that follows hands the
+    /// events on.
+    /// </summary>
+    protected override Task OnInitializedAsync() => Task.WhenAll(RetrieveAlarms(), RetrieveEvents());
+
 
     /// <summary>
     /// Returns true when any context was added or changed. A context that throws is logged and

@@ -12,7 +12,14 @@ public class SystemHub : BaseSystemHub
     {
         // Sequence numbers are local to each fragment, so 3 here does not clash with the outer
         // builder.
-        RenderFragment content = child => child.AddContent(3, ChildContent);
+        // The most recent events go on to the pages as a CircularBuffer<Event>.
+        RenderFragment content = child =>
+        {
+            child.OpenComponent<CascadingValue<CircularBuffer<Flex.Client.DataObjects.Hardware.Event>>>(3);
+            child.AddAttribute(4, "Value", Events);
+            child.AddAttribute(5, "ChildContent", ChildContent);
+            child.CloseComponent();
+        };
 
         // Descendants get this instance through a [CascadingParameter] of type SystemHub.
         builder.OpenComponent<CascadingValue<SystemHub>>(0);

@@ -367,7 +367,9 @@ public class Index : LoadableComponent
     /// </summary>
     private class DirectCommands
     {
+        [Newtonsoft.Json.JsonProperty("lastExecutions")]
         public Dictionary<Guid?, History> History { get; set; } = new();
+        [Newtonsoft.Json.JsonProperty("directCommands")]
         public DataObjects.Hardware.DirectCommand[] Commands { get; set; } = Array.Empty<DataObjects.Hardware.DirectCommand>();
     }
 }
