@@ -18,7 +18,11 @@ public class RulesTests
     [InlineData("\u0414\u043e\u0435", null, false)]
     public void CardholderFieldsAreCheckedOnlyWhenFilledIn(string lastName, string email, bool valid)
     {
-        var result = new CardholderValidation().Validate(new Cardholder { LastName = lastName, Email = email });
+        // The add form starts from Cardholder.Create().
+        var cardholder = Cardholder.Create();
+        cardholder.LastName = lastName;
+        cardholder.Email = email;
+        var result = new CardholderValidation().Validate(cardholder);
 
         Assert.Equal(valid, result.IsValid);
     }

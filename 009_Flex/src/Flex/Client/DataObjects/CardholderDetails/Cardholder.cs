@@ -54,6 +54,6 @@ public class Cardholder
     public int? CustomNumber2 { get; set; }
     public int? CustomNumber3 { get; set; }
 
-    /// <summary>A new cardholder of the anonymous tenant.</summary>
-    public static Cardholder Create() => new() { TenantId = 0 };
+    /// <summary>A new cardholder with no tenant (the validator takes a tenant only above 0).</summary>
+    public static Cardholder Create() => new();
 }
