@@ -47,6 +47,27 @@ public class UIPersonnelTests(ApiHosts hosts)
             searches.EnumerateArray().Select(p => p.GetProperty("token").GetString()));
     }
 
+    /// <summary>A cardholder's and a credential's audit lists find the audits of their changes through API v2 (added, edited).</summary>
+    [Fact]
+    public async Task CardholderAndCredentialAuditsListTheirChanges()
+    {
+        await using var ui = await UIOperator.SignInAsync(hosts);
+        var holder = (await ApiHosts.Data(await ui.Client.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Audited", lastName = "Holder" }))).GetProperty("uniqueKey").GetGuid();
+        var card = new { cardNumber = (ulong)Random.Shared.Next(100_000, 2_000_000_000), facilityCode = 10, cardType = 1 };
+        var credential = (await ApiHosts.Data(await ui.Client.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential", card))).GetProperty("uniqueKey").GetGuid();
+        await ApiHosts.Data(await ui.Client.PutAsJsonAsync($"/api/v2/credential/{credential}", card));
+
+        foreach (var path in new[] { $"/ui/audit/cardholder/{holder}", $"/ui/audit/credential/{credential}" })
+        {
+            var found = 0;
+            for (var tries = 0; found == 0 && tries < 20; tries++, await Task.Delay(250))
+            {
+                found = (await ApiHosts.Data(await ui.Client.GetAsync(path + "?auditAction=Add&auditAction=Edit"))).GetArrayLength();
+            }
+            Assert.True(found > 0, path);
+        }
+    }
+
     [Theory]
     [InlineData("/appsettings.json", HttpStatusCode.OK, """{"BackgroundWorker":false}""")]
     [InlineData("/License", HttpStatusCode.NotFound, "Unable to load license")]

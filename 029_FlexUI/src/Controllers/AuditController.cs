@@ -116,12 +116,13 @@ namespace Flex.UI.Controllers
         {
             using (_logger.TrackMethod(Gurock.SmartInspect.Level.Debug, this))
             {
-                // This is the same query as for hardware, keyed on the "CardholderKey" detail.
+                // This is the same query as for hardware, keyed on the cardholder's key detail
+                // (the stores record it as PersonnelUniqueKey).
                 // Here auditAction is bound as an IEnumerable instead of an array, but the
                 // filtering behaves the same way.
                 IQueryable<Guid> query = from AD in _context.FlexV2AuditDetails.AsNoTracking()
                                          join A in _context.FlexV2Audits.AsNoTracking() on AD.UniqueKey equals A.UniqueKey
-                                         where auditAction.Contains((AuditAction)A.AuditAction) && AD.Name == "CardholderKey" && AD.Value == uniqueKey.ToString()
+                                         where auditAction.Contains((AuditAction)A.AuditAction) && AD.Name == nameof(AuditKey.PersonnelUniqueKey) && AD.Value == uniqueKey.ToString()
                                          orderby A.AuditDateTime descending, AD.Index descending
                                          select A.UniqueKey;
 
@@ -173,10 +174,12 @@ namespace Flex.UI.Controllers
         {
             using (_logger.TrackMethod(Gurock.SmartInspect.Level.Debug, this))
             {
-                // This is the same query as for hardware, keyed on the "CredentialKey" detail.
+                // This is the same query as for hardware, keyed on the credential's key detail
+                // ("CredentialKey", or Credential and KeycardKey as the API's stores record it).
+                string[] credentialKeys = { "CredentialKey", nameof(AuditKey.Credential), nameof(AuditKey.KeycardKey) };
                 IQueryable<Guid> query = from AD in _context.FlexV2AuditDetails.AsNoTracking()
                                          join A in _context.FlexV2Audits.AsNoTracking() on AD.UniqueKey equals A.UniqueKey
-                                         where auditAction.Contains((AuditAction)A.AuditAction) && AD.Name == "CredentialKey" && AD.Value == uniqueKey.ToString()
+                                         where auditAction.Contains((AuditAction)A.AuditAction) && credentialKeys.Contains(AD.Name) && AD.Value == uniqueKey.ToString()
                                          orderby A.AuditDateTime descending, AD.Index descending
                                          select A.UniqueKey;
 

@@ -132,9 +132,9 @@ namespace Flex.Client.Components.Cardholders
 			// after a new search.
 			var url = $"/ui/personnel".SetQueryParams(new
 			{
-				token = _selectedSearchType.Token,
+				field = _selectedSearchType.Token,
 				search,
-				pagenumber = ActivePageIndex + 1,
+				page = ActivePageIndex + 1,
 			});
 
 			if (_selectedPersonnelGroup.UniqueKey != Guid.Empty)
@@ -165,7 +165,7 @@ namespace Flex.Client.Components.Cardholders
 		/// <summary>
 		/// Zero-based view of the one-based _activePageIndex, as the pager expects. Setting it runs
 		/// a new search without awaiting it. For example, pager index 2 stores 3, and the request
-		/// then asks for pagenumber 3.
+		/// then asks for page 3.
 		/// </summary>
 		private int ActivePageIndex
 		{
