@@ -46,4 +46,16 @@ public class ApiCardholderTests(ApiHosts hosts)
         var memberOf = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}/memberof"));
         Assert.Equal(groupName, Assert.Single(memberOf.EnumerateArray()).GetProperty("name").GetString());
     }
+
+    [Fact]
+    public async Task GroupAddsMembers()
+    {
+        var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Max", lastName = "Member" })))
+            .GetProperty("uniqueKey").GetGuid();
+        var group = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder/group", new { name = "Gr" + Guid.NewGuid().ToString("N")[..10] })))
+            .GetProperty("uniqueKey").GetGuid();
+
+        await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/group/{group}/members", new[] { key }));
+        Assert.Equal(1, (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/group/{group}"))).GetProperty("memberCount").GetInt32());
+    }
 }

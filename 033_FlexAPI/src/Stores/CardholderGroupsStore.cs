@@ -315,6 +315,11 @@ namespace Flex.API.Stores
                     {
                         _context.Attach(result3);
                     }
+
+                    if (!_context.UserGroups.Any(p => p.GroupID == group.GroupID && p.UserID == result2.Person.UserID))
+                    {
+                        _context.UserGroups.Add(new UserGroup { GroupID = group.GroupID, UserID = result2.Person.UserID, TenantID = result2.Person.TenantID ?? 0 });
+                    }
                 }
                 int value = await _context.SaveChangesAsync();
             }

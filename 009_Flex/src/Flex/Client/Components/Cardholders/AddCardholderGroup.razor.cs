@@ -137,10 +137,10 @@ namespace Flex.Client.Components.Cardholders
 				page = ActivePageIndex + 1,
 			});
 
-			if (_selectedPersonnelGroup.UniqueKey != Guid.Empty)
+			if (_selectedPersonnelGroup is not null && _selectedPersonnelGroup.UniqueKey != Guid.Empty)
 			{
-				// Adds to the same Url object built above. A group whose key is Guid.Empty means
-				// no group filter.
+				// Adds to the same Url object built above. No group, or a group whose key is
+				// Guid.Empty, means no group filter.
 				url.SetQueryParam("groupId", _selectedPersonnelGroup.UniqueKey, NullValueHandling.Remove);
 			}
 

@@ -109,10 +109,11 @@ public class FilterCard : ComponentBase
                         group.AddAttribute(22, "onkeypress",
                             EventCallback.Factory.Create<KeyboardEventArgs>(this, OnSearchCriteriaKeyPress));
                         group.AddAttribute(23, "value", BindConverter.FormatValue(SearchCriteria));
-                        // SearchCriteria is updated on every keystroke, so Enter, the Search
-                        // button and its disabled state always use the current text.
+                        // SearchCriteria is updated on every keystroke, and handed to the parent's
+                        // binding, so Enter, the Search button and a re-render of the parent all
+                        // use the current text.
                         group.AddAttribute(24, "oninput",
-                            EventCallback.Factory.CreateBinder(this, (string value) => SearchCriteria = value, SearchCriteria));
+                            EventCallback.Factory.CreateBinder(this, (string value) => { SearchCriteria = value; SearchCriteriaChanged.InvokeAsync(value); }, SearchCriteria));
                         // This tells the renderer the browser itself changes "value", so it
                         // compares against the typed text when re-rendering.
                         group.SetUpdatesAttributeName("value");
