@@ -48,14 +48,23 @@ public class ApiCardholderTests(ApiHosts hosts)
     }
 
     [Fact]
-    public async Task GroupAddsMembers()
+    public async Task GroupAddsAndRemovesMembers()
     {
         var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Max", lastName = "Member" })))
             .GetProperty("uniqueKey").GetGuid();
         var group = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder/group", new { name = "Gr" + Guid.NewGuid().ToString("N")[..10] })))
             .GetProperty("uniqueKey").GetGuid();
+        async Task<int> MembersAsync() => (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/group/{group}"))).GetProperty("memberCount").GetInt32();
 
         await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/group/{group}/members", new[] { key }));
-        Assert.Equal(1, (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/group/{group}"))).GetProperty("memberCount").GetInt32());
+        Assert.Equal(1, await MembersAsync());
+        await ApiHosts.Data(await hosts.Api.SendAsync(new HttpRequestMessage(HttpMethod.Delete, $"/api/v2/cardholder/group/{group}/members") { Content = JsonContent.Create(new[] { key }) }));
+        Assert.Equal(0, await MembersAsync());
+
+        // The same membership, made and ended from the cardholder's side.
+        await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{key}/groups", new[] { group }));
+        Assert.Equal(1, await MembersAsync());
+        await ApiHosts.Data(await hosts.Api.SendAsync(new HttpRequestMessage(HttpMethod.Delete, $"/api/v2/cardholder/{key}/groups") { Content = JsonContent.Create(new[] { group }) }));
+        Assert.Equal(0, await MembersAsync());
     }
 }

@@ -375,6 +375,7 @@ namespace Flex.API.Stores
 
             if (removeFrom.Count() > 0)//count of personnels
             {
+                _context.UserGroups.RemoveRange(_context.UserGroups.Where(p => p.GroupID == group.GroupID && memberKeycards.Contains(p.UserID)));
                 int value = await _context.SaveChangesAsync();
             }
             return new(StoreOperationResult.Ok, result);
@@ -389,6 +390,7 @@ namespace Flex.API.Stores
 
             List<GroupMember> result = new();
 
+            _context.UserGroups.RemoveRange(_context.UserGroups.Where(p => p.UserID == person.UserID && groupKeys.Contains(p.Group.UniqueKey)));
             int deleted = await _context.SaveChangesAsync();
             return new(StoreOperationResult.Ok, result?.FirstOrDefault() ?? null);
         }
