@@ -1,10 +1,6 @@
 using System.Net.Http.Json;
 using System.Text.Json;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.AspNetCore.TestHost;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Flex.Tests;
@@ -15,13 +11,7 @@ public class ApiAuditNotificationTests(ApiHosts hosts)
     [Fact]
     public async Task AnAuditedChangeIsPushedToTheSystemHub()
     {
-        var server = (TestServer)hosts.Services.GetRequiredService<IServer>();
-        await using var hub = new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
-        {
-            p.Transports = HttpTransportType.LongPolling;
-            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
-            p.AccessTokenProvider = () => Task.FromResult(hosts.Api.DefaultRequestHeaders.Authorization!.Parameter);
-        }).Build();
+        await using var hub = hosts.SystemHub(hosts.Api);
         var pushed = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
         hub.On<JsonElement>("OnAudit", audit =>
         {

@@ -7,6 +7,8 @@ using System.Text.Json;
 using Flex.FileSpecification;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Http.Connections;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -93,6 +95,18 @@ public sealed class ApiHosts : IAsyncLifetime
             ["grant_type"] = "password", ["client_id"] = "flex.companion.desktop", ["username"] = userName, ["password"] = Password, ["scope"] = "openid flex_api"
         }));
         return new AuthenticationHeaderValue("Bearer", (await token.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("access_token").GetString());
+    }
+
+    /// <summary>A connection to the system hub (/signalr/api/v2/system) on the test server, signed in as the client's operator.</summary>
+    public HubConnection SystemHub(HttpClient api)
+    {
+        var server = (TestServer)Services.GetRequiredService<IServer>();
+        return new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
+        {
+            p.Transports = HttpTransportType.LongPolling;
+            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
+            p.AccessTokenProvider = () => Task.FromResult(api.DefaultRequestHeaders.Authorization!.Parameter);
+        }).Build();
     }
 
     public async Task Execute(string sql, params (string Name, object Value)[] parameters)

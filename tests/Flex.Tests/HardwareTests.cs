@@ -5,11 +5,7 @@ using System.Text.Json;
 using System.Threading.Channels;
 using Flex.Hardware.Messages;
 using MediatR;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.AspNetCore.TestHost;
-using Microsoft.Extensions.DependencyInjection;
 using MQTTnet;
 using Npgsql;
 using Xunit;
@@ -29,7 +25,7 @@ public class HardwareTests(ApiHosts hosts)
     {
         var api = await hosts.NewOperatorAsync();
         var key = Guid.NewGuid();
-        await using var hub = HubConnection(api);
+        await using var hub = hosts.SystemHub(api);
         var pushed = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
         hub.On<JsonElement>("OnStatus", statuses =>
         {
@@ -53,7 +49,7 @@ public class HardwareTests(ApiHosts hosts)
     {
         var api = await hosts.NewOperatorAsync();
         var key = Guid.NewGuid();
-        await using var hub = HubConnection(api);
+        await using var hub = hosts.SystemHub(api);
         var pushed = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
         hub.On<JsonElement>(method, transaction =>
         {
@@ -203,16 +199,6 @@ public class HardwareTests(ApiHosts hosts)
         }
     }
 
-    private HubConnection HubConnection(HttpClient api)
-    {
-        var server = (TestServer)hosts.Services.GetRequiredService<IServer>();
-        return new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
-        {
-            p.Transports = HttpTransportType.LongPolling;
-            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
-            p.AccessTokenProvider = () => Task.FromResult(api.DefaultRequestHeaders.Authorization!.Parameter);
-        }).Build();
-    }
 
     private static async Task PublishAsync(string topic, string payload)
     {

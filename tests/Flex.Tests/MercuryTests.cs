@@ -3,11 +3,7 @@ using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
 using DraravanDriverStandIn;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.AspNetCore.TestHost;
-using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using Xunit;
 
@@ -139,13 +135,7 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
     {
         var api = await hosts.NewOperatorAsync();
         var door = _keys["door"].ToString();
-        var server = (TestServer)hosts.Services.GetRequiredService<IServer>();
-        await using var hub = new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
-        {
-            p.Transports = HttpTransportType.LongPolling;
-            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
-            p.AccessTokenProvider = () => Task.FromResult(api.DefaultRequestHeaders.Authorization!.Parameter);
-        }).Build();
+        await using var hub = hosts.SystemHub(api);
         var unlocked = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
         hub.On<JsonElement>("OnStatus", statuses =>
         {

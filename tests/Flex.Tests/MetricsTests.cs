@@ -1,10 +1,7 @@
 using System.Text.Json;
 using App.Metrics;
 using Flex.Metrics.Services.Abstractions;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -20,13 +17,7 @@ public class MetricsTests(ApiHosts hosts)
     [Fact]
     public async Task TheReporterSendsTheMetricsToTheSystemHub()
     {
-        var server = (TestServer)hosts.Services.GetRequiredService<IServer>();
-        await using var hub = new HubConnectionBuilder().WithUrl(new Uri(server.BaseAddress, "signalr/api/v2/system"), p =>
-        {
-            p.Transports = HttpTransportType.LongPolling;
-            p.HttpMessageHandlerFactory = _ => server.CreateHandler();
-            p.AccessTokenProvider = () => Task.FromResult(hosts.Api.DefaultRequestHeaders.Authorization!.Parameter);
-        }).Build();
+        await using var hub = hosts.SystemHub(hosts.Api);
         var received = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
         hub.On<JsonElement>("OnMetrics", p => received.TrySetResult(p));
         await hub.StartAsync();
