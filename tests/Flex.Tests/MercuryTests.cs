@@ -151,8 +151,7 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
             Assert.Equal((1, 1, 2), await RowAsync(308));
 
             Assert.Equal(1, await driver.PollAsync(CancellationToken.None));
-            var status = await unlocked.Task.WaitAsync(TimeSpan.FromSeconds(20));
-            Assert.Equal(_keys["controller"].ToString(), status.GetProperty("parentKey").GetString());
+            await unlocked.Task.WaitAsync(TimeSpan.FromSeconds(20));
         }
         finally
         {
@@ -178,6 +177,25 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
 
         var filtered = await ApiHosts.Data(await api.GetAsync("/api/v2/hardware/tree?filter=no-such-hardware-" + Guid.NewGuid().ToString("N")));
         Assert.DoesNotContain(filtered.EnumerateArray(), p => p.GetProperty("uniqueKey").GetString() == SampleDriver);
+    }
+
+    /// <summary>
+    /// The client finds an item's status by the tree item's unique and parent keys: the sample site's doors,
+    /// elevator and time schedules (these under their controller) get statuses of the same keys.
+    /// </summary>
+    [Fact]
+    public async Task TheStatusesCarryTheKeysOfTheTreeItems()
+    {
+        var api = await hosts.NewOperatorAsync();
+        var children = await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/tree?type=0:Controller&uniqueKey={SampleController}"));
+        var items = children.EnumerateArray().Where(p => p.GetProperty("type").GetString() is "0:Doors" or "0:Elevators" or "0:TimeSchedules")
+            .SelectMany(p => p.GetProperty("items").EnumerateArray()).Select(p => (p.GetProperty("uniqueKey").GetString(), p.GetProperty("parentKey").GetString())).ToList();
+        await using var driver = new Driver(hosts.ConnectionString, hosts.PipeName, 1);
+        var statuses = (await driver.StatusesAsync(CancellationToken.None)).Select(p => ((string)p["uniqueKey"], (string)p["controller"])).ToList();
+
+        Assert.Contains((SampleFrontDoor, null), items);
+        Assert.Contains((SampleAlways, SampleController), items);
+        Assert.All(items, item => Assert.Contains(item, statuses));
     }
 
     [Fact]

@@ -158,7 +158,7 @@ public class RelayTests : IClassFixture<RelayHost>
 
             // The first status (its default mode) may come before, when the relay asks for all of them.
             var published = await broker.NextAsync(p => (int)p["mode"] == 4);
-            Assert.Equal(controllerKey.ToString(), (string)published["parentKey"]);
+            Assert.Null((string)published["parentKey"]);
             Assert.Equal(1, await ScalarAsync("SELECT \"DRARAVANStatus\" FROM dbo.\"DRARAVANHardwareControl\" WHERE \"DRARAVANSite\" = @site", site));
             await broker.ClearRetainedAsync();
         }
