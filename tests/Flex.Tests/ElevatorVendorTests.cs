@@ -74,11 +74,11 @@ public class ElevatorVendorTests(ApiHosts hosts)
             var (key, keycard) = await CredentialAsync();
             Assert.Equal(JsonValueKind.Null, (await ApiHosts.Data(await api.GetAsync($"/api/v2/credential/{key}/thyssenkrupp"))).GetProperty("defaultFloorKey").ValueKind);
             await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/thyssenkrupp",
-                new { service1 = true, defaultFloorKey = floorKey, floorSide = 1, walkTime = 5 }));
+                new { service1 = true, express = true, defaultFloorKey = floorKey, floorSide = 1, walkTime = 5 }));
 
             var profile = await ApiHosts.Data(await api.GetAsync($"/api/v2/credential/{key}/thyssenkrupp"));
-            Assert.Equal((floorKey, 1, 5, true), (profile.GetProperty("defaultFloorKey").GetGuid(), profile.GetProperty("floorSide").GetInt32(),
-                profile.GetProperty("walkTime").GetInt32(), profile.GetProperty("service1").GetBoolean()));
+            Assert.Equal((floorKey, 1, 5, true, true), (profile.GetProperty("defaultFloorKey").GetGuid(), profile.GetProperty("floorSide").GetInt32(),
+                profile.GetProperty("walkTime").GetInt32(), profile.GetProperty("service1").GetBoolean(), profile.GetProperty("express").GetBoolean()));
             Assert.Equal(floor, await ScalarAsync<int>("""SELECT "EVal1" FROM dbo."Keycards" WHERE "KeycardID" = @id""", keycard));
         }
         finally
@@ -89,7 +89,7 @@ public class ElevatorVendorTests(ApiHosts hosts)
 
     /// <summary>
     /// KONE's call type of a credential is one row of Kone.CardCallTypes, replaced on each update;
-    /// its read answers not found, as its store's GetCredentialProfileDetails is written.
+    /// its read gives the stored call type's key (the empty key before any), and not found for an unknown credential.
     /// </summary>
     [Fact]
     public async Task KoneCallTypeOfACredentialIsItsOneCardCallTypeRow()
@@ -110,12 +110,16 @@ public class ElevatorVendorTests(ApiHosts hosts)
             Assert.Equal($"{id}", groups.EnumerateArray().Single(p => p.GetProperty("uniqueKey").GetGuid() == callType).GetProperty("address").GetString());
 
             var (key, keycard) = await CredentialAsync();
+            Assert.Equal(Guid.Empty, (await ApiHosts.Data(await api.GetAsync($"/api/v2/credential/{key}/kone"))).GetProperty("callType").GetGuid());
             await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/kone", new { callType }));
             await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/kone", new { callType }));
             Assert.Equal(id, await ScalarAsync<int>("""SELECT "CallType" FROM dbo."Kone.CardCallTypes" WHERE "KeyCardId" = @id""", keycard));
             var unknown = await api.PutAsJsonAsync($"/api/v2/credential/{key}/kone", new { callType = Guid.NewGuid() });
             Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
-            Assert.Equal(HttpStatusCode.NotFound, (await api.GetAsync($"/api/v2/credential/{key}/kone")).StatusCode);
+            Assert.Equal(callType, (await ApiHosts.Data(await api.GetAsync($"/api/v2/credential/{key}/kone"))).GetProperty("callType").GetGuid());
+            var missing = await api.GetAsync($"/api/v2/credential/{Guid.NewGuid()}/kone");
+            Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+            Assert.Contains("Not found: credential", await missing.Content.ReadAsStringAsync());
         }
         finally
         {

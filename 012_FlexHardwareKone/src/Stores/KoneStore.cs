@@ -173,7 +173,64 @@ namespace Flex.Hardware.Kone.Stores
 
         public async Task<StoreResult<CredentialProfile>> GetCredentialProfileDetails(Guid uniqueKey)
         {
-            return new StoreResult<CredentialProfile>(StoreOperationResult.RecordNotFound, "");
+            try
+            {
+                _logger.LogGuid(Level.Message, "uniqueKey", uniqueKey);
+
+                // Filtered as in UpdateCredentialProfileDetails: a credential or cardholder the
+                // operator may not see reports RecordNotFound.
+                var existing = await _context.Keycards.ApplyTenantFilter(_context, _operatorRights.ProfileName)
+                    .ApplyCredentialTypeFilter(_context, _operatorRights.ProfileName)
+                    .SingleOrDefaultAsync(p => p.UniqueKey == uniqueKey);
+
+                if (existing == null)
+                {
+                    return new StoreResult<CredentialProfile>(StoreOperationResult.RecordNotFound, _liquidLocalizer[Localize.RecordNotFound, recordType => (Localize)EntityType.Credential, param => new { uniqueKey = uniqueKey }]);
+                }
+
+                var person = await _context.Personnels
+                    .ApplyTenantFilter(_context, _operatorRights.ProfileName)
+                    .ApplyCardholderTypeFilter(_context, _operatorRights.ProfileName)
+                    .SingleOrDefaultAsync(p => p.UserID == existing.UserID);
+
+                if (person == null)
+                {
+                    return new StoreResult<CredentialProfile>(StoreOperationResult.RecordNotFound, _liquidLocalizer[Localize.RecordNotFound, recordType => (Localize)EntityType.Personnel, param => new { uniqueKey = existing.UserID }]);
+                }
+
+                // The stored call type's key; with none stored (or 0, as a cleared one is kept)
+                // the empty key, which the update takes to clear it.
+                var callType = await (from c in _context.KoneCardCallTypes
+                                      join t in _context.KoneCallTypes on c.CallType equals t.Id
+                                      where c.KeyCardId == existing.KeycardID
+                                      select (Guid?)t.UniqueKey).FirstOrDefaultAsync();
+
+                return new StoreResult<CredentialProfile>(StoreOperationResult.Success, new CredentialProfile { CallType = callType ?? Guid.Empty });
+            }
+            catch (SqlException ex)
+            {
+                string message = _liquidLocalizer[Localize.SqlError, operation => Localize.Retrieve, exception => ex, param => new { uniqueKey = uniqueKey }];
+
+                _logger.LogException(message, ex);
+
+                return new StoreResult<CredentialProfile>(StoreOperationResult.DatabaseError, message);
+            }
+            catch (DbException ex)
+            {
+                string message = _liquidLocalizer[Localize.DbError, operation => Localize.Retrieve, exception => ex, param => new { uniqueKey = uniqueKey }];
+
+                _logger.LogException(message, ex);
+
+                return new StoreResult<CredentialProfile>(StoreOperationResult.DatabaseError, message);
+            }
+            catch (Exception ex)
+            {
+                string message = _liquidLocalizer[Localize.UnhandledError, operation => Localize.Retrieve, exception => ex, param => new { uniqueKey = uniqueKey }];
+
+                _logger.LogException(message, ex);
+
+                return new StoreResult<CredentialProfile>(StoreOperationResult.UnhandledException, message);
+            }
         }
     }
 }

@@ -90,6 +90,7 @@ namespace Flex.Hardware.ThyssenKrupp.Stores
                 existing.EFlag3 = profile.Service3 == true;
                 existing.EFlag4 = profile.Capture == true;
                 existing.EFlag5 = profile.CodeBlue == true;
+                existing.EFlag6 = profile.Express == true;
                 // Anything other than Front, including an unset side, is stored as 2.
                 existing.EVal2 = profile.FloorSide == Flex.Hardware.DataObjects.Enumerations.FloorSide.Front ? 1 : 2;
                 // Null walk time, car and subgroup are stored as 0, overwriting any earlier value.
