@@ -61,6 +61,12 @@ VALUES (1, 1, 1, false, 'a1000000-0000-4000-8000-000000001011'),
        (1, 2, 2, false, 'a1000000-0000-4000-8000-000000001012'),
        (1, 3, 1, true, 'a1000000-0000-4000-8000-000000001013')
 ON CONFLICT DO NOTHING;
+-- The event types of the stand-in's events (its commands, downloads) and of the README's alarm.
+INSERT INTO dbo."EventDescriptions" ("EventTypeIndex", "TransactionDescription", "Group", "SubGroup", "LOG", "Display", "RTN", "Alarm", "Priority")
+VALUES (10, 'Operator command', 0, 0, true, true, false, false, 0),
+       (8, 'Download', 0, 0, true, true, false, false, 0),
+       (20, 'Door forced open', 0, 0, true, true, true, true, 1)
+ON CONFLICT DO NOTHING;
 -- The elevator vendors' lists that a credential profile names: ThyssenKrupp floors and a floor group,
 -- KONE call types and a floor group, a Schindler interface (on this machine) and its master group.
 INSERT INTO dbo."TKE.Floors" ("FloorNo", "FloorName", "HasRear", "UniqueKey")

@@ -58,6 +58,9 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
 
     public Task DisposeAsync() => hosts.Execute("""
         DELETE FROM dbo."DRARAVANHardwareControl" WHERE "DRARAVANSite" = @site;
+        DELETE FROM dbo."DRARAVANPendingAlarms" WHERE "AlarmID" IN (SELECT "AlarmID" FROM dbo."Alarms" WHERE "Site" = @site);
+        DELETE FROM dbo."Alarms" WHERE "Site" = @site;
+        DELETE FROM dbo."Transactions" WHERE "Site" = @site;
         DELETE FROM dbo."MPG" WHERE "Site" = @site;
         DELETE FROM dbo."OutputPoints" WHERE "Site" = @site;
         DELETE FROM dbo."InputPoints" WHERE "Site" = @site;
@@ -131,7 +134,7 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
     }
 
     [Fact]
-    public async Task ADoorModeIsCarriedOutByTheDriverAndItsStatusReachesTheSystemHub()
+    public async Task ADoorModeIsCarriedOutByTheDriverItsStatusReachesTheSystemHubAndItsEventIsStored()
     {
         var api = await hosts.NewOperatorAsync();
         var door = _keys["door"].ToString();
@@ -153,12 +156,41 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
             Assert.Equal(1, await driver.PollAsync(CancellationToken.None));
             var status = await unlocked.Task.WaitAsync(TimeSpan.FromSeconds(20));
             Assert.Equal(_keys["controller"].ToString(), status.GetProperty("parentKey").GetString());
+
+            // The driver's event is stored: the event store lists it with its type and its hardware.
+            var stored = Assert.Single((await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/event/mostrecent?uniqueKey={door}&page="))).EnumerateArray());
+            Assert.Equal((10, "0:Door", $"{_site}.1.1"), (stored.GetProperty("eventDescriptionId").GetInt32(), stored.GetProperty("hardwareType").GetString(), stored.GetProperty("hardwareAddress").GetString()));
         }
         finally
         {
             await using var broker = await RelayTests.SubscribeAsync($"flex/0/Door/{door}/status");
             await broker.ClearRetainedAsync();
         }
+    }
+
+    [Fact]
+    public async Task AnAlarmAcknowledgedThroughTheApiIsCarriedOutByTheDriverAndReachesTheSystemHub()
+    {
+        var api = await hosts.NewOperatorAsync();
+        var alarm = (int)await ScalarAsync("""
+            INSERT INTO dbo."Alarms" ("Site", "Controller", "Subcontroller", "RDR_PTNumber", "PointType", "Description", "AlarmPriority", "EventTypeIndex", "AlarmStatus", "HdwAddress", "HdwUniqueKey")
+            VALUES (@site, 1, 0, 1, 4, 'Mercury test door', 1, 20, 1, 'test', @door) RETURNING "AlarmID"
+            """, ("door", _keys["door"]));
+        await using var hub = hosts.SystemHub(api);
+        var changed = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
+        hub.On<JsonElement>("OnAlarm", p => { if (p.GetProperty("uniqueId").GetInt32() == alarm) changed.TrySetResult(p); });
+        await hub.StartAsync();
+        await using var driver = new Driver(hosts.ConnectionString, hosts.PipeName, _site);
+        await driver.ConnectAsync(CancellationToken.None);
+
+        Assert.True((await ApiHosts.Data(await api.PostAsync($"/api/v2/hardware/alarm/{alarm}/acknowledge", new StringContent("Guard sent", Encoding.UTF8, "text/plain")))).GetBoolean());
+        Assert.Equal(1, await driver.PollAsync(CancellationToken.None));
+
+        Assert.Equal(2, (await changed.Task.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("status").GetInt32());
+        Assert.Equal($"17|{hosts.Profile}|Guard sent|true", await ScalarAsync("""
+            SELECT concat_ws('|', a."AlarmStatus", a."AckBy", a."DispatchText", (p."Processed" IS NOT NULL)::text)
+            FROM dbo."Alarms" a JOIN dbo."DRARAVANPendingAlarms" p ON p."AlarmID" = a."AlarmID" WHERE a."AlarmID" = @alarm
+            """, ("alarm", alarm)));
     }
 
     [Fact]
@@ -213,6 +245,17 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
                 DELETE FROM dbo."Groups" WHERE "GroupID" = @group;
                 """, ("group", group), ("personnel", personnel), ("credential", credential));
         }
+    }
+
+    async Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters)
+    {
+        await using var connection = new NpgsqlConnection(hosts.ConnectionString);
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        command.Parameters.AddWithValue("site", _site);
+        foreach (var (name, value) in parameters)
+            command.Parameters.AddWithValue(name, value);
+        return await command.ExecuteScalarAsync();
     }
 
     /// <summary>

@@ -164,7 +164,7 @@ public class RelayTests : IClassFixture<RelayHost>
         }
         finally
         {
-            await ExecuteAsync("DELETE FROM dbo.\"DRARAVANHardwareControl\" WHERE \"DRARAVANSite\" = @site; DELETE FROM dbo.\"Doors\" WHERE \"Site\" = @site; DELETE FROM dbo.\"Controllers\" WHERE \"Site\" = @site", site, controllerKey, doorKey);
+            await ExecuteAsync("DELETE FROM dbo.\"DRARAVANHardwareControl\" WHERE \"DRARAVANSite\" = @site; DELETE FROM dbo.\"Transactions\" WHERE \"Site\" = @site; DELETE FROM dbo.\"Doors\" WHERE \"Site\" = @site; DELETE FROM dbo.\"Controllers\" WHERE \"Site\" = @site", site, controllerKey, doorKey);
         }
     }
 
