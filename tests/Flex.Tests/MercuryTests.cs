@@ -213,20 +213,24 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
 
     /// <summary>
     /// The client finds an item's status by the tree item's unique and parent keys: the sample site's doors,
-    /// elevator and time schedules (these under their controller) get statuses of the same keys.
+    /// elevator, time schedules (these under their controller) and, a sub-controller expanded, its inputs and
+    /// outputs get statuses of the same keys.
     /// </summary>
     [Fact]
     public async Task TheStatusesCarryTheKeysOfTheTreeItems()
     {
         var api = await hosts.NewOperatorAsync();
         var children = await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/tree?type=0:Controller&uniqueKey={SampleController}"));
+        var io = await ApiHosts.Data(await api.GetAsync($"/api/v2/hardware/tree?type=0:SubController&uniqueKey={SampleSubController}"));
         var items = children.EnumerateArray().Where(p => p.GetProperty("type").GetString() is "0:Doors" or "0:Elevators" or "0:TimeSchedules")
-            .SelectMany(p => p.GetProperty("items").EnumerateArray()).Select(p => (p.GetProperty("uniqueKey").GetString(), p.GetProperty("parentKey").GetString())).ToList();
+            .SelectMany(p => p.GetProperty("items").EnumerateArray()).Concat(io.EnumerateArray())
+            .Select(p => (p.GetProperty("uniqueKey").GetString(), p.GetProperty("parentKey").GetString())).ToList();
         await using var driver = new Driver(hosts.ConnectionString, hosts.PipeName, 1);
         var statuses = (await driver.StatusesAsync(CancellationToken.None)).Select(p => ((string)p["uniqueKey"], (string)p["controller"])).ToList();
 
         Assert.Contains((SampleFrontDoor, null), items);
         Assert.Contains((SampleAlways, SampleController), items);
+        Assert.Contains(("a1000000-0000-4000-8000-000000000602", null), items);
         Assert.All(items, item => Assert.Contains(item, statuses));
     }
 

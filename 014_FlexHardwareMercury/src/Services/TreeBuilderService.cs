@@ -58,7 +58,20 @@ public class TreeBuilderService : ITreeBuilderService
         if (uniqueKey == Guid.Empty)
             return drivers.Where(p => p.Include()).ToArray();
 
-        return Find(drivers, hardwareType, uniqueKey) is HardwareTreeCollection<HardwareTreeItem> node
+        var found = Find(drivers, hardwareType, uniqueKey);
+        // The tree's sub-controllers and doors come without children: expanded, they give their inputs,
+        // outputs and readers (the maps of SubController and Door).
+        HardwareTreeCollection<HardwareTreeItem> io = found switch
+        {
+            BaseSubController => await _context.Subcontrollers.AsNoTracking().Where(p => p.UniqueKey == uniqueKey)
+                .ProjectTo<SubController>(_mapper.ConfigurationProvider).SingleOrDefaultAsync(),
+            BaseDoor => await _context.Doors.AsNoTracking().Where(p => p.UniqueKey == uniqueKey)
+                .ProjectTo<TreeBuilder.Door>(_mapper.ConfigurationProvider).SingleOrDefaultAsync(),
+            _ => null,
+        };
+        io?.SetFiltering(filter, flatten, query, _filtering);
+
+        return (io ?? found) is HardwareTreeCollection<HardwareTreeItem> node
             ? node.Items.ToArray()
             : Array.Empty<HardwareTreeItem>();
     }
