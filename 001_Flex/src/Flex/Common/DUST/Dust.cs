@@ -164,7 +164,7 @@ namespace Flex.Common.DUST
                 }
             }
 
-            return retrieved;
+            return retrieved && xml != null;
         }
 
 
