@@ -32,7 +32,7 @@ namespace Flex.Common.License
         {
             get
             {
-                var host = string.Join(".", Alias, DomainName);
+                var host = string.Join(".", new[] { Alias, DomainName }.Where(part => !string.IsNullOrEmpty(part)));
                 return host;
             }
         }
