@@ -76,7 +76,7 @@ public class TemporaryFiles : ITemporaryFiles, ICollection, IDisposable
             // exception, and later entries stay registered.
             foreach (var file in files.Reverse())
             {
-                if (!KeepFile(file))
+                if (!KeepFile(file) && !ContainsKeptFile(file))
                 {
                     Delete(file);
                     _files.Remove(file);
@@ -87,6 +87,25 @@ public class TemporaryFiles : ITemporaryFiles, ICollection, IDisposable
         {
             _logger.LogException(ex);
         }
+    }
+
+    private bool ContainsKeptFile(string path)
+    {
+        var root = _fileSystem.Path.GetFullPath(path).TrimEnd('\\', '/');
+
+        foreach (DictionaryEntry entry in _files)
+        {
+            var other = _fileSystem.Path.GetFullPath((string)entry.Key);
+
+            if ((bool)entry.Value && other.Length > root.Length &&
+                other.StartsWith(root, StringComparison.OrdinalIgnoreCase) &&
+                (other[root.Length] == '\\' || other[root.Length] == '/'))
+            {
+                return true;
+            }
+        }
+
+        return false;
     }
 
     private void SafeDelete()
