@@ -86,6 +86,10 @@ namespace Flex.Xml
         /// </summary>
         public static string GetValueOrInnerAsString(XmlNode aNode, string aDefault)
         {
+            if (aNode == null)
+            {
+                return aDefault;
+            }
             if (aNode.Attributes == null)
             {
                 return null;
