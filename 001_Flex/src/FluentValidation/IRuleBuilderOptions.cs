@@ -8,15 +8,14 @@ namespace FluentValidation
     public static class IRuleBuilderOptions
     {
         /// <summary>
-        /// Checks if the validation context is not null before running the check
+        /// Checks if the property value is not null before running the check
         /// </summary>
         /// <param name="rule">The validation rule being checked</param>
         /// <returns>The validation options</returns>
         public static IRuleBuilderOptions<T, TProperty> WhenNotNull<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule, ApplyConditionTo applyConditionTo = ApplyConditionTo.AllValidators)
         {
-            // The condition tests the object being validated, not the property value, so a null
-            // property still runs the rule.
-            return rule.Configure(config => config.ApplyCondition(p => p != null, applyConditionTo));
+            // The condition tests the property value, so a null property skips the rule.
+            return rule.Configure(config => config.ApplyCondition(p => config.GetPropertyValue(p.InstanceToValidate) != null, applyConditionTo));
         }
 
         /// <summary>
