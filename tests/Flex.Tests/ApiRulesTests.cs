@@ -25,6 +25,18 @@ public class ApiRulesTests(ApiHosts hosts)
         Assert.Contains(message, text);
     }
 
+    /// <summary>A ValidateOnly request that fails the rules gets their refusal, not the success reply.</summary>
+    [Fact]
+    public async Task ValidateOnlyRequestIsRefusedWithTheRulesMessage()
+    {
+        var request = new HttpRequestMessage(HttpMethod.Post, "/api/v2/cardholder/group") { Content = new StringContent("""{"name":""}""", Encoding.UTF8, "application/json") };
+        request.Headers.Add("ValidateOnly", "true");
+        var response = await hosts.Api.SendAsync(request);
+        var text = await response.Content.ReadAsStringAsync();
+        Assert.True(response.StatusCode == HttpStatusCode.BadRequest, text);
+        Assert.Contains("'Name' must not be empty.", text);
+    }
+
     /// <summary>The cardholder preprocessor follows the settings: a blank employee ID is refused once they ask for one.</summary>
     [Fact]
     public async Task EmployeeIdIsRequiredWhenTheSettingsSaySo()

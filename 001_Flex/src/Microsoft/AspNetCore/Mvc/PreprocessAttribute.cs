@@ -178,9 +178,9 @@ namespace Microsoft.AspNetCore.Mvc
 
             var stringLocalizer = context.HttpContext.RequestServices.GetService<IStringLocalizer>();
 
-            // ValidateOnly set to "true" in any letter case replaces every earlier result,
-            // including errors, with a success message, so the action never runs.
-            if (context.HttpContext.Request.Headers["ValidateOnly"].ToString().ToLower() == "true")
+            // ValidateOnly set to "true" in any letter case answers a passing validation with a
+            // success message, so the action never runs; an earlier error result is kept.
+            if (context.Result == null && context.HttpContext.Request.Headers["ValidateOnly"].ToString().ToLower() == "true")
             {
                 context.Result = new OkResult<string>(stringLocalizer["ValidationPassed"].ToString());
             }

@@ -25,11 +25,12 @@ namespace Microsoft.AspNetCore.Mvc
             if (!context.ModelState.IsValid)
             {
                 context.Result = new ValidationFailedResult(context.ModelState);
+                return;
             }
 
             var stringLocalizer = context.HttpContext.RequestServices.GetService<IStringLocalizer>();
 
-            // As in PreprocessAttribute, ValidateOnly overrides even a failed validation result
+            // When validation succeeded, ValidateOnly replaces the action result
             // with the success reply.
             if (context.HttpContext.Request.Headers["ValidateOnly"].ToString().ToLower() == "true")
             {
