@@ -91,10 +91,10 @@ namespace Microsoft.Extensions.Configuration
                 throw new ArgumentNullException(nameof(assign));
             }
 
-            // A missing key returns here, so unassigned only runs if the inner build returns null
-            // after the key was found.
+            // A missing key runs unassigned and returns self for chaining.
             if (self.AsEnumerable().All(p => p.Key != name))
             {
+                unassigned();
                 return self;
             }
 
