@@ -93,11 +93,13 @@ namespace System.Collections
 
                 if (char.IsDigit(space1[0]) && char.IsDigit(space2[0]))
                 {
-                    // int.Parse throws OverflowException for a digit run above int.MaxValue, for
-                    // example "99999999999".
-                    int thisNumericChunk = int.Parse(str1);
-                    int thatNumericChunk = int.Parse(str2);
-                    result = thisNumericChunk.CompareTo(thatNumericChunk);
+                    // Digit runs of any length, for example "99999999999", are compared by their
+                    // length without leading zeros, then digit by digit.
+                    string thisNumericChunk = str1.Substring(0, loc1).TrimStart('0');
+                    string thatNumericChunk = str2.Substring(0, loc2).TrimStart('0');
+                    result = thisNumericChunk.Length != thatNumericChunk.Length
+                        ? thisNumericChunk.Length.CompareTo(thatNumericChunk.Length)
+                        : string.CompareOrdinal(thisNumericChunk, thatNumericChunk);
                 }
                 else
                 {
