@@ -254,9 +254,9 @@ namespace System.Collections.Generic
                 return self;
             }
 
-            // Default values are dropped, which means nulls for reference types but also zeros for
-            // value types such as int.
-            return SafeAddRange(self, range.Where(p => !Equals(p, default(T))));
+            // Null items are dropped, while values of non-nullable value types such as int are
+            // always kept.
+            return SafeAddRange(self, range.Where(p => p != null));
         }
 
         /// <summary>
