@@ -94,9 +94,13 @@ namespace System.Collections.Generic
             {
                 return 1;
             } // We've reached the end of string Y and there was something left in string X
-            // This line is also reached when both strings are used up together, such as "a01"
-            // against "a1", so that pair returns -1 whichever side comes first.
-            return -1;
+            if (lastIndexY < y.Length)
+            {
+                return -1;
+            }
+            // When both strings are used up together, such as "a01" against "a1", an ordinal
+            // comparison keeps the order consistent whichever side comes first.
+            return string.CompareOrdinal(x, y);
         }
     }
 }
