@@ -37,7 +37,7 @@ public static class IFileExtensions
     /// <param name="shareMode"></param>
     /// <returns></returns>
     /// <exception cref="FileNotFoundException"></exception>
-    public static byte[] SharedReadAllBytes(this IFile self, string filePath, FileAccess fileAccess = FileAccess.ReadWrite, FileShare shareMode = FileShare.ReadWrite)
+    public static byte[] SharedReadAllBytes(this IFile self, string filePath, FileAccess fileAccess = FileAccess.Read, FileShare shareMode = FileShare.ReadWrite)
     {
         // Opens the path directly with FileStream, not through the IFile instance, so a mocked
         // file system is not used here.
