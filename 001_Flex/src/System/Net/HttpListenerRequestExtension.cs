@@ -20,7 +20,7 @@ public static class HttpListenerRequestExtension
         {
             // Only URL-encoded forms are parsed; other content types give an empty dictionary but
             // the body is still consumed and closed.
-            if (request.ContentType.ToLower() == "application/x-www-form-urlencoded")
+            if (request.ContentType.Split(';')[0].Trim().ToLower() == "application/x-www-form-urlencoded")
             {
                 var pairs = reader
                     .ReadToEnd()
@@ -30,9 +30,12 @@ public static class HttpListenerRequestExtension
                     );
                 foreach (var pair in pairs)
                 {
-                    // Keys are added undecoded and values decoded; a repeated key makes Add throw,
+                    // Keys are added undecoded and values decoded; values of a repeated key are joined with ",",
                     // and a pair without "=" makes pair[1] throw.
-                    keyValuePairs.Add(pair[0], WebUtility.UrlDecode(pair[1]));
+                    var value = WebUtility.UrlDecode(pair[1]);
+                    keyValuePairs[pair[0]] = keyValuePairs.TryGetValue(pair[0], out var existing)
+                        ? existing + "," + value
+                        : value;
                 }
             }
 
