@@ -58,6 +58,7 @@ namespace Flex.Hardware.Controllers
 
                     string url = Url.Link("GetAlarms", new
                     {
+                        uniqueKey,
                         count
                     });
 

@@ -73,7 +73,7 @@ namespace Flex.Hardware.Controllers
                     }
                     else
                     {
-                        var url = Url.Link("GetEvents", new { startId, finishId, filter, where, orderBy, count });
+                        var url = Url.Link("GetEvents", new { startId, finishId, filter, where, orderBy, count, sourceSystem });
                         var results = await CreatePagedResultsAsync(items, page.Value, pageSize, url);
 
                         return JSendPaged(results);
@@ -114,7 +114,7 @@ namespace Flex.Hardware.Controllers
                     }
                     else
                     {
-                        var url = Url.Link("GetMostRecent", new { count });
+                        var url = Url.Link("GetMostRecent", new { uniqueKey, count });
                         var results = await CreatePagedResultsAsync(items, page.Value, pageSize, url);
 
                         return JSendPaged(results);
