@@ -38,8 +38,8 @@ public class TimeScheduleIntervalMap : Profile
         
         // Packs the eight holiday flags into one mask, with HolidayN at bit N-1. Multiplication
         // binds tighter than |, so Holiday2 and Holiday4 give 2 | 8 = 10. When no flag is set, the
-        // last term adds 0b11111111 (255), which selects every holiday, so reading the record back
-        // yields all eight flags true rather than none. Only the time of day is stored, and the
+        // last term adds 0, so the mask is 0 and reading the record back
+        // yields all eight flags false. Only the time of day is stored, and the
         // int cast drops seconds (08:30:45 becomes 510). UniqueKey and TimeSchedule are ignored,
         // so mapping onto an existing record leaves its key and parent untouched.
         CreateMap<TimeScheduleInterval, Flex.EntityFrameworkCore.TimeScheduleInterval>()
@@ -63,7 +63,7 @@ public class TimeScheduleIntervalMap : Profile
                 (p.Holiday6 ? 0b00000001 : 0) * 32 |
                 (p.Holiday7 ? 0b00000001 : 0) * 64 |
                 (p.Holiday8 ? 0b00000001 : 0) * 128 | 
-                (p.Holiday1 || p.Holiday2 || p.Holiday3 || p.Holiday4 || p.Holiday5 || p.Holiday6 || p.Holiday7 || p.Holiday8 ? 0 : 0b11111111)
+                (p.Holiday1 || p.Holiday2 || p.Holiday3 || p.Holiday4 || p.Holiday5 || p.Holiday6 || p.Holiday7 || p.Holiday8 ? 0 : 0)
             ));
     }
 }
