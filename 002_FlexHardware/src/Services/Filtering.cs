@@ -122,7 +122,8 @@ namespace Flex.Hardware.Services
 
       await using var context = await _factory.CreateDbContextAsync();
 
-      _filteredItems = await AllowedItemsQuery(context, options ?? _options).ToArrayAsync();
+      var query = AllowedItemsQuery(context, options ?? _options);
+      _filteredItems = query is System.Collections.Generic.IAsyncEnumerable<FilteredItem> ? await query.ToArrayAsync() : query.ToArray();
 
       return _filteredItems;
     }
@@ -309,6 +310,7 @@ namespace Flex.Hardware.Services
         return context.RouteDefinitions.AsNoTracking()
                       .Where(definition => options.TenantsEnabled && options.TenantsFiltering && definition.FilterType == 2 && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.OperatorTenant == definition.TenantID))
                       .Join(context.RoutingTables.AsNoTracking(), definition => definition.RouteID, table => table.RouteID, (definition, table) => table)
+                      .Where(p => p.UniqueKey != null)
                       .Select(p => new FilteredItem
                       {
                         UniqueKey = p.UniqueKey.Value,
