@@ -126,12 +126,21 @@ namespace Flex.Hardware.Services
 
             try
             {
-                // A failed add reports no change, so nothing is broadcast for it.
+                // If another caller stored the same Index first, the data is merged into that entry.
+                // Any other failed add reports no change, so nothing is broadcast for it.
                 _statuses.AddSafe(status);
                 return (true, status);
             }
             catch (CEFInvalidStateException)
             {
+                if (TryGetExisting(out var winner))
+                    lock (winner.SyncObject)
+                    {
+                        var hash = winner.GetHash();
+                        winner.Merge(status.AdditionalData());
+                        return (hash != winner.GetHash(), winner);
+                    }
+
                 return (false, status);
             }
             catch (Exception e)
