@@ -79,11 +79,10 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
 
             _context.PersonnelGroupAccessLevels.RemoveRange(deleted);
 
-            // This query is deferred and only runs at the ToList below. It matches on the
-            // requested groupKeys rather than on removable, so it may include groups that were
-            // filtered out for CanAssign.
+            // This query is deferred and only runs at the ToList below. It matches on
+            // removable, so groups filtered out for CanAssign are not included.
             var externalDownloads = _context.Groups
-                .Where(p => groupKeys.Contains(p.UniqueKey) && p.GroupType == (int)GroupType.Level && p.SubGroupType == 0)
+                .Where(p => removable.Contains(p.GroupID) && p.GroupType == (int)GroupType.Level && p.SubGroupType == 0)
                 .Select(p => new ExternalSystemDownload()
                 {
                     CreateDate = DateTime.Now,
