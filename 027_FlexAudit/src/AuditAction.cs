@@ -39,7 +39,7 @@ public enum AuditAction
     MODIFY = Edit,
     Other = None,
     READ = Retrieve,
-    TimeScheduleGroupCreate = Add,
+    AccessLevelGroupCreate = Add,
     UPDATE = Edit,
     Unlock = Execute,
     // The names the door vendors (010, 013, 025, 036) audit their actions under.

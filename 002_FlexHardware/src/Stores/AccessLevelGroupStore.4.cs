@@ -73,7 +73,7 @@ public partial class AccessLevelGroupStore : Abstraction.IAccessLevelGroupStore,
         RightsMask = (int)level.SecurityLevel!.Value << 20 | defaultGroupTs
       };
       _audit.Area = AuditArea.Groups;
-      _audit.Action = AuditAction.TimeScheduleGroupCreate;
+      _audit.Action = AuditAction.AccessLevelGroupCreate;
       _audit.AddKeyItem(AuditKey.UniqueKey, accessLevelGroup.UniqueKey);
 
       await _context.Groups.AddAsync(accessLevelGroup);
