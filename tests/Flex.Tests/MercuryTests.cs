@@ -192,6 +192,21 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
             """, ("alarm", alarm)));
     }
 
+    /// <summary>An event sent without a site goes to the driver of the (enabled) sample site.</summary>
+    [Fact]
+    public async Task AnEventSentWithoutASiteGoesToTheEnabledSitesDriver()
+    {
+        var api = await hosts.NewOperatorAsync();
+        var description = "event-" + Guid.NewGuid().ToString("N")[..10];
+        await using var broker = await RelayTests.SubscribeAsync("flex@interop/_relay/!_driver");
+
+        var sent = await api.PostAsJsonAsync("/api/v2/hardware/event", new { eventDescriptionId = 10, hardwareDescription = description, transaction = DateTime.Now });
+        Assert.True(sent.IsSuccessStatusCode, await sent.Content.ReadAsStringAsync());
+
+        var message = await broker.NextAsync(p => (string)p["Message"]?["HardwareDescription"] == description);
+        Assert.Equal(SampleDriver, (string)message["Target"]);
+    }
+
     [Fact]
     public async Task TheTreeHoldsTheSampleSiteAndANodeGivesItsChildren()
     {

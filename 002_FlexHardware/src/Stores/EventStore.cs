@@ -174,11 +174,11 @@ namespace Flex.Hardware.Stores
 		public async Task<StoreResult> SendEvent(Guid? site, SendEvent source)
 		{
 			// With no site given, the first driver by Site among those whose SiteEnabled flag is
-			// false is used. If there is none, the event is not sent and NotFound is returned.
+			// true is used. If there is none, the event is not sent and NotFound is returned.
 			if (site is null || site == Guid.Empty)
 			{
 				var driver = await _context.SiteDrivers
-					.Where(p => !p.SiteEnabled)
+					.Where(p => p.SiteEnabled)
 					.OrderBy(p => p.Site)
 					.FirstOrDefaultAsync();
 
