@@ -168,8 +168,9 @@ namespace Flex
 
             if (!File.Exists(settingsFile))
             {
-                // The target directory must already exist; WriteAllText does not create it. An
+                // The target directory is created first, since WriteAllText does not create it. An
                 // existing file is never overwritten.
+                Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
                 File.WriteAllText(settingsFile, DefaultSettings);
             }
         }
