@@ -67,7 +67,7 @@ public sealed class Hosts : IAsyncLifetime
             // mDNS advertising leaves this machine: not in tests.
             foreach (var advertising in p.Where(d => d.ImplementationType == typeof(reports::Flex.AdvertisingService)).ToList()) p.Remove(advertising);
         }));
-        await ((Task<Task>)host.StartAsync()).Unwrap();
+        await host.StartAsync();
         Services = reports::Flex.Startup.ServiceProvider;
         Server = (TestServer)Services.GetRequiredService<IServer>();
         Server.BaseAddress = new Uri(Server.BaseAddress, "api/v2/reports/");

@@ -363,22 +363,25 @@ namespace Flex {
         public Task StartAsync() {
             // A new token source is made on every call, and Stop cancels the latest one.
             _cts = new CancellationTokenSource();
-            // ContinueWith runs the next step whether the previous one succeeded, failed or was
-            // cancelled. The returned task finishes once the host start has begun, not when the
-            // host has finished starting.
+            // Each step rethrows a failure or cancellation of the previous one, and the returned
+            // task finishes when the host has finished starting.
             return Task.Factory.StartNew(() => {
                 Common.DUST.Dust dustResouce = new Common.DUST.Dust { ConnectionString = ConnectionString.Get };
                 dustResouce.LoadFromResource($"Script.dbs");
                 dustResouce.Execute();
             }, _cts.Token)
             .ContinueWith(p => {
+                p.GetAwaiter().GetResult();
                 string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), $"PrilaRio, Inc\\Flex\\Reports\\Dust");
                 Common.DUST.Dust dbScripts = new Common.DUST.Dust { ConnectionString = ConnectionString.Get };
                 dbScripts.LoadFromDirectory(dir);
                 dbScripts.Execute();
 
             })
-            .ContinueWith(p => _webHost.StartAsync(_cts.Token));
+            .ContinueWith(p => {
+                p.GetAwaiter().GetResult();
+                return _webHost.StartAsync(_cts.Token);
+            }).Unwrap();
         }
 
         /// <summary>
@@ -387,7 +390,8 @@ namespace Flex {
         /// </summary>
         public void Stop() {
             // This token was passed to both the first script step and the host start.
-            _cts.Cancel();
+            _cts?.Cancel();
+            _webHost.StopAsync().GetAwaiter().GetResult();
         }
     }
 }
