@@ -33,9 +33,22 @@ namespace Flex.Authorization
                 _adminLevel = adminLevel;
             }
 
+            private int? ReadAdminLevel()
+            {
+                try
+                {
+                    return _operatorRights.AdminLevel;
+                }
+                catch (NullReferenceException)
+                {
+                    return null;
+                }
+            }
+
             public void OnAuthorization(AuthorizationFilterContext context)
             {
-                if (_operatorRights.AdminLevel >= (int) _adminLevel)
+                var adminLevel = ReadAdminLevel();
+                if (adminLevel >= (int) _adminLevel)
                 {
                     return;
                 }
@@ -48,7 +61,7 @@ namespace Flex.Authorization
                 {
                     if (plainText)
                     {
-                        context.Result = new JSendResult(new FailResponse<string>($"Operator does not have a high enough administrator level [{_adminLevel} > {(AdminLevel) _operatorRights.AdminLevel}]"));
+                        context.Result = new JSendResult(new FailResponse<string>($"Operator does not have a high enough administrator level [{_adminLevel} > {(AdminLevel?) adminLevel}]"));
                     }
                     else
                     {
