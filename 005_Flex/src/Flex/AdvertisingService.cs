@@ -26,9 +26,8 @@ namespace Flex
             _serviceDiscovery = new ServiceDiscovery();
 
             List<ushort> ports = new List<ushort>();
-            // Requires the "urls" setting; if it is missing, Split is called on null and
-            // construction throws.
-            string[] prefixes = configuration["urls"].Split(';');
+            // Without a "urls" setting there is no port to announce.
+            string[] prefixes = configuration["urls"]?.Split(';') ?? Array.Empty<string>();
 
             foreach (string prefix in prefixes)
             {

@@ -23,9 +23,9 @@ namespace Flex.Identity
             var ports = new List<ushort>();
 
 			// Each distinct port among the "urls" entries is advertised once. Entries whose port
-			// does not parse as a ushort are skipped. A missing "urls" value throws here, when the
-			// service is constructed.
-			string[] listenUrls = configuration["urls"].Split(';');
+			// does not parse as a ushort are skipped. Without a "urls" value there is no port to
+			// announce.
+			string[] listenUrls = configuration["urls"]?.Split(';') ?? Array.Empty<string>();
 			foreach (string url in listenUrls)
 			{
 				Microsoft.AspNetCore.Server.HttpSys.UrlPrefix urlPrefix = Microsoft.AspNetCore.Server.HttpSys.UrlPrefix.Create(url);

@@ -263,7 +263,7 @@ namespace Microsoft.Extensions.DependencyInjection
 
             var allUrls = new List<string>();
 
-            foreach (var binding in configuration["urls"].Split(";").Select(Microsoft.AspNetCore.Http.BindingAddress.Parse).DistinctBy(p => p.Port))
+            foreach (var binding in (configuration["urls"]?.Split(";") ?? Array.Empty<string>()).Select(Microsoft.AspNetCore.Http.BindingAddress.Parse).DistinctBy(p => p.Port))
             {
                 if (binding.Host == "*" || binding.Host == "+")
                 {
