@@ -75,7 +75,7 @@ public class CodeBSTag : ComponentBase
 
     private string GetTextColor()
     {
-        if (IsOutline)
+        if (!IsOutline)
             return null;
 
         if (Color == Color.None || Color == Color.Light)
