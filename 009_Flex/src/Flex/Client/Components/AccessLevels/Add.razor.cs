@@ -272,7 +272,7 @@ public class AddAccessLevel : LoadableComponent
                                                     __builder11.OpenComponent<DxComboBox<TimeSchedule, Guid>>(69);
                                                     // The default schedule can only be picked from the
                                                     // first time schedule set.
-                                                    __builder11.AddAttribute(70, "Data", RuntimeHelpers.TypeCheck<IEnumerable<TimeSchedule>>(_defaultSet.TimeSchedules));
+                                                    __builder11.AddAttribute(70, "Data", RuntimeHelpers.TypeCheck<IEnumerable<TimeSchedule>>(_defaultSet?.TimeSchedules));
                                                     __builder11.AddAttribute(71, "TextFieldName", "Description");
                                                     __builder11.AddAttribute(72, "ValueFieldName", "UniqueKey");
                                                     __builder11.AddAttribute(73, "Value", RuntimeHelpers.TypeCheck<Guid>(data.DefaultTimeSchedule));
@@ -425,7 +425,7 @@ public class AddAccessLevel : LoadableComponent
                                             __builder9.AddAttribute(167, "Placeholder", "Enter text to filter");
                                             __builder9.AddAttribute<string>(168, "OnSearch", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<string>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, OnSearch)));
                                             __builder9.AddAttribute(169, "SearchCriteria", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_searchCriteria));
-                                            __builder9.AddAttribute<string>(170, "SearchCriteriaChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<string>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _searchCriteria = __value, _searchCriteria))));
+                                            __builder9.AddAttribute<string>(170, "SearchCriteriaChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<string>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => { _searchCriteria = __value; _activePageIndex = 0; }, _searchCriteria))));
                                             __builder9.AddAttribute(171, "ChildContent", (RenderFragment)(__builder10 =>
                                             {
                                                 __builder10.OpenComponent<FilterCardItem>(172);
@@ -437,7 +437,7 @@ public class AddAccessLevel : LoadableComponent
                                                     __builder11.AddAttribute(177, "TextFieldName", "Value");
                                                     __builder11.AddAttribute(178, "ValueFieldName", "Key");
                                                     __builder11.AddAttribute(179, "Value", RuntimeHelpers.TypeCheck<int>(_specialFilter));
-                                                    __builder11.AddAttribute(180, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<int>>(EventCallback.Factory.Create<int>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => _specialFilter = __value, _specialFilter))));
+                                                    __builder11.AddAttribute(180, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<int>>(EventCallback.Factory.Create<int>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => { _specialFilter = __value; _activePageIndex = 0; }, _specialFilter))));
                                                     __builder11.AddAttribute(181, "ValueExpression", RuntimeHelpers.TypeCheck<Expression<Func<int>>>(() => _specialFilter));
                                                     __builder11.CloseComponent();
                                                 }));
@@ -452,7 +452,7 @@ public class AddAccessLevel : LoadableComponent
                                                     __builder11.AddAttribute(188, "TextFieldName", "Value");
                                                     __builder11.AddAttribute(189, "ValueFieldName", "Key");
                                                     __builder11.AddAttribute(190, "Value", RuntimeHelpers.TypeCheck<Guid?>(_parentController));
-                                                    __builder11.AddAttribute(191, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<Guid?>>(EventCallback.Factory.Create<Guid?>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => _parentController = __value, _parentController))));
+                                                    __builder11.AddAttribute(191, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<Guid?>>(EventCallback.Factory.Create<Guid?>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => { _parentController = __value; _activePageIndex = 0; }, _parentController))));
                                                     __builder11.AddAttribute(192, "ValueExpression", RuntimeHelpers.TypeCheck<Expression<Func<Guid?>>>(() => _parentController));
                                                     __builder11.CloseComponent();
                                                 }));
@@ -508,7 +508,7 @@ public class AddAccessLevel : LoadableComponent
                                                 __builder9.OpenComponent<DxComboBox<int, int>>(212);
                                                 __builder9.AddAttribute(213, "Data", RuntimeHelpers.TypeCheck<IEnumerable<int>>(_pageSizes));
                                                 __builder9.AddAttribute(214, "Value", RuntimeHelpers.TypeCheck<int>(_pageSize));
-                                                __builder9.AddAttribute(215, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<int>>(EventCallback.Factory.Create<int>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => _pageSize = __value, _pageSize))));
+                                                __builder9.AddAttribute(215, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<int>>(EventCallback.Factory.Create<int>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => { _pageSize = __value; _activePageIndex = 0; }, _pageSize))));
                                                 __builder9.AddAttribute(216, "ValueExpression", RuntimeHelpers.TypeCheck<Expression<Func<int>>>(() => _pageSize));
                                                 __builder9.CloseComponent();
                                                 __builder9.CloseElement();
@@ -611,7 +611,7 @@ public class AddAccessLevel : LoadableComponent
                                                 __builder9.OpenComponent<DxComboBox<int, int>>(270);
                                                 __builder9.AddAttribute(271, "Data", RuntimeHelpers.TypeCheck<IEnumerable<int>>(_pageSizes));
                                                 __builder9.AddAttribute(272, "Value", RuntimeHelpers.TypeCheck<int>(_pageSize));
-                                                __builder9.AddAttribute(273, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<int>>(EventCallback.Factory.Create<int>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => _pageSize = __value, _pageSize))));
+                                                __builder9.AddAttribute(273, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<int>>(EventCallback.Factory.Create<int>(this, RuntimeHelpers.CreateInferredEventCallback(this, __value => { _pageSize = __value; _activePageIndex = 0; }, _pageSize))));
                                                 __builder9.AddAttribute(274, "ValueExpression", RuntimeHelpers.TypeCheck<Expression<Func<int>>>(() => _pageSize));
                                                 __builder9.CloseComponent();
                                                 __builder9.CloseElement();
@@ -695,6 +695,7 @@ public class AddAccessLevel : LoadableComponent
     private Task OnSearch(string search)
 	{
 		_searchCriteria = search;
+		_activePageIndex = 0;
 
 		return Task.CompletedTask;
 	}
@@ -936,7 +937,7 @@ public class AddAccessLevel : LoadableComponent
     {
         2 => item.Type.EndsWith(":Door"),
         3 => item.Type.EndsWith(":Elevator"),
-        4 => (item.TimeScheduleSetKey != _defaultSet.UniqueKey || item.TimeScheduleKey is null && item.IsDefault is false) && item.Type.EndsWith(":Door"),
+        4 => (item.TimeScheduleSetKey != _defaultSet?.UniqueKey || item.TimeScheduleKey is null && item.IsDefault is false) && item.Type.EndsWith(":Door"),
         5 => item.FloorGroupKey is null && item.IsMercuryElevator,
         6 => item.Type.EndsWith(":Door") && item.State == EditState.None,
         7 => item.CanAssign == true,

@@ -127,9 +127,8 @@ namespace Flex.Client.Components.AccessLevels
                 {
                     builder.OpenElement(70, "div");
                     builder.AddAttribute(71, "class", "row");
-                    // This dereferences DefaultSet. When the row is assigned, this is reached even
-                    // if DefaultSet is null.
-                    bool isDefaultSet = Data.TimeScheduleSetKey == DefaultSet.UniqueKey;
+                    // An assigned row reaches this even if DefaultSet is null.
+                    bool isDefaultSet = Data.TimeScheduleSetKey == DefaultSet?.UniqueKey;
                     // The "follow default" checkbox is offered only when the row uses the default
                     // schedule set.
                     if (isDefaultSet)
@@ -290,9 +289,8 @@ namespace Flex.Client.Components.AccessLevels
             }
             else
             {
-                // This reads DefaultSet.UniqueKey, so assignable rows require DefaultSet to be
-                // set.
-                if (DefaultSet.UniqueKey != Data.TimeScheduleSetKey && Data.IsAnyElevator)
+                // DefaultSet is null when no time schedule set exists.
+                if (DefaultSet?.UniqueKey != Data.TimeScheduleSetKey && Data.IsAnyElevator)
                 {
                     // The row is looked up in the saved access level to tell a new elevator with
                     // no floor group (danger) from a saved one with none (warning).
