@@ -66,16 +66,29 @@ public partial class AddCardholder: LoadableComponent
             // Replaces the form model with the server's copy so data.UniqueKey holds the key the
             // server assigned; the group posts and the redirect below both need it.
             data = r.Deserialize<Cardholder>();
+            JSendResponse groupFailure = r;
+            bool groupsFailed = false;
             //Iterate Through Cardholder Groups
             foreach (PersonnelGroup g in personnelGroupsToAdd)
             {
                 // Each group gets its own request with a one-element key array, sent only after
                 // the cardholder exists because the new UniqueKey comes from the server response.
-                // Each result overwrites r and is never checked, so a failed membership still ends
-                // in the success toast and navigation.
+                // A failed membership is remembered and reported instead of the success toast.
                 r = await HttpClient.PostJSendAsync($"/api/v2/cardholder/group/{g.UniqueKey}/members", new Guid?[] { data.UniqueKey });
+                if (!r.IsSuccess())
+                {
+                    groupFailure = r;
+                    groupsFailed = true;
+                }
             }
-            Mixins.DisplayToast("Cardholder added successfully", null, CurrieTechnologies.Razor.SweetAlert2.SweetAlertIcon.Success);
+            if (groupsFailed)
+            {
+                Mixins.DisplayError(groupFailure);
+            }
+            else
+            {
+                Mixins.DisplayToast("Cardholder added successfully", null, CurrieTechnologies.Razor.SweetAlert2.SweetAlertIcon.Success);
+            }
             // Clears the reference to the edit context before leaving the page for the new
             // cardholder's record.
             editContext = null;
