@@ -140,7 +140,7 @@ public partial class AddCardholderCompany: LoadableComponent
         }
         else
         {
-            Mixins.DisplayToast("Oops...", "Something went wrong!", (SweetAlertIcon)response.Message);
+            Mixins.DisplayToast("Oops...", "Something went wrong!", SweetAlertIcon.Error);
         }
     }
 
@@ -163,7 +163,7 @@ public partial class AddCardholderCompany: LoadableComponent
 
     private void PopulateFields(string location)
     {
-        var newValues = QueryHelpers.ParseQuery(location);
+        var newValues = QueryHelpers.ParseQuery(new Uri(location).Query);
         if (newValues.TryGetValue("field", out StringValues fieldValue))
         {
             // A "field" token with no matching search type leaves the current selection as it is.
