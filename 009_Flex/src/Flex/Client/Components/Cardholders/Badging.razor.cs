@@ -206,7 +206,7 @@ namespace Flex.Client.Components.Cardholders
             // client's authority, so the helper can sign in against the same authority that
             // MatchingAuthority checks.
             builder.AddAttribute(84, "href",
-                "http://localhost:47926/companion/login".SetQueryParam("authority", settings.AuthorityUrl).ToString());
+                "http://localhost:47926/companion/login".SetQueryParam("authority", settings?.AuthorityUrl).ToString());
             builder.AddAttribute(85, "target", "_blank");
             builder.AddAttribute(86, "class", "btn btn-primary d-inline-block");
             builder.AddContent(87, "Login");
@@ -507,6 +507,7 @@ namespace Flex.Client.Components.Cardholders
                 // When there are several credentials, the first one whose CardType is not 3 is
                 // used. If all are type 3, none is selected and the new blank credential below is
                 // sent.
+                _printingCredential = null;
                 if (Data.Credentials.Any())
                 {
                     if (Data.Credentials.Count == 1)
@@ -527,7 +528,7 @@ namespace Flex.Client.Components.Cardholders
                     {
                         TemplateName = _selectedTemplate,
                         Cardholder = Data.Cardholder,
-                        Credential = _printingCredential ?? newCredential,
+                        Credential = _printingCredential ??= newCredential,
                         Company = Data.Company,
                         IncrementIssueCode = settings.Badging.IssueCode.Auto == true,
                         MaxIssueCode = settings.Badging.IssueCode.Max ?? 0,
@@ -539,6 +540,8 @@ namespace Flex.Client.Components.Cardholders
             catch (Exception e)
             {
                 Logger.LogError(e);
+                await _loadingAlert.CloseAsync();
+                Mixins.DisplayToast("Oops...", "Unable to print the badge", SweetAlertIcon.Error);
             }
         }
 
