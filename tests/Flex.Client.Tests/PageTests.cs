@@ -1,7 +1,10 @@
 extern alias client;
 using System.Net;
 using Bunit;
+using DevExpress.Blazor;
+using client::Flex.Client.Components.Cardholders;
 using client::Flex.Client.Components.ProgressIndicator;
+using client::Flex.Client.DataObjects.CardholderDetails;
 using client::Flex.Client.DataObjects.Hardware;
 using client::Flex.Client.DataObjects.Privileges;
 using client::Flex.Client.Services.Abstractions;
@@ -9,6 +12,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Xunit;
 using AlarmsPage = client::Flex.Client.Pages.Alarms.Index;
+using CardMode = client::Flex.API.DataObjects.CardMode;
 
 namespace Flex.Client.Tests;
 
@@ -53,5 +57,32 @@ public class PageTests : BunitContext
 
         page.WaitForAssertion(() => Assert.Contains("do not have rights to this feature", page.Markup));
         Assert.Empty(page.FindAll("table"));
+    }
+
+    [Fact]
+    public async Task ChangingBetweenMultiplierModesRecalculatesTheCardNumber()
+    {
+        var settings = new client::Flex.Client.DataObjects.Settings.Settings
+        {
+            CardModes = { new CardMode { UniqueKey = 1, Description = "Wide", Multiplier = 100000 }, new CardMode { UniqueKey = 2, Description = "Narrow", Multiplier = 1000 } }
+        };
+        Services.AddSingleton(new HttpClient(new FakeHandler(_ => (HttpStatusCode.OK, FakeHandler.Success("[]")))) { BaseAddress = new Uri("http://127.0.0.1:5000/") });
+        Services.AddSingleton<IStorageCaching>(new FakeStorage().With(User()).With(settings)
+            .With(Array.Empty<CardFormat>()).With(Array.Empty<client::Flex.Client.DataObjects.Hardware.Assa.AssaCardFormat>()));
+        var credential = new Credential { Mode = 1, HotStamp = 345 };
+        var form = Render<CardModeFormat>(p => p.Add(x => x.Data, credential).Add(x => x.InsertMode, true)
+            .AddCascadingValue(new client::Flex.Common.License.DRARAVANFusion()).AddCascadingValue(new Microsoft.AspNetCore.Components.Forms.EditContext(credential)));
+        var modes = form.FindComponent<DxComboBox<CardMode, int?>>().Instance;
+        Task Pick(int key) => form.InvokeAsync(async () =>
+        {
+            await modes.ValueChanged.InvokeAsync(key);
+            modes.SelectedItemChanged(settings.CardModes.Single(p => p.UniqueKey == key));
+        });
+
+        await Pick(2);
+        credential.FacilityCode = 12;
+        await Pick(1);
+
+        Assert.Equal(1200345UL, credential.CardNumber);
     }
 }

@@ -520,6 +520,7 @@ namespace Flex.Client.Components.Cardholders
                 if (_previousCardMode > 0)
                 {
                     Data.CardNumber = Data.HotStamp;
+                    CalculateCardNumber();
                 }
                 else
                 {
