@@ -228,10 +228,11 @@ public class EditCardholderGroups : LoadableComponent
         // request is sent, and the modal stays open without a toast.
         if (success)
         {
-            Details.PersonnelGroups.Clear();
             // TenantPersonnelGroup derives from PersonnelGroup, so wrapped entries pass this
             // filter as well.
-            Details.PersonnelGroups.AddRange(_selectedGroups.OfType<PersonnelGroup>());
+            var selected = _selectedGroups.OfType<PersonnelGroup>().ToList();
+            Details.PersonnelGroups.Clear();
+            Details.PersonnelGroups.AddRange(selected);
             Details.AccessLevelGroups.Clear();
             // Access levels are rebuilt per credential, because group membership changes which
             // levels apply. A credential whose lookup fails is left out of the dictionary.
