@@ -326,6 +326,13 @@ namespace Flex.Client.Components.Cardholders
             {
                 _currentProfiles = response.Deserialize<List<SchindlerCredentialProfile>>();
             }
+            else
+            {
+                _mixins.DisplayError(response);
+                LoadState.LoadingFinished();
+                _modal.Hide();
+                return;
+            }
 
             // Each system that has no profile for this card gets one. It uses the system's default
             // master group when that group exists for the same interface, and 0 otherwise. Any
