@@ -252,9 +252,23 @@ public class DashboardAlarmsModal : LoadableComponent
         set
         {
             this._activePageIndex = value + 1;
-            // The search is not awaited, so the setter returns before the new page arrives and
-            // failures are not seen here.
-            ExecuteSearch();
+            // The search is not awaited, so the setter returns before the new page arrives;
+            // failures are logged by SearchPageAsync.
+            _ = SearchPageAsync();
+        }
+    }
+
+    private async Task SearchPageAsync()
+    {
+        try
+        {
+            await ExecuteSearch();
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "ExecuteSearch()");
+            LoadState.LoadingFinished();
+            await InvokeAsync(StateHasChanged);
         }
     }
 
