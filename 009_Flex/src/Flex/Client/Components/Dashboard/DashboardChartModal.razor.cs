@@ -159,6 +159,7 @@ public class DashboardChartModal : ComponentBase
     public void Hide() {
         Modal.Hide();
         showing = false;
+        SelectedMetric = null;
         InvokeAsync(StateHasChanged);
     }
 
