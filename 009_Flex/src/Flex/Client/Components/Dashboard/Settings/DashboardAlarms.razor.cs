@@ -103,9 +103,9 @@ __builder5.AddAttribute(41, "Title", "Hardware Filtering");
 __builder5.AddAttribute(42, "Subtitle", "Select which hardware to display in the alarms dashboard widget");
 __builder5.AddAttribute(43, "ChildContent", (RenderFragment)((__builder6) => {
                              // The selected-hardware card is drawn only after the tree has raised
-                             // a selection and that item has a UniqueKey. Keyless nodes can be
-                             // clicked but can never be added.
-                             if (selectedItem != null)
+                             // a selection and that item has a UniqueKey, and only when a widget
+                             // was found. Keyless nodes can be clicked but can never be added.
+                             if (selectedItem != null && widget != null)
                             {
                                 if (selectedItem.UniqueKey.HasValue)
                                 {
@@ -170,7 +170,7 @@ __builder5.AddAttribute(75, "Class", "px-2 py-2");
 __builder5.AddAttribute(76, "ChildContent", (RenderFragment)((__builder6) => {
                              // With an empty list, the placeholder text replaces the picks. An
                              // empty list is saved as is and means no filtering.
-                             if (widget.Settings.Hardware.Any())
+                             if (widget != null && widget.Settings.Hardware.Any())
                             {
                                 foreach (var item in widget.Settings.Hardware)
                                 {
