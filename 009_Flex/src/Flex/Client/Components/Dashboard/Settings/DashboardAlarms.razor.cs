@@ -386,10 +386,20 @@ __builder.CloseElement();
 	/// </summary>
 	private async Task Save()
 	{
-		// The loading indicator starts before the request and is cleared only after the awaited
-		// post returns.
+		if (widget == null)
+		{
+			return;
+		}
+		// The loading indicator starts before the request and is cleared once the post ends,
+		// also when it throws.
 		LoadState.LoadingStarted();
-		await HttpClient.PostJSendAsync($"UI/Dashboard/{widget.Name}", widget.Settings);
-		LoadState.LoadingFinished();
+		try
+		{
+			await HttpClient.PostJSendAsync($"UI/Dashboard/{widget.Name}", widget.Settings);
+		}
+		finally
+		{
+			LoadState.LoadingFinished();
+		}
 	}
 }

@@ -130,11 +130,21 @@ public class DashboardAuditEvent : LoadableComponent
     }
     private async Task Save()
     {
+        if (AuditEvent == null)
+        {
+            return;
+        }
         // Loading starts before the request, so the indicator stays up for the whole round trip.
         LoadState.LoadingStarted();
-        // The route is built from the widget's Name, e.g. a Name of "AuditEvent" posts to
-        // "UI/Dashboard/AuditEvent".
-        await HttpClient.PostJSendAsync("UI/Dashboard/" + AuditEvent.Name, AuditEvent.Settings);
-        LoadState.LoadingFinished();
+        try
+        {
+            // The route is built from the widget's Name, e.g. a Name of "AuditEvent" posts to
+            // "UI/Dashboard/AuditEvent".
+            await HttpClient.PostJSendAsync("UI/Dashboard/" + AuditEvent.Name, AuditEvent.Settings);
+        }
+        finally
+        {
+            LoadState.LoadingFinished();
+        }
     }
 }

@@ -77,13 +77,21 @@ namespace Flex.Client.Components.Dashboard.Settings
 
         private async Task Save()
         {
+            if (widget == null)
+            {
+                return;
+            }
             LoadState.LoadingStarted();
-
-            // Sends the whole settings object (hardware, count, deny, granted) to the route named
-            // after the widget.
-            await HttpClient.PostJSendAsync($"UI/Dashboard/{widget.Name}", widget.Settings);
-
-            LoadState.LoadingFinished();
+            try
+            {
+                // Sends the whole settings object (hardware, count, deny, granted) to the route named
+                // after the widget.
+                await HttpClient.PostJSendAsync($"UI/Dashboard/{widget.Name}", widget.Settings);
+            }
+            finally
+            {
+                LoadState.LoadingFinished();
+            }
         }
     }
 }
