@@ -141,9 +141,9 @@ __builder9.OpenComponent<Toggle<bool>>(65);
 __builder9.AddAttribute(66, "Class", "w-100");
 __builder9.AddAttribute(67, "OnText", "Remove");
 __builder9.AddAttribute(68, "OffText", "Add");
-// The toggle starts in its "Remove" state only when the list's Contains finds the selected item.
-// Otherwise it offers "Add".
-__builder9.AddAttribute(69, "Value", widget.Settings.Hardware.Contains(selectedItem));
+// The toggle starts in its "Remove" state only when the list holds an entry with the selected
+// item's UniqueKey. Otherwise it offers "Add".
+__builder9.AddAttribute(69, "Value", widget.Settings.Hardware.Any(p => p.UniqueKey == selectedItem.UniqueKey));
 // Flipping the toggle writes straight into widget.Settings.Hardware. Nothing reaches the server
 // until Save runs.
 __builder9.AddAttribute(70, "ValueChanged", (Action<bool>)ToggleChanged);
@@ -354,9 +354,9 @@ __builder.CloseElement();
 		}
 		else
 		{
-			// Removal goes by the list's own equality, not by UniqueKey like the add path above. A
-			// match here depends on how HardwareTreeItem compares.
-			widget.Settings.Hardware.Remove(selectedItem);
+			// Removal goes by UniqueKey like the add path above, since the tree's item is another
+			// instance than the saved entry.
+			widget.Settings.Hardware.Remove(widget.Settings.Hardware.FirstOrDefault(p => p.UniqueKey == selectedItem.UniqueKey));
 		}
 	}
 

@@ -47,7 +47,7 @@ namespace Flex.Client.Components.Dashboard.Settings
             }
             else
             {
-                widget.Settings.Hardware.Remove(selectedItem);
+                widget.Settings.Hardware.Remove(widget.Settings.Hardware.FirstOrDefault(p => p.UniqueKey == selectedItem.UniqueKey));
             }
         }
 
