@@ -45,6 +45,16 @@ public partial class Loading : IDisposable
     /// </summary>
     private ITaskStatus? _currentTask;
 
+    /// <summary>
+    /// The indicator context the handler is currently subscribed to.
+    /// </summary>
+    private object? _subscribedContext;
+
+    /// <summary>
+    /// Removes the current task progress subscription, when one exists.
+    /// </summary>
+    private Action? _unsubscribe;
+
     /// <inheritdoc/>
     protected override void OnParametersSet()
     {
@@ -63,9 +73,22 @@ public partial class Loading : IDisposable
 
         if (LoadState != null)
         {
-            // This runs on every parameter set, so the same handler may be subscribed more than
-            // once; Dispose unsubscribes it once.
-            IndicatorService.SubscribeToTaskProgressChanged(LoadState.IndicatorContext, HandleTaskProgressChangedEvent);
+            // This runs on every parameter set, so the handler is subscribed only when the context
+            // changes, after removing the previous subscription.
+            var context = LoadState.IndicatorContext;
+            if (_unsubscribe == null || !Equals(_subscribedContext, context))
+            {
+                _unsubscribe?.Invoke();
+                IndicatorService.SubscribeToTaskProgressChanged(context, HandleTaskProgressChangedEvent);
+                _subscribedContext = context;
+                _unsubscribe = () => IndicatorService.UnsubscribeFromTaskProgressChanged(context, HandleTaskProgressChangedEvent);
+            }
+        }
+        else
+        {
+            _unsubscribe?.Invoke();
+            _unsubscribe = null;
+            _subscribedContext = null;
         }
     }
 
@@ -104,10 +127,9 @@ public partial class Loading : IDisposable
     /// <inheritdoc/>
     public void Dispose()
     {
-        if (LoadState != null)
-        {
-            IndicatorService.UnsubscribeFromTaskProgressChanged(LoadState.IndicatorContext, HandleTaskProgressChangedEvent);
-        }
+        _unsubscribe?.Invoke();
+        _unsubscribe = null;
+        _subscribedContext = null;
         if (LoadStateProvider != null)
         {
             // Clearing the callback stops the provider from re-rendering a disposed component.
