@@ -109,8 +109,8 @@ partial class TemporaryDoorOverrideModal : LoadableComponent
                 timeInterval = (int)diff.TotalMinutes;
                 break;
             case OverrideMode.Seconds:
-                // Seconds always sends a length of 1, whatever _minutes holds.
-                timeInterval = 1;
+                // Seconds sends the length held in _minutes.
+                timeInterval = _minutes;
                 break;
         }
         // Example: TimeOfDay at 14:30 gives (1 << 14) | 870 = 16384 + 870 = 17254; Indefinite
