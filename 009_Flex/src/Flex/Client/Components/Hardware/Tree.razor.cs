@@ -95,5 +95,6 @@ public partial class Tree : Framework.LoadableComponent
     {
         // Unsubscribing stops the view model from calling into a disposed component.
         _dataContext.PropertyChanged -= OnPropertyChangedHandler;
+        base.Dispose();
     }
 }
