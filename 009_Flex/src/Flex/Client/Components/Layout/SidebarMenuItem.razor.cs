@@ -33,6 +33,8 @@ public partial class SidebarMenuItem : ComponentBase
             return;
 
         var userInfo = await _storage.Retrieve<UserInfo>()!;
+        if (userInfo is null)
+            return;
 
         // The indexer on the stored user info decides visibility for the given right.
         _visible = userInfo[UserRight.Value];
