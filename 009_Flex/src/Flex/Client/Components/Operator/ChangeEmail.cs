@@ -85,6 +85,7 @@ public class ChangeEmail : LoadableComponent {
             // stuck on.
             _savingEmail = true;
             LoadState.LoadingStarted();
+            try {
             // The new address is sent as is; empty or malformed input is left for the server to
             // reject through validation.
             var result = await _httpClient.PutJSendAsync("/ui/operator/email", new OperatorUpdateInfo { Email = NewEmail });
@@ -111,10 +112,12 @@ public class ChangeEmail : LoadableComponent {
                 _mixins.DisplayError(result);
             }
 
-            // Reached on every outcome that returns normally; an exception from the request skips
-            // it and leaves saving blocked.
+            }
+            finally {
+            // Reached on every outcome, including an exception from the request.
             _savingEmail = false;
             LoadState.LoadingFinished();
+            }
         }
     }
 
