@@ -20,7 +20,7 @@ namespace Flex.Client.Components.Server;
 /// Keeps a status cache, alarms and events. It loads them from the web API and keeps statuses
 /// current from the hub.
 /// </summary>
-public class BaseSystemHub : ComponentBase
+public class BaseSystemHub : ComponentBase, IAsyncDisposable
 {
     public List<Flex.Client.Components.Dashboard.Metrics.Context> Metrics { get; } = new();
     public List<Alarm> Alarms
@@ -142,20 +142,27 @@ public class BaseSystemHub : ComponentBase
 
     private async void RetrieveInitialStatus()
     {
-        var response = await HttpClient.GetJsendAsync("/api/v2/hardware/status");
-        if (response.IsSuccess())
+        try
         {
-            var statuses = response.Deserialize<Status[]>();
-            foreach (var status in statuses)
+            var response = await HttpClient.GetJsendAsync("/api/v2/hardware/status");
+            if (response.IsSuccess())
             {
-                var index = status.Index;
-                // Statuses without an Index are skipped, since a null key cannot go into the
-                // dictionary.
-                if (!string.IsNullOrEmpty(index))
+                var statuses = response.Deserialize<Status[]>();
+                foreach (var status in statuses)
                 {
-                    Statuses[index] = status;
+                    var index = status.Index;
+                    // Statuses without an Index are skipped, since a null key cannot go into the
+                    // dictionary.
+                    if (!string.IsNullOrEmpty(index))
+                    {
+                        Statuses[index] = status;
+                    }
                 }
             }
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "Unable to retrieve initial status");
         }
     }
 
@@ -219,6 +226,21 @@ public class BaseSystemHub : ComponentBase
         _systemHubConnection.On<JObject, JObject>("OnCredentialAccessLevelAsync", (state, data) =>
         {
         });
-        await _systemHubConnection.StartAsync();
+        try
+        {
+            await _systemHubConnection.StartAsync();
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "Unable to start system hub connection");
+        }
+    }
+
+    async ValueTask IAsyncDisposable.DisposeAsync()
+    {
+        if (_systemHubConnection != null)
+        {
+            await _systemHubConnection.DisposeAsync();
+        }
     }
 }
