@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DevExpress.Blazor;
 using Flex.Client.DataObjects.Hardware.Enumerations;
 using Humanizer;
@@ -29,9 +30,9 @@ public class DoorModeComboBox : ComponentBase
 
     private DoorModeWrapper DxSelectedItem
     {
-        // A new wrapper is built on every read, so the combo box sees a fresh instance each render
-        // rather than one of the _data entries.
-        get => new() { Mode = SelectedItem };
+        // The matching _data entry is returned so the combo box finds it among its items; a new
+        // wrapper is built only for a mode that is not in the list.
+        get => _data.FirstOrDefault(x => x.Mode == SelectedItem) ?? new() { Mode = SelectedItem };
         set => SelectedItem = value.Mode;
     }
 
