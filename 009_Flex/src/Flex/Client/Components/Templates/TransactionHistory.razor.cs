@@ -61,9 +61,9 @@ public class TransactionHistory : WidgetItem, ITemplate
             buttons.AddAttribute(7, "Color", Color.Link);
             buttons.AddAttribute(8, "Class", "pt-0");
             // transactionsModal is assigned by the reference capture further down, which only
-            // happens after the first render. The handler is built from the field at render time,
-            // so the field must already be set by then.
-            buttons.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, transactionsModal.Show));
+            // happens after the first render. The handler reads the field when clicked, by which
+            // time the capture has run.
+            buttons.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => transactionsModal.Show()));
             buttons.AddAttribute(10, "ChildContent", (RenderFragment)(button =>
             {
                 button.AddMarkupContent(11, "<i class=\"fad fa-window-maximize\"></i>");
@@ -241,9 +241,9 @@ public class TransactionHistory : WidgetItem, ITemplate
     {
         get
         {
-            // A missing right entry counts as no permission. This also reads _userInfo before
-            // OnInitializedAsync has finished, so it depends on that load completing first.
-            var right = _userInfo[UserRights.TraceCard];
+            // A missing right entry counts as no permission. Until OnInitializedAsync has loaded
+            // _userInfo, this also counts as no permission.
+            var right = _userInfo?[UserRights.TraceCard];
             return right != null && right.AsBool();
         }
     }
