@@ -21,6 +21,10 @@ namespace Flex.Client.DataObjects
 
         public override object ReadJson(JsonReader reader, Type objectType,  object existingValue,  JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             var jObject = JObject.Load(reader);
             var target = Create(objectType, jObject);
             // The loaded JObject is replayed through a new reader, because the original reader was
