@@ -263,8 +263,8 @@ public class Index : LoadableComponent
                                         }
                                         // Security level, escort requirement, default schedule and
                                         // time frame are shown on a card only for Escort-type
-                                        // access levels. The table view shows its escort column
-                                        // for every row.
+                                        // access levels. The table view shows its security level
+                                        // column for every row.
                                         if (group.GroupType == AccessLevelType.Escort)
                                         {
                                             __builder6.OpenElement(129, "p");
@@ -433,16 +433,9 @@ public class Index : LoadableComponent
                                 __builder4.CloseElement();
                                 __builder4.AddMarkupContent(214, "\r\n                                ");
                                 __builder4.OpenElement(215, "td");
-                                // This column sits under the Security Level header but shows the
-                                // escort requirement text, using the same three-way mapping as the
-                                // card view.
-                                __builder4.AddContent(216,
-                                    item.Escort == Flex.Client.DataObjects.Hardware.Enumerations.Escort.IsAnEscort
-                                    ? "Is an escort"
-                                    : item.Escort == Flex.Client.DataObjects.Hardware.Enumerations.Escort.RequiresAnEscort
-                                    ? "Requires an escort"
-                                    : "Does not require an escort"
-                                );
+                                // This column sits under the Security Level header and shows the
+                                // security level, the same value the card view shows.
+                                __builder4.AddContent(216, item.SecurityLevel);
                                 __builder4.CloseElement();
                                 __builder4.AddMarkupContent(217, "\r\n                                ");
                                 __builder4.OpenElement(218, "td");
