@@ -34,7 +34,7 @@ namespace Flex.Client.Pages.Audits
 
         /// <summary>
         /// Becomes true once at least one JSON editor has been created. After that, later renders
-        /// never create editors again.
+        /// of the same record never create editors again.
         /// </summary>
         private bool _rendered;
 
@@ -101,6 +101,8 @@ namespace Flex.Client.Pages.Audits
         {
             // Starting the load hides the page body until LoadingFinished is called below.
             LoadState.LoadingStarted();
+            _rendered = false;
+            editors.Clear();
             // The cast from text to ShortGuid depends on the Id holding a valid short guid.
             _uniqueKey = ((ShortGuid)Id).Guid;
             var url = "/ui/audit/" + _uniqueKey.ToString();
