@@ -212,7 +212,7 @@ public partial class Company : LoadableComponent
 
     private async Task OnSearch(string search)
     {
-        await ExecuteSearch(search, false);
+        await ExecuteSearch(search, true);
         await InvokeAsync(StateHasChanged);
     }
 
