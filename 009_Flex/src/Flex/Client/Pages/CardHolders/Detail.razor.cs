@@ -104,7 +104,7 @@ public class Detail : LoadableComponent
     private string DisableTabWhileEditingPersonnelClass => new CssBuilder()
         .AddClass("disabled-tablink", editingPersonnel).Build();
 
-    private bool UsesSegregation => settings.Segregation.UsesSegregation == true;
+    private bool UsesSegregation => settings?.Segregation.UsesSegregation == true;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -464,10 +464,15 @@ public class Detail : LoadableComponent
 
                 builder.OpenComponent<BSButton>(144);
                 builder.AddAttribute(145, "Color", Color.Danger);
-                builder.AddAttribute(146, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs p) =>
+                builder.AddAttribute(146, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, async (MouseEventArgs p) =>
                 {
-                    // Cancel clears the modified flag and leaves edit mode, but the edited values
-                    // stay on Details.Cardholder, since nothing reloads them.
+                    // Cancel reloads the stored cardholder, clears the modified flag and leaves
+                    // edit mode.
+                    var res = await HttpClient.GetJsendAsync($"/ui/personnel/advanced/{((ShortGuid)Id).Guid}");
+                    if (res.IsSuccess())
+                    {
+                        Details.Cardholder = res.Deserialize<DetailResult>().Cardholder;
+                    }
                     editContext.MarkAsUnmodified();
                     editingPersonnel = false;
                 }));
