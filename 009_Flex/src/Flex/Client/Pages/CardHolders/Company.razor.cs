@@ -85,7 +85,8 @@ public partial class Company : LoadableComponent
             // Offset is saved because for an unknown reason we cannot use the pages unadjusted-setting. If the pager is set to zero, it wont set the pager until it's pressed manually - but if set to a 1... it works??.
             _activePageIndex = value + 1;
             // Every page change fires a new search with the current criteria; the task is not
-            // awaited, so results appear on a later render and failures are not observed here.
+            // awaited, so ExecuteSearch re-renders once the results arrive; failures are not
+            // observed here.
             ExecuteSearch(_searchCriteria, false);
         }
     }
@@ -236,6 +237,7 @@ public partial class Company : LoadableComponent
         if (response.IsSuccess())
         {
             _searchResults = response.Deserialize<SearchModel>();
+            await InvokeAsync(StateHasChanged);
         }
     }
 

@@ -433,7 +433,11 @@ namespace Flex.Client.Pages.CardHolders
 				builder.AddAttribute(183, "PageCount", SearchResults.Result.TotalNumberOfPages);
 				builder.AddAttribute(184, "PageCountChanged", EventCallback.Factory.Create<int>(this, value => SearchResults.Result.TotalNumberOfPages = value));
 				builder.AddAttribute(185, "ActivePageIndex", ActivePageIndex);
-				builder.AddAttribute(186, "ActivePageIndexChanged", EventCallback.Factory.Create<int>(this, value => ActivePageIndex = value));
+				builder.AddAttribute(186, "ActivePageIndexChanged", EventCallback.Factory.Create<int>(this, async value =>
+				{
+					ActivePageIndex = value;
+					await ExecuteSearch(SearchCriteria, false);
+				}));
 				builder.CloseComponent();
 				builder.CloseElement();
 			}
@@ -558,10 +562,9 @@ namespace Flex.Client.Pages.CardHolders
 			get => _activePageIndex - 1;
 			set
 			{
-				// Setting the index also starts a new search for that page. The call is not
-				// awaited, so SearchResults are replaced later, whenever the response arrives.
+				// Setting the index only records the page. The pager callback then awaits the
+				// search for that page, and the page re-renders once it completes.
 				_activePageIndex = value + 1;
-				ExecuteSearch(SearchCriteria, false);
 			}
 		}
 		private Flex.Shared.DataObjects.PersonnelGroup personnelGroup;
@@ -669,7 +672,7 @@ namespace Flex.Client.Pages.CardHolders
 
 		private async Task OnSearch(string search)
 		{
-			await ExecuteSearch(search, false);
+			await ExecuteSearch(search, true);
 			await InvokeAsync(StateHasChanged);
 		}
 
@@ -678,6 +681,8 @@ namespace Flex.Client.Pages.CardHolders
 			// A new search always starts again from page 1, so it never keeps a page number left
 			// over from the last query.
 			if (isNew) _activePageIndex = 1;
+
+			if (personnelGroup == null) return;
 
 			var url = $"/ui/personnel"
 				.SetQueryParam("field", SelectedSearchType.Token)
