@@ -7,12 +7,17 @@ using client::Flex.Client.Components.ProgressIndicator;
 using client::Flex.Client.DataObjects.CardholderDetails;
 using client::Flex.Client.DataObjects.Hardware;
 using client::Flex.Client.DataObjects.Privileges;
+using client::Flex.Client.Services;
 using client::Flex.Client.Services.Abstractions;
+using CurrieTechnologies.Razor.SweetAlert2;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using Xunit;
 using AlarmsPage = client::Flex.Client.Pages.Alarms.Index;
 using CardMode = client::Flex.API.DataObjects.CardMode;
+using DirectCommandCard = client::Flex.Client.Pages.Commands.DirectCommandCard;
 
 namespace Flex.Client.Tests;
 
@@ -84,5 +89,38 @@ public class PageTests : BunitContext
         await Pick(1);
 
         Assert.Equal(1200345UL, credential.CardNumber);
+    }
+
+    [Fact]
+    public void ADirectCommandRunsOnlyOnceTheUserConfirms()
+    {
+        var handler = new FakeHandler(_ => (HttpStatusCode.OK, FakeHandler.Success("{}")));
+        Services.AddSingleton(new HttpClient(handler) { BaseAddress = new Uri("http://127.0.0.1:5000/") });
+        var popup = new Popup();
+        Services.AddSingleton<IAlertMixins>(new AlertMixins(new SweetAlertService(popup, new SweetAlertServiceOptions()), NullLogger<AlertMixins>.Instance));
+        var command = new DirectCommand { UniqueKey = Guid.NewGuid(), Name = "Lights on" };
+        var card = Render<DirectCommandCard>(p => p.Add(c => c.Data, command).Add(c => c.ButtonsOnly, true)
+            .Add(c => c.Settings, new client::Flex.Client.DataObjects.Dashboard.Settings.DirectCommands()));
+
+        popup.Answer = "{\"IsConfirmed\":false,\"Dismiss\":\"esc\"}";
+        card.Find("button[title=Execute]").Click();
+        Assert.Empty(handler.Requests);
+
+        popup.Answer = "{\"IsConfirmed\":true}";
+        card.Find("button[title=Execute]").Click();
+        card.WaitForAssertion(() => Assert.Equal($"/api/v2/hardware/directcommand/{command.UniqueKey}/execute",
+            handler.Requests.Single().Request.RequestUri!.AbsolutePath));
+    }
+
+    /// <summary>The popup's script: each dialog is answered with the JSON result set here.</summary>
+    private sealed class Popup : IJSRuntime
+    {
+        public string Answer { get; set; }
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) =>
+            new(System.Text.Json.JsonSerializer.Deserialize<TValue>(identifier.EndsWith(".result") ? Answer : "1")!);
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args) =>
+            InvokeAsync<TValue>(identifier, args);
     }
 }

@@ -332,10 +332,10 @@ public class DirectCommandCard : LoadableComponent
             CancelButtonText = "No"
         });
 
-        if (result.Dismiss is DismissReason.Cancel) { return; }
+        if (result.Value != "true") { return; }
 
-        // Only the explicit Cancel button stops execution here; any other result continues to the
-        // request.
+        // Only an explicit confirmation continues to the request; any dismissal stops execution
+        // here.
         Data.IsExecuting = true;
 
         // The command is addressed by its UniqueKey in the route.
