@@ -66,6 +66,7 @@ public class Index : LoadableComponent
     }
 
     private DataObjects.Dashboard.Settings.DirectCommands _widget = new();
+    private bool _widgetLoaded;
 
     #region Rendering
 
@@ -237,6 +238,7 @@ public class Index : LoadableComponent
         var response = await _httpClient.GetJsendAsync("/ui/dashboard/widget/directCommands?settingsOnly=true");
         if (response.IsSuccess())
         {
+            _widgetLoaded = true;
             var data = response.Deserialize<DataObjects.Dashboard.Widgets.DirectCommands>();
             if (data != null) { _widget = data.Settings; }
         }
@@ -318,9 +320,10 @@ public class Index : LoadableComponent
                 default:
                     // Real categories are matched by name, not by id, so the ids only need to be
                     // unique within _categories.
+                    var selectedName = SelectedCategory.Category;
                     _filteredCommands = string.IsNullOrEmpty(search) ? 
-                        _directCommands.Where(p => p.Category == SelectedCategory.Category) :
-                        _directCommands.Where(p => p.Category == SelectedCategory.Category && p.Name.Contains(search, StringComparison.OrdinalIgnoreCase));
+                        _directCommands.Where(p => p.Category == selectedName) :
+                        _directCommands.Where(p => p.Category == selectedName && p.Name.Contains(search, StringComparison.OrdinalIgnoreCase));
                     break;
             }
             // Only a search that is still the latest one triggers a re-render. InvokeAsync hands
@@ -339,6 +342,7 @@ public class Index : LoadableComponent
         // Adds the command's key to the in-memory settings, then posts the whole settings object
         // rather than only the change. The same _widget instance is passed to every card, so cards
         // see the change.
+        if (!_widgetLoaded) { _mixins.DisplayToast("Oops...", "Dashboard settings could not be loaded.", SweetAlertIcon.Warning); return; }
         _widget.Commands.Add(command.UniqueKey);
         await _httpClient.PostJSendAsync("UI/Dashboard/DirectCommands", _widget);
     }
@@ -347,6 +351,7 @@ public class Index : LoadableComponent
     {
         // Removing a key that is not in the list does nothing locally, but the settings are still
         // posted.
+        if (!_widgetLoaded) { _mixins.DisplayToast("Oops...", "Dashboard settings could not be loaded.", SweetAlertIcon.Warning); return; }
         _widget.Commands.Remove(command.UniqueKey);
         await _httpClient.PostJSendAsync("UI/Dashboard/DirectCommands", _widget);
     }
