@@ -26,19 +26,24 @@ namespace Flex.Client.Pages.DataViz
 
         private ElementReference _dashboard;
         private UserInfo _userInfo;
+        private bool _userLoaded;
+        private bool _dashboardInitialised;
 
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
             _userInfo = await _storage.Retrieve<UserInfo>();
+            _userLoaded = true;
         }
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-			// The element reference is only bound after the first render, so the dashboard is
-			// initialised once, then and not in OnInitializedAsync.
-			if (firstRender) 
+			// The element reference is only bound after a render, so the dashboard is
+			// initialised once, after the first render that binds it (the user has loaded and holds the
+			// right), and not in OnInitializedAsync.
+			if (_userLoaded && !_dashboardInitialised && _dashboard.Id != null) 
 			{
+                _dashboardInitialised = true;
                 await _dashboard.DxDashboardInit(_jsRuntime, _logger, _userInfo);
 			}
 		}
