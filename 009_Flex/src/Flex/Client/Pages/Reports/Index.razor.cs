@@ -46,6 +46,7 @@ public class Index : ComponentBase, IAsyncDisposable
     private IEnumerable<ReportInfo>      _reports = Array.Empty<ReportInfo>();
     private UserInfo                     _userInfo;
     private bool                         _isDesigning;
+    private bool                         _viewerPending;
 
     private Guid _selectedReport;
 
@@ -241,7 +242,7 @@ public class Index : ComponentBase, IAsyncDisposable
     private async Task SelectedItemsChanged(IEnumerable<ReportInfo> values)
     {
         // The list uses single selection, so the first selected item is the new report.
-        await _designer.DxReportsChange(JSRuntime, _logger, values.First()
+        await _viewer.DxReportsChange(JSRuntime, _logger, values.First()
                                                                    .UniqueKey.ToString());
     }
 
@@ -264,14 +265,20 @@ public class Index : ComponentBase, IAsyncDisposable
                 _selectedReport = _reports.First().UniqueKey;
 
                 // This runs before the first render completes, while the page may still show
-                // NoAccess. _viewer may therefore still be an unset reference at this point.
-                await _viewer.DxReportsInitViewer( JSRuntime, _logger, _selectedReport.ToString() );
+                // NoAccess. The viewer is therefore created after a render that sets _viewer.
+                _viewerPending = true;
             }
         }
     }
 
 
-    protected override async Task OnAfterRenderAsync(bool firstRender) { }
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if( _viewerPending && _viewer.Id != null ) {
+            _viewerPending = false;
+            await _viewer.DxReportsInitViewer( JSRuntime, _logger, _selectedReport.ToString() );
+        }
+    }
 
     public async ValueTask DisposeAsync()
     {
