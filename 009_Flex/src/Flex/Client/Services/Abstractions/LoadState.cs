@@ -69,20 +69,25 @@ public class LoadState
     {
         LoadingStarted();
 
-        await _indicatorService.StartTaskAsync(async p =>
+        try
         {
-            await action(p);
-            
-            // When the task reported progress, a 250 ms delay lets the indicator show the final
-            // value before it closes.
-            if (p?.ProgressMax != null && p?.ProgressValue != null)
+            await _indicatorService.StartTaskAsync(async p =>
             {
-                await Task.Delay(250);
-            }
-        }, IndicatorContext, mainText, subtext);
-        
-        // This is not reached if the action throws, so IsLoading then stays true.
-        LoadingFinished();
+                await action(p);
+                
+                // When the task reported progress, a 250 ms delay lets the indicator show the final
+                // value before it closes.
+                if (p?.ProgressMax != null && p?.ProgressValue != null)
+                {
+                    await Task.Delay(250);
+                }
+            }, IndicatorContext, mainText, subtext);
+        }
+        finally
+        {
+            // This is reached even if the action throws, so IsLoading is always reset.
+            LoadingFinished();
+        }
     }
 
 }
