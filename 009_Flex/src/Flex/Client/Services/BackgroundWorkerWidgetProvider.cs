@@ -104,7 +104,7 @@ public class BackgroundWorkerWidgetProvider : IWidgetProvider, IDisposable
 
     public async Task StopPolling()
     {
-        if (_worker != null || _backgroundService != null)
+        if (_worker != null && _backgroundService != null)
         {
             await _backgroundService.RunAsync(p => p.StopPolling());
         }
