@@ -90,13 +90,18 @@ namespace Flex.Client.ViewModels
 			// "?flatten=False&filter=a&filter=b".
 			typed = Filter.Aggregate(typed, (current, item) => $"{current}&filter={item}");
 
-			var response = await _httpClient.GetJsendAsync($"/api/v2/hardware/tree/{typed}");
-			if (response.IsSuccess())
+			try
 			{
-				TreeItems = response.Deserialize<HardwareTreeItem[]>();
+				var response = await _httpClient.GetJsendAsync($"/api/v2/hardware/tree/{typed}");
+				if (response.IsSuccess())
+				{
+					TreeItems = response.Deserialize<HardwareTreeItem[]>();
+				}
 			}
-
-			IsBusy = false;
+			finally
+			{
+				IsBusy = false;
+			}
 		}
 
 		public async Task TreeExpanded(TreeExpandEventArgs args)
