@@ -301,9 +301,9 @@ namespace Flex
         {
             foreach (var m in this.IgnoredDispatches)
             {
-                // Only POST requests to these patterns are intercepted here. The handler sets 404
+                // Requests of any method to these patterns are intercepted here. The handler sets 404
                 // and writes no body.
-                p.MapPost(m, context =>
+                p.Map(m, context =>
                 {
                     // 404
                     return Task.FromResult(context.Response.StatusCode = 404);
