@@ -19,7 +19,7 @@ public class HostTests
     {
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         var factory = new WebHostServiceFactory(Array.Empty<string>(), builder => builder.UseTestServer());
-        await ((Task<Task>)factory.StartAsync()).Unwrap();
+        await factory.StartAsync();
         var client = ((TestServer)Startup.ServiceProvider.GetRequiredService<IServer>()).CreateClient();
 
         foreach (var route in new[] { "/", "/cardholders", "/cardholder/AAAAAAAAAAAAAAAAAAAAAA" })

@@ -56,7 +56,7 @@ public sealed class Hosts : IAsyncLifetime
         var flexApi = new api::Flex.WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{port}/identity" }, builder => builder
             .UseTestServer()
             .ConfigureServices(p => p.AddControllers().AddApplicationPart(typeof(ProtectedController).Assembly)));
-        await ((Task<Task>)flexApi.StartAsync()).Unwrap();
+        await flexApi.StartAsync();
         Api = ((TestServer)api::Flex.Startup.ServiceProvider.GetRequiredService<IServer>()).CreateClient();
 
         ConnectionString = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "identity", "config", "settings.json")).Build()

@@ -62,7 +62,7 @@ public sealed class ApiHosts : IAsyncLifetime
         // The tests' own observers of the notifications that the API publishes (MediatR handlers of this assembly).
         var api = new WebHostServiceFactory(new[] { $"--authority:url=http://127.0.0.1:{_identityPort}/identity", $"--Relay:PipeName={PipeName}" }, builder => builder.UseTestServer()
             .ConfigureTestServices(p => p.AddMediatR(c => c.RegisterServicesFromAssembly(typeof(ApiHosts).Assembly))));
-        await ((Task<Task>)api.StartAsync()).Unwrap();
+        await api.StartAsync();
         Services = Startup.ServiceProvider;
         var server = (TestServer)Services.GetRequiredService<IServer>();
         Api = server.CreateClient();

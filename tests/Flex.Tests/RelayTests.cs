@@ -36,7 +36,7 @@ public class RelayHost : IAsyncLifetime
         var capture = new CaptureServices();
         _factory = new WebHostServiceFactory(new[] { $"--Relay:PipeName={PipeName}" },
             builder => builder.UseTestServer().ConfigureServices(p => p.AddSingleton<IStartupFilter>(capture)));
-        await ((Task<Task>)_factory.StartAsync()).Unwrap();
+        await _factory.StartAsync();
         Services = capture.Services;
         // The relay's subscriptions are made once its client is connected.
         var client = Services.GetRequiredService<IManagedMqttClient>();

@@ -380,9 +380,8 @@ namespace Flex
         {
             _cts = new CancellationTokenSource();
 
-            // Scripts run on a worker task, and the host starts in the continuation. The returned
-            // task completes when the host start has been issued, not when the host has finished
-            // starting.
+            // Scripts run on a worker task, and the host starts in the continuation once they
+            // succeed. The returned task completes when the host has finished starting.
             return Task.Factory.StartNew(() =>
             {
                 var dust = new Dust
@@ -392,13 +391,18 @@ namespace Flex
 
                 dust.LoadFromResource("Script.dbs");
                 dust.Execute();
-            }, _cts.Token).ContinueWith(p => _webHost.StartAsync(_cts.Token));
+            }, _cts.Token).ContinueWith(p =>
+            {
+                p.GetAwaiter().GetResult();
+                return _webHost.StartAsync(_cts.Token);
+            }).Unwrap();
         }
 
         public void Stop()
         {
-            // Cancels the token passed to the script task and to the host start.
-            _cts.Cancel();
+            // Cancels the token passed to the script task and to the host start, then stops the host.
+            _cts?.Cancel();
+            _webHost.StopAsync().GetAwaiter().GetResult();
         }
 
         #endregion
