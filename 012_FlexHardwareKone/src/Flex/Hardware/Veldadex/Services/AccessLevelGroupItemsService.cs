@@ -348,14 +348,17 @@ namespace Flex.Hardware.Veldadex.Services
                 .ToArray();
             if (kioskKeys.Length > 0)
             {
-                await RemoveAccessLevels(accessLevelGroup.Name, kioskKeys);
+                if (!await RemoveAccessLevels(accessLevelGroup.Name, kioskKeys))
+                {
+                    throw new FlexException(500, $"Failed to remove access levels from access level group {accessLevelGroup.Name}");
+                }
             }
 
             // Remove floors with packed addresses or floor group name.
             methodStep = "Selecting floors to remove by packed address";
             tracker.WriteVariableValues(methodStep, accessLevelGroup);
             // This list is read once, after the DoorKey removals and before the per-item removals,
-            // and it is what gets returned.
+            // and it is used to match the remaining items.
             var foundItems = await GetAccessLevelGroupItems(accessLevelGroup);
             foreach (var item in itemsToDelete.Where(item => item.DoorKey == null))
             {
@@ -367,7 +370,7 @@ namespace Flex.Hardware.Veldadex.Services
                 // Use packed address.
                 if (usingPackedAddress)
                 {
-                    matchedItems = foundItems.Where(w => w.PackedAddress!.Value == item.PackedAddress!.Value);
+                    matchedItems = foundItems.Where(w => w.PackedAddress.HasValue && w.PackedAddress.Value == item.PackedAddress!.Value);
                 }
                 else
                 {
@@ -379,11 +382,14 @@ namespace Flex.Hardware.Veldadex.Services
                 var matchedKeys = matchedItems.Select(m => m.UniqueKey).ToArray();
                 if (matchedKeys.Length > 0)
                 {
-                    await RemoveAccessLevels(accessLevelGroup.Name, matchedKeys);
+                    if (!await RemoveAccessLevels(accessLevelGroup.Name, matchedKeys))
+                    {
+                        throw new FlexException(500, $"Failed to remove access levels from access level group {accessLevelGroup.Name}");
+                    }
                 }
             }
 
-            return foundItems;
+            return await GetAccessLevelGroupItems(accessLevelGroup);
         }
 
         /// <summary>
@@ -641,9 +647,9 @@ namespace Flex.Hardware.Veldadex.Services
             }
         }
         /// <summary>
-        /// Each matched level is removed, saved and committed before it is propagated to the
-        /// secondaries. A -1 from propagation ends the method with false, and the removals already
-        /// committed stay removed.
+        /// Each matched level is removed and saved before it is propagated to the secondaries, and
+        /// all removals are committed at the end. A -1 from propagation rolls back the removals and
+        /// ends the method with false.
         /// </summary>
         private async Task<bool> DeleteLevelsFromFloorGroupsAsync(AccessLevelGroup accessLevelGroup, IEnumerable<AccessLevelGroupAddItem> groups)
         {
@@ -665,7 +671,6 @@ namespace Flex.Hardware.Veldadex.Services
 
                         // Save to database.
                         await SaveToDatabase(dbContext);
-                        await transaction.CommitAsync();
 
                         // Propagate change to the secondary peers. 
                         var removeAccessLevelGroupId = await PropagateRemoveAccessLevelGroupOptionToSecondaries(accessLevelGroup.UniqueKey, accessLevel.UniqueKey);
@@ -678,6 +683,7 @@ namespace Flex.Hardware.Veldadex.Services
                     }
                 }
 
+                await transaction.CommitAsync();
                 return true;
             }
             catch (Exception ex)
@@ -758,8 +764,8 @@ namespace Flex.Hardware.Veldadex.Services
 
         /// <summary>
         /// Returns false without any change when the named access level group is not found. The
-        /// database removal is committed first, and then each key is propagated to the secondaries;
-        /// a -1 from any of them makes the method return false.
+        /// database removal is committed after each key is propagated to the secondaries; a -1
+        /// from any of them rolls back the removal and makes the method return false.
         /// </summary>
         private async Task<bool> RemoveAccessLevels(string? accessLevelGroup, IEnumerable<Guid> accessLevelKeys)
         {
@@ -798,10 +804,6 @@ namespace Flex.Hardware.Veldadex.Services
                     await SaveToDatabase(dbContext);
                 }
 
-                // Got here, commit the changes.
-                transaction.Commit();
-                tracker.WriteVariableValuesExtra(methodStep);
-
                 // Check if we are in tandem, propagate changes to the secondary peers. 
                 foreach (var accessLevelKey in accessLevelKeys)
                 {
@@ -817,10 +819,14 @@ namespace Flex.Hardware.Veldadex.Services
                         return false;
                     }
                 }
+
+                // Got here, commit the changes.
+                transaction.Commit();
+                tracker.WriteVariableValuesExtra(methodStep);
             }
             catch (Exception ex)
             {
-                await MpcLogger.LogErrorAsync($"Error on 'RemoveAccessLevel', unexpected error for access level group {accessLevel.Name} (RaUid: {accessLevel.RaUid})").ConfigureAwait(false);
+                await MpcLogger.LogErrorAsync($"Error on 'RemoveAccessLevel', unexpected error for access level group {accessLevel.Name} (RaUid: {accessLevel.RaUid})", ex).ConfigureAwait(false);
 
                 transaction.Rollback();
                 return false;
