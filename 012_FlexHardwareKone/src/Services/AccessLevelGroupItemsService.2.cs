@@ -77,11 +77,11 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
         var floorGroups = await _context.KoneFloorGroups.ToArrayAsync();
 
-        // The left join keeps every requested key, even one that matched no panel. That item gets
-        // UniqueKey Guid.Empty, and DistinctBy keeps only the first item for each key.
+        // The join keeps only requested keys that matched a panel, and DistinctBy keeps only the
+        // first item for each key.
         var supported = (from i in keys
                          join d in dops on i.UniqueKey equals d.UniqueKey into dOuter
-                         from d in dOuter.DefaultIfEmpty()
+                         from d in dOuter
                          join f in floorGroups on i.FloorGroupKey equals (Guid?)f.UniqueKey into fOuter
                          from f in fOuter.DefaultIfEmpty()
                          select new MapItem(
