@@ -186,9 +186,9 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
         foreach (var g in supported.GroupBy(p => new { Site = p.Site, Controller = p.Controller }))
         {
             
-            // Parent doors go to the controller service before the level links are written, and
-            // they are forwarded even for items that cannot be assigned.
-            var ids = g.Where(p => p.ParentKey != Guid.Empty).Select(p => p.ParentKey).ToArray();
+            // Parent doors of assignable items go to the controller service before the level
+            // links are written.
+            var ids = g.Where(p => p.CanAssign && p.ParentKey != Guid.Empty).Select(p => p.ParentKey).ToArray();
 
             await _mercuryService.AddItems(
                 accessLevelGroup,

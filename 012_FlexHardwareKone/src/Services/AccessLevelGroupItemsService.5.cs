@@ -132,9 +132,9 @@ namespace Flex.Hardware.Kone.Services
 
       var accessLevelGroupItemsToReturn = new List<AccessLevelGroupItem>();
 
-      // Door-backed items go to the second controller in one call, including items flagged as not
-      // assignable and items with no floor group row.
-      var mercuryIds = deleteItems.Where(p => p.DoorKey.HasValue).Select(p => p.DoorKey!.Value).ToArray();
+      // Assignable door-backed items go to the second controller in one call, including items with
+      // no floor group row.
+      var mercuryIds = deleteItems.Where(p => p.CanAssign && p.DoorKey.HasValue).Select(p => p.DoorKey!.Value).ToArray();
 
       if (mercuryIds.Any())
       {
