@@ -104,10 +104,9 @@ namespace Flex.Hardware.Kone.Stores
                         return new StoreResult<CredentialProfile>(StoreOperationResult.RecordNotFound, _liquidLocalizer[Localize.RecordNotFound, recordType => "Kone Call Type", param => new { uniqueKey = existing.UserID, profile = profile }]);
                     }
 
-                    // DeleteFromQueryAsync runs at once against the database, outside the change
-                    // tracker and before SaveChangesAsync, so the old link is already gone if the
-                    // save later fails.
-                    await this._context.KoneCardCallTypes.Where(p => p.KeyCardId == existing.KeycardID).DeleteFromQueryAsync();
+                    // The old links are removed through the change tracker, so the removal is
+                    // stored together with the new link by SaveChangesAsync.
+                    ((BaseDraravanFusionModel)_context).KoneCardCallTypes.RemoveRange(await this._context.KoneCardCallTypes.Where(p => p.KeyCardId == existing.KeycardID).ToListAsync());
 
                     // Only one call-type link per keycard is kept: every existing row was removed
                     // first, then this single row is added.
