@@ -77,8 +77,9 @@ public class DownloadCredentialsHandler : INotificationHandler<Flex.API.Messages
                     _ = _audit.AddAuditDetail("Audit Text", description, AuditPropertyTypeCode.Information);
                     _logger.LogVerbose(description);
                     await _client.EnqueueAsync(p => p.SendQueueMessage("isonas-system", message));
-                    // Skips the per-credential loop; the full-download branch never saves the
-                    // audit, unlike the per-credential path.
+                    await _audit.SaveChangesAsync();
+                    // Skips the per-credential loop; the full-download branch saves the
+                    // audit per controller, like the per-credential path.
                     continue;
                 }
                 foreach (var credential in notification.Credentials)
