@@ -92,7 +92,7 @@ namespace Flex.Hardware.Mercury.Controllers
         /// <param name="orderBy">Result sorting criteria.</param>
         /// <response code="200">Operation succeeded.</response>
         /// <response code="500">Could not process request because unhandled server error occured.</response>
-        [HttpGet("controllers")]
+        [HttpGet("controllers", Name = "ControllersGetPaged")]
         [FlexAudit(AuditArea.Hardware, AuditAction.Read, new Type[] { })]
         public async Task<ActionResult<IEnumerable<Controller>>> GetAsync(Guid? driverKey, [FromQuery] int? page = 1, [FromQuery] int pageSize = 10, [FromQuery] string where = null, [FromQuery] string orderBy = null)
         {
@@ -111,9 +111,9 @@ namespace Flex.Hardware.Mercury.Controllers
                     if (!page.HasValue)
                         return JSendOk(await result.ToListAsync());
 
-                    // The link keeps the caller's where and orderBy, so navigation links built
+                    // The link keeps the caller's driverKey, where and orderBy, so navigation links built
                     // from it return the same filtered and sorted set.
-                    var pagedResults = await CreatePagedResultsAsync(result, page.Value, pageSize, Url.Link("ControllersGetPaged", new { where, orderBy }));
+                    var pagedResults = await CreatePagedResultsAsync(result, page.Value, pageSize, Url.Link("ControllersGetPaged", new { driverKey, where, orderBy }));
                     return JSendPaged(pagedResults);
                 }
                 catch (Exception ex)

@@ -102,9 +102,9 @@ namespace Flex.Hardware.Mercury.Controllers
                     else
                     {
                         // The route name must match the Name on this action's HttpGet so the link
-                        // points back here. where and orderBy go into the link so that following
-                        // it keeps the same filter and sort.
-                        var cpr = await CreatePagedResultsAsync(qry, page.Value, pageSize, Url.Link("ElevatorsGetPaged", new { where = where, orderBy = orderBy }));                   
+                        // points back here. controllerKey, where and orderBy go into the link so that
+                        // following it keeps the same controller, filter and sort.
+                        var cpr = await CreatePagedResultsAsync(qry, page.Value, pageSize, Url.Link("ElevatorsGetPaged", new { controllerKey = controllerKey, where = where, orderBy = orderBy }));                   
                         return JSendPaged(cpr);
                     }  
                 }
