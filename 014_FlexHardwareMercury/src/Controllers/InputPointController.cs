@@ -178,10 +178,10 @@ namespace Flex.Hardware.Mercury.Controllers
                         return JSendOk(managedPowerSupplys);
                     }
 
-                    // Only where and orderBy go into the route values, so the base link for other
-                    // pages carries neither subControllerKey nor pageSize; whatever the paging
-                    // helper adds decides whether those survive page navigation.
-                    string uri = Url.Link("InputPointGetPaged", new { where, orderBy });
+                    // Only subControllerKey, where and orderBy go into the route values, so the base
+                    // link for other pages does not carry pageSize; whatever the paging
+                    // helper adds decides whether it survives page navigation.
+                    string uri = Url.Link("InputPointGetPaged", new { subControllerKey, where, orderBy });
 
                     // page.Value is safe here because the null case returned above; clamping of
                     // pageSize and out-of-range pages is left to CreatePagedResultsAsync.
