@@ -58,9 +58,9 @@ namespace Flex.Hardware.Mercury.Controllers
             { 
                 try
                 {            
-                    // Only controllerKey reaches the store here; the second argument is passed as
-                    // null.
-                    var result = await _store.CountAsync(controllerKey, null);    
+                    // Both controllerKey and the where filter reach the store here, so the count
+                    // matches the filtered list.
+                    var result = await _store.CountAsync(controllerKey, where);    
                     return CreateHttpResult(result);               
                 }
                 catch (Exception ex)
