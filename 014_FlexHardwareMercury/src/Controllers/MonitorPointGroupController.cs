@@ -186,12 +186,12 @@ namespace Flex.Hardware.Mercury.Controllers
                     }
 
                     // page.Value cannot be null here because the null case already returned. The
-                    // link carries only where and orderBy, so controllerKey and pageSize are not
-                    // part of it unless the paging helper appends them.
+                    // link carries controllerKey, where and orderBy, so pageSize is not
+                    // part of it unless the paging helper appends it.
                     var pagedMonitorPointGroups = await CreatePagedResultsAsync(monitorPointGroupsQuery
                                                                                  , page.Value
                                                                                  , pageSize
-                                                                                 , Url.Link("MonitorPointGroupsGetPaged", new { where, orderBy }));
+                                                                                 , Url.Link("MonitorPointGroupsGetPaged", new { controllerKey, where, orderBy }));
 
                     return JSendPaged(pagedMonitorPointGroups);
                 }
