@@ -80,9 +80,9 @@ namespace Flex.Hardware.Mercury.Controllers
                         return JSendOk(list);
                     }
 
-                    // The page link carries only where and orderBy, so monitorPointGroupKey is
-                    // dropped from the links built for the next and previous pages.
-                    var l = Url.Link("MPGDetailsGetPaged", new { where, orderBy });
+                    // The page link carries monitorPointGroupKey, where and orderBy, so the links
+                    // built for the next and previous pages keep the same group, filter and sort.
+                    var l = Url.Link("MPGDetailsGetPaged", new { monitorPointGroupKey, where, orderBy });
 
                     var pagedResults = await CreatePagedResultsAsync(result, page.Value, pageSize, l);
 
