@@ -82,9 +82,9 @@ namespace Flex.Hardware.Mercury.Controllers
                         return JSendOk(entities);
                     }
 
-                    // The link leaves out subControllerKey, so a follow-up page link built from it
-                    // covers every sub-controller, not only the one asked for.
-                    var l = Url.Link("OutputPointsGetPaged", new { where, orderBy });
+                    // The link carries subControllerKey, so a follow-up page link built from it
+                    // covers only the sub-controller asked for.
+                    var l = Url.Link("OutputPointsGetPaged", new { subControllerKey, where, orderBy });
 
                     var pagedResults = await CreatePagedResultsAsync(result, page.Value, pageSize, l);
 
