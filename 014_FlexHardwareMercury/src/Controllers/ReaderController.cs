@@ -81,9 +81,9 @@ namespace Flex.Hardware.Mercury.Controllers
                         return JSendOk(list);
                     }
 
-                    // Only where and orderBy go into the page link, so subControllerKey is not
+                    // The sub-controller key, where and orderBy go into the page link, so they are
                     // kept when the client follows it.
-                    var l = Url.Link("ReadersGetPaged", new { where, orderBy });
+                    var l = Url.Link("ReadersGetPaged", new { subControllerKey, where, orderBy });
 
                     var pagedResults = await CreatePagedResultsAsync(result, page.Value, pageSize, l);
 
