@@ -73,7 +73,7 @@ namespace Flex.Hardware.Mercury.Controllers
 			}
 		}
 
-		[HttpGet("doors")]
+		[HttpGet("doors", Name = "DoorsGetPaged")]
 		[FlexAuditAttribute(AuditArea.Cards, AuditAction.Get, true)]
 		public async Task<ActionResult<IEnumerable<Door>>> GetAsync(Guid? controllerKey,
 																	[FromQuery] int? page = 1,
@@ -98,10 +98,9 @@ namespace Flex.Hardware.Mercury.Controllers
 						return JSendOk(result);
 					}
 
-					// Url.Link resolves to null when no route is named "DoorsGetPaged"; the door
-					// list route itself carries no name, so the next link depends on that name
-					// existing elsewhere.
-					string nextLink = Url.Link("DoorsGetPaged", new { where, orderBy });
+					// "DoorsGetPaged" names this door list route; the link keeps controllerKey,
+					// where and orderBy, so later pages stay on the same controller.
+					string nextLink = Url.Link("DoorsGetPaged", new { controllerKey, where, orderBy });
 					var pagedResults = await CreatePagedResultsAsync<Door>(queryable, page.Value, pageSize, nextLink);
 					return JSendPaged(pagedResults);
 				}

@@ -65,7 +65,7 @@ public class DriverController : BaseController
     }
 
     [HttpGet]
-    [Route("drivers")]
+    [Route("drivers", Name = "DriversGetPaged")]
     [FlexAudit(AuditArea.QcMsrStep, AuditAction.SelectOne)]
     public async Task<ActionResult<IEnumerable<Driver>>> GetAsync(
         [FromQuery] int? page = 1,

@@ -78,7 +78,7 @@ public class SubControllerController : BaseController
     /// <summary>
     /// Returns all subControllers for a given controller key.
     /// </summary>
-    [HttpGet("subcontrollers")]
+    [HttpGet("subcontrollers", Name = "SubControllerGetPaged")]
     [FlexAudit(AuditArea.Mercury, AuditAction.Query)]
     public async Task<ActionResult<IEnumerable<SubController>>> GetAsync(
         Guid? controllerKey,
@@ -102,11 +102,12 @@ public class SubControllerController : BaseController
                 return JSendOk(records);
             }
 
-            // The next/previous links are built from the "SubControllerGetPaged" route with only
-            // where and orderBy, so controllerKey is not carried into them.
+            // The next/previous links are built from the "SubControllerGetPaged" route with
+            // controllerKey, where and orderBy, so they keep the same controller.
             var paged = await CreatePagedResultsAsync(queryable, page.Value, pageSize, Url.Link("SubControllerGetPaged",
                 new
                 {
+                    controllerKey,
                     where,
                     orderBy
                 }));
