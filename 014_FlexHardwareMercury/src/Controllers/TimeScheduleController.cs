@@ -118,7 +118,7 @@ namespace Flex.Hardware.Mercury.Controllers
         /// in the payload of the response, and if requested paginated result 
         /// will add HATEOAS links.</returns>
         [FlexAudit(AuditArea.Hardware | AuditArea.TimeSchedules, AuditAction.Retrieve, true)]
-        [HttpGet("timeschedules")]
+        [HttpGet("timeschedules", Name = "TimeScheduleGetPaged")]
         public async Task<ActionResult<IEnumerable<TimeSchedule>>> GetAsync(
                                                                        [FromQuery] int? page = 1,
                                                                        [FromQuery] int pageSize = 10,
