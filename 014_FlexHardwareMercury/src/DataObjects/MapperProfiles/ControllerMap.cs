@@ -251,7 +251,7 @@ namespace Flex.Hardware.Mercury.DataObjects.MapperProfiles
                 })
                 .ForMember(p => p.SubControllers, m =>
                 {
-                    m.MapFrom(p => p.Subcontrollers.OrderBy(o => o.Subcontroller1));
+                    m.MapFrom(p => p.Subcontrollers.Where(s => treeBuilderFilteredLists.SubControllers.Contains(s.UniqueKey)).OrderBy(o => o.Subcontroller1));
                     // Subcontrollers load only when explicitly expanded.
                     m.ExplicitExpansion();
                 })
