@@ -15,7 +15,7 @@ public class DriverMap : Profile
             .ForMember(p => p.Name, m => m.MapFrom(p => p.SiteName))
             .ForMember(p => p.UniqueKey, m => m.MapFrom(p => p.UniqueKey))
             .ForMember(p => p.Description, m => m.MapFrom(p => p.SiteDescription))
-            .ForMember(p => p.Disabled, m => m.MapFrom(p => p.SiteEnabled));
+            .ForMember(p => p.Disabled, m => m.MapFrom(p => !p.SiteEnabled));
 
         CreateMap<SiteDriver, TreeBuilder.Driver>().IgnoreNullValues()
             .ForMember(p => p.Address, m => m.MapFrom(p => $"Driver: {p.Site}"))
