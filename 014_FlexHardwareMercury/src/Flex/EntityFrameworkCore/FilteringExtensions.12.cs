@@ -337,10 +337,9 @@ namespace Flex.EntityFrameworkCore
                                                                 operatorStore,
                                                                 AccessParameters.IsRead);
 
-            // The query starts from every secured area location in the context, not from the
-            // incoming collection, so any filtering already applied to the collection does not
-            // carry into the result.
-            return context.SecuredAreaLocation
+            // The query starts from the incoming collection, so any filtering already applied to
+            // the collection carries into the result.
+            return collection
                    .Where(a => !hardwareInFewAreaAccessPriorityLevelHigher.Contains(a.HardwareKey));
         }
 
