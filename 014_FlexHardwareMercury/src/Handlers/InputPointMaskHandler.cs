@@ -53,8 +53,8 @@ namespace Flex.Hardware.Mercury.Handlers
                     _audit.Area = AuditArea.Hardware;
                     _audit.Action = AuditAction.Command;
                     _audit.AddHardwareItem(Globals.InputType, notification.InputPointKey);
-                    // The action description maps true to "Disarmed", while the audit text below
-                    // maps true to "Armed"; the two read opposite for the same request.
+                    // The action description maps true to "Disarmed", and the audit text below
+                    // maps true to "Disarmed" as well; the two read alike for the same request.
                     _audit.AddActionDescription($"Mask [{(notification.Mask ? "Disarmed" : "Armed")}]");
 
                     try
@@ -68,7 +68,7 @@ namespace Flex.Hardware.Mercury.Handlers
                         // not the subcontroller.
                         long packedDlu = Flex.Common.PackedAddress.Encode(HardwareType.Monitor, point.Site, point.Controller, pointNumber);
 
-                        string armedState = notification.Mask ? "Armed" : "Disarmed";
+                        string armedState = notification.Mask ? "Disarmed" : "Armed";
                         string auditText = $"Monitor Point {point.Site}.{point.Controller}.{point.Subcontroller}.I{point.PointNumber} {armedState} by {requestedBy} : Flex";
                         
                         _audit.AddAuditDetail("Audit Text", auditText, Flex.Audit.AuditPropertyTypeCode.String);
