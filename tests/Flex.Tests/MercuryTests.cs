@@ -3,6 +3,9 @@ using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
 using DraravanDriverStandIn;
+using Flex.Hardware.DataObjects;
+using Flex.Hardware.Services.Abstractions;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.SignalR.Client;
 using Npgsql;
 using Xunit;
@@ -281,6 +284,38 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
                 DELETE FROM dbo."Personnel" WHERE "UniqueKey" = @personnel;
                 DELETE FROM dbo."Groups" WHERE "GroupID" = @group;
                 """, ("group", group), ("personnel", personnel), ("credential", credential));
+        }
+    }
+
+    /// <summary>
+    /// The client adds a door with the group's default schedule and an elevator with no floor group
+    /// as items without keys: the door takes the default of its controller's set, the elevator floor
+    /// group 1.
+    /// </summary>
+    [Fact]
+    public async Task ItemsAddedWithoutKeysTakeTheGroupsDefaultScheduleAndFloorGroupOne()
+    {
+        var group = new Flex.API.DataObjects.AccessLevelGroup { GroupId = Random.Shared.Next(100_000, 900_000), UniqueKey = Guid.NewGuid(), Description = "Mercury test group", RightsMask = 1 };
+        try
+        {
+            using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
+            var mercury = scope.ServiceProvider.GetServices<IAccessLevelGroupItemsService>().OfType<Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService>().Single();
+
+            var added = await mercury.AddItems(group, new[] { _keys["door"], _keys["elevator"] }.Select(p => new AccessLevelGroupAddItem { UniqueKey = p }), false);
+
+            Assert.Equal(Guid.Parse(SampleAlways), added.Single(p => p.UniqueKey == _keys["door"]).TimeScheduleKey);
+            Assert.Equal(1, await ScalarAsync("""
+                SELECT l."TimeSchedule" FROM dbo."AccessLevels" l JOIN dbo."AccessLevelGroup" g ON g."AccessLevelID" = l."AccessLevelID" WHERE g."GroupID" = @group AND l."Elevator"
+                """, ("group", group.GroupId)));
+        }
+        finally
+        {
+            await hosts.Execute("""
+                DELETE FROM dbo."AccessLevels" WHERE "AccessLevelID" IN (SELECT "AccessLevelID" FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group);
+                DELETE FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group;
+                DELETE FROM dbo."AccessLevelDescriptions" WHERE "Site" = @site;
+                DELETE FROM dbo."DRARAVANIssueCommands" WHERE "DRARAVANSite" = @site;
+                """, ("group", group.GroupId), ("site", _site));
         }
     }
 

@@ -113,9 +113,9 @@ namespace Flex.Hardware.Mercury.Services
 
             var cachedFloorGroups = await floorGroupQuery.ToArrayAsync();
 
-            // Keyed by the controller floor group number, which is what elevator items carry as
-            // FloorGroupId.
-            var cachedFloorGroupSet = cachedFloorGroups.ToDictionary(p => p.SSPFloorGroup);
+            // Keyed by the floor group unique key, since controller floor group numbers repeat
+            // across controllers.
+            var cachedFloorGroupSet = cachedFloorGroups.ToDictionary(p => p.UniqueKey);
 
             // Perform a left join with a TimeSchedule record and any potential assigned floor groups
             var mapped =
@@ -125,9 +125,9 @@ namespace Flex.Hardware.Mercury.Services
                 from t in g.DefaultIfEmpty()
                 join f in cachedFloorGroups on i.FloorGroupKey equals f.UniqueKey into j
                 from f in j.DefaultIfEmpty()
-                select new MapItem(d.Site, d.Controller, d.DoorID, d.Elevator, d.UniqueKey, d.DistributionMask == 0 ? Guid.Empty : d.ParentKey, d.Description, d.TimeScheduleSet <= 8 ? 0 : 1, t?.TimeScheduleSet ?? 0,
-                    t?.TimeSchedule1 ?? 0,
-                    t?.UniqueKey ?? Guid.Empty, i.FloorGroupKey??Guid.Empty, f?.SSPFloorGroup ?? 0);
+                select new MapItem(d.Site, d.Controller, d.DoorID, d.Elevator, d.UniqueKey, d.DistributionMask == 0 ? Guid.Empty : d.ParentKey, d.Description, d.TimeScheduleSet <= 8 ? 0 : 1, t?.TimeScheduleSet ?? d.TimeScheduleSet,
+                    t?.TimeSchedule1,
+                    t?.UniqueKey ?? Guid.Empty, i.FloorGroupKey??Guid.Empty, f?.SSPFloorGroup);
                 
             // Duplicate input keys and multiple join matches collapse to the first row per door.
             var mappedItems = mapped
@@ -225,7 +225,8 @@ namespace Flex.Hardware.Mercury.Services
 
                 // Counts every access level description on the controller, not just this group's,
                 // against the limit.
-                if (accessLevels.Count >= controllerMaxAccessLevels)
+                if (accessLevels.Count >= controllerMaxAccessLevels &&
+                    links.Any(p => p.Site == group.Key.SiteId && p.SSP == group.Key.ControllerId) == false)
                 {
                     this._logger.LogWarning(
                         $"Controller already has reached its access level limit (SiteId: [{group.Key.SiteId}] ControllerId: [{group.Key.ControllerId}] Limit: [{controllerMaxAccessLevels}])");
@@ -314,11 +315,11 @@ namespace Flex.Hardware.Mercury.Services
                     if (item.IsElevator)
                     {
                         // For elevators the floor group number is stored in the TimeSchedule
-                        // column, defaulting to floor group 1 when none was given. The lookup
-                        // throws if that number was not among the requested floor groups.
+                        // column, defaulting to floor group 1 when none was given. The floor
+                        // group details are looked up by the item's requested floor group key.
                         var timeschedule = item.FloorGroupId ?? 1;
 
-                        var floorGroupInfo = cachedFloorGroupSet[timeschedule];
+                        cachedFloorGroupSet.TryGetValue(item.FloorGroupKey, out var floorGroupInfo);
 
                         audit.AddHardwareItem(Globals.ElevatorType, item.UniqueKey);
 
@@ -328,8 +329,8 @@ namespace Flex.Hardware.Mercury.Services
                             Type = item.IsElevator ? Globals.ElevatorType : Globals.DoorType,
                             UniqueKey = item.UniqueKey,
                             Description = item.Description,
-                            FloorGroupDescription = floorGroupInfo.Description,
-                            FloorGroupKey = floorGroupInfo.UniqueKey
+                            FloorGroupDescription = floorGroupInfo?.Description,
+                            FloorGroupKey = floorGroupInfo?.UniqueKey
                         });
 
                         await this._context.AccessLevels.AddAsync(new DraravanFusionModel.AccessLevel
@@ -346,11 +347,11 @@ namespace Flex.Hardware.Mercury.Services
                         audit.AddHardwareItem(Globals.DoorType, item.UniqueKey);
 
                         // Doors without a schedule fall back to the group's default time schedule
-                        // from its rights mask. A missing (set, schedule) pair throws
-                        // KeyNotFoundException.
+                        // from its rights mask, in the set of the door's controller. A missing
+                        // (set, schedule) pair leaves the schedule details empty.
                         var timeScheduleId = item.TimeScheduleId ?? rightsMask.DefaultTimeSchedule;
 
-                        var timeScheduleInfo = cachedTimeScheduleItemSet[(item.TimeScheduleSet, timeScheduleId)];
+                        cachedTimeScheduleItemSet.TryGetValue((item.TimeScheduleSet, timeScheduleId), out var timeScheduleInfo);
 
                         downloadedItems.Add(new MercuryAccessLevelGroupItem
                         {
@@ -358,8 +359,8 @@ namespace Flex.Hardware.Mercury.Services
                             Type = Globals.DoorType,
                             UniqueKey = item.UniqueKey,
                             Description = item.Description,
-                            TimeScheduleDescription = timeScheduleInfo.Description,
-                            TimeScheduleKey = timeScheduleInfo.UniqueKey
+                            TimeScheduleDescription = timeScheduleInfo?.Description,
+                            TimeScheduleKey = timeScheduleInfo?.UniqueKey
                         });
 
                         await this._context.AccessLevels.AddAsync(new DraravanFusionModel.AccessLevel
