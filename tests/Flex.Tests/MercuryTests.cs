@@ -252,6 +252,43 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
         Assert.All(items, item => Assert.Contains(item, statuses));
     }
 
+    /// <summary>
+    /// An edit that moves a door to another schedule and leaves an elevator without a floor group
+    /// (the elevator keeps floor group 1) changes the door.
+    /// </summary>
+    [Fact]
+    public async Task AnEditWithAnElevatorWithoutAFloorGroupChangesTheDoor()
+    {
+        var group = new Flex.API.DataObjects.AccessLevelGroup { GroupId = Random.Shared.Next(100_000, 900_000), UniqueKey = Guid.NewGuid(), Description = "Mercury test group", RightsMask = 1 };
+        try
+        {
+            using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
+            var mercury = scope.ServiceProvider.GetServices<IAccessLevelGroupItemsService>().OfType<Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService>().Single();
+            await mercury.AddItems(group, new[] { new AccessLevelGroupAddItem { UniqueKey = _keys["door"], TimeScheduleKey = Guid.Parse(SampleAlways) } }, false);
+            await hosts.Execute("""
+                INSERT INTO dbo."AccessLevels" ("AccessLevelID", "DoorID", "TimeSchedule", "Elevator") SELECT "AccessLevelID", 2, 1, true FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group
+                """, ("group", group.GroupId));
+
+            var businessHours = Guid.Parse("a1000000-0000-4000-8000-000000000812");
+            var edited = await mercury.EditItems(group, new[]
+            {
+                new AccessLevelGroupAddItem { UniqueKey = _keys["door"], TimeScheduleKey = businessHours },
+                new AccessLevelGroupAddItem { UniqueKey = _keys["elevator"] }
+            });
+
+            Assert.Equal(businessHours, edited.Single(p => p.UniqueKey == _keys["door"]).TimeScheduleKey);
+        }
+        finally
+        {
+            await hosts.Execute("""
+                DELETE FROM dbo."AccessLevels" WHERE "AccessLevelID" IN (SELECT "AccessLevelID" FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group);
+                DELETE FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group;
+                DELETE FROM dbo."AccessLevelDescriptions" WHERE "Site" = @site;
+                DELETE FROM dbo."DRARAVANIssueCommands" WHERE "DRARAVANSite" = @site;
+                """, ("group", group.GroupId), ("site", _site));
+        }
+    }
+
     [Fact]
     public async Task AGroupListsItsCardholdersCredentialsAndItsDoorsStayBehindTheLicence()
     {

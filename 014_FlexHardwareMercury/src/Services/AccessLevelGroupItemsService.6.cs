@@ -105,9 +105,9 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                                         .Select(p => new { SSPFloorGroup = p.SSPFloorGroup, UniqueKey = p.UniqueKey, Description = p.Description })
                                         .ToArrayAsync();
 
-        // Keyed by floor group number alone, so two requested floor groups with the same number
-        // make ToDictionary throw.
-        var floorGroupLookup = floorGroups.ToDictionary(p => p.SSPFloorGroup);
+        // Keyed by the floor group unique key, since floor group numbers repeat across
+        // controllers.
+        var floorGroupLookup = floorGroups.ToDictionary(p => p.UniqueKey);
 
         // Left joins keep every supported item even when its schedule or floor group key matches
         // nothing. In that case the id is left null and the default is applied later. DistinctBy
@@ -151,6 +151,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                                                      Description     = p.set.set.d.Description,
                                                      TimeScheduleSet = p.set.set.d.TimeScheduleSet,
                                                      TimeScheduleId  = p.set.item?.TimeSchedule1,
+                                                     FloorGroupKey   = p.set.set.i.FloorGroupKey ?? Guid.Empty,
                                                      FloorGroupId    = f?.SSPFloorGroup,
                                                      CanAssign       = true
                                                  })
@@ -233,9 +234,9 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                 if (item.IsElevator)
                 {
                     // When no floor group was requested, the elevator falls back to floor group 1.
-                    // The indexer throws if that number was not among the loaded floor groups.
+                    // The floor group details are looked up by the item's requested floor group key.
                     var floorGroupId = item.FloorGroupId ?? 1;
-                    var floorGroup = floorGroupLookup[floorGroupId];
+                    floorGroupLookup.TryGetValue(item.FloorGroupKey, out var floorGroup);
 
                     audit.AddHardwareItem(Globals.ElevatorType, item.UniqueKey);
 
@@ -245,8 +246,8 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                                                 Type                = Globals.ElevatorType,
                                                 UniqueKey           = item.UniqueKey,
                                                 Description         = item.Description,
-                                                FloorGroupDescription = floorGroup.Description,
-                                                FloorGroupKey       = floorGroup.UniqueKey
+                                                FloorGroupDescription = floorGroup?.Description,
+                                                FloorGroupKey       = floorGroup?.UniqueKey
                                             });
 
                     // For elevators the floor group number is stored in the TimeSchedule column.
@@ -259,10 +260,10 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                 else
                 {
                     // When no schedule was requested or the key matched nothing, the group's
-                    // default schedule is used. The indexer throws if that schedule is missing
-                    // from the cached list for this set.
+                    // default schedule is used. A schedule missing from the cached list for this
+                    // set leaves the schedule details empty.
                     var timeScheduleId = item.TimeScheduleId ?? groupRightsMask.DefaultTimeSchedule;
-                    var schedule = timeScheduleLookup[(item.TimeScheduleSet, timeScheduleId)];
+                    timeScheduleLookup.TryGetValue((item.TimeScheduleSet, timeScheduleId), out var schedule);
 
                     audit.AddHardwareItem(Globals.DoorType, item.UniqueKey);
 
@@ -272,8 +273,8 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                                                 Type                = Globals.DoorType,
                                                 UniqueKey           = item.UniqueKey,
                                                 Description         = item.Description,
-                                                TimeScheduleDescription = schedule.Description,
-                                                TimeScheduleKey     = schedule.UniqueKey
+                                                TimeScheduleDescription = schedule?.Description,
+                                                TimeScheduleKey     = schedule?.UniqueKey
                                             });
 
                     if (parentAccessLevel.TimeSchedule != timeScheduleId)
