@@ -33,7 +33,7 @@ namespace Flex.Hardware.Mercury.Services
             // Projecting to an anonymous type keeps the query to two columns; the tuples are built
             // in memory afterwards.
             var controllers = await _context.Controllers
-                .Where(p => (p.ControllerFlags & 8192) == 512)
+                .Where(p => (p.ControllerFlags & 8192) != 0)
                 .Select(p => new { p.Site, p.Controller1 })
                 .ToArrayAsync();
 
