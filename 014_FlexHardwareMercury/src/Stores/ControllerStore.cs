@@ -333,15 +333,16 @@ public class ControllerStore : IControllerStore
             .SingleOrDefault(p => p.UniqueKey == controllerKey);
 
         // The controller is looked up through the same operator/tenant filtering as the listings.
-        // When the key matches no visible controller, SingleOrDefault yields null and this line
-        // throws, because nothing checks for null first.
-        var hardwareAddress = $"{controller.Site}.{controller.Controller1}.MPG";
+        // When the key matches no visible controller, SingleOrDefault yields null and the query
+        // below returns no rows.
+        var found = controller != null;
+        var hardwareAddress = $"{controller?.Site}.{controller?.Controller1}.MPG";
 
         // The trace history function is called with the operator's profile name.
         // FromSqlInterpolated sends that value as a SQL parameter, not as text in the statement.
         // The filters that follow are composed on top of that result in the database.
         var query = _context.TraceHistoryTransactions.FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
-            .Where(t => t.PointType == 19 && t.HardwareAddress.Trim().StartsWith(hardwareAddress))
+            .Where(t => found && t.PointType == 19 && t.HardwareAddress.Trim().StartsWith(hardwareAddress))
             .AsNoTracking();
 
         if (!string.IsNullOrEmpty(where))
@@ -368,12 +369,13 @@ public class ControllerStore : IControllerStore
             .ApplyFiltering(_context, _operatorRights, filteringOptions)
             .SingleOrDefault(p => p.UniqueKey == controllerKey);
 
-        // The time-schedule prefix has the form "<Site>.<Controller>.TS". A null controller throws
-        // here just as in the monitor point group method.
-        var hardwareAddress = $"{controller.Site}.{controller.Controller1}.TS";
+        // The time-schedule prefix has the form "<Site>.<Controller>.TS". A null controller gives
+        // no rows just as in the monitor point group method.
+        var found = controller != null;
+        var hardwareAddress = $"{controller?.Site}.{controller?.Controller1}.TS";
 
         var query = _context.TraceHistoryTransactions.FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
-            .Where(t => t.PointType == 15 && t.HardwareAddress.Trim().StartsWith(hardwareAddress))
+            .Where(t => found && t.PointType == 15 && t.HardwareAddress.Trim().StartsWith(hardwareAddress))
             .AsNoTracking();
 
         if (!string.IsNullOrEmpty(where))
