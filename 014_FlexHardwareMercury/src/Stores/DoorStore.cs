@@ -236,14 +236,15 @@ namespace Flex.Hardware.Mercury.Stores
             // A null PackedAddress is taken as 0. The decimal is converted to int, which throws
             // OverflowException outside the Int32 range, and then formatted into the string form
             // stored in HardwareAddress.
-            var hardwareAddress = Common.PackedAddress.ToString(decimal.ToInt32(door.PackedAddress.GetValueOrDefault()));
+            var doorFound = door != null;
+            var hardwareAddress = doorFound ? Common.PackedAddress.ToString(decimal.ToInt32(door.PackedAddress.GetValueOrDefault())) : null;
 
             // FromSqlInterpolated sends ProfileName as a SQL parameter rather than splicing it
             // into the statement text, so the table function scopes rows to the operator's
             // profile.
             var results = _context.TraceHistoryTransactions
                 .FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
-                .Where(t => t.HardwareAddress == hardwareAddress
+                .Where(t => doorFound && t.HardwareAddress == hardwareAddress
                     && t.PointType == 9
                     && t.ElevatorID == 0)
                 .AsNoTracking();
