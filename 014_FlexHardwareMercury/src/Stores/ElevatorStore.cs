@@ -284,13 +284,13 @@ namespace Flex.Hardware.Mercury.Stores
       var options = _filtering.RetrieveOptions();
 
       // SingleOrDefault throws if more than one visible door shares the key, and gives null if
-      // none is visible. The next line then dereferences the record without a check.
+      // none is visible. With no visible record the returned query yields no rows.
       var record = _context.Doors.ApplyFiltering(_context, _operatorRights, options)
         .SingleOrDefault(p => p.UniqueKey == elevatorKey);
 
       // A null packed address becomes 0. Decimal.ToInt32 truncates any fraction and throws if the
       // value is outside the Int32 range.
-      var hardwareAddress = PackedAddress.ToString(Decimal.ToInt32(record.PackedAddress.GetValueOrDefault()));
+      var hardwareAddress = record is null ? null : PackedAddress.ToString(Decimal.ToInt32(record.PackedAddress.GetValueOrDefault()));
       
       // FromSqlInterpolated sends the profile name as a SQL parameter, not as text spliced into
       // the statement. The function's rows are then filtered by the formatted address.
@@ -298,6 +298,11 @@ namespace Flex.Hardware.Mercury.Stores
         $"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
         .Where(t => t.HardwareAddress == hardwareAddress && t.PointType == 9 && t.ElevatorID > 0)
         .AsNoTracking();
+
+      if (record is null)
+      {
+        query = query.Where(t => false);
+      }
 
       if (!String.IsNullOrEmpty(where))
       {
