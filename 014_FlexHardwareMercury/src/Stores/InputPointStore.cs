@@ -212,17 +212,17 @@ public class InputPointStore : IInputPointStore
         _logger.LogString(Level.Message, nameof(orderBy), orderBy);
 
         // This runs immediately, unlike the rest of the method. If no input point has the key,
-        // inputPoint is null and the next line throws before any query is returned.
+        // inputPoint is null and the returned query yields no rows.
         var inputPoint = _context.InputPoints.SingleOrDefault(p => p.UniqueKey == inputPointKey);
 
         // A null packed address becomes 0. decimal.ToInt32 truncates any fraction and throws
         // OverflowException outside the Int32 range.
-        var hardwareAddress = PackedAddress.ToString(decimal.ToInt32(inputPoint.PackedAddress.GetValueOrDefault()));
+        var hardwareAddress = inputPoint is null ? null : PackedAddress.ToString(decimal.ToInt32(inputPoint.PackedAddress.GetValueOrDefault()));
 
         // FromSqlInterpolated sends the profile name as a SQL parameter, not as spliced text. Its
         // result can still be composed, so the filters below become part of the same server query.
         var result = _context.TraceHistoryTransactions.FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
-            .Where(t => t.HardwareAddress == hardwareAddress && t.PointType == 7)
+            .Where(t => hardwareAddress != null && t.HardwareAddress == hardwareAddress && t.PointType == 7)
             .AsNoTracking();
 
         if (!string.IsNullOrEmpty(where))
