@@ -299,14 +299,15 @@ namespace Flex.Hardware.Mercury.Stores
             // A missing packed address becomes 0 before formatting, so it is matched as address 0
             // rather than skipped. Trace rows store the address as text, hence the conversion to a
             // string for comparison.
-            var packedAddress = PackedAddress.ToString((int)mpg.PackedAddress.GetValueOrDefault());
+            var packedAddress = PackedAddress.ToString((int)(mpg?.PackedAddress).GetValueOrDefault());
+            var mpgFound = mpg != null;
 
             // FromSqlInterpolated sends the profile name as a SQL parameter, not as spliced text.
             // The table-valued function limits rows to that operator profile before the address
             // and point-type conditions apply.
             var items = _context.TraceHistoryTransactions
                 .FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
-                .Where(t => t.HardwareAddress == packedAddress && t.PointType == 19)
+                .Where(t => mpgFound && t.HardwareAddress == packedAddress && t.PointType == 19)
                 .AsNoTracking();
 
             // The where string here names members of the API TraceHistory data object and is
