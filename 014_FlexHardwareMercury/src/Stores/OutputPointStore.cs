@@ -220,15 +220,15 @@ namespace Flex.Hardware.Mercury.Stores
 
             // The point's packed address is turned into the hardware address string that trace
             // rows are matched on; a missing PackedAddress becomes zero rather than failing here.
-            // If no point has the key, outputPoint is null and this line throws before any query
-            // is built.
-            string hardwareAddress = Flex.Common.PackedAddress.ToString(Decimal.ToInt32(outputPoint.PackedAddress.GetValueOrDefault()));
+            // If no point has the key, outputPoint is null and the query below matches no rows.
+            bool pointFound = outputPoint is not null;
+            string hardwareAddress = pointFound ? Flex.Common.PackedAddress.ToString(Decimal.ToInt32(outputPoint.PackedAddress.GetValueOrDefault())) : null;
             
             // FromSqlInterpolated sends the operator's profile name as a SQL parameter, not as
             // spliced text. The filter and ordering that follow are composed on top of the
             // function's result, and the value 8 limits rows to this point type.
             IQueryable<Flex.EntityFrameworkCore.Composites.TraceHistory> query = _context.TraceHistoryTransactions.FromSqlInterpolated(
-                $"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})").Where(t => t.HardwareAddress == hardwareAddress && t.PointType == 8 ).AsNoTracking();
+                $"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})").Where(t => pointFound && t.HardwareAddress == hardwareAddress && t.PointType == 8 ).AsNoTracking();
 
             // The caller's filter is written against the API TraceHistory shape and translated
             // through the mapping configuration, so field names must match that shape rather than
