@@ -239,10 +239,11 @@ public class TimeScheduleStore : ITimeScheduleStore
         _logger.LogString(Level.Profiler, nameof(orderBy), orderBy);
 
         var timeSchedule = _context.TimeSchedules.SingleOrDefault(p => p.UniqueKey == timeScheduleKey);
-        // The key must match a stored schedule; with no match, timeSchedule is null and reading
-        // TimeSchedule1 throws before any query is built. The suffix such as ".TS4" is matched
+        // The key must match a stored schedule; with no match, timeSchedule is null and the
+        // query returns no rows. The suffix such as ".TS4" is matched
         // against the end of each trimmed hardware address.
-        var hardwareAddress = $".TS{timeSchedule.TimeSchedule1}";
+        var hardwareAddress = $".TS{timeSchedule?.TimeSchedule1}";
+        var scheduleFound = timeSchedule is not null;
         
 
         // The table function is filtered by the operator's profile name, so only history visible
@@ -250,7 +251,7 @@ public class TimeScheduleStore : ITimeScheduleStore
         // filter and sort below are then composed on top of that SQL.
         IQueryable<Flex.EntityFrameworkCore.Composites.TraceHistory> query = _context.TraceHistoryTransactions
                                                                                 .FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
-                                                                                .Where(t => t.PointType == 15 && t.HardwareAddress.Trim().EndsWith(hardwareAddress))
+                                                                                .Where(t => scheduleFound && t.PointType == 15 && t.HardwareAddress.Trim().EndsWith(hardwareAddress))
                                                                                 .AsNoTracking();
 
         if (!string.IsNullOrEmpty(where))
