@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Reflection.Emit;
 
 namespace Flex.Hardware.Mercury.TreeBuilder
@@ -44,11 +45,12 @@ namespace Flex.Hardware.Mercury.TreeBuilder
 
                 if (Doors is not null && Doors.Any())
                 {
-                    foreach (var door in Doors)
+                    foreach (var sharedDoor in Doors)
                     {
-                        // These lines change the shared door objects, so after any read the doors
-                        // keep empty IO lists wherever else they appear. Inside a group, a door is
+                        // A shallow copy of the door is used here, so the shared door objects keep
+                        // their IO lists wherever else they appear. Inside a group, a door is
                         // shown as a single leaf.
+                        var door = ShallowCopy(sharedDoor);
                         door.Inputs = Enumerable.Empty<Input>();
                         door.Outputs = Enumerable.Empty<Output>();
                         door.Readers = Enumerable.Empty<Reader>();
@@ -73,6 +75,13 @@ namespace Flex.Hardware.Mercury.TreeBuilder
             {
 
             }
+        }
+
+        private static Door ShallowCopy(Door door)
+        {
+            return (Door)typeof(object)
+                .GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(door, null);
         }
     }
 }
