@@ -251,6 +251,11 @@ namespace Flex.Hardware.Mercury.TreeBuilder
                 // When the channel itself passes, the tree shows the controllers that pass.
                 // Otherwise it shows the controllers' children flattened directly under the
                 // channel, sorted in natural address order.
+                if (Controllers == null)
+                {
+                    return Enumerable.Empty<HardwareTreeItem>();
+                }
+
                 if (Include())
                 {
                     return Controllers.Where(p => p.Include());
