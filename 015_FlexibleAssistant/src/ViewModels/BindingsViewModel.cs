@@ -160,6 +160,8 @@ namespace FlexibleAssistant.ViewModels
             }
 
             // Add the new binding
+            Bindings = Bindings ?? new ObservableCollection<UrlPrefix>();
+            AutoAuthorities = AutoAuthorities ?? new ObservableCollection<string>();
             Bindings.Add(binding);
             // The new binding is selected so the edit, delete and reserve commands apply to it at
             // once.
