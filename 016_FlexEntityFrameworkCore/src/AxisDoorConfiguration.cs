@@ -32,7 +32,7 @@ namespace Flex.EntityFrameworkCore
             // nullable int, EF sends an explicit value when it is not null. The expression yields
             // 0 to 65534, e.g. checksum -70000 gives abs 70000, mod 65535 gives 4465. Nothing here
             // makes it unique, so two doors can draw the same ID.
-            builder.Property<System.Nullable<int>>(x => x.ID).HasColumnType("int").HasColumnName(@"ID").ValueGeneratedNever().HasPrecision(10, 0).HasDefaultValueSql("abs(checksum(newid()))%(65535)");
+            builder.Property<System.Nullable<int>>(x => x.ID).HasColumnType("int").HasColumnName(@"ID").ValueGeneratedOnAdd().HasPrecision(10, 0).HasDefaultValueSql("abs(checksum(newid()))%(65535)");
             builder.Property<System.Nullable<System.Guid>>(x => x.ReaderBeeper).HasColumnType("uniqueidentifier").HasColumnName(@"ReaderBeeper").ValueGeneratedNever();
             builder.Property<System.Nullable<System.Guid>>(x => x.ReaderLedSingle).HasColumnType("uniqueidentifier").HasColumnName(@"ReaderLedSingle").ValueGeneratedNever();
             builder.Property<System.Nullable<System.Guid>>(x => x.ReaderTampering).HasColumnType("uniqueidentifier").HasColumnName(@"ReaderTampering").ValueGeneratedNever();
