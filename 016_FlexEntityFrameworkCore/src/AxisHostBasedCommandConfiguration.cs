@@ -19,7 +19,7 @@ namespace Flex.EntityFrameworkCore
             // Unlike doors and points, this key has a newid() default. Because EF uses that
             // default only when the property is Guid.Empty, leaving it unset still gives a unique
             // key.
-            builder.Property<System.Guid>(x => x.UniqueKey).HasColumnType("uniqueidentifier").HasColumnName(@"UniqueKey").IsRequired().ValueGeneratedNever().HasDefaultValueSql("newid()");
+            builder.Property<System.Guid>(x => x.UniqueKey).HasColumnType("uniqueidentifier").HasColumnName(@"UniqueKey").IsRequired().ValueGeneratedOnAdd().HasDefaultValueSql("newid()");
             builder.Property<System.Nullable<System.Guid>>(x => x.Controller).HasColumnType("uniqueidentifier").HasColumnName(@"Controller").ValueGeneratedNever();
             builder.Property<System.Nullable<System.Guid>>(x => x.Door).HasColumnType("uniqueidentifier").HasColumnName(@"Door").ValueGeneratedNever();
             // MacroID, MacroActionID and AxisCommand have no default, so every insert must supply
