@@ -32,8 +32,8 @@ namespace Flex.EntityFrameworkCore
             builder.Property(x => x.NoLoadHomePage).HasColumnName("NoLoadHomePage").HasColumnType("int").HasPrecision(10, 0).IsRequired().HasDefaultValueSql("0").ValueGeneratedNever();
             // getdate() defaults apply only when EF omits the column; nothing here updates
             // LastChangeDate on edits.
-            builder.Property(x => x.CreateDate).HasColumnName("CreateDate").HasColumnType("datetime").IsRequired().HasDefaultValueSql("getdate()").ValueGeneratedNever();
-            builder.Property(x => x.LastChangeDate).HasColumnName("LastChangeDate").HasColumnType("datetime").IsRequired().HasDefaultValueSql("getdate()").ValueGeneratedNever();
+            builder.Property(x => x.CreateDate).HasColumnName("CreateDate").HasColumnType("datetime").IsRequired().HasDefaultValueSql("getdate()").ValueGeneratedOnAdd();
+            builder.Property(x => x.LastChangeDate).HasColumnName("LastChangeDate").HasColumnType("datetime").IsRequired().HasDefaultValueSql("getdate()").ValueGeneratedOnAdd();
 
             // composite PK
             builder.HasKey(nameof(BoschArea.Site), nameof(BoschArea.ID), nameof(BoschArea.PanelId));
