@@ -73,10 +73,10 @@ namespace Flex.EntityFrameworkCore
         /// <returns></returns>
         public override int GetHashCode() {
             // The hash uses the same two key fields as Equals, so equal objects give equal hashes.
-            // A null OperatorProfileName throws, and this matters for a tenant row created without
-            // its profile name. For example, tenant 5 under a name hash of h gives (91+h)*7+5.
+            // A null OperatorProfileName hashes as 0, so a tenant row created without its profile
+            // name can still be hashed. For example, tenant 5 under a name hash of h gives (91+h)*7+5.
             int hash = 13;
-            hash = (hash * 7) + OperatorProfileName.GetHashCode();
+            hash = (hash * 7) + (OperatorProfileName?.GetHashCode() ?? 0);
             hash = (hash * 7) + OperatorTenant.GetHashCode();
             return hash;
         }
