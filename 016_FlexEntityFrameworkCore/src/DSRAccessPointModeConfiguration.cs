@@ -23,9 +23,9 @@ public class DSRAccessPointModeConfiguration : IEntityTypeConfiguration<DSRAcces
         builder.Property(x => x.ScheduleID).HasColumnName("ScheduleID").HasColumnType("int").ValueGeneratedNever().IsRequired().HasPrecision(10, 0);
         builder.Property(x => x.Status).HasColumnName("Status").HasColumnType("int").ValueGeneratedNever().IsRequired().HasPrecision(10, 0);
         builder.Property(x => x.Description).HasColumnName("Description").HasColumnType("varchar(255)").ValueGeneratedNever().HasMaxLength(255);
-        builder.Property(x => x.CreateDate).HasColumnName("CreateDate").HasColumnType("datetime").HasDefaultValueSql("getdate()").ValueGeneratedNever().IsRequired();
+        builder.Property(x => x.CreateDate).HasColumnName("CreateDate").HasColumnType("datetime").HasDefaultValueSql("getdate()").ValueGeneratedOnAdd().IsRequired();
         builder.Property(x => x.CreateUser).HasColumnName("CreateUser").HasColumnType("varchar(30)").ValueGeneratedNever().HasMaxLength(30);
-        builder.Property(x => x.LastChange).HasColumnName("LastChange").HasColumnType("datetime").HasDefaultValueSql("getdate()").ValueGeneratedNever().IsRequired();
+        builder.Property(x => x.LastChange).HasColumnName("LastChange").HasColumnType("datetime").HasDefaultValueSql("getdate()").ValueGeneratedOnAdd().IsRequired();
         builder.Property(x => x.LastChangeUser).HasColumnName("LastChangeUser").HasColumnType("varchar(30)").ValueGeneratedNever().HasMaxLength(30);
         // newid() fills UniqueKey on insert when EF leaves the Guid at its default value.
         builder.Property(x => x.UniqueKey).HasColumnName("UniqueKey").HasColumnType("uniqueidentifier").HasDefaultValueSql("newid()").ValueGeneratedOnAdd().IsRequired();
