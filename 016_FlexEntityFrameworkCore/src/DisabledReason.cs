@@ -7,7 +7,8 @@ namespace Flex.EntityFrameworkCore
     {
         public DisabledReason()
         {
-
+            this.CreateDate = System.DateTime.Now;
+            this.LastChangeDate = System.DateTime.Now;
             this.SystemType = 0;
         }
 
