@@ -34,12 +34,12 @@ namespace Flex.EntityFrameworkCore
         }
  
         /// <summary>
-        /// This must agree with Equals, so it mixes only the two key fields. Calling it throws when
-        /// DeviceRef is null.
+        /// This must agree with Equals, so it mixes only the two key fields. A null DeviceRef
+        /// hashes as zero.
         /// </summary>
         public override int GetHashCode()
         {
-           return (13 * 7 + DeviceRef.GetHashCode()) * 7 + KeycardId.GetHashCode();  
+           return (13 * 7 + (DeviceRef?.GetHashCode() ?? 0)) * 7 + KeycardId.GetHashCode();  
         }
 
     }
