@@ -54,13 +54,12 @@ public class GroupConfiguration : IEntityTypeConfiguration<Group>
             table.GroupId
         }).IsRequired();
 
-        // This one-to-one is inverted: SchindlerProfile is the principal through its GroupId, and
-        // Group.GroupID is the foreign key. A Group therefore requires a matching profile row, and
-        // saving a group without one fails the required relationship.
-        builder.HasOne(x => x.SchindlerProfile).WithOne(op => op.Group).HasPrincipalKey<SchindlerProfile>(x => new {
-            x.GroupId
-        }).HasForeignKey((Group x) => new {
+        // In this one-to-one Group is the principal, and SchindlerProfile.GroupId is the foreign key
+        // to Group.GroupID. A profile therefore requires its Group, while a group may exist without a profile.
+        builder.HasOne(x => x.SchindlerProfile).WithOne(op => op.Group).HasPrincipalKey<Group>(x => new {
             x.GroupID
+        }).HasForeignKey<SchindlerProfile>(x => new {
+            x.GroupId
         }).IsRequired();
     }
 }

@@ -32,14 +32,14 @@ namespace Flex.EntityFrameworkCore
                    .HasForeignKey("InterfaceId")
                    .IsRequired();
 
-            // Here the profile is the principal: Group.GroupID refers to this profile's GroupId
-            // rather than to its Id, so GroupId works as an alternate key and must stay unique and
-            // unchanged. The link is optional, so a group may have no profile.
+            // Here the group is the principal: this profile's GroupId refers to Group.GroupID, as
+            // GroupConfiguration maps it. A profile requires its group, while a group may have no
+            // profile.
             builder.HasOne(x => x.Group)
               .WithOne(op => op.SchindlerProfile)
-              .HasPrincipalKey(typeof(SchindlerProfile), "GroupId")
-              .HasForeignKey(typeof(Group), "GroupID")
-              .IsRequired(false);
+              .HasPrincipalKey(typeof(Group), "GroupID")
+              .HasForeignKey(typeof(SchindlerProfile), "GroupId")
+              .IsRequired();
         }
     }
 }
