@@ -22,7 +22,7 @@ namespace Flex.EntityFrameworkCore
             builder.Property(x => x.LastDownload).HasColumnName("LastDownload").HasColumnType("datetime").ValueGeneratedNever();
             // A DateAdded left at default(DateTime) is left out of the INSERT, so getdate()
             // records the server time.
-            builder.Property(x => x.DateAdded).HasColumnName("DateAdded").HasColumnType("datetime").IsRequired().ValueGeneratedNever().HasDefaultValueSql("getdate()");
+            builder.Property(x => x.DateAdded).HasColumnName("DateAdded").HasColumnType("datetime").IsRequired().ValueGeneratedOnAdd().HasDefaultValueSql("getdate()");
             // One row exists per group and keycard pair.
             builder.HasKey(x => new { x.GroupID, x.KeyCardID });
             builder.HasOne(x => x.Keycard).WithMany(op => op.GroupAccessLevels).HasForeignKey(d => d.KeyCardID).IsRequired();
