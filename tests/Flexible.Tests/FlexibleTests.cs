@@ -32,9 +32,9 @@ namespace Flexible.Tests
         public void Dispose() => Directory.Delete(_root, true);
 
         [Theory]
-        [InlineData(new[] { "1.0.0", "9.9.8" }, "Package already up to date.")]
-        [InlineData(new[] { "9.9.8", "10.0.0", "9.10.0" }, "Installing latest version [10.0.0]")]
-        public void Update_InstallsOnlyANewerDeployment(string[] versions, string expected)
+        [InlineData(new[] { "1.0.0", "9.9.8" }, "Package already up to date.", false)]
+        [InlineData(new[] { "9.9.8", "10.0.0", "9.10.0" }, "Installing latest version [10.0.0]", true)]
+        public void Update_InstallsOnlyANewerDeployment(string[] versions, string expected, bool fails)
         {
             File.WriteAllText(Path.Combine(Feed, "sleet.packageindex.json"),
                 $"{{\"packages\":{{\"Flexible.Deployment\":[\"{string.Join("\",\"", versions)}\"]}}}}");
@@ -45,7 +45,10 @@ namespace Flexible.Tests
                                .ConfigureServices(s => s.AddSingleton<ICakeLog>(log))
                                .Services.BuildServiceProvider().GetRequiredService<ICakeContext>();
 
-            new UpdateApp::Update.DefaultTask().Run(new UpdateApp::Update.BuildContext(cake, new UpdateApp::Flexible.Frosting.Commands.FlexibleCommands { Local = true }));
+            // The feed holds only the index, so the install of a newer version fails, and the task with it.
+            var error = Record.Exception(() => new UpdateApp::Update.DefaultTask().Run(new UpdateApp::Update.BuildContext(cake, new UpdateApp::Flexible.Frosting.Commands.FlexibleCommands { Local = true })));
+
+            Assert.Equal(fails, error != null);
 
             Assert.Contains("Assistant current version [9.9.9]", log.Lines);
             Assert.Contains(expected, log.Lines);

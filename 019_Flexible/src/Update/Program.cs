@@ -139,6 +139,7 @@ namespace Update
         /// </summary>
         private void Install(BuildContext context, PackageIdentity package)
         {
+            var workDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             try
             {
                 var url = NugetPackages.Url(context.Commands.S3, context.Commands.Local);
@@ -146,7 +147,6 @@ namespace Update
                 // install to that.
                 // copy to common application data directory.
                 // delete working directory.
-                var workDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                 context.CreateDirectory(workDir);
                 context.NuGetInstall(package.Id, new NuGetInstallSettings()
                 {
@@ -167,9 +167,23 @@ namespace Update
             }
             catch (Exception ex)
             {
-                // Any failure is only logged, so the task still reports success and a partial temp
-                // folder may be left behind.
+                // Any failure is logged, the temp folder is removed and the error is rethrown so the
+                // task fails.
                 context.Log.Error(ex);
+                try
+                {
+                    if (context.DirectoryExists(workDir))
+                        context.DeleteDirectory(workDir, new DeleteDirectorySettings()
+                        {
+                            Recursive = true,
+                            Force = true
+                        });
+                }
+                catch (Exception cleanupEx)
+                {
+                    context.Log.Warning(cleanupEx);
+                }
+                throw;
             }
             
         }
