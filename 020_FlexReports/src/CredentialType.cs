@@ -32,10 +32,10 @@ namespace Flex.Reports
 
                     b.Property(x => x.Description).HasColumnName("Description").HasColumnType("varchar(50)").ValueGeneratedNever().HasMaxLength(50);
                     b.Property(x => x.SystemType).HasColumnName("SystemType").HasColumnType("int").ValueGeneratedNever().IsRequired();
-                    // The column is smallint while the property is int. EF Core converts between
+                    // The column is smallint while the property is int. A short converter maps between
                     // them, so ids above 32767 cannot be stored. ValueGeneratedOnAdd leaves the
                     // key for the database to assign.
-                    b.Property(x => x.UniqueId).HasColumnName("UniqueId").HasColumnType("smallint").ValueGeneratedOnAdd().IsRequired();
+                    b.Property(x => x.UniqueId).HasColumnName("UniqueId").HasColumnType("smallint").HasConversion<short>().ValueGeneratedOnAdd().IsRequired();
 
                     // Key
                     b.HasKey("UniqueId");
