@@ -60,6 +60,30 @@ public class ReportsTests(Hosts hosts)
     }
 
     [Fact]
+    public async Task AnotherOperatorsPrivateDashboardIsNeitherLoadedNorOverwritten()
+    {
+        var key = Guid.NewGuid();
+        await hosts.Execute("""INSERT INTO dbo."FlexV2.Reports" ("UniqueKey", "OperatorKey", "Name", "Data", "Shared", "Type") VALUES (@key, @owner, 'Private board', '<Dashboard />', false, 0)""",
+            ("key", key), ("owner", Guid.NewGuid()));
+        try
+        {
+            var id = Uri.EscapeDataString($"{{'Id':'{key}','Type':1}}");
+            Assert.Equal(HttpStatusCode.NotFound, (await hosts.Reports.GetAsync("dashboard/Dashboard?id=" + id)).StatusCode);
+
+            (await hosts.Reports.PostAsync("dashboard/Save?id=" + id, new StringContent("<Dashboard><Title Text=\"Mine\" /></Dashboard>", Encoding.UTF8, "application/xml"))).EnsureSuccessStatusCode();
+            await using var connection = new Npgsql.NpgsqlConnection(hosts.ConnectionString);
+            await connection.OpenAsync();
+            await using var data = new Npgsql.NpgsqlCommand("""SELECT "Data" FROM dbo."FlexV2.Reports" WHERE "UniqueKey" = @key""", connection);
+            data.Parameters.AddWithValue("key", key);
+            Assert.Equal("<Dashboard />", await data.ExecuteScalarAsync());
+        }
+        finally
+        {
+            await hosts.Execute("""DELETE FROM dbo."FlexV2.Reports" WHERE "UniqueKey" = @key""", ("key", key));
+        }
+    }
+
+    [Fact]
     public async Task DashboardIsAddedListedAndLoadedWithTheOperatorsCopyOfItsPerOperatorTable()
     {
         var dashboard = new XElement("Dashboard", new XElement("DataSources", new XElement("SqlDataSource", new XAttribute("Name", "Flex Database"),

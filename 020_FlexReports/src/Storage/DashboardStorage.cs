@@ -44,7 +44,7 @@ namespace Flex.Reports.Storage
 
         public IEnumerable<DashboardInfo> GetAvailableDashboardsInfo()
         {
-            var dashboardsQuery = _context.FlexV2Reports.AsNoTracking()
+            var dashboardsQuery = _context.FlexV2Reports.Include(p => p.Sharing).AsNoTracking()
                 .Where(p => p.Type == 0 && (p.OperatorKey == _rightsStore.UserId || p.Shared == true))
                 .ToList()
                 .Select(p => new DashboardInfo { ID = new DashboardId { Id = p.UniqueKey, IsOwner = p.OperatorKey == _rightsStore.UserId, Type = p.Shared == true ? DashboardType.Shared : DashboardType.Operator, CanEdit = p.OperatorKey == _rightsStore.UserId || p.Sharing.Any(s => s.OperatorProfile == _rightsStore.ProfileName && s.CanEdit == true) }, Name = p.Name });
@@ -61,7 +61,7 @@ namespace Flex.Reports.Storage
             if (id.Type == DashboardType.File)
             {
                 var reportInfo = _reportOptions.Value.Dashboards.FirstOrDefault(p => p.UniqueId == id.Id);
-                if (reportInfo == null)
+                if (reportInfo == null || (reportInfo.UserRight.HasValue && !_rightsStore[reportInfo.UserRight.Value].HasPermission()))
                 {
                     return null;
                 }
@@ -87,7 +87,7 @@ namespace Flex.Reports.Storage
                 return null;
             }
 
-            if (report.Shared == true && report.OperatorKey != _rightsStore.UserId && report.Sharing.Any(p => p.OperatorProfile != _rightsStore.ProfileName))
+            if (report.OperatorKey != _rightsStore.UserId && (report.Shared != true || !report.Sharing.Any(p => p.OperatorProfile == _rightsStore.ProfileName)))
             {
                 return null;
             }
@@ -116,7 +116,7 @@ namespace Flex.Reports.Storage
                 return;
             }
 
-            if (report.Shared == true && (report.OperatorKey != _rightsStore.UserId || report.Sharing.All(p => p.OperatorProfile == _rightsStore.ProfileName && p.CanEdit != true)))
+            if (report.OperatorKey != _rightsStore.UserId && (report.Shared != true || !report.Sharing.Any(p => p.OperatorProfile == _rightsStore.ProfileName && p.CanEdit == true)))
             {
                 return;
             }
