@@ -57,6 +57,19 @@ public class RemediationTests
     }
 
     [Fact]
+    public void AFailedRollbackOfAnItemThatDidNotValidateIsNotUndoneAgain()
+    {
+        var plan = Build().Plan;
+        Planner.Approve(plan, "tester", DateTimeOffset.UnixEpoch);
+        var engine = new ApplyEngine(new UndoFails(), new Fresh(), new No(), new Catalog(), new SafeLog(TextWriter.Null, LogLevel.Normal), TextWriter.Null);
+
+        // The fresh state still holds every finding, so each item's writes are rolled back.
+        var report = engine.Apply(plan, new ApplyOptions { DryRun = false });
+
+        Assert.All(report.Items, i => Assert.Equal(ItemResult.RolledBack, i.Result));
+    }
+
+    [Fact]
     public void PlanFileReadsSchema1And2AndRejectsOthers()
     {
         var plan = Build().Plan;
@@ -76,6 +89,19 @@ public class RemediationTests
         public string PinnedDc => "dc01.corp.lab";
         public void Apply(LdapChange change) => throw new InvalidOperationException("no writes in tests");
         public bool WaitForConvergence(LdapChange change, TimeSpan timeout) => false;
+    }
+
+    /// <summary>Writes land, but the write that would undo one of them fails.</summary>
+    private sealed class UndoFails : IDirectoryWriter
+    {
+        private readonly HashSet<(string, string)> applied = new();
+        public string PinnedDc => "dc01.corp.lab";
+        public void Apply(LdapChange change)
+        {
+            if (!applied.Add((change.Dn, change.Attribute)))
+                throw new InvalidOperationException("the DC refused the undo");
+        }
+        public bool WaitForConvergence(LdapChange change, TimeSpan timeout) => true;
     }
 
     private sealed class Fresh : IFreshState

@@ -287,7 +287,9 @@ public sealed class ApplyEngine
             bool stillPresent = check.Evaluate(after).Findings.Any(f => f.FindingId == item.FindingId);
             if (stillPresent)
             {
-                Rollback(applied);
+                List<LdapChange> toUndo = new List<LdapChange>(applied);
+                applied.Clear();
+                Rollback(toUndo);
                 return new ItemOutcome(item.ItemId, ItemResult.RolledBack, "validation failed: finding persists after apply; rolled back");
             }
 
