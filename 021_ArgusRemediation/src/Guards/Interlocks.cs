@@ -75,7 +75,7 @@ public static class Interlocks
             if (string.Equals(c.Attribute, "member", StringComparison.OrdinalIgnoreCase) &&
                 c.Operation == ChangeOperation.Delete &&
                 changed is not null &&
-                context.Index.DirectMembers(changed).Count() - c.Values.Count < 1)
+                (c.Values.Count == 0 || context.Index.DirectMembers(changed).Count() - c.Values.Count < 1))
             {
                 violations.Add(new GuardViolation(
                     "NeverRemovesLastGroupMember",
