@@ -193,9 +193,10 @@ public sealed class RotateMachinePasswordTemplate : TemplateBase
         // Falls back to the display name when dNSHostName is absent, and Invoke-Command may not
         // resolve that name.
         script.Append("$computer = ").Append(Ps.Q(target.Get("dNSHostName") ?? target.DisplayName())).Append('\n');
-        // Reset-ComputerMachinePassword runs on the host itself, so the new secret stays between
+        // Reset-ADServiceAccountPassword runs on the host itself, so the new secret stays between
         // the host and its DC.
-        script.Append("Invoke-Command -ComputerName $computer -ScriptBlock { Reset-ComputerMachinePassword }\n");
+        script.Append("Invoke-Command -ComputerName $computer -ScriptBlock { param($a) Reset-ADServiceAccountPassword -Identity $a } -ArgumentList ")
+            .Append(Ps.Q(target.Get("sAMAccountName") ?? target.DisplayName())).Append('\n');
         script.Append("# Pre-created, never-joined objects (UAC 4128): delete or disable the object instead after confirming it is unused.\n");
         return script.ToString();
     }
