@@ -144,10 +144,10 @@ public sealed class DenyInteractiveLogonGpoTemplate : TemplateBase
     public override string Script(Finding finding, ScanContext context)
     {
         DirectoryObject target = Sd.Target(context, finding);
-        var script = new StringBuilder(Ps.Header(Name, finding));
         // The OU is a mandatory parameter so the GPO is linked to a pilot OU the operator picks,
-        // never domain-wide by default.
-        script.Append("param([Parameter(Mandatory)] [string] $PilotOu)\n");
+        // never domain-wide by default. PowerShell takes param only before the header's statements.
+        var script = new StringBuilder("param([Parameter(Mandatory)] [string] $PilotOu)\n");
+        script.Append(Ps.Header(Name, finding));
         // An object without a SID emits an empty $sid, so the GPO name and the deny entry would be
         // unusable.
         script.Append("$sid = ").Append(Ps.Q(target.ObjectSid ?? string.Empty)).Append('\n');

@@ -194,8 +194,8 @@ public sealed class RegistryPolicyScriptTemplate(
 
     public override string Script(Finding finding, ScanContext context)
     {
-        var sb = new StringBuilder(Ps.Header(Name, finding));
-        sb.Append("param([ValidateSet('Audit','Enforce')] [string] $Stage = 'Audit', [string] $Gpo = 'Default Domain Controllers Policy')\n");
+        var sb = new StringBuilder("param([ValidateSet('Audit','Enforce')] [string] $Stage = 'Audit', [string] $Gpo = 'Default Domain Controllers Policy')\n");
+        sb.Append(Ps.Header(Name, finding));
         sb.Append("Import-Module GroupPolicy\n");
         // With no audit value, the Audit stage writes the enforcement value, so the default stage
         // already enforces.
@@ -205,7 +205,8 @@ public sealed class RegistryPolicyScriptTemplate(
         sb.Append("$before = Get-GPRegistryValue -Name $Gpo -Key ").Append(Ps.Q("HKLM\\" + key)).Append(" -ValueName ").Append(Ps.Q(valueName)).Append(" -ErrorAction SilentlyContinue\n");
         // The prior value is written beside the script before the set runs, so the rollback note
         // has something to restore. An unset value shows up as an empty Previous value.
-        sb.Append("\"Previous value: $($before.Value)\" | Tee-Object -FilePath (Join-Path $PSScriptRoot 'rollback-").Append(Name).Append(".txt')\n");
+        sb.Append("$rollbackFile = Join-Path $PSScriptRoot 'rollback-").Append(Name).Append(".txt'\n");
+        sb.Append("if (-not (Test-Path $rollbackFile)) { \"Previous value: $($before.Value)\" | Tee-Object -FilePath $rollbackFile }\n");
         sb.Append("Set-GPRegistryValue -Name $Gpo -Key ").Append(Ps.Q("HKLM\\" + key)).Append(" -ValueName ").Append(Ps.Q(valueName)).Append(" -Type DWord -Value $value\n");
         return sb.ToString();
     }
