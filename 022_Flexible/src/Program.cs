@@ -91,7 +91,7 @@ internal static class Program
 				// Settings are applied after host creation; the list is empty when online.
 				settings.ForEach(p => host.UseCakeSetting(p.Setting, p.Value));
 
-				host.Run();
+				Environment.ExitCode = host.Run();
 			}
 			else
 			{
