@@ -190,7 +190,7 @@ public class InteropSendEvent
     {
         // Fixed month-first, 24-hour pattern, e.g. 2 March 2023 14:05:09 becomes "03/02/2023
         // 14:05:09". Never skipped, since GenerateXml has already refused MinValue.
-        return AddSubElement(xmlDoc, parentNode, name, value.ToString("MM/dd/yyyy HH:mm:ss"));
+        return AddSubElement(xmlDoc, parentNode, name, value.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
     }
     #endregion
     #endregion
