@@ -86,14 +86,14 @@ namespace Flex.Relay.Services
             _hardware.Clear();
             await using (var context = await _contextFactory.CreateDbContextAsync())
             {
-                // Results pass through the query cache for 12 hours, so calling Refresh inside
-                // that window reloads the same rows rather than new database contents.
+                // Results are read straight from the database, so every call to Refresh picks up
+                // the current rows.
                 foreach (var t in await context.FlexHardware().Select(p => new Hardware() { Address = p.Address
                                                                                         , Description = p.Description
                                                                                         , ParentKey = p.ParentKey
                                                                                         , ParentType = p.ParentType
                                                                                         , Type = p.Type
-                                                                                        , UniqueKey = p.UniqueKey}).FromCacheAsync(new MemoryCacheEntryOptions().SetAbsoluteExpiration(TimeSpan.FromHours(12))))
+                                                                                        , UniqueKey = p.UniqueKey}).ToListAsync())
                     _hardware.AddSafe(t);
             }
         }
