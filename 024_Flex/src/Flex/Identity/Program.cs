@@ -164,7 +164,7 @@ public class Program
         """;
     /// <summary>
     /// Docker and non-Windows use ./config; Windows uses the shared documents folder. An existing
-    /// file is never overwritten. WriteAllText does not create missing folders.
+    /// file is never overwritten. A missing folder is created first.
     /// </summary>
     public static void EnsureDefaultSettings(bool isDocker)
     {
@@ -178,6 +178,7 @@ public class Program
                 "identity.settings.json");
         if (File.Exists(iisPath)) return;
 
+        Directory.CreateDirectory(Path.GetDirectoryName(iisPath)!);
         File.WriteAllText(iisPath, DefaultSettings);
     }
 }
