@@ -86,6 +86,24 @@ public class TokenTests(Hosts hosts)
     }
 
     [Fact]
+    public async Task DelegationOfARemovedOperatorsTokenIsRefused()
+    {
+        var (key, name) = (Guid.NewGuid(), "op-" + Guid.NewGuid().ToString("N")[..12]);
+        await hosts.Execute("""
+            INSERT INTO dbo."DRARAVANOperators" ("UniqueKey", "OperatorUserName", "OperatorProfileName", "OperatorPassword", "OperatorFileCheck", "OperatorEnabled")
+            VALUES (@key, @name, @profile, @password, false, 1)
+            """, ("key", key), ("name", name), ("profile", hosts.UserName), ("password", "OE3" + Flex.FileSpecification.OOFile.DraravanStringEncrypt(Hosts.Password)));
+        var (_, body) = await Token(("grant_type", "password"), ("client_id", "flex.companion.desktop"),
+            ("username", name), ("password", Hosts.Password), ("scope", "openid flex_api"));
+        await hosts.Execute("""DELETE FROM dbo."DRARAVANOperators" WHERE "UniqueKey" = @key""", ("key", key));
+
+        var (status, delegated) = await Token(("grant_type", "delegation"), ("client_id", "flex.draravan.web"), ("client_secret", "<client-secret>"),
+            ("scope", "flex_api"), ("token", body.GetProperty("access_token").GetString()));
+        Assert.Equal(HttpStatusCode.BadRequest, status);
+        Assert.Equal("invalid_grant", delegated.GetProperty("error").GetString());
+    }
+
+    [Fact]
     public async Task ADatabaseClientGetsNoTokenWithoutTheFlexLicence()
     {
         var clientId = "db-" + Guid.NewGuid().ToString("N")[..12];

@@ -44,7 +44,12 @@ public class DelegationGrantValidator : IExtensionGrantValidator
         }
         // The subject of the incoming token becomes the subject of the issued one.
         var sub = result.Claims.FirstOrDefault(c => c.Type == "sub")?.Value;
-        var user = await _store.FindBySubjectId(sub);
+        var user = string.IsNullOrEmpty(sub) ? null : await _store.FindBySubjectId(sub);
+        if (user == null)
+        {
+            context.Result = new GrantValidationResult(IdentityServer4.Models.TokenRequestErrors.InvalidGrant);
+            return;
+        }
         var outputClaims = user
             .Claims
             .Select(p => new Claim(p.ClaimType, p.ClaimValue))
