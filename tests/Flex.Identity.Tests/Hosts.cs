@@ -49,7 +49,7 @@ public sealed class Hosts : IAsyncLifetime
                 // mDNS advertising leaves this machine: not in tests.
                 foreach (var advertising in p.Where(d => d.ImplementationType == typeof(AdvertisingService)).ToList()) p.Remove(advertising);
             }));
-        await ((Task<Task>)identity.StartAsync()).Unwrap();
+        await identity.StartAsync();
         Identity = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/identity/") };
 
         Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "api"));

@@ -54,7 +54,7 @@ public sealed class Hosts : IAsyncLifetime
             // mDNS advertising leaves this machine: not in tests.
             foreach (var advertising in p.Where(d => d.ImplementationType == typeof(identity::Flex.Identity.AdvertisingService)).ToList()) p.Remove(advertising);
         }));
-        await ((Task<Task>)signIn.StartAsync()).Unwrap();
+        await signIn.StartAsync();
 
         Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "reports"));
         var host = new reports::Flex.WebHostServiceFactory(new[]

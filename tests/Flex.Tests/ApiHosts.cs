@@ -56,7 +56,7 @@ public sealed class ApiHosts : IAsyncLifetime
             // mDNS advertising leaves this machine: not in tests.
             foreach (var advertising in p.Where(d => d.ImplementationType == typeof(identity::Flex.Identity.AdvertisingService)).ToList()) p.Remove(advertising);
         }));
-        await ((Task<Task>)signIn.StartAsync()).Unwrap();
+        await signIn.StartAsync();
 
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         // The tests' own observers of the notifications that the API publishes (MediatR handlers of this assembly).

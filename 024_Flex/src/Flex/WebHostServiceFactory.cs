@@ -330,8 +330,8 @@ namespace Flex
 		{
 			_cts = new CancellationTokenSource();
 
-			// The schema update runs on a background task. Because the web host is chained after
-			// it with ContinueWith, the host starts whether the update succeeds or fails.
+			// The schema update runs on a background task. The web host is chained after it with
+			// ContinueWith and starts only when the update succeeds.
 			Task t1 = Task.Factory.StartNew(() =>
 			{
 				var updater = new Dust
@@ -343,17 +343,22 @@ namespace Flex
 				updater.Execute();
 			}, _cts.Token);
 
-			// The returned task finishes when the host start has been issued, not when the host
-			// has finished starting.
-			return t1.ContinueWith(p => _webHost.StartAsync(_cts.Token));
+			// The returned task finishes when the host has finished starting, and carries any
+			// update or start error.
+			return t1.ContinueWith(p =>
+			{
+				p.GetAwaiter().GetResult();
+				return _webHost.StartAsync(_cts.Token);
+			}).Unwrap();
 		}
 
 		// Stop Tasks Async
 		public void Stop()
 		{
-			// Stop only cancels the token. If StartAsync was never called, the token source is
-			// null here.
-			_cts.Cancel();
+			// Stop cancels any start in progress and then stops the host. If StartAsync was never
+			// called, the token source is null here.
+			_cts?.Cancel();
+			_webHost.StopAsync().GetAwaiter().GetResult();
 		}
 	}
 }
