@@ -87,7 +87,7 @@ namespace Microsoft.Extensions.DependencyInjection
 
         public static FluentEmailServicesBuilder AddSmtpSender(this FluentEmailServicesBuilder builder, string host, int port)
         {
-            return AddSmtpSender(builder, new SmtpClient(host, port));
+            return AddSmtpSender(builder, () => new SmtpClient(host, port));
         }
 
         public static FluentEmailServicesBuilder AddSmtpSender(this FluentEmailServicesBuilder builder, Func<SmtpClient> clientFactory)
