@@ -166,8 +166,7 @@ namespace Flex.Xml
         // parts back to the programmer.
         protected void DoDeserialize(object anObject, XmlNode aXmlNode)
         {
-            // Properties are looked up under the document element, while dynamic attributes below
-            // are read from aXmlNode as it was passed in.
+            // Properties and dynamic attributes are both read from the document element.
             XmlNode workingNode = aXmlNode is XmlDocument ? (aXmlNode as XmlDocument).DocumentElement : aXmlNode;
 
             var objectType = anObject.GetType();
@@ -189,9 +188,9 @@ namespace Flex.Xml
                 var dynamicAttribs = objAttributes.OfType<XmlDynamicAttribute>();
                 foreach (var dynamicAttrib in dynamicAttribs)
                 {
-                    if (aXmlNode.Attributes != null)
+                    if (workingNode?.Attributes != null)
                     {
-                        var attribNode = aXmlNode.Attributes[dynamicAttrib.Name];
+                        var attribNode = workingNode.Attributes[dynamicAttrib.Name];
                         if (attribNode != null)
                         {
                             attribValueProvider.SetXmlAttributeValue(dynamicAttrib.Name, attribNode.Value);
@@ -806,7 +805,11 @@ namespace Flex.Xml
                 }
 
                 // Check to see if the item should include an index attribute
-                if (options.AddItemIndexNumber)
+                if (en.Current == null)
+                {
+                    // nothing to write for an empty item
+                }
+                else if (options.AddItemIndexNumber)
                 {
                     // With AddItemIndexNumber, items get Num="0", Num="1" and so on, in
                     // enumeration order.

@@ -129,12 +129,12 @@ namespace PrilaRio.Xml
                 var dynamicAttributes = attributesArray.OfType<XmlDynamicAttribute>();
                 foreach (var dynamicAttribute in dynamicAttributes)
                 {
-                    if (aXmlNode.Attributes == null)
+                    if (rootXmlNode == null || rootXmlNode.Attributes == null)
                     {
                         continue;                        
                     }
 
-                    var nodeAttribute = aXmlNode.Attributes[dynamicAttribute.Name];
+                    var nodeAttribute = rootXmlNode.Attributes[dynamicAttribute.Name];
                     if (nodeAttribute != null)
                     {
                         dynamicAttributeProvider.SetXmlAttributeValue(dynamicAttribute.Name, nodeAttribute.Value);    
@@ -609,7 +609,11 @@ namespace PrilaRio.Xml
                             break;
                     }
                 }
-                if (options.AddItemIndexNumber)
+                if (enyEnumerator.Current == null)
+                {
+                    // nothing to write for an empty item
+                }
+                else if (options.AddItemIndexNumber)
                 {
                     DoSerialize(enyEnumerator.Current, customGroupingNode, itemNameToUse, index);
                 }
