@@ -72,6 +72,36 @@ public class DoorVendorAxisTests(ApiHosts hosts)
         Assert.Equal(StoreOperationResult.NotFound, store.LookupMembers(Guid.NewGuid()).Result);
     }
 
+    /// <summary>
+    /// A door added to a group through the AXIS service is among the group's doors, and removing the
+    /// group's doors names that door to the driver.
+    /// </summary>
+    [Fact]
+    public async Task AddedDoorIsAmongTheGroupsDoorsAndItsRemovalNamesIt()
+    {
+        await using var seeded = await SeedControllerAsync();
+        var (door, schedule) = (Guid.NewGuid(), Guid.NewGuid());
+        var group = new API.DataObjects.AccessLevelGroup { GroupId = Random.Shared.Next(100_000, 900_000), Description = "Axis test group" };
+        await using var rows = new DoorVendors.Seeded(hosts, """
+            DELETE FROM dbo."Axis.Levels" WHERE "ID" IN (SELECT "SSPAccessLevel" FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group AND "SrcSystem" = 5);
+            DELETE FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group AND "SrcSystem" = 5; DELETE FROM dbo."TimeSchedules" WHERE "UniqueKey" = @schedule;
+            """, ("group", group.GroupId), ("schedule", schedule));
+        await hosts.Execute("""
+            INSERT INTO dbo."Axis.Doors" ("UniqueKey", "Name", "Description", "Controller", "ID") VALUES (@door, 'Axis test door', 'Axis test door', @controller, 3);
+            INSERT INTO dbo."TimeSchedules" ("TimeSchedule", "TimeScheduleSet", "Description", "UniqueKey") VALUES (1, 0, 'Axis hours', @schedule) ON CONFLICT DO NOTHING;
+            """, ("door", door), ("controller", seeded.Key), ("schedule", schedule));
+        await using var queue = await DoorVendors.QueueAsync(hosts, "axis-system");
+        using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
+        var service = ActivatorUtilities.CreateInstance<Flex.Hardware.Axis.Services.AccessLevelGroupItemsService>(scope.ServiceProvider);
+
+        Assert.Single(await service.AddItems(group, new[] { new Flex.Hardware.DataObjects.AccessLevelGroupAddItem { UniqueKey = door } }, false));
+        Assert.Equal(door, Assert.Single(await service.GetItems(group)).UniqueKey);
+        await service.Delete(group);
+
+        // The driver is told to drop the door itself (the wait ends in a timeout otherwise).
+        await queue.NextAsync(p => (string)p["MessageType"] == "Command.RemoveAccessLevel" && (string)p["Params"]["DoorReferences"]?[0] == door.ToString());
+    }
+
     private record AxisController(Guid Key, int Id, DoorVendors.Seeded Rows) : IAsyncDisposable
     {
         public ValueTask DisposeAsync() => Rows.DisposeAsync();

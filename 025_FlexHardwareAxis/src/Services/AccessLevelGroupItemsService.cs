@@ -355,13 +355,12 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
             await _context.AxisLevels.AddAsync(level);
         }
 
-        // Existing relations are looked up by the link's UniqueKey, while new relations also store
-        // link.UniqueKey as LevelKey. GetItems and Delete join relations on the AxisLevel's
-        // UniqueKey instead.
+        // Existing relations are looked up by the AxisLevel's UniqueKey, and new relations also
+        // store level.UniqueKey as LevelKey, as GetItems and Delete expect.
         var accessLevels = await _context.AxisLevelsDoors
             .Where
             (
-                p => p.LevelKey == link.UniqueKey
+                p => p.LevelKey == level.UniqueKey
             )
             .Select(p => p.DoorKey)
             .ToListAsync();
@@ -398,7 +397,7 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
                 new AxisLevelsDoor
                 {
                     UniqueKey = Guid.NewGuid(),
-                    LevelKey = link.UniqueKey,
+                    LevelKey = level.UniqueKey,
                     DoorKey = item.UniqueKey,
                     TimeScheduleId = item.TimeScheduleId ?? mask.DefaultTimeSchedule
                 }
@@ -471,9 +470,10 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
         /* Remove all door relations of the selected access level */
         foreach (var item in accessLevels)
         {
-            // This adds the relation's own UniqueKey, not its DoorKey, so the remove message names
-            // relation keys rather than door keys as DoorReferences.
-            downloads.Add(item.UniqueKey);
+            // This adds the relation's DoorKey, so the remove message names door keys as
+            // DoorReferences.
+            if (item.DoorKey.HasValue)
+                downloads.Add(item.DoorKey.Value);
             _context.AxisLevelsDoors.Remove(item);
         }
 
@@ -836,7 +836,7 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
         var accessLevels = await _context.AxisLevelsDoors
             .Where
             (
-                p => doorKeys.Contains(p.DoorKey!.Value) && p.LevelKey == link.UniqueKey
+                p => doorKeys.Contains(p.DoorKey!.Value) && p.LevelKey == level.UniqueKey
             )
             .ToListAsync();
 
