@@ -113,9 +113,9 @@ public class InputStore : IInputStore
         try
         {
             // The name must be unique within the controller, or SingleOrDefaultAsync throws. That
-            // throw is reported as OperationFailed. This lookup does not limit the name to the
-            // input list, so it can match any row of the controller.
-            var existing = await _context.AxisIoInfos.Include(p => p.Configurations).SingleOrDefaultAsync(p => p.Name == name && _context.AxisControllers.Any(c => c.ID == controllerId && c.UniqueKey == p.Controller));
+            // throw is reported as OperationFailed. This lookup limits the name to the
+            // input list, so it can match only input rows of the controller.
+            var existing = await _context.AxisIoInfos.Include(p => p.Configurations).SingleOrDefaultAsync(p => p.Name == name && _defaultInputs.Contains(p.Name) && _context.AxisControllers.Any(c => c.ID == controllerId && c.UniqueKey == p.Controller));
 
             // A missing point is reported as Conflict, with a message giving site.controller.name,
             // for example "1.5.IN2".
