@@ -20,8 +20,9 @@ namespace Flex.Hardware.Axis.TreeBuilder
         public override IEnumerable<HardwareTreeItem> Items
         {
             // If the driver itself is included, controllers are its children; otherwise their
-            // items are lifted up one level. This dereferences Controllers without a null check.
+            // items are lifted up one level. A driver without controllers has no children.
             get => 
+                Controllers is null ? Enumerable.Empty<HardwareTreeItem>() :
                 Include()? Controllers : 
                 Controllers.SelectMany(p => p.Items);
             set{ }
