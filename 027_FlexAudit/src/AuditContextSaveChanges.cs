@@ -142,7 +142,7 @@ internal class AuditContextSaveChanges : IDbContextSaveChanges
                         if (propertyString is not null)
                         {
                             SendPropertyAdd(sourceType, destinationType, propertyInfo, primaryKey
-                                , AuditFieldOperation.Delete, propertyString, string.Empty);
+                                , AuditFieldOperation.Delete, string.Empty, propertyString);
                         }
 
                         break;
