@@ -177,6 +177,7 @@ public class FlexAudit: IFlexAudit
             else
             {
                 context.Attach(_audit);
+                context.Entry(_audit).State = EntityState.Modified;
             }
 
             // Failures from disposal, updates or invalid operations are written to the console
