@@ -231,6 +231,7 @@ namespace Flex.UI.Controllers
 
             return results;
         }
+        [NonAction]
         public async Task<IPagedResult> LastNameSearch(string field, string search, Guid groupId, int companyId, int tenantId, bool inverse, int? page, int? pageSize)
         {
             var query = await _cardholderStore.SearchByLastNameAsync(search, null, groupId, companyId, tenantId, inverse);
