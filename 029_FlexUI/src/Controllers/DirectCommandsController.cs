@@ -56,7 +56,7 @@ namespace Flex.UI.Controllers
                                                                .Where(h => h.t.EventTypeIndex == 405 || h.t.EventTypeIndex == 408)
                                                                .Select(q => new { q.dc.UniqueKey, Name = q.dc.DirectComandTitle, When = q.t.EventDateTime })
                                                                .GroupBy(q => q.UniqueKey)
-                                                               .Select(g => new { UniqueKey = g.Key, Count = g.Count(), Executed = g.Select(p => p.When).First() })
+                                                               .Select(g => new { UniqueKey = g.Key, Count = g.Count(), Executed = g.Select(p => p.When).Max() })
                                                                .ToListAsync();
 
                 // Keys are unique because the query grouped by UniqueKey, so ToDictionary cannot
