@@ -44,8 +44,10 @@ namespace Flex.UI.Controllers
             // The door reference is stored as text, so the key is compared in the default
             // hyphenated lowercase Guid form.
             var door = await _context.EngageDoors.Where(p => p.DeviceReference == doorKey.ToString()).FirstOrDefaultAsync();
+            if (door == null) return;
             // The first gateway recorded for the door's site is the one asked to refresh.
             var gateway =  await _context.EngageGateways.Where(p => p.SiteReference == door.SiteReference).FirstOrDefaultAsync();
+            if (gateway == null) return;
             // Guid.Parse throws FormatException when the stored gateway reference is not a GUID.
             var gatewayKey = Guid.Parse(gateway.DeviceReference);
             // The site is identified to the store by its gateway key, not the door key.
