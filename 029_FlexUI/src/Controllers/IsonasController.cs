@@ -76,6 +76,11 @@ namespace Flex.UI.Controllers
         {
             // Each flag is read by its own query, one after another, because a DbContext does not
             // allow concurrent operations.
+            if (!await _context.IsonasControllers.AnyAsync(p => p.UniqueKey == doorKey))
+            {
+                return NotFound();
+            }
+
             var state = new IsonasControlState();
             state.FirstCardUnlock = await GetFirstCardUnlockEnabled(doorKey);
             state.AutoUnlock = await GetAutoUnlockEnabled(doorKey);
