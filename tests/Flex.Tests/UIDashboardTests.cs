@@ -63,6 +63,33 @@ public class UIDashboardTests(ApiHosts hosts) : IAsyncLifetime
     }
 
     [Fact]
+    public async Task EachDoorGetsItsOwnRecentAccess()
+    {
+        var (first, second) = (Guid.NewGuid(), Guid.NewGuid());
+        await hosts.Execute("""
+            INSERT INTO dbo."EventDescriptions" ("EventTypeIndex", "TransactionDescription", "Group", "SubGroup", "LOG", "Display", "RTN", "Alarm")
+            VALUES (52, 'Access granted', 0, 0, true, true, false, false) ON CONFLICT DO NOTHING;
+            INSERT INTO dbo."Transactions" ("EventDateTime", "Site", "Controller", "Subcontroller", "RDR_PTNumber", "EventTypeIndex", "TenantID", "AntipassbackZone",
+                "DistributionMask", "ElevatorID", "Display", "SrcSystem", "HdwUniqueKey", "PointType", "PackedAddress")
+            VALUES (@now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, @first, 4, 0), (@now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, @second, 4, 0),
+                   (@now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, @second, 4, 0);
+            """, ("now", DateTime.Now), ("first", first), ("second", second));
+        try
+        {
+            // The second door is asked for right after the first, while the first door's widgets are cached.
+            foreach (var (door, count) in new[] { (first, 1), (second, 2) })
+            {
+                var widget = (await ApiHosts.Data(await _ui.GetAsync($"/UI/Dashboard/Widgets/0:Door/{door}"))).EnumerateArray().Single(p => p.GetProperty("name").GetString() == "RecentAccess");
+                Assert.Equal(count, widget.GetProperty("events").GetArrayLength());
+            }
+        }
+        finally
+        {
+            await hosts.Execute("""DELETE FROM dbo."Transactions" WHERE "HdwUniqueKey" IN (@first, @second)""", ("first", first), ("second", second));
+        }
+    }
+
+    [Fact]
     public async Task DashboardWidgetsFollowTheOperatorsSavedSettings()
     {
         var (id, command) = (Random.Shared.Next(1, 65), Guid.NewGuid());

@@ -29,10 +29,10 @@ namespace Flex.UI.Dashboard
             bool settingsOnly);
         
         /// <summary>
-        /// With sliding expiration, each read within 5 seconds extends the entry's lifetime.
+        /// With absolute expiration, the entry expires 5 seconds after it is stored, regardless of reads.
         /// </summary>
         protected virtual MemoryCacheEntryOptions Options { get; } = new MemoryCacheEntryOptions()
-            .SetSlidingExpiration(TimeSpan.FromSeconds(5));
+            .SetAbsoluteExpiration(TimeSpan.FromSeconds(5));
         
         protected CachedDashboardBuilder(ISession logger,
             IMemoryCache memoryCache,
@@ -45,7 +45,7 @@ namespace Flex.UI.Dashboard
 
         /// <summary>
         /// The key holds only Name, HardwareTypes, MultiUse and profile. uniqueKey, hardwareType
-        /// and settingsOnly are not part of it, so calls that differ only in those share one entry.
+        /// and settingsOnly are appended per call, so calls that differ in those use separate entries.
         /// </summary>
         private string CachedId => $"{Name}:{HardwareTypes}:{MultiUse}:{RightsStore.ProfileName}";
         
@@ -55,16 +55,17 @@ namespace Flex.UI.Dashboard
             Guid parentKey,
             bool settingsOnly)
         {
-            if (_memoryCache.TryGetValue<IDashboardWidget>(CachedId, out var cache))
+            var cachedId = $"{CachedId}:{hardwareType}:{uniqueKey}:{settingsOnly}";
+            if (_memoryCache.TryGetValue<IDashboardWidget>(cachedId, out var cache))
             {
-                _logger.LogString(Level.Message, "Returning cached widget.", CachedId);
+                _logger.LogString(Level.Message, "Returning cached widget.", cachedId);
                 return cache;
             }
 
             var widget = await BuildWidget(dashboards, hardwareType, uniqueKey, parentKey, settingsOnly);
             
             // Set stores the widget and returns it. A null widget is cached too.
-            return _memoryCache.Set(CachedId, widget, Options);
+            return _memoryCache.Set(cachedId, widget, Options);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Flex.UI.Dashboard
 {
     /// <summary>
     /// Reports which listed companion Windows services exist and their status, plus processor and
-    /// memory figures; results are cached with a one-minute sliding expiration.
+    /// memory figures; results are cached for one minute from when they are built.
     /// </summary>
     public class SystemMonitoring : CachedDashboardBuilder
     {
@@ -26,7 +26,7 @@ namespace Flex.UI.Dashboard
 
         public override string Name { get; } = "System";
 
-        protected override MemoryCacheEntryOptions Options { get; } = new MemoryCacheEntryOptions().SetSlidingExpiration(TimeSpan.FromMinutes(1));
+        protected override MemoryCacheEntryOptions Options { get; } = new MemoryCacheEntryOptions().SetAbsoluteExpiration(TimeSpan.FromMinutes(1));
 
         /// <summary>
         /// Each entry holds the display name shown on the dashboard and the Windows service name
