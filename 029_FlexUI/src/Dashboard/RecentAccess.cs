@@ -84,7 +84,7 @@ namespace Flex.UI.Dashboard
                 }, TransactionScopeAsyncFlowOption.Enabled);
 
                 // The source system comes from the hardware type prefix, and any type other than
-                // the two door prefixes yields Unknown.
+                // the door and secured-area prefixes yields Unknown.
                 var sourceSystem = GetEventSourceSystemFromHardwareType(hardwareType);
                 // The store applies Count as the row limit before the hardware filter below is
                 // added here.
@@ -124,6 +124,7 @@ namespace Flex.UI.Dashboard
             {
                 not null when hardwareType.StartsWith("9:Door") => SourceSystem.Network,
                 not null when hardwareType.StartsWith("13:Door") => SourceSystem.OSDPDevice,
+                not null when hardwareType.StartsWith($"{(int)SourceSystem.Network}:SecuredArea") => SourceSystem.Network,
                 _ => SourceSystem.Unknown,
             };
             _logger.LogString(nameof(SourceSystem), result.ToString());
