@@ -13,7 +13,10 @@ namespace Flex.Privileges.Description_Lookups
 
   public override string Lookup(string key)
   {
-   if (StoredValues.ContainsKey(key)) { return StoredValues[key]; }
+   lock (StoredValues)
+   {
+    if (StoredValues.TryGetValue(key, out var cached)) { return cached; }
+   }
    var ret = string.Empty;
    // Non-numeric keys return empty and are not cached.
    if (!int.TryParse(key, out var id))
@@ -25,7 +28,10 @@ namespace Flex.Privileges.Description_Lookups
    {
     ret = card.Description;
    }
-   StoredValues.Add(key, ret);
+   lock (StoredValues)
+   {
+    StoredValues[key] = ret;
+   }
    return ret;
   }
  }
