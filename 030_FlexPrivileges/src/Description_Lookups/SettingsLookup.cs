@@ -13,7 +13,7 @@ namespace Flex.Privileges.Description_Lookups
 
   public override string Lookup(string key)
   {
-   if (StoredValues.ContainsKey(key)) { return StoredValues[key]; }
+   lock (StoredValues) { if (StoredValues.TryGetValue(key, out var cached)) { return cached; } }
    var ret = string.Empty;
    // Only the global station's setting is read.
    var setting = _context.DRARAVANSettings.FirstOrDefault(q => q.SettingName == key && q.StationName == "GLOBALDNA");
@@ -21,7 +21,7 @@ namespace Flex.Privileges.Description_Lookups
    {
     ret = setting.StringSetting1;
    }
-   StoredValues.Add(key, ret);
+   lock (StoredValues) { StoredValues[key] = ret; }
    return ret;
   }
  }
