@@ -27,4 +27,17 @@ public class ApiCredentialTests(ApiHosts hosts)
         var levels = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}/accesslevels"));
         Assert.Equal("Lobby", Assert.Single(levels.GetProperty("credentialAccessLevels").EnumerateArray()).GetProperty("description").GetString());
     }
+
+    [Fact]
+    public async Task CredentialWhoseStoredFlagsHoldTheTopBitIsUpdated()
+    {
+        var holder = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Flo", lastName = "Flags" })))
+            .GetProperty("uniqueKey").GetGuid();
+        var card = new { cardNumber = (ulong)Random.Shared.Next(100_000, 900_000), facilityCode = 10, cardType = 1 };
+        var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential", card))).GetProperty("uniqueKey").GetGuid();
+        // Card type 32 in the flags' top six bits sets bit 31, the sign bit of the stored int.
+        await hosts.Execute("""UPDATE dbo."Keycards" SET "Flags" = @flags WHERE "UniqueKey" = @key""", ("flags", int.MinValue), ("key", key));
+
+        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}", card));
+    }
 }

@@ -21,15 +21,15 @@ namespace Flex.Privileges.Extensions
             // charIndex is the target bit position, so the bit at startBit becomes bit 0 of the
             // result.
             int charIndex = 0;
-            int value = 0;
+            ulong value = 0;
             // A range that runs past the end of the array returns 0 and does not throw.
             if (self.Length >= startBit + length)
             {
                 for (int index = startBit; index < startBit + length; index++)
                 {
-                    // The value is accumulated in an int, so only the first 32 bits of the range
+                    // The value is accumulated in a ulong, so only the first 64 bits of the range
                     // have an effect.
-                    value |= (Convert.ToInt32(self[index])) << charIndex;
+                    value |= (Convert.ToUInt64(self[index])) << charIndex;
                     charIndex++;
                 }
             }
