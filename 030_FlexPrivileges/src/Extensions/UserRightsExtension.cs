@@ -339,15 +339,17 @@ namespace Flex.Privileges.Extensions
    }
   }
   /// <summary>
-  /// The result comes from the last right checked, not a merge: the loop stops early only when a
-  /// right is both hidden and disabled, otherwise the last right's state wins.
+  /// The result merges every right checked: the control stays enabled or visible only if each right
+  /// allows it, and the loop stops early once the control is both hidden and disabled.
   /// </summary>
   public static ControlPermissions ToControlPermissions(this IEnumerable<UserRights> userRights, object dataContext, BitArray rawRights)
   {
    var ret = new ControlPermissions { IsEnabled = true, IsVisible = true };
    foreach (var userRight in userRights)
    {
-    ret = userRight.ToControlPermissions(dataContext, rawRights);
+    var current = userRight.ToControlPermissions(dataContext, rawRights);
+    ret.IsEnabled &= current.IsEnabled;
+    ret.IsVisible &= current.IsVisible;
     if (ret.IsEnabled == false && ret.IsVisible == false)
     {
      break;
@@ -361,7 +363,9 @@ namespace Flex.Privileges.Extensions
    var ret = new ControlPermissions { IsEnabled = true, IsVisible = true };
    foreach (var userRight in userRights)
    {
-    ret = userRight.ToControlPermissions(dataContext, securityLevel, rawRights);
+    var current = userRight.ToControlPermissions(dataContext, securityLevel, rawRights);
+    ret.IsEnabled &= current.IsEnabled;
+    ret.IsVisible &= current.IsVisible;
     if (ret.IsEnabled == false && ret.IsVisible == false)
     {
      break;
