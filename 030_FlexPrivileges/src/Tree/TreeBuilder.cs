@@ -84,7 +84,7 @@ namespace Flex.Privileges.Tree
                     path = path.Substring(pos + 1, path.Length - (pos + 1));
                 }
 
-                TreeData rightsTree = FindNode(currentPath, parent);
+                TreeData rightsTree = parent.Rights.FirstOrDefault(node => node.Path == currentPath || node.Description == currentPath);
                 if (rightsTree == null)
                 {
                     // rootImage applies only to the first segment. It is cleared before deeper
@@ -157,8 +157,9 @@ namespace Flex.Privileges.Tree
                     // out of the tree.
                     if (defaultVisible == null || !address.IsDefaultDescription(desc))
                     {
-                        // The whole path is looked up first, so only missing folders are built.
-                        TreeData topNode = FindNode(treeAttribute.FullPath, rootNode) ?? BuildTreePath(urlHelper, treeAttribute.FullPath, rootNode, treeAttribute.Image, treeAttribute.RootImage, treeAttribute.Index);
+                        // The path is walked from the root one folder at a time, so only missing
+                        // folders are built.
+                        TreeData topNode = BuildTreePath(urlHelper, treeAttribute.FullPath, rootNode, treeAttribute.Image, treeAttribute.RootImage, treeAttribute.Index);
 
                         ValueTreeData rightInfo;
                         switch (treeAttribute.ControlType)
