@@ -29,7 +29,7 @@ namespace zenverio.elevate
                 // Returns as soon as the process starts, without waiting for it to exit.
                 return 0;
             }
-            catch (System.ComponentModel.Win32Exception e) when (e.Message == "The operation was canceled by the user")
+            catch (System.ComponentModel.Win32Exception e) when (e.NativeErrorCode == 1223) // ERROR_CANCELLED
             {
                 // User did not accept the UAC
                 return 1;
