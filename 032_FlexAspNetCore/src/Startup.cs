@@ -27,6 +27,7 @@ using Microsoft.AspNetCore.Server.HttpSys;
 using Microsoft.Extensions.Primitives;
 using Microsoft.AspNetCore.Cors.Infrastructure;
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Hosting;
 using BlazorStrap;
 
 namespace Flex.AspNetCore {
@@ -57,9 +58,11 @@ namespace Flex.AspNetCore {
 			if (!string.IsNullOrEmpty(basePath)) {
 				app.UsePathBase(new PathString(basePath));
 			}
-			// Every request gets the detailed exception page, regardless of environment, so stack
-			// traces reach the browser.
-			app.UseDeveloperExceptionPage();
+			// Only in the Development environment does a request get the detailed exception page,
+			// so stack traces reach the browser there alone.
+			if (env.IsDevelopment()) {
+				app.UseDeveloperExceptionPage();
+			}
 			app.UseCorrelationId();
 			// No origin is configured, so this policy permits only headers and methods; it grants
 			// no origin by itself.
