@@ -363,10 +363,9 @@ public partial class CardholderController : BroadcastController<ICardholderHubCl
         {
             // The lookup lists default to 200 rows per page, against 10 for trace history.
             var query = _draravanEntryStore.GetTitles(where, orderBy);
-            // Url.Action is given the route name as its action argument, while the trace history
-            // action uses Url.Link with the route name. The link therefore resolves by action name
-            // in this controller, not by the route's Name.
-            var pageUrl = Url.Action("GetCardholderTitles", new { where, orderBy });
+            // Url.Link is given the route name, as the trace history action does. The link
+            // therefore resolves by the route's Name.
+            var pageUrl = Url.Link("GetCardholderTitles", new { where, orderBy });
             // page and pageSize are nullable, yet .Value is read with no null check, so an
             // explicitly empty page or pageSize makes this throw. This action has no try/catch, so
             // that exception is not turned into a JSend error the way the other actions' errors
@@ -387,9 +386,8 @@ public partial class CardholderController : BroadcastController<ICardholderHubCl
         using (_logger.TrackMethod(Level.Debug))
         {
             var query = _draravanEntryStore.GetDepartments(where, orderBy);
-            // Url.Action is given the route name as its action argument rather than the method
-            // name GetDepartments.
-            var pageUrl = Url.Action("GetCardholderDepartments", new { where, orderBy });
+            // Url.Link is given the route name, so the link resolves by the route's Name.
+            var pageUrl = Url.Link("GetCardholderDepartments", new { where, orderBy });
             var pagedResult = await CreatePagedResultsAsync(query, page.Value, pageSize.Value, pageUrl);
 
             return JSendPaged(pagedResult);
@@ -406,9 +404,8 @@ public partial class CardholderController : BroadcastController<ICardholderHubCl
         using (_logger.TrackMethod(Level.Debug))
         {
             var query = _draravanEntryStore.GetSites(where, orderBy);
-            // Url.Action is given the route name as its action argument rather than the method
-            // name GetSites.
-            var pageUrl = Url.Action("GetCardholderSites", new { where, orderBy });
+            // Url.Link is given the route name, so the link resolves by the route's Name.
+            var pageUrl = Url.Link("GetCardholderSites", new { where, orderBy });
             var pagedResult = await CreatePagedResultsAsync(query, page.Value, pageSize.Value, pageUrl);
 
             return JSendPaged(pagedResult);
@@ -425,9 +422,8 @@ public partial class CardholderController : BroadcastController<ICardholderHubCl
         using (_logger.TrackMethod(Level.Debug))
         {
             var query = _draravanEntryStore.GetLocations(where, orderBy);
-            // Url.Action is given the route name as its action argument rather than the method
-            // name GetLocations.
-            var pageUrl = Url.Action("GetCardholderLocations", new { where, orderBy });
+            // Url.Link is given the route name, so the link resolves by the route's Name.
+            var pageUrl = Url.Link("GetCardholderLocations", new { where, orderBy });
             var pagedResult = await CreatePagedResultsAsync(query, page.Value, pageSize.Value, pageUrl);
 
             return JSendPaged(pagedResult);
