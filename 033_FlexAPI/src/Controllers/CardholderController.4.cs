@@ -136,6 +136,7 @@ namespace Flex.API.Controllers {
 		/// Clients get the same added-access-level notification as the other endpoints.
 		/// </summary>
 		[HttpPost( "cards/accesslevels/time-schedule/{timeScheduleId:int}" )]
+		[HttpPost( "cards/{uniqueKey:guid}/accesslevels/time-schedule/{timeScheduleId:int}" )]
 		[Produces( JSendCandidate.MediaTypeNames.Application.Json )]
 		[AuthorizeAdmin( StandardPrivileges.CardInformationEdit.Modify )]
 		public async Task<ActionResult<bool>> ApplyTimeScheduleToAccessLevelsAsync( [FromRoute] Guid uniqueKey, [FromQuery] List<Guid> doorKeys, [FromRoute] int timeScheduleId ) {
