@@ -336,9 +336,9 @@ namespace Flex.API.Controllers
 				// Update all listening clients as well
 				var uri = Url.Link("CardholderInsert", new { nodeId = result.ReturnValue.UniqueKey }); // NOTE: resource id is the new object's uniqueKey
 
-				// Clients get the cardholder as posted, not the stored one, so keys or fields
-				// filled in by the insert are not in this notification.
-				await NotifyAllAsync(p => p.OnCardholderAsync(NotificationState.Added, cardholder));
+				// Clients get the stored cardholder, so keys or fields filled in by the insert
+				// are in this notification.
+				await NotifyAllAsync(p => p.OnCardholderAsync(NotificationState.Added, result.ReturnValue));
 				return CreateHttpResult(result, uri);
 			}
 			catch (Exception ex)
