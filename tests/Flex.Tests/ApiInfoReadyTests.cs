@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using System.Text.Json;
 using Xunit;
 
 namespace Flex.Tests;
@@ -33,5 +34,25 @@ public class ApiInfoReadyTests(ApiHosts hosts)
             """, ("site", site), ("door", door), ("user", holder.GetProperty("userId").GetInt32()));
         var trace = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/infoready/trace?uniqueKey={door}&page="));
         Assert.Equal(lastName, Assert.Single(trace.EnumerateArray()).GetProperty("lastName").GetString());
+    }
+
+    [Fact]
+    public async Task TraceHistoryPagesKeepTheItemsKey()
+    {
+        var door = Guid.NewGuid();
+        await hosts.Execute("""
+            INSERT INTO dbo."Transactions" ("EventDateTime", "Site", "Controller", "Subcontroller", "RDR_PTNumber", "EventTypeIndex", "TenantID", "AntipassbackZone",
+                "DistributionMask", "ElevatorID", "Display", "SrcSystem", "HdwUniqueKey", "PointType", "PackedAddress")
+            VALUES (LOCALTIMESTAMP, 1, 1, 0, 0, 1, 0, 0, 0, 0, true, 0, @door, 9, 0), (LOCALTIMESTAMP, 1, 1, 0, 0, 1, 0, 0, 0, 0, true, 0, @door, 9, 0);
+            """, ("door", door));
+        try
+        {
+            var paged = JsonDocument.Parse(await (await hosts.Api.GetAsync($"/api/v2/infoready/trace?uniqueKey={door}&pageSize=1")).Content.ReadAsStringAsync()).RootElement;
+            Assert.Contains($"uniqueKey={door}", paged.GetProperty("nextPageUrl").GetString());
+        }
+        finally
+        {
+            await hosts.Execute("""DELETE FROM dbo."Transactions" WHERE "HdwUniqueKey" = @door""", ("door", door));
+        }
     }
 }

@@ -79,10 +79,10 @@ namespace Flex.API.Controllers
                         return JSendOk(doorAccesss);
                     }
 
-                    // The link carries only where and orderBy, so uniqueKey, and in the actions
-                    // below sourceSystem or parentKey, are absent from the base URL handed to the
-                    // paging helper.
-                    var url = Url.Link("InfoReadyTrace", new { where, orderBy });
+                    // The link carries where and orderBy together with uniqueKey, and in the actions
+                    // below sourceSystem or parentKey, so they are present in the base URL handed to
+                    // the paging helper.
+                    var url = Url.Link("InfoReadyTrace", new { uniqueKey, where, orderBy });
 
                     // Paging is applied to the unexecuted query, so only the requested slice and
                     // whatever counts the helper needs are fetched.
@@ -128,7 +128,7 @@ namespace Flex.API.Controllers
 
                     // The route name must match the Name in the HttpGet attribute above, or
                     // Url.Link cannot build the paging link.
-                    var url = Url.Link("InfoReadyDoorTrace", new { where, orderBy });
+                    var url = Url.Link("InfoReadyDoorTrace", new { uniqueKey, sourceSystem, where, orderBy });
 
                     var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
 
@@ -279,7 +279,7 @@ namespace Flex.API.Controllers
                         return JSendOk(doorAccesss);
                     }
 
-                    var url = Url.Link("InfoReadyElevatorsTrace", new { where, orderBy });
+                    var url = Url.Link("InfoReadyElevatorsTrace", new { uniqueKey, where, orderBy });
 
                     var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
 
@@ -314,7 +314,7 @@ namespace Flex.API.Controllers
                         return JSendOk(doorAccesss);
                     }
 
-                    var url = Url.Link("InfoReadyInputPointsTrace", new { where, orderBy });
+                    var url = Url.Link("InfoReadyInputPointsTrace", new { uniqueKey, where, orderBy });
 
                     var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
 
@@ -348,7 +348,7 @@ namespace Flex.API.Controllers
                         return JSendOk(doorAccesss);
                     }
 
-                    var url = Url.Link("InfoReadyOutputPointsTrace", new { where, orderBy });
+                    var url = Url.Link("InfoReadyOutputPointsTrace", new { uniqueKey, where, orderBy });
 
                     var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
 
@@ -382,7 +382,7 @@ namespace Flex.API.Controllers
                         return JSendOk(doorAccesss);
                     }
 
-                    var url = Url.Link("InfoReadyMPGTrace", new { where, orderBy });
+                    var url = Url.Link("InfoReadyMPGTrace", new { uniqueKey, where, orderBy });
 
                     var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
 
@@ -417,8 +417,8 @@ namespace Flex.API.Controllers
                         return JSendOk(doorAccesss);
                     }
 
-                    // parentKey is not carried in the paging link, in the same way as uniqueKey.
-                    var url = Url.Link("InfoReadyTimeSchedulesTrace", new { where, orderBy });
+                    // parentKey is carried in the paging link, in the same way as uniqueKey.
+                    var url = Url.Link("InfoReadyTimeSchedulesTrace", new { uniqueKey, parentKey, where, orderBy });
 
                     var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
 
