@@ -159,7 +159,7 @@ namespace Flex.API.Controllers
 					if (result != Common.Stores.StoreOperationResult.Ok)
 						return CreateHttpResult(result);
 
-					var url = Url.Link("operatorPost", new { uniqueKey = result.ReturnValue.Username });
+					var url = Url.Link("operatorGet", new { username = result.ReturnValue.Username });
 					await NotifyAllAsync(p => p.OnOperatorAsync(NotificationState.Added, result.ReturnValue));
 
 					return CreateHttpResult(result, url);

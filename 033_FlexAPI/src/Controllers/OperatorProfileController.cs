@@ -308,7 +308,7 @@ public class OperatorProfileController : BroadcastController<IOperatorProfileHub
 
             // The link is built from the stored record's name, not from the request body, so any
             // name the store sets on insert is what the link shows.
-            var link = Url.Link("operatorProfilePost", new { uniqueKey = result.ReturnValue.Name });
+            var link = Url.Link("operatorProfileGet", new { profileName = result.ReturnValue.Name });
 
             // Clients are told only after the insert has succeeded. If the notification throws,
             // the catch below returns a server error even though the record has already been
