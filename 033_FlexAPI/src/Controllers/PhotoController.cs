@@ -183,7 +183,7 @@ public class PhotoController : BroadcastController<IPhotoHubClient>
     
 
     [HttpDelete("photo/{uniqueKey:guid}")] 
-    [FlexAudit(AuditArea.OtherLt, AuditAction.Show)]
+    [FlexAudit(AuditArea.OtherLt, AuditAction.Delete)]
     public async Task<ActionResult<Photo>> DeleteAsync(Guid uniqueKey)
     {
         using var method = _logger.TrackMethod(Level.Debug, this);
@@ -229,7 +229,7 @@ public class PhotoController : BroadcastController<IPhotoHubClient>
             {
                 // Every photo returned after the swap is sent in one notification, so clients can
                 // refresh the whole order at once.
-                await NotifyAllAsync(p => p.OnPhotosAsync(NotificationState.Deleted, result.ReturnValue));
+                await NotifyAllAsync(p => p.OnPhotosAsync(NotificationState.Edited, result.ReturnValue));
             }
 
             return CreateHttpResult(result);
