@@ -257,37 +257,22 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
     /// (the elevator keeps floor group 1) changes the door.
     /// </summary>
     [Fact]
-    public async Task AnEditWithAnElevatorWithoutAFloorGroupChangesTheDoor()
+    public Task AnEditWithAnElevatorWithoutAFloorGroupChangesTheDoor() => WithMercuryGroupAsync(async (group, mercury) =>
     {
-        var group = new Flex.API.DataObjects.AccessLevelGroup { GroupId = Random.Shared.Next(100_000, 900_000), UniqueKey = Guid.NewGuid(), Description = "Mercury test group", RightsMask = 1 };
-        try
-        {
-            using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
-            var mercury = scope.ServiceProvider.GetServices<IAccessLevelGroupItemsService>().OfType<Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService>().Single();
-            await mercury.AddItems(group, new[] { new AccessLevelGroupAddItem { UniqueKey = _keys["door"], TimeScheduleKey = Guid.Parse(SampleAlways) } }, false);
-            await hosts.Execute("""
-                INSERT INTO dbo."AccessLevels" ("AccessLevelID", "DoorID", "TimeSchedule", "Elevator") SELECT "AccessLevelID", 2, 1, true FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group
-                """, ("group", group.GroupId));
+        await mercury.AddItems(group, new[] { new AccessLevelGroupAddItem { UniqueKey = _keys["door"], TimeScheduleKey = Guid.Parse(SampleAlways) } }, false);
+        await hosts.Execute("""
+            INSERT INTO dbo."AccessLevels" ("AccessLevelID", "DoorID", "TimeSchedule", "Elevator") SELECT "AccessLevelID", 2, 1, true FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group
+            """, ("group", group.GroupId));
 
-            var businessHours = Guid.Parse("a1000000-0000-4000-8000-000000000812");
-            var edited = await mercury.EditItems(group, new[]
-            {
-                new AccessLevelGroupAddItem { UniqueKey = _keys["door"], TimeScheduleKey = businessHours },
-                new AccessLevelGroupAddItem { UniqueKey = _keys["elevator"] }
-            });
-
-            Assert.Equal(businessHours, edited.Single(p => p.UniqueKey == _keys["door"]).TimeScheduleKey);
-        }
-        finally
+        var businessHours = Guid.Parse("a1000000-0000-4000-8000-000000000812");
+        var edited = await mercury.EditItems(group, new[]
         {
-            await hosts.Execute("""
-                DELETE FROM dbo."AccessLevels" WHERE "AccessLevelID" IN (SELECT "AccessLevelID" FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group);
-                DELETE FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group;
-                DELETE FROM dbo."AccessLevelDescriptions" WHERE "Site" = @site;
-                DELETE FROM dbo."DRARAVANIssueCommands" WHERE "DRARAVANSite" = @site;
-                """, ("group", group.GroupId), ("site", _site));
-        }
-    }
+            new AccessLevelGroupAddItem { UniqueKey = _keys["door"], TimeScheduleKey = businessHours },
+            new AccessLevelGroupAddItem { UniqueKey = _keys["elevator"] }
+        });
+
+        Assert.Equal(businessHours, edited.Single(p => p.UniqueKey == _keys["door"]).TimeScheduleKey);
+    });
 
     [Fact]
     public async Task AGroupListsItsCardholdersCredentialsAndItsDoorsStayBehindTheLicence()
@@ -330,20 +315,24 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
     /// group 1.
     /// </summary>
     [Fact]
-    public async Task ItemsAddedWithoutKeysTakeTheGroupsDefaultScheduleAndFloorGroupOne()
+    public Task ItemsAddedWithoutKeysTakeTheGroupsDefaultScheduleAndFloorGroupOne() => WithMercuryGroupAsync(async (group, mercury) =>
+    {
+        var added = await mercury.AddItems(group, new[] { _keys["door"], _keys["elevator"] }.Select(p => new AccessLevelGroupAddItem { UniqueKey = p }), false);
+
+        Assert.Equal(Guid.Parse(SampleAlways), added.Single(p => p.UniqueKey == _keys["door"]).TimeScheduleKey);
+        Assert.Equal(1, await ScalarAsync("""
+            SELECT l."TimeSchedule" FROM dbo."AccessLevels" l JOIN dbo."AccessLevelGroup" g ON g."AccessLevelID" = l."AccessLevelID" WHERE g."GroupID" = @group AND l."Elevator"
+            """, ("group", group.GroupId)));
+    });
+
+    /// <summary>Runs a test with a new access level group and Mercury's items service, then removes what it stored.</summary>
+    async Task WithMercuryGroupAsync(Func<Flex.API.DataObjects.AccessLevelGroup, Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService, Task> test)
     {
         var group = new Flex.API.DataObjects.AccessLevelGroup { GroupId = Random.Shared.Next(100_000, 900_000), UniqueKey = Guid.NewGuid(), Description = "Mercury test group", RightsMask = 1 };
         try
         {
             using var scope = DoorVendors.OperatorScope(hosts, await DoorVendors.OperatorKeyAsync(hosts));
-            var mercury = scope.ServiceProvider.GetServices<IAccessLevelGroupItemsService>().OfType<Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService>().Single();
-
-            var added = await mercury.AddItems(group, new[] { _keys["door"], _keys["elevator"] }.Select(p => new AccessLevelGroupAddItem { UniqueKey = p }), false);
-
-            Assert.Equal(Guid.Parse(SampleAlways), added.Single(p => p.UniqueKey == _keys["door"]).TimeScheduleKey);
-            Assert.Equal(1, await ScalarAsync("""
-                SELECT l."TimeSchedule" FROM dbo."AccessLevels" l JOIN dbo."AccessLevelGroup" g ON g."AccessLevelID" = l."AccessLevelID" WHERE g."GroupID" = @group AND l."Elevator"
-                """, ("group", group.GroupId)));
+            await test(group, scope.ServiceProvider.GetServices<IAccessLevelGroupItemsService>().OfType<Flex.Hardware.Mercury.Services.AccessLevelGroupItemsService>().Single());
         }
         finally
         {
