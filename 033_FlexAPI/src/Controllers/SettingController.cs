@@ -125,9 +125,13 @@ namespace Flex.API.Controllers
                     result.ReturnValue.PrepareFlexJsonSerialize(existing.ReturnValue);
                     if (upd == StoreOperationResult.OK)
                     {
-                        // Clients are told only when the update succeeded; a failed update still
-                        // returns the reread settings without a broadcast.
+                        // Clients are told only when the update succeeded; a failed update
+                        // returns its own status without a broadcast.
                         await NotifyAllAsync(p => p.OnSettingsAsync(NotificationState.Edited, result.ReturnValue));
+                    }
+                    else
+                    {
+                        return CreateHttpResult(new StoreResult<Settings>(upd.Result, result.ReturnValue, upd.Message));
                     }
                     return CreateHttpResult(result);
                 }
