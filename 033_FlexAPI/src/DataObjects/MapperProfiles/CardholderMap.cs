@@ -86,6 +86,7 @@ namespace Flex.API.DataObjects.MapperProfiles {
                 .ForMember(p => p.EmpID, m => m.MapFrom(p => p.EmployeeNumber))
                 .ForMember(p => p.DOH, m => m.MapFrom(p => p.HireDate))
                 .ForMember(p => p.ZIP, m => m.MapFrom(p => p.Zip))
+                .ForMember(p => p.PersonnelType, m => m.MapFrom((p, personnel) => p.CardholderType ?? personnel.PersonnelType))
                 .ForMember(p => p.DRARAVANVal1, m => m.MapFrom(p => p.CustomNumber1))
                 .ForMember(p => p.DRARAVANVal2, m => m.MapFrom(p => p.CustomNumber2))
                 .ForMember(p => p.DRARAVANVal3, m => m.MapFrom(p => p.CustomNumber3))
