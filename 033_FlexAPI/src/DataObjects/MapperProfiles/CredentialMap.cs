@@ -59,14 +59,14 @@ namespace Flex.API.DataObjects.MapperProfiles
                 .ForMember(p => p.Printed, m => m.MapFrom(p => p.LastPrintDate))
                 .ForMember(p => p.HostBasedMacro, m => m.MapFrom(p => p.HostMacro))
                 .ForMember(p => p.TriggerCode1, m => m.MapFrom(p => p.TriggerCode & 0xFF))
-                .ForMember(p => p.TriggerCode2, m => m.MapFrom(p => (p.TriggerCode / 256) & 0xFF))
-                .ForMember(p => p.TriggerCode3, m => m.MapFrom(p => (p.TriggerCode / (256 * 256)) & 0xFF))
-                .ForMember(p => p.TriggerCode4, m => m.MapFrom(p => (p.TriggerCode / (256 * 256 * 256)) & 0xFF))
+                .ForMember(p => p.TriggerCode2, m => m.MapFrom(p => (p.TriggerCode >> 8) & 0xFF))
+                .ForMember(p => p.TriggerCode3, m => m.MapFrom(p => (p.TriggerCode >> 16) & 0xFF))
+                .ForMember(p => p.TriggerCode4, m => m.MapFrom(p => (p.TriggerCode >> 24) & 0xFF))
                 .ForMember(p => p.TriggerCode5, m => m.MapFrom(p => (p.Site & 0xFF)))
                 .ForMember(p => p.TriggerCode6, m => m.MapFrom(p => (p.Site / (256)) & 0xFF))
                 .ForMember(p => p.TriggerCode7, m => m.MapFrom(p => (p.Site / (256 * 256)) & 0xFF))
                 .ForMember(p => p.CardNumber, m =>
-                    m.MapFrom(p => !string.IsNullOrEmpty(p.CardNumber) && p.CardNumber.Length == 32 ?
+                    m.MapFrom(p => !string.IsNullOrEmpty(p.CardNumber) && p.CardNumber.Length == 32 && IsNumericCardPrefix(p.CardNumber) ?
                         (Convert.ToUInt64(p.CardNumber.Substring(0,4))) * 10000000000L + 
                         (Convert.ToUInt64(p.CardNumber.Substring(4,4))) * 1000000 +
                         (Convert.ToUInt64(p.CardNumber.Substring(8,6))) : p.KeyNumber))
@@ -243,14 +243,14 @@ namespace Flex.API.DataObjects.MapperProfiles
                 .ForMember(p => p.DontChangeUseCount, m => m.MapFrom(p => p.DisableUseCount))
                 .ForMember(p => p.OneFreeApbPass, m => m.MapFrom(p => p.FreePass))
                 .ForMember(p => p.TriggerCode1, m => m.MapFrom(p => p.TriggerCode & 0xFF))
-                .ForMember(p => p.TriggerCode2, m => m.MapFrom(p => (p.TriggerCode / 256) & 0xFF))
-                .ForMember(p => p.TriggerCode3, m => m.MapFrom(p => (p.TriggerCode / (256 * 256)) & 0xFF))
-                .ForMember(p => p.TriggerCode4, m => m.MapFrom(p => (p.TriggerCode / (256 * 256 * 256)) & 0xFF))
+                .ForMember(p => p.TriggerCode2, m => m.MapFrom(p => (p.TriggerCode >> 8) & 0xFF))
+                .ForMember(p => p.TriggerCode3, m => m.MapFrom(p => (p.TriggerCode >> 16) & 0xFF))
+                .ForMember(p => p.TriggerCode4, m => m.MapFrom(p => (p.TriggerCode >> 24) & 0xFF))
                 .ForMember(p => p.TriggerCode5, m => m.MapFrom(p => (p.Site & 0xFF)))
                 .ForMember(p => p.TriggerCode6, m => m.MapFrom(p => (p.Site / (256)) & 0xFF))
                 .ForMember(p => p.TriggerCode7, m => m.MapFrom(p => (p.Site / (256 * 256)) & 0xFF))
                 .ForMember(p => p.CardNumber, m =>
-                    m.MapFrom(p => !string.IsNullOrEmpty(p.CardNumber) && p.CardNumber.Length == 32 ?
+                    m.MapFrom(p => !string.IsNullOrEmpty(p.CardNumber) && p.CardNumber.Length == 32 && IsNumericCardPrefix(p.CardNumber) ?
                         (Convert.ToUInt64(p.CardNumber.Substring(0, 4))) * 10000000000L +
                         (Convert.ToUInt64(p.CardNumber.Substring(4, 4))) * 1000000 +
                         (Convert.ToUInt64(p.CardNumber.Substring(8, 6))) : p.KeyNumber))
@@ -269,6 +269,12 @@ namespace Flex.API.DataObjects.MapperProfiles
                 i = i + random.Next(0, 9999).ToString("d4");
             }
             return long.Parse(i);
+        }
+        private static bool IsNumericCardPrefix(string cardNumber)
+        {
+            return ulong.TryParse(cardNumber.Substring(0, 4), out _)
+                && ulong.TryParse(cardNumber.Substring(4, 4), out _)
+                && ulong.TryParse(cardNumber.Substring(8, 6), out _);
         }
     }
 }
