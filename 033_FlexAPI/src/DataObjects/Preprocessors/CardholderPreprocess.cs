@@ -101,13 +101,14 @@ namespace Flex.API.DataObjects.Preprocessors
             using var method = _logger.TrackMethod(Level.Verbose, this, nameof(OnApplyBulkAccessLevels));
             List<ValidationFailure> results = new();
 
-            // EnsureBulkAccessLevels is evaluated before this argument, but a null request or null
-            // PrecisionAccessLevels still throws here, because the arguments are built before
-            // SafeAddRange sees any failure.
+            // EnsureBulkAccessLevels reports a missing request or missing lists; the memory range
+            // check runs only when door keys are supplied.
             results.SafeAddRange(
                 EnsurePersonnelRecordExists(uniqueKey),
                 EnsureBulkAccessLevels(requestData),
-                EnsurePrecisionAccessWithinMemoryAllocationRange(requestData.PrecisionAccessLevels.DoorKeys));
+                requestData?.PrecisionAccessLevels?.DoorKeys == null
+                    ? null
+                    : EnsurePrecisionAccessWithinMemoryAllocationRange(requestData.PrecisionAccessLevels.DoorKeys));
 
             return results;
         }
@@ -286,7 +287,7 @@ namespace Flex.API.DataObjects.Preprocessors
 
         private ValidationFailure EnsureBulkAccessLevels(BulkAccessLevels bulkAccessLevels)
         {
-            if (bulkAccessLevels?.AccessLevels == null ||
+            if (bulkAccessLevels?.AccessLevels == null &&
                 bulkAccessLevels?.PrecisionAccessLevels == null)
                 return new ValidationFailure("keys", "Both access levels and precision access levels cannot be null or empty");
 
