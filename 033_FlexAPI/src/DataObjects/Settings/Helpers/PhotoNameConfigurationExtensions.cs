@@ -26,7 +26,7 @@ internal static class PhotoNameConfigurationExtensions
     /// </summary>
     public static int ToInt32(this PhotoNamingConfiguration value)
     {
-        var byteValues = new[] { (byte)value.OptionOne, (byte)value.OptionTwo, (byte)value.OptionThree, (byte)0 };
+        var byteValues = new[] { (byte)value.OptionOne.GetValueOrDefault(), (byte)value.OptionTwo.GetValueOrDefault(), (byte)value.OptionThree.GetValueOrDefault(), (byte)0 };
 
         return BitConverter.ToInt32(byteValues, 0);
     }
