@@ -110,6 +110,9 @@ namespace Flex.API.Helpers.Settings
 
         internal static bool PropertyChainExists(IEnumerable<string> list, object obj)
         {
+            if (obj == null)
+                return false;
+
             var reflectionType = ReflectionCache.Instance.GetReflectionType(obj.GetType(), null);
             // A segment that names no property ends the check with false, so the whole request is
             // skipped.
