@@ -73,7 +73,7 @@ public class PersonnelNameFilter : ILiquidFilter
             case true when useMiddle:
                 return new StringValue(middle + " " + lastName);
             default:
-                return useLast ? new StringValue(lastName!) : new StringValue(firstName!);
+                return useLast ? new StringValue(lastName!) : new StringValue(useFirst ? firstName! : string.Empty);
         }
     }
 
@@ -112,7 +112,7 @@ public class PersonnelNameFilter : ILiquidFilter
             case true when useMiddle:
                 return new StringValue(lastName + ", " + middle);
             default:
-                return useLast ? new StringValue(lastName!) : new StringValue(firstName!);
+                return useLast ? new StringValue(lastName!) : new StringValue(useFirst ? firstName! : string.Empty);
         }
     }
 }
