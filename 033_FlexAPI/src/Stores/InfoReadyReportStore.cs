@@ -85,8 +85,7 @@ namespace Flex.API.Stores
             // parameter rather than spliced into the text.
             var result = _context.TraceHistoryTransactions.FromSqlInterpolated($"SELECT * FROM dbo.FlexV2_TraceHistory({_operatorRights.ProfileName})")
                 .Where(filter)
-                .AsNoTracking()
-                .Take(count);
+                .AsNoTracking();
 
             if (!string.IsNullOrEmpty(where))
             {
@@ -107,7 +106,7 @@ namespace Flex.API.Stores
 
             // The projection is built from the mapping configuration, so only the mapped columns
             // are selected.
-            return result.ProjectTo<TraceHistory>(_mapper.ConfigurationProvider);
+            return result.Take(count).ProjectTo<TraceHistory>(_mapper.ConfigurationProvider);
         }
        
         /// <summary>
