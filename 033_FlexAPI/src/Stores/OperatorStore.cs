@@ -124,6 +124,15 @@ namespace Flex.API.Stores
                     return new StoreResult<Operator>(StoreOperationResult.Invalid, error);
                 }
 
+                var existingLevel = await AdminLevelOfProfileAsync(model.OperatorProfileName);
+
+                if (existingLevel.HasValue && existingLevel.Value > _operatorRights.AdminLevel)
+                {
+                    var error = _liquidLocalizer[Localize.Exception_Store_IncorrectAdministrationLevel, recordType => Localize.Operator, param => new { uniqueKey = username, target = existingLevel.Value, current = _operatorRights.AdminLevel }];
+
+                    return new StoreResult<Operator>(StoreOperationResult.Exception, error);
+                }
+
                 _context.Remove(model);
                 _ = await _context.SaveChangesAsync();
 
@@ -413,6 +422,15 @@ namespace Flex.API.Stores
                     return new StoreResult<Operator>(StoreOperationResult.Invalid, error);
                 }
 
+                var existingLevel = await AdminLevelOfProfileAsync(current.OperatorProfileName);
+
+                if (existingLevel.HasValue && existingLevel.Value > _operatorRights.AdminLevel)
+                {
+                    var error = _liquidLocalizer[Localize.Exception_Store_IncorrectAdministrationLevel, recordType => Localize.Operator, param => new { user, target = existingLevel.Value, current = _operatorRights.AdminLevel }];
+
+                    return new StoreResult<Operator>(StoreOperationResult.Exception, error);
+                }
+
                 // The input is mapped onto the tracked entity rather than a new instance, so
                 // change tracking can see which columns differ.
                 var model = _mapper.Map(user, current);
@@ -452,6 +470,16 @@ namespace Flex.API.Stores
 
                 return new StoreResult<Operator>(StoreOperationResult.Failed, error);
             }
+        }
+
+        private async Task<int?> AdminLevelOfProfileAsync(string profileName)
+        {
+            var existing = _mapper.Map<OperatorProfile>(await _context.DRARAVANOperatorProfiles.Where(p => p.OperatorProfileName == profileName).FirstOrDefaultAsync());
+
+            if (existing?.AdminLevel is null)
+                return null;
+
+            return (int)existing.AdminLevel.Value;
         }
     }
 }
