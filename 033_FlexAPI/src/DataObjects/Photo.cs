@@ -68,6 +68,5 @@ public class Photo
     /// <summary>A file whose picture replaces the stored one.</summary>
     public string Path { get; set; }
 
-    /// <summary>The user id of the cardholder whose other photos lose their default flag.</summary>
     public int? FkDetails { get; set; }
 }

@@ -431,9 +431,9 @@ public class PhotoStore : IPhotoStore
         }
 
         var person = await _context.Personnel.FirstOrDefaultAsync(p => p.UserID == existing.UserID);
-        // These photos are looked up by photo.FkDetails, not by existing.UserID, so the clearing
-        // of default flags applies to whatever user that field names.
-        var photos = await _context.Photos.Where(p => p.UserID == photo.FkDetails).ToListAsync();
+        // These photos are looked up by existing.UserID, so the clearing of default flags applies
+        // to the owner of the updated photo.
+        var photos = await _context.Photos.Where(p => p.UserID == existing.UserID).ToListAsync();
 
         // This tests the rewritten photo.Flags and not the incoming one. A request carrying only
         // Signature (4) or Biometric (8) leaves bit 0 clear, while Default (3) sets it. A value of
