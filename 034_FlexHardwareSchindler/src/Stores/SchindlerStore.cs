@@ -201,20 +201,34 @@ namespace Flex.Hardware.Schindler.Stores
                 else
                 {
                     // Any difference in these fields counts as a change. A StartDate or StopDate
-                    // difference of even a fraction of a minute gives a nonzero TotalMinutes and
-                    // triggers a resync. Both dates are read through .Value.
+                    // difference of even a fraction of a minute triggers a resync. A date that is
+                    // set on only one side also counts as a change.
                     var cardUpdated = schindlerCard.Active != keyCard.Active
                                       || schindlerCard.FacilityCode != keyCard.FacilityCode
                                       || schindlerCard.KeyNumber != Convert.ToInt64(keyCard.KeyNumber)
                                       || schindlerCard.UserId != keyCard.UserID
                                       || schindlerCard.CredentialFormat != keyCard.CredentialFormat
-                                      || Math.Abs((schindlerCard.StartDate.Value - keyCard.StartDate.Value).TotalMinutes) > 0
-                                      || Math.Abs((schindlerCard.StopDate.Value - keyCard.StopDate.Value).TotalMinutes) > 0;
+                                      || schindlerCard.StartDate != keyCard.StartDate
+                                      || schindlerCard.StopDate != keyCard.StopDate;
 
                     needsResync = cardUpdated;
 
+                    // The tracked card is updated in place, as the Keycard map would fill it; its
+                    // key (KeyCardId, UserId), navigations and CreateDate stay as stored.
                     if (needsResync)
-                        schindlerCard = _mapper.Map<SchindlerCard>(keyCard);
+                    {
+                        schindlerCard.Status = keyCard.Active ? 1 : 0;
+                        schindlerCard.Active = keyCard.Active;
+                        schindlerCard.KeyNumber = Convert.ToInt64(keyCard.KeyNumber);
+                        schindlerCard.FacilityCode = keyCard.FacilityCode;
+                        schindlerCard.CredentialFormat = keyCard.CredentialFormat;
+                        schindlerCard.StartDate = keyCard.StartDate;
+                        schindlerCard.StopDate = keyCard.StopDate;
+                        schindlerCard.LastName = keyCard.Personnel?.LastName;
+                        schindlerCard.FirstName = keyCard.Personnel?.FirstName;
+                        schindlerCard.Department = keyCard.Personnel?.Department;
+                        schindlerCard.LastUpdateDate = DateTime.Now;
+                    }
                 }
 
                 // This first save persists the card before the profile list is replaced.
