@@ -137,6 +137,7 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                 // child needs its parent resolved too.
                 IEnumerable<Guid> selectItems = (from i in items
                                                  where allItems.ContainsKey(toKeyTuple((i.UniqueKey, i.UniqueKey != i.ParentKey ? i.ParentKey : null))) &&
+                                                     allItems[toKeyTuple((i.UniqueKey, i.ParentKey))] is not null && allItems[toKeyTuple((i.ParentKey, null))] is not null &&
                                                      toKeyTuple((allItems[toKeyTuple((i.UniqueKey, i.ParentKey))].Site, allItems[toKeyTuple((i.UniqueKey, i.ParentKey))].Controller))
                                                      == toKeyTuple((allItems[toKeyTuple((i.ParentKey, null))].Site, allItems[toKeyTuple((i.ParentKey, null))].Controller))
                                                  select i.UniqueKey).ToList();
@@ -158,9 +159,8 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                 }
 
                 var accessLevelGroupUniqueKeys = createdAccessLevelGroups.Select(x => x.UniqueKey).ToArray();
-                // Links are made for every item not marked IsDed, including items that failed the
-                // site/controller check above.
-                var doorKeys = items.Where(i => !i.IsDed).Select(i => i.UniqueKey).ToArray();
+                // Links are made for every selected item not marked IsDed.
+                var doorKeys = items.Where(i => !i.IsDed && selectItems.Contains(i.UniqueKey)).Select(i => i.UniqueKey).ToArray();
                 var link = _mapper.Map<Flex.EntityFrameworkCore.AccessLevelGroup>(accessLevelGroup);
                 // Doors are linked in batches of 5000 keys. Each batch assigns
                 // link.TKELevelFloorGroup again and then saves.
@@ -197,8 +197,9 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                 if (accesslevelGroup.UniqueKey == Guid.Empty) return null;
                 AccessLevelGroup accesslevelGroupTEMP = await GetAccessLevelGroupByKey(accesslevelGroup.UniqueKey, SecurityLevelMask.None);
                 accesslevelGroup.IsEditable = accesslevelGroupTEMP?.IsEditable ?? true;
-                // Reading Hardware throws NullReferenceException when the group lookup returned
-                // null, for example when the key exists but lies outside the approved scopes.
+                // A group the lookup cannot return, for example one outside the approved scopes,
+                // yields null in the same way as an empty key.
+                if (accesslevelGroupTEMP is null) return null;
                 accesslevelGroupTEMP.Hardware = getAccessLevelGroupHardwareMask(items);
 
                 // in order to correctly handle kiosk and floor level permissions, we need to get all
@@ -228,10 +229,10 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                 var kioskItemKeys = items.Where(i => i.UniqueKey == i.ParentKey || floorGroupKeys.Contains((i.UniqueKey, i.ParentKey))).ToArray();
 
                 // Non-kiosk items are queried in chunks of QueryChunkSize so that each IN-list
-                // stays bounded. The chunks run concurrently through Task.WhenAll, and the results
+                // stays bounded. The chunks run one after another, and the results
                 // are then flattened and marked IsDed.
-                var allItems = (await Task.WhenAll(Chunk(items.Where(i => !kioskItemKeys.Contains(i)).ToArray(), QueryChunkSize)
-                    .Select(chunk => _dbContext.AccessLevelGroupItem
+                var allItems = (await runInSequence(Chunk(items.Where(i => !kioskItemKeys.Contains(i)).ToArray(), QueryChunkSize),
+                    chunk => _dbContext.AccessLevelGroupItem
                         .Where(i => chunk.Contains(new AccessLevelGroupAddItem
                         {
                             UniqueKey = i.UniqueKey,
@@ -246,7 +247,7 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                             ParentKey = i.ParentKey == null ? Guid.Empty : i.ParentKey
                         })
                         .AsNoTracking()
-                        .ToArrayAsync()))
+                        .ToArrayAsync())
                     .SelectMany(a => a))
                     .Select(i => new MapItem
                     {
@@ -484,9 +485,9 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                     })
                     .ToArrayAsync();
 
-                // Replaces the link's floor-group collection with this batch's kiosk rows followed
-                // by its floor rows.
-                link.TKELevelFloorGroup = doorLevel.Concat(elevLevel).ToList();
+                // Appends this batch's kiosk rows followed by its floor rows to the link's
+                // floor-group collection.
+                link.TKELevelFloorGroup = (link.TKELevelFloorGroup ?? new List<TKELevelFloorGroup>()).Concat(doorLevel).Concat(elevLevel).ToList();
 
                 await _dbContext.SaveChangesAsync();
             }
@@ -497,6 +498,16 @@ namespace Flex.Hardware.ThyssenKrupp.Services
         }
 
         #region helpers
+        private static async Task<TResult[]> runInSequence<TSource, TResult>(IEnumerable<TSource> sources, Func<TSource, Task<TResult>> run)
+        {
+            var results = new List<TResult>();
+            foreach (var source in sources)
+            {
+                results.Add(await run(source));
+            }
+            return results.ToArray();
+        }
+
         private async Task updateSevRequestBitInAffectedHardware(EntityEntry[] entries)
         {
             foreach (var entry in entries)
@@ -765,7 +776,7 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                         {
                             UniqueKey = (bool)i.IsDed ? i.DoorKey : (Guid)i.FloorGroupKey,
                             ParentKey = (i.IsDed == true) ? (Guid)i.DoorKey : ((Guid?)null)
-                        })) is null)
+                        })) is not null)
                     {
                         Flex.EntityFrameworkCore.AccessLevelGroup link = await _dbContext.AccessLevelGroup.FirstOrDefaultAsync(item => item.AccessLevelGroupID == Convert.ToInt32(accessLevelGroup));
                         Guid[] doorKeys =
@@ -906,6 +917,7 @@ namespace Flex.Hardware.ThyssenKrupp.Services
                     {
                         AdRoleId = roleIds.ElementAt(0),
                         AccessLevelGroupId = Convert.ToInt32(num),
+                        AccessLevelGroupKey = _dbContext.AccessLevelGroup.Where(item => item.AccessLevelGroupID == num).Select(item => item.AccessLevelGroupKey).FirstOrDefault(),
                         Scope = scope,
                         Access = Access.Deny,
                         SecurityLevelMask = SecurityLevelMask.None
