@@ -129,6 +129,8 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                     }
                 }
 
+                await _relayModule.CommunicateAsync(globalConfigRequest);
+
                 // A null reply is only logged; the push message below is written either way.
                 GenericPassThroughReply? imageConfigReply = await _relayModule.CommunicateAsync(imageConfigRequest);
 
