@@ -77,7 +77,7 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
                                                            Description = kiosk.Description,
                                                            AdditionalData = new()
                                                            {
-                                                               {"FloorGroupKey", floorGroups.Contains(floor.UniqueKey) ? floor.UniqueKey : Guid.Empty},
+                                                               {"FloorGroupKey", floorGroups.Contains(floor.FloorKey) ? floor.FloorKey : Guid.Empty},
                                                                {"FloorGroupDescription", floor.Floor.Description ?? ""}
                                                            }
                                                        }).Where(p => items.Contains(p.UniqueKey))
@@ -105,7 +105,7 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
             // floor group is not in this table reports Guid.Empty as its key.
             var floorGroups = await _context.TKEFloorGroups.Select(x => x.UniqueKey).ToArrayAsync();
             var groups = from level in _context.TKEKioskAccessLevels.Where(p => p.AccessLevelKey == accessLevelGroupKey)
-                join kiosk in _context.TKEKiosks.Take(Globals.MaxRecords) on level.KioskKey equals kiosk.UniqueKey
+                join kiosk in _context.TKEKiosks on level.KioskKey equals kiosk.UniqueKey
                 select new AccessLevelGroupItem
                 {
                     UniqueKey = kiosk.UniqueKey,
@@ -117,7 +117,7 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
                         {"FloorGroupDescription", level.FloorGroup!.Description ?? string.Empty}
                     }
                 };
-            var values = await groups.ToArrayAsync();
+            var values = await groups.Take(Globals.MaxRecords).ToArrayAsync();
             _logger.LogArray(Level.Debug,"Items", values);
             return values;
         }
@@ -257,7 +257,7 @@ public class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
                                        kiosk.Description);
                 var _allKiosks = await allKiosks.ToArrayAsync();
 
-                _mercuryService.Delete(items);
+                await _mercuryService.Delete(items);
                 await transaction.CommitAsync();
                 await audit.SaveChangesAsync();
 
