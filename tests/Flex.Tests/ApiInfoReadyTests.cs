@@ -55,4 +55,25 @@ public class ApiInfoReadyTests(ApiHosts hosts)
             await hosts.Execute("""DELETE FROM dbo."Transactions" WHERE "HdwUniqueKey" = @door""", ("door", door));
         }
     }
+
+    [Fact]
+    public async Task TraceHistoryOfMoreEventsThanItsCapStartsWithTheNewest()
+    {
+        var door = Guid.NewGuid();
+        await hosts.Execute("""
+            INSERT INTO dbo."Transactions" ("EventDateTime", "Site", "Controller", "Subcontroller", "RDR_PTNumber", "EventTypeIndex", "TenantID", "AntipassbackZone",
+                "DistributionMask", "ElevatorID", "Display", "SrcSystem", "HdwUniqueKey", "PointType", "PackedAddress", "LastName")
+            SELECT LOCALTIMESTAMP - make_interval(days => 1, mins => n), 1, 1, 0, 0, 1, 0, 0, 0, 0, true, 0, @door, 9, 0, 'Older' FROM generate_series(1, 200) n
+            UNION ALL SELECT LOCALTIMESTAMP, 1, 1, 0, 0, 1, 0, 0, 0, 0, true, 0, @door, 9, 0, 'Newest';
+            """, ("door", door));
+        try
+        {
+            var first = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/infoready/trace?uniqueKey={door}&pageSize=1"));
+            Assert.Equal("Newest", Assert.Single(first.EnumerateArray()).GetProperty("lastName").GetString());
+        }
+        finally
+        {
+            await hosts.Execute("""DELETE FROM dbo."Transactions" WHERE "HdwUniqueKey" = @door""", ("door", door));
+        }
+    }
 }
