@@ -226,6 +226,33 @@ public class ElevatorVendorTests(ApiHosts hosts)
         }
     }
 
+    /// <summary>
+    /// A credential changed after its first Schindler update (here its facility code) is written to
+    /// its Schindler card on the next update.
+    /// </summary>
+    [Fact]
+    public async Task SchindlerCardTakesTheCredentialsChangeOnTheNextUpdate()
+    {
+        var api = await _api;
+        var interfaceId = Random.Shared.Next(100_000, 900_000);
+        await hosts.Execute("""INSERT INTO dbo."Schindler.Settings" ("InterfaceID", "Name", "IPAddress", "Port", "DefaultMasterGroup") VALUES (@id, 'Annex', '127.0.0.1', 6050, 4)""", ("id", interfaceId));
+        try
+        {
+            var (key, keycard) = await CredentialAsync();
+            var profile = new[] { new { interfaceId, masterGroup = 4, profileName = "Staff", status = 1 } };
+            await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/schindler", profile));
+            await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}", new { cardNumber = (ulong)Random.Shared.NextInt64(1_000_000, 999_999_999), facilityCode = 34, cardType = 1 }));
+
+            await ApiHosts.Data(await api.PutAsJsonAsync($"/api/v2/credential/{key}/schindler", profile));
+            // The card row keeps its creation date (the keycard has none of its own).
+            Assert.Equal(34, await ScalarAsync<int>("""SELECT "FacilityCode" FROM dbo."Schindler.Cards" WHERE "KeyCardId" = @id AND "CreateDate" > '2000-01-01'""", keycard));
+        }
+        finally
+        {
+            await hosts.Execute("""DELETE FROM dbo."Schindler.Settings" WHERE "InterfaceID" = @id""", ("id", interfaceId));
+        }
+    }
+
     /// <summary>The vendors' preprocessors refuse a profile of a credential that is missing or of the empty key.</summary>
     [Theory]
     [InlineData("otis", "00000000-0000-0000-0000-000000000000", "A credential record must not be null or empty.")]
