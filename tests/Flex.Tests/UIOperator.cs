@@ -16,21 +16,25 @@ namespace Flex.Tests;
 public sealed class UIOperator : IAsyncDisposable
 {
     readonly ApiHosts _hosts;
-    readonly string _profile = "ui-" + Guid.NewGuid().ToString("N")[..12];
 
     UIOperator(ApiHosts hosts) => _hosts = hosts;
 
     public HttpClient Client { get; private set; }
 
-    public static async Task<UIOperator> SignInAsync(ApiHosts hosts)
+    public string Profile { get; } = "ui-" + Guid.NewGuid().ToString("N")[..12];
+
+    public string Name { get; } = "ui-" + Guid.NewGuid().ToString("N")[..10];
+
+    /// <summary>The profile's stored administration level: 1 is the top one, as the run's operator has.</summary>
+    public static async Task<UIOperator> SignInAsync(ApiHosts hosts, int adminLevel = 1)
     {
         var result = new UIOperator(hosts);
-        var (name, password) = ("ui-" + Guid.NewGuid().ToString("N")[..10], "Flex-Test-1");
+        var (name, password) = (result.Name, "Flex-Test-1");
         await hosts.Execute("""
-            INSERT INTO dbo."DRARAVANOperatorProfiles" ("OperatorProfileName", "OperatorRights", "OperatorAdminLevel") VALUES (@profile, @rights, 1);
+            INSERT INTO dbo."DRARAVANOperatorProfiles" ("OperatorProfileName", "OperatorRights", "OperatorAdminLevel") VALUES (@profile, @rights, @level);
             INSERT INTO dbo."DRARAVANOperators" ("UniqueKey", "OperatorUserName", "OperatorProfileName", "OperatorPassword", "OperatorFileCheck", "OperatorEnabled")
             VALUES (gen_random_uuid(), @name, @profile, @password, false, 1);
-            """, ("profile", result._profile), ("rights", Enumerable.Repeat((byte)0xFF, 32).ToArray()), ("name", name), ("password", "OE3" + OOFile.DraravanStringEncrypt(password)));
+            """, ("profile", result.Profile), ("rights", Enumerable.Repeat((byte)0xFF, 32).ToArray()), ("level", adminLevel), ("name", name), ("password", "OE3" + OOFile.DraravanStringEncrypt(password)));
         var authority = hosts.Services.GetRequiredService<IConfiguration>()["authority:url"];
         var token = await new HttpClient().PostAsync($"{authority}/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
         {
@@ -45,5 +49,5 @@ public sealed class UIOperator : IAsyncDisposable
         DELETE FROM dbo."FlexV2.Dashboard" WHERE "OperatorKey" IN (SELECT "UniqueKey" FROM dbo."DRARAVANOperators" WHERE "OperatorProfileName" = @profile);
         DELETE FROM dbo."DRARAVANOperators" WHERE "OperatorProfileName" = @profile;
         DELETE FROM dbo."DRARAVANOperatorProfiles" WHERE "OperatorProfileName" = @profile;
-        """, ("profile", _profile));
+        """, ("profile", Profile));
 }
