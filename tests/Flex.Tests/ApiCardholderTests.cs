@@ -67,4 +67,25 @@ public class ApiCardholderTests(ApiHosts hosts)
         await ApiHosts.Data(await hosts.Api.SendAsync(new HttpRequestMessage(HttpMethod.Delete, $"/api/v2/cardholder/{key}/groups") { Content = JsonContent.Create(new[] { group }) }));
         Assert.Equal(0, await MembersAsync());
     }
+
+    [Fact]
+    public async Task PhotoMadeDefaultTakesTheDefaultFromTheCardholdersOtherPhoto()
+    {
+        var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Dora", lastName = "Default" })))
+            .GetProperty("uniqueKey").GetGuid();
+        for (var i = 0; i < 2; i++)
+        {
+            var picture = new ByteArrayContent(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Database", "photo.png")));
+            picture.Headers.ContentType = new MediaTypeHeaderValue("image/png");
+            await ApiHosts.Data(await hosts.Api.PostAsync($"/api/v2/cardholder/{key}/upload", new MultipartFormDataContent { { picture, "file", "photo.png" } }));
+        }
+        async Task<Dictionary<Guid, bool>> DefaultsAsync() => (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}/photos"))).EnumerateArray()
+            .ToDictionary(p => p.GetProperty("uniqueKey").GetGuid(), p => p.GetProperty("default").GetBoolean());
+        var first = Assert.Single(await DefaultsAsync(), p => !p.Value).Key;
+
+        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/photo/{first}", new { flags = 1 }));
+        var defaults = await DefaultsAsync();
+        Assert.True(defaults[first]);
+        Assert.Single(defaults, p => p.Value);
+    }
 }
