@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Xunit;
@@ -32,5 +33,13 @@ public class ApiSettingsTests(ApiHosts hosts)
 
         // Back to the default, which removes the stored row.
         await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/settings", new { newCredential = new { defaultFacilityCode = 0 } }));
+    }
+
+    [Fact]
+    public async Task AStationSettingSentWithoutAStationIsNotReportedAsSaved()
+    {
+        // With no station the new row has no station name, which the table refuses.
+        var sent = await hosts.Api.PostAsJsonAsync("/api/v2/settings", new { station = new { debug = new { fileName = "Cap" + Guid.NewGuid().ToString("N")[..8] } } });
+        Assert.Equal(HttpStatusCode.BadRequest, sent.StatusCode);
     }
 }
