@@ -88,4 +88,39 @@ public class ApiCardholderTests(ApiHosts hosts)
         Assert.True(defaults[first]);
         Assert.Single(defaults, p => p.Value);
     }
+
+    [Fact]
+    public async Task CardholderTypeIsStoredOnAddAndEditAndKeptByAnEditWithoutIt()
+    {
+        var lastName = "Ty" + Guid.NewGuid().ToString("N")[..10];
+        var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Cora", lastName, cardholderType = 4 })))
+            .GetProperty("uniqueKey").GetGuid();
+        Assert.Equal(4, (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}"))).GetProperty("cardholderType").GetInt32());
+
+        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/cardholder/{key}", new { uniqueKey = key, firstName = "Cora", lastName, cardholderType = 5 }));
+        Assert.Equal(5, (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}"))).GetProperty("cardholderType").GetInt32());
+
+        // An edit that sends no type keeps the stored one.
+        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/cardholder/{key}", new { uniqueKey = key, firstName = "Cora", lastName, title = "Dr" }));
+        Assert.Equal(5, (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}"))).GetProperty("cardholderType").GetInt32());
+    }
+
+    [Fact]
+    public async Task BulkAccessLevelsWithOnlyStandardLevelsAreApplied()
+    {
+        var level = Random.Shared.Next(100_000, 900_000);
+        var levelKey = Guid.NewGuid();
+        await hosts.Execute("""
+            INSERT INTO dbo."AccessLevelDescriptions" ("Site", "SSP", "SSPAccessLevel", "Description", "AccessLevelID", "LevelStatus", "UniqueKey")
+            VALUES (1, 1, @level, 'Bulk', @level, 0, @key);
+            """, ("level", level), ("key", levelKey));
+        var holder = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Bo", lastName = "Bulk" })))
+            .GetProperty("uniqueKey").GetGuid();
+        var credential = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential",
+            new { cardNumber = (ulong)level, facilityCode = 10, cardType = 1 }))).GetProperty("uniqueKey").GetGuid();
+
+        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/cardholder/{holder}/accesslevels/bulk", new { accessLevels = new[] { levelKey } }));
+        var levels = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{credential}/accesslevels"));
+        Assert.Equal("Bulk", Assert.Single(levels.GetProperty("credentialAccessLevels").EnumerateArray()).GetProperty("description").GetString());
+    }
 }
