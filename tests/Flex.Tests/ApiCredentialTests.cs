@@ -40,4 +40,25 @@ public class ApiCredentialTests(ApiHosts hosts)
 
         await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}", card));
     }
+
+    [Fact]
+    public async Task CredentialWithAHighTriggerCodeAndALetteredGsaCredentialIsReadBack()
+    {
+        await hosts.Execute("""INSERT INTO dbo."TriggerCodes" ("TriggerID", "Site", "SSP", "Description") VALUES (200, 1, 1, 'High') ON CONFLICT DO NOTHING""");
+        var holder = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Tig", lastName = "Trigger" })))
+            .GetProperty("uniqueKey").GetGuid();
+        var number = (ulong)Random.Shared.Next(100_000, 900_000);
+        // Trigger code 4 of 200 sets the sign bit of the packed int; the GSA credential's leading groups are not digits.
+        var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential", new
+        {
+            cardNumber = number, facilityCode = 10, cardType = 1, triggerCode1 = 200, triggerCode2 = 0, triggerCode3 = 0, triggerCode4 = 200, gsaCredential = "ABCDEFGHIJKLMNOPQRSTUVWXYZ012345"
+        }))).GetProperty("uniqueKey").GetGuid();
+
+        var read = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}"));
+        Assert.Equal(number, read.GetProperty("cardNumber").GetUInt64());
+        Assert.Equal(200, read.GetProperty("triggerCode1").GetInt32());
+        Assert.Equal(0, read.GetProperty("triggerCode2").GetInt32());
+        Assert.Equal(0, read.GetProperty("triggerCode3").GetInt32());
+        Assert.Equal(200, read.GetProperty("triggerCode4").GetInt32());
+    }
 }
