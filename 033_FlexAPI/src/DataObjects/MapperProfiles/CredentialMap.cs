@@ -65,11 +65,7 @@ namespace Flex.API.DataObjects.MapperProfiles
                 .ForMember(p => p.TriggerCode5, m => m.MapFrom(p => (p.Site & 0xFF)))
                 .ForMember(p => p.TriggerCode6, m => m.MapFrom(p => (p.Site / (256)) & 0xFF))
                 .ForMember(p => p.TriggerCode7, m => m.MapFrom(p => (p.Site / (256 * 256)) & 0xFF))
-                .ForMember(p => p.CardNumber, m =>
-                    m.MapFrom(p => !string.IsNullOrEmpty(p.CardNumber) && p.CardNumber.Length == 32 && IsNumericCardPrefix(p.CardNumber) ?
-                        (Convert.ToUInt64(p.CardNumber.Substring(0,4))) * 10000000000L + 
-                        (Convert.ToUInt64(p.CardNumber.Substring(4,4))) * 1000000 +
-                        (Convert.ToUInt64(p.CardNumber.Substring(8,6))) : p.KeyNumber))
+                .ForMember(p => p.CardNumber, m => m.MapFrom(p => GsaKeyNumber(p.CardNumber) ?? p.KeyNumber))
                 .ForMember(p => p.CardType, m => m.MapFrom(p => p.Cardtype))
                 .ForMember(p => p.LastAccessLocation, m => m.Ignore())
                 .ForMember(p => p.AlwaysDownload, m => m.MapFrom(p => (p.Flags & 1048576) == 1048576))
@@ -124,18 +120,9 @@ namespace Flex.API.DataObjects.MapperProfiles
                     // KeyNumber is taken from the 32-character GsaCredential when its leading 14
                     // characters parse as digits. In every other case the request's CardNumber is
                     // used.
-                    ulong high, low, custom;
-
-
-                    // The digit groups are 4, 4 and 6 characters long and are joined as decimal
-                    // digits. For example, "1234" + "5678" + "901234" gives 1234*10^10 + 5678*10^6
-                    // + 901234 = 12345678901234. Using TryParse means a non-numeric prefix falls
-                    // through to CardNumber instead of throwing.
-                    if (!string.IsNullOrEmpty(source.GsaCredential) && source.GsaCredential.Length == 32
-                        && ulong.TryParse(source.GsaCredential.Substring(0, 4), out high)
-                        && ulong.TryParse(source.GsaCredential.Substring(4, 4), out low)
-                        && ulong.TryParse(source.GsaCredential.Substring(8, 6), out custom))
-                        return high * 10000000000L + low * 1000000 + custom;
+                    var gsaKeyNumber = GsaKeyNumber(source.GsaCredential);
+                    if (gsaKeyNumber.HasValue)
+                        return gsaKeyNumber;
                     // A non-empty string of the wrong length also ends at CardNumber, the same as
                     // the final return. When CardNumber is null, that null is returned.
                     if (!string.IsNullOrEmpty(source.GsaCredential) && source.GsaCredential.Length != 32)
@@ -249,11 +236,7 @@ namespace Flex.API.DataObjects.MapperProfiles
                 .ForMember(p => p.TriggerCode5, m => m.MapFrom(p => (p.Site & 0xFF)))
                 .ForMember(p => p.TriggerCode6, m => m.MapFrom(p => (p.Site / (256)) & 0xFF))
                 .ForMember(p => p.TriggerCode7, m => m.MapFrom(p => (p.Site / (256 * 256)) & 0xFF))
-                .ForMember(p => p.CardNumber, m =>
-                    m.MapFrom(p => !string.IsNullOrEmpty(p.CardNumber) && p.CardNumber.Length == 32 && IsNumericCardPrefix(p.CardNumber) ?
-                        (Convert.ToUInt64(p.CardNumber.Substring(0, 4))) * 10000000000L +
-                        (Convert.ToUInt64(p.CardNumber.Substring(4, 4))) * 1000000 +
-                        (Convert.ToUInt64(p.CardNumber.Substring(8, 6))) : p.KeyNumber))
+                .ForMember(p => p.CardNumber, m => m.MapFrom(p => GsaKeyNumber(p.CardNumber) ?? p.KeyNumber))
                 .ForMember(p => p.CardType, m => m.MapFrom(p => p.Cardtype))
                 .ForMember(p => p.LastAccessLocation, m => m.Ignore())
                 .ForMember(p => p.AlwaysDownload, m => m.MapFrom(p => (p.Flags & 1048576) == 1048576))
@@ -270,11 +253,21 @@ namespace Flex.API.DataObjects.MapperProfiles
             }
             return long.Parse(i);
         }
-        private static bool IsNumericCardPrefix(string cardNumber)
+
+        /// <summary>
+        /// The key number of a 32-character GSA credential, or null. The digit groups are 4, 4 and
+        /// 6 characters long and are joined as decimal digits. For example, "1234" + "5678" +
+        /// "901234" gives 1234*10^10 + 5678*10^6 + 901234 = 12345678901234. Using TryParse means a
+        /// non-numeric prefix gives null instead of throwing.
+        /// </summary>
+        private static ulong? GsaKeyNumber(string gsaCredential)
         {
-            return ulong.TryParse(cardNumber.Substring(0, 4), out _)
-                && ulong.TryParse(cardNumber.Substring(4, 4), out _)
-                && ulong.TryParse(cardNumber.Substring(8, 6), out _);
+            if (gsaCredential?.Length == 32
+                && ulong.TryParse(gsaCredential.Substring(0, 4), out var high)
+                && ulong.TryParse(gsaCredential.Substring(4, 4), out var low)
+                && ulong.TryParse(gsaCredential.Substring(8, 6), out var custom))
+                return high * 10000000000L + low * 1000000 + custom;
+            return null;
         }
     }
 }
