@@ -108,16 +108,7 @@ public class ApiCardholderTests(ApiHosts hosts)
     [Fact]
     public async Task BulkAccessLevelsWithOnlyStandardLevelsAreApplied()
     {
-        var level = Random.Shared.Next(100_000, 900_000);
-        var levelKey = Guid.NewGuid();
-        await hosts.Execute("""
-            INSERT INTO dbo."AccessLevelDescriptions" ("Site", "SSP", "SSPAccessLevel", "Description", "AccessLevelID", "LevelStatus", "UniqueKey")
-            VALUES (1, 1, @level, 'Bulk', @level, 0, @key);
-            """, ("level", level), ("key", levelKey));
-        var holder = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Bo", lastName = "Bulk" })))
-            .GetProperty("uniqueKey").GetGuid();
-        var credential = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential",
-            new { cardNumber = (ulong)level, facilityCode = 10, cardType = 1 }))).GetProperty("uniqueKey").GetGuid();
+        var (_, levelKey, holder, credential) = await hosts.CredentialAndAccessLevelAsync("Bulk", "Bo", "Bulk");
 
         await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/cardholder/{holder}/accesslevels/bulk", new { accessLevels = new[] { levelKey } }));
         var levels = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{credential}/accesslevels"));

@@ -9,18 +9,8 @@ public class ApiCredentialTests(ApiHosts hosts)
     [Fact]
     public async Task CredentialIsAddedToACardholderAndGetsAnAccessLevel()
     {
-        var level = Random.Shared.Next(100_000, 900_000);
-        var levelKey = Guid.NewGuid();
-        await hosts.Execute("""
-            INSERT INTO dbo."AccessLevelDescriptions" ("Site", "SSP", "SSPAccessLevel", "Description", "AccessLevelID", "LevelStatus", "UniqueKey")
-            VALUES (1, 1, @level, 'Lobby', @level, 0, @key);
-            """, ("level", level), ("key", levelKey));
-        var holder = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Cy", lastName = "Card" })))
-            .GetProperty("uniqueKey").GetGuid();
-
-        var credential = await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential",
-            new { cardNumber = (ulong)level, facilityCode = 10, cardType = 1 }));
-        var key = credential.GetProperty("uniqueKey").GetGuid();
+        // The credential is added to the cardholder through the API, its card number the level's.
+        var (level, levelKey, _, key) = await hosts.CredentialAndAccessLevelAsync("Lobby", "Cy", "Card");
         Assert.Equal((ulong)level, (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}"))).GetProperty("cardNumber").GetUInt64());
 
         await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}/accesslevels", new[] { levelKey }));

@@ -109,6 +109,24 @@ public sealed class ApiHosts : IAsyncLifetime
         }).Build();
     }
 
+    /// <summary>
+    /// An access level of site 1 (its id and SSP level a random number, with this description) and a
+    /// cardholder with a credential whose card number is that number.
+    /// </summary>
+    public async Task<(int Level, Guid LevelKey, Guid Holder, Guid Credential)> CredentialAndAccessLevelAsync(string description, string firstName, string lastName)
+    {
+        var level = Random.Shared.Next(100_000, 900_000);
+        var levelKey = Guid.NewGuid();
+        await Execute("""
+            INSERT INTO dbo."AccessLevelDescriptions" ("Site", "SSP", "SSPAccessLevel", "Description", "AccessLevelID", "LevelStatus", "UniqueKey")
+            VALUES (1, 1, @level, @description, @level, 0, @key);
+            """, ("level", level), ("description", description), ("key", levelKey));
+        var holder = (await Data(await Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName, lastName }))).GetProperty("uniqueKey").GetGuid();
+        var credential = (await Data(await Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential",
+            new { cardNumber = (ulong)level, facilityCode = 10, cardType = 1 }))).GetProperty("uniqueKey").GetGuid();
+        return (level, levelKey, holder, credential);
+    }
+
     public async Task Execute(string sql, params (string Name, object Value)[] parameters)
     {
         await using var connection = new NpgsqlConnection(ConnectionString);
