@@ -71,7 +71,7 @@ namespace Flex.EntityFrameworkCore
             return self.Join(context.Personnels, k => k.UserID, p => p.UserID, (k, p) => new { k, p })
                            .Where(h => !context.DRARAVANSettings.Any(s => s.StationName == "GLOBALDNA" && s.SettingName == "Uses Segregation")
                             || context.DRARAVANSettings.Any(s => s.StationName == "GLOBALDNA" && s.SettingName == "Uses Segregation" && s.ValueSetting1 == 0)
-                            || context.DRARAVANOperatorTenants.Where(t => t.OperatorProfileName == profileName).Select(t => t.OperatorTenant).Contains((int)h.p.TenantID.Value))
+                            || context.DRARAVANOperatorTenants.Where(t => t.OperatorProfileName == profileName).Select(t => t.OperatorTenant).Contains(h.p.TenantID.Value))
                            .Select(h => h.k);
         }
 
@@ -81,7 +81,7 @@ namespace Flex.EntityFrameworkCore
             return self.Join(context.Personnels, k => k.UserID, p => p.UserID, (k, p) => new { k, p })
                            .Where(h => !context.DRARAVANSettings.Any(s => s.StationName == "GLOBALDNA" && s.SettingName == "Uses Segregation")
                             || context.DRARAVANSettings.Any(s => s.StationName == "GLOBALDNA" && s.SettingName == "Uses Segregation" && s.ValueSetting1 == 0)
-                            || context.DRARAVANOperatorTenants.Where(t => t.OperatorProfileName == profileName).Select(t => t.OperatorTenant).Contains((int)h.p.TenantID.Value))
+                            || context.DRARAVANOperatorTenants.Where(t => t.OperatorProfileName == profileName).Select(t => t.OperatorTenant).Contains(h.p.TenantID.Value))
                            .Select(h => h.k);
         }
 
@@ -118,7 +118,7 @@ namespace Flex.EntityFrameworkCore
         {
             if (string.IsNullOrEmpty(profileName)) return self;
             return self.Join(context.FilterTypes.FromSqlRaw("SELECT * FROM [dbo].[FlexV2_FilterTypes]({0})", profileName),
-                k => (int?)(k.Cardtype > 10 ? 11 : k.Cardtype),
+                k => k.Cardtype > 10 ? 11 : k.Cardtype,
                 fc => fc.Id,
                 (k, fp) => new { k, fc = fp })
                 .Where(fp => fp.fc.Credential)
@@ -129,7 +129,7 @@ namespace Flex.EntityFrameworkCore
         {
             if (string.IsNullOrEmpty(profileName)) return self;
             return self.Join(context.FilterTypes.FromSqlRaw("SELECT * FROM [dbo].[FlexV2_FilterTypes]({0})", profileName),
-                k => (int?)(k.Cardtype > 10 ? 11 : k.Cardtype),
+                k => k.Cardtype > 10 ? 11 : k.Cardtype,
                 fc => fc.Id,
                 (k, fp) => new { k, fc = fp })
                 .Where(fp => fp.fc.Credential)
