@@ -119,8 +119,7 @@ public class DraravanFusionModel : BaseDraravanFusionModel
         var config = _serviceProvider.GetService<IConfiguration>();
         // Opens its own connection from the DefaultConnection configuration entry rather than the
         // context's connection.
-        var result = new SqlConnection(ConnectionString.Build(config!, "DefaultConnection", ""));
-        return result;
+        return new SqlConnection(ConnectionString.Build(config!, "DefaultConnection", ""));
     }
 
     private static void ReleaseConnection(ref SqlConnection? connection)
