@@ -211,43 +211,33 @@ namespace Flex.UI.Controllers
 
             // The link names the Search action with the original field and criteria, so next and
             // previous pages are run through the same rights filter again.
-            var results = await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
-
-            return results;
+            return await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
         }
         private async Task<IPagedResult> FullNameSearch(string field, string search, Guid groupId, int companyId, int tenantId, bool inverse, int? page, int? pageSize)
         {
             var query = await _cardholderStore.SearchByFullnameAsync(search, null, groupId, companyId, tenantId, inverse);
 
-            var results = await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
-
-            return results;
+            return await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
         }
         private async Task<IPagedResult> FirstNameSearch(string field, string search, Guid groupId, int companyId, int tenantId, bool inverse, int? page, int? pageSize)
         {
             var query = await _cardholderStore.SearchByFirstNameAsync(search, null, groupId, companyId, tenantId, inverse);
 
-            var results = await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
-
-            return results;
+            return await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
         }
         [NonAction]
         public async Task<IPagedResult> LastNameSearch(string field, string search, Guid groupId, int companyId, int tenantId, bool inverse, int? page, int? pageSize)
         {
             var query = await _cardholderStore.SearchByLastNameAsync(search, null, groupId, companyId, tenantId, inverse);
 
-            var results = await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
-
-            return results;
+            return await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
         }
 
         private async Task<IPagedResult> LocationSearch(string field, string search, Guid groupId, int companyId, int tenantId, bool inverse, int? page, int? pageSize)
         {
             var query = await _cardholderStore.SearchByLocationAsync(search, null, groupId, companyId, tenantId, inverse);
 
-            var results = await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
-
-            return results;
+            return await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
         }
 
         private async Task<IPagedResult> CardNumberSearch(string field, string search, Guid groupId, int companyId, int tenantId, bool inverse, int? page, int? pageSize)
@@ -255,9 +245,7 @@ namespace Flex.UI.Controllers
             // Unlike the other store calls, this one passes tenantId before companyId.
             var query = await _cardholderStore.SearchByCardNumberAsync(search, null, groupId, tenantId, companyId, inverse);
 
-            var results = await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
-
-            return results;
+            return await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
         }
 
         private async Task<IPagedResult> ExpirationSearch(string field, string search, Guid groupId, int companyId, int tenantId, bool inverse, int? page, int? pageSize)
@@ -272,9 +260,7 @@ namespace Flex.UI.Controllers
 
             var query = await _cardholderStore.SearchByExpirationAsync(searchDate, null, groupId, companyId, tenantId, inverse);
 
-            var results = await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
-
-            return results;
+            return await this.CreatePagedResultsAsync(query, page.Value, pageSize.Value, Url.Action("Search", new { field, search, page, pageSize, groupId, companyId, inverse, tenantId }));
         }
         #endregion
         #region Classes
