@@ -71,7 +71,7 @@ namespace Flex.UI.Controllers
                     {
                         // A key whose audit cannot be looked up yields null and is skipped, so the
                         // list can be shorter than the number of keys.
-                        AuditDetails auditDetails = await AuditDetails((Guid)auditKey);
+                        AuditDetails auditDetails = await AuditDetails(auditKey);
                         if (auditDetails != null)
                         {
                             auditList.Add(auditDetails);
@@ -88,7 +88,7 @@ namespace Flex.UI.Controllers
                     await CreatePagedResultsAsync(query, (int)page, pageSize, Url.Link("hardwareAuditGetPaged", new { }));
                 foreach (Guid auditKey in auditListRaw.Data)
                 {
-                    AuditDetails auditDetails = await AuditDetails((Guid)auditKey);
+                    AuditDetails auditDetails = await AuditDetails(auditKey);
                     if (auditDetails != null)
                     {
                         auditList.Add(auditDetails);
@@ -134,7 +134,7 @@ namespace Flex.UI.Controllers
                     List<Guid> auditListAllRaw = await query.ToListAsync();
                     foreach (Guid auditKey in auditListAllRaw)
                     {
-                        AuditDetails auditDetails = await AuditDetails((Guid)auditKey);
+                        AuditDetails auditDetails = await AuditDetails(auditKey);
                         if (auditDetails != null)
                         {
                             auditList.Add(auditDetails);
@@ -148,7 +148,7 @@ namespace Flex.UI.Controllers
                     await CreatePagedResultsAsync(query, (int)page, pageSize, Url.Link("cardholderAuditGetPaged", new { }));
                 foreach (Guid auditKey in auditListRaw.Data)
                 {
-                    AuditDetails auditDetails = await AuditDetails((Guid)auditKey);
+                    AuditDetails auditDetails = await AuditDetails(auditKey);
                     if (auditDetails != null)
                     {
                         auditList.Add(auditDetails);
@@ -190,7 +190,7 @@ namespace Flex.UI.Controllers
                     List<Guid> auditListAllRaw = await query.ToListAsync();
                     foreach (Guid auditKey in auditListAllRaw)
                     {
-                        AuditDetails auditDetails = await AuditDetails((Guid)auditKey);
+                        AuditDetails auditDetails = await AuditDetails(auditKey);
                         if (auditDetails != null)
                         {
                             auditList.Add(auditDetails);
@@ -204,7 +204,7 @@ namespace Flex.UI.Controllers
                     await CreatePagedResultsAsync(query, (int)page, pageSize, Url.Link("credentialAuditGetPaged", new { }));
                 foreach (Guid auditKey in auditListRaw.Data)
                 {
-                    AuditDetails auditDetails = await AuditDetails((Guid)auditKey);
+                    AuditDetails auditDetails = await AuditDetails(auditKey);
                     if (auditDetails != null)
                     {
                         auditList.Add(auditDetails);
