@@ -109,14 +109,13 @@ namespace Flex.AspNetCore {
 			: Path.Combine(Directory.GetCurrentDirectory(), "config");
 
 		private static IConfiguration ConfigureConfiguration(string[] args) {
-			var config = new ConfigurationBuilder()
+			return new ConfigurationBuilder()
 				.SetBasePath(SettingsFolder)
 				.AddEnvironmentVariables()
 				.AddJsonFile("settings.json")
 				.AddJsonFile("tac.settings.json", true, true)
 				.AddCommandLine(args)
 				.Build();
-			return config;
 		}
 
 		private static IConfiguration GlobalConfiguration(params string[] args) {

@@ -59,9 +59,7 @@ namespace Flex.Reports
                 if (connections.ContainsKey("DefaultConnection"))
                     connectionString = connections["DefaultConnection"];
                 
-                var result = DataSetToSqlDataSourceConverter.ParseConnectionParameters(connectionString);
-
-                return result;
+                return DataSetToSqlDataSourceConverter.ParseConnectionParameters(connectionString);
             }
 
             throw new Exception("The connection string is undefined.");

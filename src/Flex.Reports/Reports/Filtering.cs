@@ -160,12 +160,10 @@ namespace Flex.Reports
 			var options = RetrieveOptions();
 			// Options are read synchronously even when called from AllowedItemsAsync, so the async
 			// path still makes one blocking query the first time.
-			var query = _context.RouteDefinitions
+			return _context.RouteDefinitions
 				.Where(p => (options.Operator == true && p.FilterType == 1 && p.OperatorProfileName == _rightsStore.ProfileName) || (options.TenantsEnabled == true && options.TenantsFiltering == true && p.FilterType == 2 && _context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.OperatorTenant == p.TenantID)))
 				.Join(_context.RoutingTables, p => p.RouteID, p => p.RouteID, (d, t) => t)
 				.Select(p => new FilteredItem { UniqueKey = p.UniqueKey.Value, ObjectType = p.ObjectType ?? 0 });
-
-			return query;
 		}
 	}
 }

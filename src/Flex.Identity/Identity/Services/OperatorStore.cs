@@ -272,14 +272,12 @@ namespace Flex.Identity.Services
 
         public async Task<DRARAVANOperator> FindByIdAsync(string userId, CancellationToken cancellationToken)
         {
-            var byUnique = await FindBySubjectId(userId);
-            return byUnique;
+            return await FindBySubjectId(userId);
         }
 
         public async Task<DRARAVANOperator> FindByNameAsync(string normalizedUserName, CancellationToken cancellationToken)
         {
-            var byNormal = await FindByUsername(normalizedUserName);
-            return byNormal;
+            return await FindByUsername(normalizedUserName);
         }
 
         public Task SetSecurityStampAsync(DRARAVANOperator user, string stamp, CancellationToken cancellationToken)
