@@ -104,26 +104,26 @@ namespace Flex.Controllers
             
             // The target report may be addressed by either key. The same pair is used below to
             // find its sharing rows.
-            var report2 = _context.FlexV2Reports.FirstOrDefault(p => (p.UniqueKey == id.Id) || (p.UniqueKey == id.UniqueKey));
+            var savedReport = _context.FlexV2Reports.FirstOrDefault(p => (p.UniqueKey == id.Id) || (p.UniqueKey == id.UniqueKey));
 
-            if (report2 == null)
+            if (savedReport == null)
             {
                 return Ok();
             }
 
             // Only the owner may change sharing. Anyone else gets a silent success with no change.
-            if (report2.OperatorKey != _rightsStore.UserId)
+            if (savedReport.OperatorKey != _rightsStore.UserId)
             {
                 return Ok();
             }
 
             // Any type other than Shared makes the report private.
-            report2.Shared = (id.Type == DashboardType.Shared);
+            savedReport.Shared = (id.Type == DashboardType.Shared);
 
             // Turning sharing off also drops every per-profile grant, so re-sharing later starts
             // with no profiles. The removal is staged here and committed by the single save below,
             // together with the flag.
-            if (report2.Shared == false)
+            if (savedReport.Shared == false)
             {
                 var sharing = await _context.FlexV2ReportsSharings
                     .Where(p => (p.Report == id.Id) || (p.Report == id.UniqueKey))
@@ -145,10 +145,10 @@ namespace Flex.Controllers
         public async Task<IActionResult> OperatorProfiles()
         {
             // Profile names are returned sorted by name, for use when picking whom to share with.
-            var temp = await _context.DRARAVANOperatorProfiles
+            var profileNames = await _context.DRARAVANOperatorProfiles
                 .OrderBy(p => p.OperatorProfileName).Select(p => p.OperatorProfileName).ToListAsync();
 
-            return Ok(temp);
+            return Ok(profileNames);
         }
 
         [AutoAuthorize]
@@ -349,10 +349,10 @@ namespace Flex.Controllers
                     
                     // The lookup requires ownership, so a non-owner's delete matches nothing and
                     // changes nothing.
-                    var report2 = await _context.FlexV2Reports
+                    var savedReport = await _context.FlexV2Reports
                         .FirstOrDefaultAsync(p => (p.UniqueKey == dashboard.Id) && (p.OperatorKey == _rightsStore.UserId));
 
-                    if (report2 == null)
+                    if (savedReport == null)
                     {
                         return Ok();
                     }
@@ -368,7 +368,7 @@ namespace Flex.Controllers
                         _context.FlexV2ReportsSharings.RemoveRange(sharing);
                     }
                     
-                    _context.FlexV2Reports.Remove(report2);
+                    _context.FlexV2Reports.Remove(savedReport);
                     
                     await _context.SaveChangesAsync();
                 }
