@@ -138,8 +138,8 @@ namespace Flex
 				foreach (string url in listenUrls)
 				{
 					Microsoft.AspNetCore.Server.HttpSys.UrlPrefix urlPrefix = Microsoft.AspNetCore.Server.HttpSys.UrlPrefix.Create(url);
-					var url2 = Microsoft.AspNetCore.Server.HttpSys.UrlPrefix.Create(urlPrefix.Scheme, urlPrefix.Host, urlPrefix.Port, $"{urlPrefix.Path}identity");
-					p.UrlPrefixes.Add(url2);
+					var identityPrefix = Microsoft.AspNetCore.Server.HttpSys.UrlPrefix.Create(urlPrefix.Scheme, urlPrefix.Host, urlPrefix.Port, $"{urlPrefix.Path}identity");
+					p.UrlPrefixes.Add(identityPrefix);
 				}
 			});
 		}
@@ -332,7 +332,7 @@ namespace Flex
 
 			// The schema update runs on a background task. The web host is chained after it with
 			// ContinueWith and starts only when the update succeeds.
-			Task t1 = Task.Factory.StartNew(() =>
+			Task schemaUpdate = Task.Factory.StartNew(() =>
 			{
 				var updater = new Dust
 				{
@@ -345,7 +345,7 @@ namespace Flex
 
 			// The returned task finishes when the host has finished starting, and carries any
 			// update or start error.
-			return t1.ContinueWith(p =>
+			return schemaUpdate.ContinueWith(p =>
 			{
 				p.GetAwaiter().GetResult();
 				return _webHost.StartAsync(_cts.Token);

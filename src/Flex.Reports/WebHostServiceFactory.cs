@@ -157,13 +157,13 @@ namespace Flex {
                 // from the builder's configuration. The "urls" key must be present.
                 IConfiguration config = GlobalConfiguration(false, args);
                 // Several listen addresses are separated by ';'.
-                string[] str = config["urls"].Split(';');
-                foreach (var item in str) {
+                string[] urls = config["urls"].Split(';');
+                foreach (var item in urls) {
                     UrlPrefix pref = UrlPrefix.Create(item);
                     // The reports API path is added to each address. For example, a prefix with
                     // path "/" becomes "/api/v2/reports" on the same scheme, host and port.
-                    UrlPrefix pref1 = UrlPrefix.Create(pref.Scheme, pref.Host, pref.Port, $"{pref.Path}api/v2/reports");
-                    p.UrlPrefixes.Add(pref1);
+                    UrlPrefix reportsPrefix = UrlPrefix.Create(pref.Scheme, pref.Host, pref.Port, $"{pref.Path}api/v2/reports");
+                    p.UrlPrefixes.Add(reportsPrefix);
                 }
             });
         }
