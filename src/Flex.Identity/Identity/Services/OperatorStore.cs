@@ -120,23 +120,23 @@ namespace Flex.Identity.Services
 
         public async Task<DRARAVANOperator> AutoProvisionUser(DRARAVANOperator user, string provider, string subjectId, List<Claim> claims)
         {
-            var provClaim = new FlexV2ProviderLogin { LoginProvider = provider, SubjectId = subjectId };
+            var externalLogin = new FlexV2ProviderLogin { LoginProvider = provider, SubjectId = subjectId };
             var idClaims = new List<FlexV2OperatorClaim>();
             foreach (var claim in claims)
             {
                 if (claim.Type == System.Security.Claims.ClaimTypes.Name)
                 {
-                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = claim.Value, Provider = provClaim });
+                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = claim.Value, Provider = externalLogin });
                 }
                 else
                 {
                     if (System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler.DefaultOutboundClaimTypeMap.ContainsKey(claim.Type))
                     {
-                        idClaims.Add(new FlexV2OperatorClaim { ClaimType = System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler.DefaultOutboundClaimTypeMap[claim.Type], ClaimValue = claim.Value, Provider = provClaim });
+                        idClaims.Add(new FlexV2OperatorClaim { ClaimType = System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler.DefaultOutboundClaimTypeMap[claim.Type], ClaimValue = claim.Value, Provider = externalLogin });
                     }
                     else
                     {
-                        idClaims.Add(new FlexV2OperatorClaim { ClaimType = claim.Type, ClaimValue = claim.Value, Provider = provClaim });
+                        idClaims.Add(new FlexV2OperatorClaim { ClaimType = claim.Type, ClaimValue = claim.Value, Provider = externalLogin });
                     }
                 }
             }
@@ -149,15 +149,15 @@ namespace Flex.Identity.Services
                 var last = idClaims.FirstOrDefault(p => p.ClaimType == "family_name" || p.ClaimType == "urn:oid:2.5.4.4")?.ClaimValue;
                 if (first != null && last != null)
                 {
-                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = first + " " + last, Provider = provClaim });
+                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = first + " " + last, Provider = externalLogin });
                 }
                 else if (first != null)
                 {
-                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = first, Provider = provClaim });
+                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = first, Provider = externalLogin });
                 }
                 else if (last != null)
                 {
-                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = last, Provider = provClaim });
+                    idClaims.Add(new FlexV2OperatorClaim { ClaimType = "name", ClaimValue = last, Provider = externalLogin });
                 }
             }
 
@@ -191,7 +191,7 @@ namespace Flex.Identity.Services
             }
 
             user.Claims = idClaims;
-            user.ExternalLogins.Add(provClaim);
+            user.ExternalLogins.Add(externalLogin);
 
             await _context.SaveChangesAsync();
 
