@@ -125,10 +125,10 @@ internal class AuditContextSaveChanges : IDbContextSaveChanges
                         var propertyString = propertyValue?.ToString();
                         // The value may be null on either side here, so setting a column to null
                         // is still recorded.
-                        var propertyString2 = originalValue?.ToString();
+                        var originalString = originalValue?.ToString();
 
                         SendPropertyAdd(sourceType, destinationType, propertyInfo, primaryKey
-                            , AuditFieldOperation.Modify, propertyString, propertyString2);
+                            , AuditFieldOperation.Modify, propertyString, originalString);
 
                         break;
                     }
