@@ -21,13 +21,12 @@ namespace Flex.Metrics.Caching
 
         /// <summary>
         /// Adds one snapshot value to each named metric and creates a history the first time a name
-        /// appears. The return value is true if any new metric was created, despite the name
-        /// hasError. For example, the first snapshot returns true, and a later one with the same
-        /// names returns false.
+        /// appears. The return value is true if any new metric was created. For example, the first
+        /// snapshot returns true, and a later one with the same names returns false.
         /// </summary>
         public bool Update(DataObjects.Context metric)
         {
-            var hasError = false;
+            var metricCreated = false;
             foreach (var item in metric.ApdexScores)
             {
                 // Names are matched by a linear search, so the cost of each update grows with the
@@ -37,7 +36,7 @@ namespace Flex.Metrics.Caching
                 {
                     apdex = new Apdex(item.Name, item.Unit);
                     ApdexScores.Add(apdex);
-                    hasError = true;
+                    metricCreated = true;
                 }
                 apdex.Update(item);
             }
@@ -48,7 +47,7 @@ namespace Flex.Metrics.Caching
                 {
                     counter = new Counter(item.Name, item.Unit);
                     Counters.Add(counter);
-                    hasError = true;
+                    metricCreated = true;
                 }
                 counter.Update(item);
             }
@@ -59,7 +58,7 @@ namespace Flex.Metrics.Caching
                 {
                     gauge = new Gauge(item.Name, item.Unit);
                     Gauges.Add(gauge);
-                    hasError = true;
+                    metricCreated = true;
                 }
                 gauge.Update(item);
             }
@@ -70,7 +69,7 @@ namespace Flex.Metrics.Caching
                 {
                     historgram = new Histogram(item.Name, item.Unit);
                     Histograms.Add(historgram);
-                    hasError = true;
+                    metricCreated = true;
                 }
                 historgram.Update(item);
             }
@@ -81,7 +80,7 @@ namespace Flex.Metrics.Caching
                 {
                     meter = new Meter(item.Name, item.Unit);
                     Meters.Add(meter);
-                    hasError = true;
+                    metricCreated = true;
                 }
                 meter.Update(item);
             }
@@ -92,12 +91,12 @@ namespace Flex.Metrics.Caching
                 {
                     timer = new Timer(item.Name, item.Unit);
                     Timers.Add(timer);
-                    hasError = true;
+                    metricCreated = true;
                 }
                 timer.Update(item);
             }
             
-            return hasError;
+            return metricCreated;
         }
     }
 }
