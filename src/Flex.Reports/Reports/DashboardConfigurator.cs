@@ -61,8 +61,8 @@ namespace Flex.Reports
 
             // The cast succeeds only if this configurator implements the interface. Otherwise the
             // null-conditional quietly skips setting the wizard service creator.
-            var ministry = this as IDataSourceWizardCustomizationProvider;
-            ministry?.SetSqlDataSourceWizardServiceCreator(serviceCreator);
+            var wizardCustomization = this as IDataSourceWizardCustomizationProvider;
+            wizardCustomization?.SetSqlDataSourceWizardServiceCreator(serviceCreator);
         }
 
         /// <summary>
