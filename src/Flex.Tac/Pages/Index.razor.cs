@@ -34,9 +34,9 @@ public partial class Index : IDisposable
             // Only log entries are written; other packet types are dropped.
             if (p.PacketType == PacketType.LogEntry)
             {
-                var x = formatter.Expand((LogEntry)p);
+                var line = formatter.Expand((LogEntry)p);
                 // Relies on the terminal already existing.
-                await terminal.XtermWrite(Runtime, x);
+                await terminal.XtermWrite(Runtime, line);
             }
         });
     }
