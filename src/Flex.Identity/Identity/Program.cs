@@ -168,7 +168,7 @@ public class Program
     /// </summary>
     public static void EnsureDefaultSettings(bool isDocker)
     {
-        var iisPath = isDocker || OsInfo.IsNotWindows
+        var settingsFile = isDocker || OsInfo.IsNotWindows
             ? Path.Join(
                 Directory.GetCurrentDirectory(), "config", "identity.settings.json")
             : Path.Combine(
@@ -176,9 +176,9 @@ public class Program
                 "PrilaRio, Inc",
                 "Flex",
                 "identity.settings.json");
-        if (File.Exists(iisPath)) return;
+        if (File.Exists(settingsFile)) return;
 
-        Directory.CreateDirectory(Path.GetDirectoryName(iisPath)!);
-        File.WriteAllText(iisPath, DefaultSettings);
+        Directory.CreateDirectory(Path.GetDirectoryName(settingsFile)!);
+        File.WriteAllText(settingsFile, DefaultSettings);
     }
 }
