@@ -242,8 +242,8 @@ public class ClaimsService : DefaultClaimsService
                     // and null gives "0".
                     var adminLevel = user.Profile.OperatorAdminLevel.GetValueOrDefault() switch
                     {
-                        3 => 1,
-                        1 => 3,
+                        (int)OperatorProfileLevel.System => (int)OperatorProfileLevel.Internal,
+                        (int)OperatorProfileLevel.Internal => (int)OperatorProfileLevel.System,
                         var value => value
                     };
 

@@ -77,8 +77,8 @@ public class DelegationGrantValidator : IExtensionGrantValidator
                 var adminLevel = user.Profile.OperatorAdminLevel ?? 0;
                 adminLevel = adminLevel switch
                 {
-                    3 => 1,
-                    1 => 3,
+                    (int)OperatorProfileLevel.System => (int)OperatorProfileLevel.Internal,
+                    (int)OperatorProfileLevel.Internal => (int)OperatorProfileLevel.System,
                     _ => adminLevel
                 };
                 outputClaims.Add(new Claim("flex:adminLevel", adminLevel.ToString()));

@@ -84,8 +84,8 @@ public class OperatorProfileService : IProfileService
                 var adminLevel = user.Profile.OperatorAdminLevel ?? 0;
                 adminLevel = adminLevel switch
                 {
-                    3 => 1,
-                    1 => 3,
+                    (int)OperatorProfileLevel.System => (int)OperatorProfileLevel.Internal,
+                    (int)OperatorProfileLevel.Internal => (int)OperatorProfileLevel.System,
                     _ => adminLevel
                 };
                 context.IssuedClaims.Add(new Claim("flex:adminLevel", adminLevel.ToString()));
