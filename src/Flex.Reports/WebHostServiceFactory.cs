@@ -268,12 +268,12 @@ namespace Flex {
 
             // Each fallback level applies only when its key is absent. The "Logging" section bound
             // afterwards adds its own rules on top.
-            logging.AddFilter("Engine", (LogLevel)ctx.Configuration.GetValue("Logging:LogLevel:Engine", LogLevel.Error))
-       .AddFilter("System", (LogLevel)ctx.Configuration.GetValue("Logging:LogLevel:System", LogLevel.Error))
-       .AddFilter("Microsoft", (LogLevel)ctx.Configuration.GetValue("Logging:LogLevel:Microsoft", LogLevel.Error))
-        .AddFilter("Microsoft.AspNetCore", (LogLevel)ctx.Configuration.GetValue("Logging:LogLevel:Microsoft.AspNetCore", LogLevel.None))
-       .AddFilter("Default", (LogLevel)ctx.Configuration.GetValue("Logging:LogLevel:Default", LogLevel.Information))
-       .AddFilter("CorrelationId ", (LogLevel)ctx.Configuration.GetValue("Logging:LogLevel:CorrelationId", LogLevel.Warning)).AddConfiguration(ctx.Configuration.GetSection("Logging"))
+            logging.AddFilter("Engine", ctx.Configuration.GetValue("Logging:LogLevel:Engine", LogLevel.Error))
+       .AddFilter("System", ctx.Configuration.GetValue("Logging:LogLevel:System", LogLevel.Error))
+       .AddFilter("Microsoft", ctx.Configuration.GetValue("Logging:LogLevel:Microsoft", LogLevel.Error))
+        .AddFilter("Microsoft.AspNetCore", ctx.Configuration.GetValue("Logging:LogLevel:Microsoft.AspNetCore", LogLevel.None))
+       .AddFilter("Default", ctx.Configuration.GetValue("Logging:LogLevel:Default", LogLevel.Information))
+       .AddFilter("CorrelationId ", ctx.Configuration.GetValue("Logging:LogLevel:CorrelationId", LogLevel.Warning)).AddConfiguration(ctx.Configuration.GetSection("Logging"))
                     .AddConsole()
                     .AddDebug();
 
