@@ -181,9 +181,9 @@ namespace Flex {
             logging.AddConsole();
             logging.AddDebug();
             logging.AddSmartInspect(p => {
-                string f = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
+                string commonDocuments = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
                 // Test logs are written under the shared documents folder.
-                p.BasePath = (Path.Combine($"{Path.Combine(f, @"PrilaRio, Inc\Flex\Logging")}"));
+                p.BasePath = (Path.Combine($"{Path.Combine(commonDocuments, @"PrilaRio, Inc\Flex\Logging")}"));
             });
         }
 
@@ -284,21 +284,21 @@ namespace Flex {
 
 
         private static void LoadSmartInspectSettings(ILoggingBuilder logging, IConfiguration configuration) {
-            string workingDir = configuration.GetValue("SmartInspect:BasePath", string.Empty);
+            string basePath = configuration.GetValue("SmartInspect:BasePath", string.Empty);
             // The platform default is used when the path is unset or the folder does not exist.
-            if (string.IsNullOrEmpty(workingDir) || !Directory.Exists(workingDir)) {
+            if (string.IsNullOrEmpty(basePath) || !Directory.Exists(basePath)) {
                 bool isDocker = new OsInfo().IsDocker;
                 if (isDocker || OsInfo.IsNotWindows){
-                    workingDir = Path.Combine(Directory.GetCurrentDirectory(), "logs");
+                    basePath = Path.Combine(Directory.GetCurrentDirectory(), "logs");
                 }
                 else {
-                    workingDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), $"PrilaRio, Inc\\Flex\\Log Files");
+                    basePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), $"PrilaRio, Inc\\Flex\\Log Files");
                 }
             }
 
             logging.AddSmartInspect(options => {
                 options.AppName = "Flex Reports";
-                options.BasePath = workingDir;
+                options.BasePath = basePath;
                 options.Enabled = configuration.GetValue("SmartInspect:Enabled", true);
                 // Level and DefaultLevel are both taken from the same key.
                 options.Level = configuration.GetValue("SmartInspect:Level", Gurock.SmartInspect.Level.Message);
@@ -341,9 +341,9 @@ namespace Flex {
         public void Run() {
             // The embedded script runs first and the scripts in the reports/Dust folder run
             // second, both before the host starts. Run then blocks until the host shuts down.
-            Common.DUST.Dust dustResouce = new Common.DUST.Dust { ConnectionString = ConnectionString.Get };
-            dustResouce.LoadFromResource($"Script.dbs");
-            dustResouce.Execute();
+            Common.DUST.Dust resourceScripts = new Common.DUST.Dust { ConnectionString = ConnectionString.Get };
+            resourceScripts.LoadFromResource($"Script.dbs");
+            resourceScripts.Execute();
 
             Common.DUST.Dust dbScripts = new Common.DUST.Dust { ConnectionString = ConnectionString.Get };
             dbScripts.LoadFromDirectory($"{Path.Combine(Directory.GetCurrentDirectory(), "reports", "Dust")}");
@@ -366,9 +366,9 @@ namespace Flex {
             // Each step rethrows a failure or cancellation of the previous one, and the returned
             // task finishes when the host has finished starting.
             return Task.Factory.StartNew(() => {
-                Common.DUST.Dust dustResouce = new Common.DUST.Dust { ConnectionString = ConnectionString.Get };
-                dustResouce.LoadFromResource($"Script.dbs");
-                dustResouce.Execute();
+                Common.DUST.Dust resourceScripts = new Common.DUST.Dust { ConnectionString = ConnectionString.Get };
+                resourceScripts.LoadFromResource($"Script.dbs");
+                resourceScripts.Execute();
             }, _cts.Token)
             .ContinueWith(p => {
                 p.GetAwaiter().GetResult();
