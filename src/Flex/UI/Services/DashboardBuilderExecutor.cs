@@ -46,7 +46,7 @@ namespace Flex.UI.Services
 				{
 					// Rows are filtered by widget name here, so the builder sees only this
 					// operator's rows for that one widget.
-					var widget = await _context.FlexV2Dashboards
+					var dashboards = await _context.FlexV2Dashboards
 						.AsNoTracking()
 						.Where(p => p.OperatorKey == _rightsStore.UserId && p.Widget == name)
 						.ToListAsync();
@@ -55,7 +55,7 @@ namespace Flex.UI.Services
 					var service = _services.FirstOrDefault(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && (p.HardwareTypes.Contains(hardwareType) || p.MultiUse == true));
 					if (service == null)
 						return null;
-					return await service.BuildWidgetAsync(widget, hardwareType, uniqueKey, parentKey, settingsOnly);
+					return await service.BuildWidgetAsync(dashboards, hardwareType, uniqueKey, parentKey, settingsOnly);
 				}
 				catch (Exception exc)
 				{
@@ -86,7 +86,7 @@ namespace Flex.UI.Services
 				var result = new List<IDashboardWidget>();
 				// All of the operator's layout rows are loaded once and handed unfiltered to every
 				// builder.
-				var widgets = await _context.FlexV2Dashboards
+				var dashboards = await _context.FlexV2Dashboards
 					.AsNoTracking()
 					.Where(p => p.OperatorKey == _rightsStore.UserId)
 					.ToListAsync();
@@ -96,7 +96,7 @@ namespace Flex.UI.Services
 					{
 						if (service.HardwareTypes.Contains(hardwareType) || service.MultiUse == true)
 						{
-							var widget = await service.BuildWidgetAsync(widgets, hardwareType, uniqueKey, parentKey, settingsOnly);
+							var widget = await service.BuildWidgetAsync(dashboards, hardwareType, uniqueKey, parentKey, settingsOnly);
 							// A builder returning null means it produced no widget, so nothing is
 							// added.
 							if (widget != null)
