@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Transactions;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
+using Flex.Audit;
 using Flex.Common.Services.Abstractions;
 using Flex.EntityFrameworkCore;
 using Gurock.SmartInspect;
@@ -55,13 +56,13 @@ namespace Flex.UI.Dashboard
                 TransactionScopeAsyncFlowOption.Enabled);
 
             // Audits are joined to their details and filtered on a HardwareKey detail whose value
-            // is the key's default Guid text. Entries with AuditAction 16 are excluded.
+            // is the key's default Guid text. Entries with AuditAction Retrieve (16) are excluded.
             var query = _context.FlexV2AuditDetails.AsNoTracking().Join(_context.FlexV2Audits.AsNoTracking(), AD => AD.UniqueKey, A => A.UniqueKey,
                     (AD, A) => new
                     {
                         AD,
                         A
-                    }).Where(h => h.A.AuditAction != 16 && h.AD.Name == ("HardwareKey") && h.AD.Value == uniqueKey.ToString())
+                    }).Where(h => h.A.AuditAction != (int)AuditAction.Retrieve && h.AD.Name == ("HardwareKey") && h.AD.Value == uniqueKey.ToString())
                 .OrderByDescending(h => h.A.AuditDateTime)
                 .ThenByDescending(h => h.AD.Index)
                 .Select(h => h.A);
