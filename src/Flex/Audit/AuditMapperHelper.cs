@@ -21,12 +21,12 @@ public class AuditMapperHelper : IAuditMapperHelper
     /// </summary>
     public Type? GetDtoTypeFromAutoMapper(Type given)
     {
-        var mappedType = _mapper.ConfigurationProvider.Internal()
+        var typeMap = _mapper.ConfigurationProvider.Internal()
             .GetAllTypeMaps()
             .FirstOrDefault(
                 p => p.SourceType == given);
 
-        return mappedType?.DestinationType;
+        return typeMap?.DestinationType;
     }
 
     /// <summary>
