@@ -18,14 +18,14 @@ namespace Flex.Reports
 		{
 			// The captured value is the baseline for comparison; scripts run only when Version
 			// differs, not on other option changes.
-			var defaultValue = options.CurrentValue;
+			var lastOptions = options.CurrentValue;
 			if (options != null) {
 				options.OnChange(p => {
-					if (defaultValue.Version == p.Version) {
+					if (lastOptions.Version == p.Version) {
 						return;
 					}
 
-					defaultValue = p;
+					lastOptions = p;
 					try {
 						// Scripts are loaded again from the reports directory each time, so edits
 						// to them take effect on the next version change.
