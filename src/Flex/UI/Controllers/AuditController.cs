@@ -258,13 +258,13 @@ namespace Flex.UI.Controllers
                        .ToList();
 
             /* Get child audits */
-            Flex.EntityFrameworkCore.FlexV2Audit a = await _context.FlexV2Audits.Include(p => p.Children)
+            Flex.EntityFrameworkCore.FlexV2Audit parentAudit = await _context.FlexV2Audits.Include(p => p.Children)
                                                                  .Where(p => p.UniqueKey == uniqueKey)
                                                                  .FirstOrDefaultAsync();
             // Each child is labelled as "<area> <action>" from its enum casts. A number with no
             // matching enum member is printed as the number itself. The query above returns null
             // if no FlexV2Audit row has this key, even when the store lookup succeeded.
-            List<(Guid uniqueKey, string)> auditChildActions = a.Children.Select(c => (c.UniqueKey, $"{(AuditArea)c.AuditArea} {(AuditAction)c.AuditAction}"))
+            List<(Guid uniqueKey, string)> auditChildActions = parentAudit.Children.Select(c => (c.UniqueKey, $"{(AuditArea)c.AuditArea} {(AuditAction)c.AuditAction}"))
                                                                 .ToList();
 
             // "Tenant" and "Time" are lifted into their own properties, and the first match wins
