@@ -48,8 +48,7 @@ namespace Flex.Privileges.Tree
         public IEnumerable<TreeData> BuildTreeData(IServiceProvider provider)
         {
             // Every member of UserRights is processed in enum declaration order.
-            var rights = BuildTreeData(provider, Enum.GetValues(typeof(UserRights)));
-            return rights;
+            return BuildTreeData(provider, Enum.GetValues(typeof(UserRights)));
         }
 
         /// <summary>

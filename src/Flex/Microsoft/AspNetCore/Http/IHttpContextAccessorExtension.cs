@@ -13,8 +13,7 @@ namespace Microsoft.AspNetCore.Http
 
 		public static string GetOperatorProfile(this IHttpContextAccessor self)
 		{
-			string value = string.Empty;
-			return value;
+			return string.Empty;
 		}
 	}
 }
