@@ -131,9 +131,9 @@ namespace Flex.Privileges.Tree
             IActionContextAccessor accessor = provider.GetService<IActionContextAccessor>();
             IUrlHelper urlHelper = provider.GetService<Microsoft.AspNetCore.Mvc.Routing.IUrlHelperFactory>().GetUrlHelper(accessor.ActionContext);
             var rootNode = new TreeData();
-            foreach (UserRights address in userRights)
+            foreach (UserRights userRight in userRights)
             {
-                Attribute[] attributes = address.GetAttributes<Attribute>();
+                Attribute[] attributes = userRight.GetAttributes<Attribute>();
 
                 DescriptionAttribute description = attributes.FirstOrDefault(p => p is DescriptionAttribute) as DescriptionAttribute;
                 Attributes.TreeAttribute treeAttribute = attributes.FirstOrDefault(p => p is Attributes.TreeAttribute) as Attributes.TreeAttribute;
@@ -154,7 +154,7 @@ namespace Flex.Privileges.Tree
 
                     // With HideIfDefault, a right whose description is still the default is left
                     // out of the tree.
-                    if (defaultVisible == null || !address.IsDefaultDescription(desc))
+                    if (defaultVisible == null || !userRight.IsDefaultDescription(desc))
                     {
                         // The path is walked from the root one folder at a time, so only missing
                         // folders are built.
@@ -165,7 +165,7 @@ namespace Flex.Privileges.Tree
                         {
                             case Enumerators.ControlType.CheckBox:
                                 {
-                                    rightInfo = new ValueTreeData(address, topNode)
+                                    rightInfo = new ValueTreeData(userRight, topNode)
                                     {
                                         Description = desc,
                                         Type = ValueTreeData.ValueType.Boolean
@@ -181,7 +181,7 @@ namespace Flex.Privileges.Tree
                                     {
                                         if (!(attributes.FirstOrDefault(p => p is Attributes.AvailableValuesAttribute) is Attributes.AvailableValuesAttribute availableValues))
                                         {
-                                            rightInfo = new ValueTreeData(address, topNode)
+                                            rightInfo = new ValueTreeData(userRight, topNode)
                                             {
                                                 Description = desc,
                                                 Type = ValueTreeData.ValueType.ReadWrite
@@ -191,7 +191,7 @@ namespace Flex.Privileges.Tree
                                         {
                                             // AvailableValues makes the right a pick list keyed by
                                             // value position.
-                                            rightInfo = new SelectionTreeData(address, topNode, availableValues.Values)
+                                            rightInfo = new SelectionTreeData(userRight, topNode, availableValues.Values)
                                             {
                                                 Description = desc
                                             };
@@ -199,7 +199,7 @@ namespace Flex.Privileges.Tree
                                     }
                                     else
                                     {
-                                        rightInfo = new ValueTreeData(address, topNode)
+                                        rightInfo = new ValueTreeData(userRight, topNode)
                                         {
                                             Description = desc,
                                             Type = ValueTreeData.ValueType.ReadWrite
