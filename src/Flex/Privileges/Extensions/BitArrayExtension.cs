@@ -18,9 +18,9 @@ namespace Flex.Privileges.Extensions
         /// <returns>T.</returns>
         public static T GetBits<T>(this BitArray self, int startBit, int length)
         {
-            // charIndex is the target bit position, so the bit at startBit becomes bit 0 of the
+            // resultBit is the target bit position, so the bit at startBit becomes bit 0 of the
             // result.
-            int charIndex = 0;
+            int resultBit = 0;
             ulong value = 0;
             // A range that runs past the end of the array returns 0 and does not throw.
             if (self.Length >= startBit + length)
@@ -29,8 +29,8 @@ namespace Flex.Privileges.Extensions
                 {
                     // The value is accumulated in a ulong, so only the first 64 bits of the range
                     // have an effect.
-                    value |= (Convert.ToUInt64(self[index])) << charIndex;
-                    charIndex++;
+                    value |= (Convert.ToUInt64(self[index])) << resultBit;
+                    resultBit++;
                 }
             }
             return (T) Convert.ChangeType(value, typeof(T));
