@@ -33,11 +33,11 @@ namespace Flex.Privileges.Tree
         /// <summary>
         /// The default constructor which initializes the <see cref="ValueTreeData"/> class.
         /// </summary>
-        public ValueTreeData(UserRights userRights)
+        public ValueTreeData(UserRights userRight)
         {
             // This constructor does not call the base constructor with arguments, so SortingIndex
             // starts at 999.
-            UserRight = userRights;
+            UserRight = userRight;
         }
 
         /// <summary>
