@@ -47,7 +47,7 @@ namespace Flex.Authorization
                     return;
             }
 
-            string[] args = new[] {
+            string[] schemeNames = new[] {
                 CookieAuthenticationDefaults.AuthenticationScheme,
                 "Bearer",
                 "API Key"
@@ -55,12 +55,12 @@ namespace Flex.Authorization
             
             // Order sets precedence: a cookie wins over a bearer token, and a bearer token wins
             // over an API key. Schemes that are not registered are skipped.
-            foreach(string item in args)
+            foreach(string schemeName in schemeNames)
             {
-                var defaultAuthenticate = await Schemes.GetSchemeAsync(item);
-                if (defaultAuthenticate != null)
+                var scheme = await Schemes.GetSchemeAsync(schemeName);
+                if (scheme != null)
                 {
-                    var result = await context.AuthenticateAsync(defaultAuthenticate.Name);
+                    var result = await context.AuthenticateAsync(scheme.Name);
                     if (result?.Principal != null)
                     {
                         context.User = result.Principal;
