@@ -50,7 +50,7 @@ namespace Flex.Authorization
         /// Cached profiles expire five minutes after being stored, so rights changed in the
         /// database can take up to that long to apply.
         /// </summary>
-        private static readonly TimeSpan DefaultDebounceTimeout = TimeSpan.FromMinutes(5);
+        private static readonly TimeSpan ProfileCacheLifetime = TimeSpan.FromMinutes(5);
 
         private string _clientId;
         private State _state;
@@ -58,7 +58,7 @@ namespace Flex.Authorization
         private const string NameIdentifier = "name";
         private const string OperatorIdIdentifier = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier";
 
-        private readonly MemoryCacheEntryOptions _options = new MemoryCacheEntryOptions().SetAbsoluteExpiration(DefaultDebounceTimeout);
+        private readonly MemoryCacheEntryOptions _options = new MemoryCacheEntryOptions().SetAbsoluteExpiration(ProfileCacheLifetime);
 
         /// <summary>
         /// Per-instance memo of broken-out rights; filled on first lookup of each right and never
