@@ -259,7 +259,7 @@ namespace Microsoft.Extensions.DependencyInjection
                 }
             }
 
-            var systemUrls = SystemIpAddresses();//get the host names and ipv4 addresses of the system
+            var systemHosts = SystemIpAddresses();//get the host names and ipv4 addresses of the system
 
             var allUrls = new List<string>();
 
@@ -268,15 +268,15 @@ namespace Microsoft.Extensions.DependencyInjection
                 if (binding.Host == "*" || binding.Host == "+")
                 {
                     AddUrls(binding, "localhost", allUrls);
-                    foreach (var system in systemUrls)
+                    foreach (var systemHost in systemHosts)
                     {
-                        AddUrls(binding, system, allUrls);
+                        AddUrls(binding, systemHost, allUrls);
                     }
                 }
                 else
                 {
-                    var url = binding.Host.ToLowerInvariant();
-                    AddUrls(binding, url, allUrls);
+                    var host = binding.Host.ToLowerInvariant();
+                    AddUrls(binding, host, allUrls);
                 }
             }
 
