@@ -101,7 +101,7 @@ namespace Flex.Authorization
                     }
                     break;
                 case RightType.ReadWrite:
-                    if (Value > 1)
+                    if (Value > (int)OperatorPermission.None)
                     {
                         return true;
                     }
@@ -130,7 +130,7 @@ namespace Flex.Authorization
                         case RightType.ReadWrite:
                             // Writing needs exactly 3; a higher value, as the secondary offset can
                             // produce, is refused.
-                            if (Value == 3)
+                            if (Value == (int)OperatorPermission.ReadWrite)
                             {
                                 return true;
                             }
@@ -155,7 +155,7 @@ namespace Flex.Authorization
                     }
                     break;
                 case RightType.ReadWrite:
-                    if (Value > 1)
+                    if (Value > (int)OperatorPermission.None)
                     {
                         return true;
                     }
@@ -176,7 +176,7 @@ namespace Flex.Authorization
                     }
                     break;
                 case RightType.ReadWrite:
-                    if (Value == 3)
+                    if (Value == (int)OperatorPermission.ReadWrite)
                     {
                         return true;
                     }
