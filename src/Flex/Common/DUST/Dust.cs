@@ -194,8 +194,8 @@ namespace Flex.Common.DUST
             {
                 // there is a problem here because the data may exist in either "principal entry
                 // assembly" or a secondary executing assembly; so try both
-                Assembly asm1 = Assembly.GetEntryAssembly();
-                if (asm1 == null || !RetrieveResource(file, asm1, extension, out stream))
+                Assembly entryAssembly = Assembly.GetEntryAssembly();
+                if (entryAssembly == null || !RetrieveResource(file, entryAssembly, extension, out stream))
                 {
                     Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
                     for (int i = assemblies.Length - 1; i >= 0; i--)
