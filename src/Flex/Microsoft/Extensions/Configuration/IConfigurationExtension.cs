@@ -125,39 +125,39 @@ namespace Microsoft.Extensions.Configuration
                 {
                     //if so we need to populate a JArray. adding an empty JObject will
                     //not allow us to call JsonConvert.DeserializeObject later
-                    var a = new JArray();
+                    var array = new JArray();
                     foreach (var subnode in self.GetChildren())
                     {
-                        a.Add(subnode.Serialize());
+                        array.Add(subnode.Serialize());
                     }
-                    return a;
+                    return array;
                 }
                 jobj.Add(child.Key, child.Serialize());
             }
 
             // A leaf section has no children, so its raw string value is converted to a JSON
             // scalar.
-            if (!jobj.HasValues && self is IConfigurationSection value)
+            if (!jobj.HasValues && self is IConfigurationSection section)
             {
                // Parse order matters: "true" becomes a boolean, and "42" becomes a decimal before
                // long is tried, so long is reached only for values decimal rejects.
-               if (bool.TryParse(value.Value, out var boolResult))
+               if (bool.TryParse(section.Value, out var boolResult))
                 {
                     return new JValue(boolResult);
                 }
 
-                if (decimal.TryParse(value.Value, out var decimalResult))
+                if (decimal.TryParse(section.Value, out var decimalResult))
                 {
                     return new JValue(decimalResult);
                 }
 
-                if (long.TryParse(value.Value, out var longResult))
+                if (long.TryParse(section.Value, out var longResult))
                 {
                     return new JValue(longResult);
                 }
 
                 // Anything unparsed, including a null value, stays a string token.
-                return new JValue(value.Value);                   
+                return new JValue(section.Value);                   
             }
 
             return jobj;
