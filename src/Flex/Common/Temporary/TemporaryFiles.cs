@@ -252,7 +252,7 @@ public class TemporaryFiles : ITemporaryFiles, ICollection, IDisposable
         var ready = false;
 
         // Gives up after 5000 failed attempts; the last IOException is rethrown.
-        var ct = 5000;
+        var attemptsLeft = 5000;
 
         do
         {
@@ -274,10 +274,10 @@ public class TemporaryFiles : ITemporaryFiles, ICollection, IDisposable
             }
             catch (IOException ex)
             {
-                ct--;
+                attemptsLeft--;
                 // Only the HRESULT for "file exists" (error 80) leads to a retry with a new random
                 // name. Any other IOException is rethrown at once.
-                if (ct == 0 || Marshal.GetHRForException(ex) != (unchecked((int)0x80070000) | ErrorFileExists))
+                if (attemptsLeft == 0 || Marshal.GetHRForException(ex) != (unchecked((int)0x80070000) | ErrorFileExists))
                 {
                     throw;
                 }
