@@ -118,9 +118,9 @@ namespace Flex.Privileges.Extensions
       // string.
       switch (value)
       {
-       case 1: return "*None*";
-       case 2: return "Read Only";
-       case 3: return "Read-Write";
+       case (int)OperatorPermission.None: return "*None*";
+       case (int)OperatorPermission.Readonly: return "Read Only";
+       case (int)OperatorPermission.ReadWrite: return "Read-Write";
       }
      }
     }
@@ -178,11 +178,11 @@ namespace Flex.Privileges.Extensions
       // usable.
       switch (value)
       {
-       case 1:
+       case (int)OperatorPermission.None:
         ret.IsEnabled = false;
         ret.IsVisible = false;
         break;
-       case 2:
+       case (int)OperatorPermission.Readonly:
         ret.IsEnabled = false;
         break;
       }
