@@ -128,15 +128,15 @@ namespace System.Collections.Generic
         /// <typeparam name="TSource">The type of the elements of source.</typeparam>
         /// <typeparam name="TResult">The type of the value returned by selector.</typeparam>
         /// <param name="source">A sequence of values to invoke a transform function on.</param>
-        /// <param name="predicate">
+        /// <param name="selector">
         /// A transform function to apply to each source element.
         /// </param>
         /// <returns>
         /// A ienumerable List{T} whose elements are the result of invoking the transform function on each element of source.
         /// </returns>
-        public static List<TResult> SelectList<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TResult> predicate)
+        public static List<TResult> SelectList<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TResult> selector)
         {
-            return source.Select(predicate).ToList();
+            return source.Select(selector).ToList();
         }
 
 
