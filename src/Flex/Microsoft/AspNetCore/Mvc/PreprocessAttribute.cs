@@ -145,11 +145,11 @@ namespace Microsoft.AspNetCore.Mvc
                     else
                     {
                         // A result that is not a failure collection is treated as no failures.
-                        var isValid = ruleMethod?.Invoke(ruleInstance, parameters) as System.Collections.Generic.IEnumerable<FluentValidation.Results.ValidationFailure>;
+                        var failures = ruleMethod?.Invoke(ruleInstance, parameters) as System.Collections.Generic.IEnumerable<FluentValidation.Results.ValidationFailure>;
                     
-                        if (isValid != null && isValid.Any())
+                        if (failures != null && failures.Any())
                         {
-                            fluentValidatorResult = new FluentValidation.Results.ValidationResult(isValid);
+                            fluentValidatorResult = new FluentValidation.Results.ValidationResult(failures);
                             fluentValidatorResult.AddToModelState(context.ModelState, null);
                         }
                     }
