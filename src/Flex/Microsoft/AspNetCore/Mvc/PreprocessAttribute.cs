@@ -4,6 +4,7 @@ using FluentValidation.AspNetCore;
 using Flex.Common.JSend.Mvc.ActionResults;
 using Flex.Common.Validation;
 
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
@@ -159,7 +160,7 @@ namespace Microsoft.AspNetCore.Mvc
                     context.HttpContext.RequestServices.GetService<Gurock.SmartInspect.ISession<PreprocessAttribute>>().LogException("Unexpected error executing preprocessing", ex);
                     // A rule error is logged and answered with a 500, but the checks below may
                     // overwrite that result.
-                    context.Result = new InternalServerErrorResult<Exception>("Unexpected error executing preprocessing", 500, ex);
+                    context.Result = new InternalServerErrorResult<Exception>("Unexpected error executing preprocessing", StatusCodes.Status500InternalServerError, ex);
                 }
             }
 
