@@ -91,13 +91,13 @@ namespace Flex.Common.Native
                         // TokenElevationType is returned as a 4-byte int, so a local int serves as
                         // the output buffer.
                         int elevationResultSize = Marshal.SizeOf(typeof(int));
-                        var elevationTypePtr = 0;
+                        var elevationType = 0;
 
-                        if (!WinApi.GetTokenInformationNative(tokenHandle, WinApi.TOKEN_INFORMATION_CLASS.TokenElevationType, ref elevationTypePtr,
+                        if (!WinApi.GetTokenInformationNative(tokenHandle, WinApi.TOKEN_INFORMATION_CLASS.TokenElevationType, ref elevationType,
                             elevationResultSize, out elevationResultSize))
                             throw new Exception("Win32 error " + Marshal.GetLastWin32Error());
 
-                        switch ((WinApi.TOKEN_ELEVATION_TYPE)elevationTypePtr)
+                        switch ((WinApi.TOKEN_ELEVATION_TYPE)elevationType)
                         {
                             case WinApi.TOKEN_ELEVATION_TYPE.TokenElevationTypeFull:
                                 _isProcessElevated = true;
@@ -124,13 +124,13 @@ namespace Flex.Common.Native
         private static bool IsVirtualizedByToken(IntPtr token)
         {
             int isVirtualizedResultSize = Marshal.SizeOf(typeof(int));
-            var isVirtualizedPtr = 0;
+            var isVirtualized = 0;
 
-            if (!WinApi.GetTokenInformationNative(token, WinApi.TOKEN_INFORMATION_CLASS.TokenVirtualizationEnabled, ref isVirtualizedPtr,
+            if (!WinApi.GetTokenInformationNative(token, WinApi.TOKEN_INFORMATION_CLASS.TokenVirtualizationEnabled, ref isVirtualized,
                 isVirtualizedResultSize, out isVirtualizedResultSize))
                 throw new Exception("Win32 error " + Marshal.GetLastWin32Error());
 
-            return (0 != isVirtualizedPtr);
+            return (0 != isVirtualized);
         }
 
         public static bool IsVirtualized
