@@ -356,8 +356,8 @@ namespace Flex.Common.DUST
                 .Select((p, i) => new { Str = p, Pos = i })
                 .Where(p => p.Str.Equals(token, StringComparison.OrdinalIgnoreCase))
                 .Select(p => p.Pos);
-            var firstLine = select.ToArray();
-            return (firstLine.First() + 1, firstLine.Last() - firstLine.First() - 1);
+            var tokenLines = select.ToArray();
+            return (tokenLines.First() + 1, tokenLines.Last() - tokenLines.First() - 1);
         }
     }
 }
