@@ -26,7 +26,7 @@ public sealed class PlanItem
     /// </summary>
     private bool switchedOff;
 
-    /// <summary>Whether Execute and Undo will perform this item. The accepted-risk preset (Phase C+) creates it switched off; the operator turns it back on in the review.</summary>
+    /// <summary>Whether Execute and Undo will perform this item. The accepted-risk preset creates it switched off; the operator turns it back on in the review.</summary>
     [JsonIgnore]
     public bool Enabled => Decision is PlanItemDecision.Do;
 

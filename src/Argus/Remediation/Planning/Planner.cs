@@ -16,7 +16,7 @@ namespace Argus.Remediation.Planning;
 public sealed record PlanBuildResult(PlanFile Plan, IReadOnlyList<SkippedFinding> Skipped)
 {
     /// <summary>
-    /// Accepted risks the preset switched to Decline in THIS build (Phase D). Undo and Execute
+    /// Accepted risks the preset switched to Decline in THIS build. Undo and Execute
     /// skip Declined items; without this count the report shows "0 remediable changes" next to
     /// accepted-risk findings, reading like a break. Zero when no preset switched.
     /// </summary>
@@ -27,7 +27,7 @@ public sealed record PlanBuildResult(PlanFile Plan, IReadOnlyList<SkippedFinding
 public static class Planner
 {
     /// <param name="acceptedRisks">
-    /// Valid accepted risks by finding id, from the same resolver every read surface uses (Phase C).
+    /// Valid accepted risks by finding id, from the same resolver every read surface uses.
     /// A finding with an active, matching-check entry is created switched off (the preset): it still
     /// appears in the plan — the acceptance and its rationale stay visible — but Execute and Undo
     /// skip it. CheckId equality is re-verified here so a stale snapshot cannot silence a different
@@ -77,7 +77,7 @@ public static class Planner
                 skipped.Add(new(finding.FindingId, finding.CheckId, "nothing to change"));
                 continue;
             }
-            // 1.8 interlock #1 ("no master switch strong enough to override a guard"), realised at
+            // The interlock "no master switch strong enough to override a guard", realised at
             // BUILD time: construction goes through the same one guard, so Execute has no second
             // path to a guarded write. A guarded item is a skip with its reason, exactly like
             // krbtgt and guidance-only findings above.
@@ -91,7 +91,7 @@ public static class Planner
                     "guard: " + string.Join("; ", violations.Select(v => v.Guard))));
                 continue;
             }
-            // Phase G: a finding that carries an active acceptance for the same check is switched
+            // A finding that carries an active acceptance for the same check is switched
             // off by Decline. A re-found id whose acceptance is no longer active does not switch
             // off, so the item then comes back for review.
             if (acceptedRisks is not null
