@@ -116,13 +116,13 @@ namespace Flex
             services.AddCors();
             // The hub protocol of Newtonsoft.Json, as the client speaks it: a status's extension data goes out with it.
             services.AddSignalR().AddNewtonsoftJsonProtocol();
-            // Plain text bodies (the dispatch text of an alarm's acknowledgement, 002) besides JSON.
+            // Plain text bodies (the dispatch text of an alarm's acknowledgement in the hardware core) besides JSON.
             services.AddControllersWithViews(p => p.InputFormatters.Add(new Flex.Common.Formatter.TextPlainInputFormatter()))
                 .AddApplicationPart(typeof(BaseController).Assembly)
                 .AddNewtonsoftJson();
             services.AddHealthChecks();
 
-            // API v2 (033): the settings of the signed-in operator, the stores behind the
+            // API v2: the settings of the signed-in operator, the stores behind the
             // controllers and the validators of the data objects, which run as the request body
             // is bound (ValidateModel answers their failures).
             services.AddHttpContextAccessor();
@@ -147,7 +147,7 @@ namespace Flex
             services.AddValidatorsFromAssembly(typeof(BaseController).Assembly, ServiceLifetime.Scoped);
             services.AddFluentValidationAutoValidation();
 
-            // The relay (023): its caches, the DRARAVAN driver's pipe and the MQTT client with the
+            // The relay: its caches, the DRARAVAN driver's pipe and the MQTT client with the
             // topics that the relay hands on to the driver, the pipe and the vendors' queues.
             services.AddRelay();
             services.AddPipeServer(Configuration["Relay:PipeName"]);
@@ -157,7 +157,7 @@ namespace Flex
                 .WithInteropSubscription("pipe", e => new DraravanPipeMessage(e.ApplicationMessage))
                 .WithInteropSubscription("license", e => new LicenseMessage(e.ApplicationMessage)));
 
-            // The hardware core (002): its stores and services, and the relay's topics whose statuses,
+            // The hardware core: its stores and services, and the relay's topics whose statuses,
             // alarms and events go out on the system hub (flex/<source>/<hardware>/<key>/status,
             // flex/<source>/Driver/status, flex/<type parts>/<key>/alarm and .../event).
             services.AddFlex2Hardware();
@@ -171,7 +171,7 @@ namespace Flex
                 .WithSubscription("flex/+/+/event", e => new EventMessage(e.ApplicationMessage))
                 .WithSubscription("flex/+/event", e => new EventMessage(e.ApplicationMessage)));
 
-            // Mercury (014): the stores of api/v2/hardware/mercury, the hardware that an operator may see
+            // Mercury: the stores of api/v2/hardware/mercury, the hardware that an operator may see
             // (the tree and the events read it), and Mercury's part of the hardware tree, of the access
             // level groups' items and of their members' credentials. MediatR (above) takes its handlers,
             // which write the DRARAVAN driver's command rows.
@@ -196,7 +196,7 @@ namespace Flex
             services.AddAccessLevelGroupItemService<Hardware.Mercury.Services.AccessLevelGroupItemsService>();
             services.AddAccessLevelPersonnelCredentialItemService<Hardware.Mercury.Services.AccessLevelPersonnelCredentialListService>();
 
-            // The door vendors, Engage (010), Isonas (013), AXIS (025) and ASSA (036): their stores,
+            // The door vendors, Engage, Isonas, AXIS and ASSA: their stores,
             // tree builders and access level services (MediatR and AutoMapper find their handlers
             // and maps in the library). Their commands go out on the vendors' MQTT queues.
             services.AddTransient<Hardware.Engage.Stores.Abstraction.IEngageStore, Hardware.Engage.Stores.EngageStore>();
@@ -215,8 +215,8 @@ namespace Flex
             services.AddTransient<Hardware.Assa.Stores.Abstraction.ICardFormatStore, Hardware.Assa.Stores.CardFormatStore>();
             services.AddTreeBuilderService<Hardware.Assa.Services.TreeBuilderService>();
 
-            // The UI's endpoints (029): the cardholder search store, the dashboard's widget builders
-            // and the executor that runs them; the metrics (028), reported to the system hub.
+            // The UI's endpoints: the cardholder search store, the dashboard's widget builders
+            // and the executor that runs them; the metrics, reported to the system hub.
             services.AddTransient<Flex.UI.Stores.Abstraction.ICardholderStore, Flex.UI.Stores.CardholderStore>();
             services.AddTransient<IDashboardBuilderExecutor, DashboardBuilderExecutor>();
             services.AddDashboardBuilderService<AccessAreaTimeframe>();
@@ -237,9 +237,9 @@ namespace Flex
             services.AddDashboardBuilderService<TransactionHistory>();
             services.AddFlexMetrics(() => ServiceProvider);
 
-            // The elevator vendors: the credential profile stores of Otis (018), Mitsubishi (026) and
-            // Schindler (034) through their own AddFlex2*Hardware, and the stores behind the
-            // ThyssenKrupp (035) and KONE (012) routes.
+            // The elevator vendors: the credential profile stores of Otis, Mitsubishi and
+            // Schindler through their own AddFlex2*Hardware, and the stores behind the
+            // ThyssenKrupp and KONE routes.
             services.AddFlex2OtisHardware();
             services.AddFlex2MitsubishiHardware();
             services.AddFlex2SchindlerHardware();

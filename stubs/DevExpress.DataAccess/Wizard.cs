@@ -1,5 +1,5 @@
 // Stand-in for the data source wizard of DevExpress.DataAccess: the contracts that the reports part
-// (020) implements or is handed. The wizard's query builder and its SQL engine (query JSON, SQL
+// implements or is handed. The wizard's query builder and its SQL engine (query JSON, SQL
 // generation, query execution) are not rebuilt: those members throw NotSupportedException.
 using System.Configuration;
 using DevExpress.Data.Filtering;

@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.AspNetCore.Reporting: the registration of the reporting services that the
-// reports part (020) configures, and the designer's data source wizard service that it extends.
+// reports part configures, and the designer's data source wizard service that it extends.
 using DevExpress.DataAccess.Native.Web;
 using DevExpress.DataAccess.Sql;
 using DevExpress.DataAccess.Web;

@@ -1,5 +1,5 @@
 // Stand-in for DevExpress Reporting's web report storage and report provider: the storage contract
-// that the reports part (020) implements, and the provider that loads a report from it.
+// that the reports part implements, and the provider that loads a report from it.
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraReports.Web.Extensions;
 using DevExpress.XtraReports.Web.WebDocumentViewer.Native.Services;

@@ -91,7 +91,7 @@ public class HostsCollection : ICollectionFixture<Hosts>
 }
 
 /// <summary>
-/// A path of Flex.Api behind its "Dynamic" policy: the operator that 008's rights store reads for
+/// A path of Flex.Api behind its "Dynamic" policy: the operator that the authorization part's rights store reads for
 /// the request's token.
 /// </summary>
 [AutoAuthorize]

@@ -60,7 +60,7 @@ public class TokenTests(Hosts hosts)
         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", body.GetProperty("access_token").GetString());
         var answered = await hosts.Api.SendAsync(request);
         Assert.Equal(HttpStatusCode.OK, answered.StatusCode);
-        // 008's rights store found the operator of the token's subject, and its client.
+        // The authorization part's rights store found the operator of the token's subject, and its client.
         Assert.Equal($"{hosts.UserName} 3 flex.companion.desktop", await answered.Content.ReadAsStringAsync());
     }
 

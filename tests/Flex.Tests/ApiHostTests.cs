@@ -4,7 +4,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// API v2 (033) as Flex.Api serves it.
+/// API v2 as Flex.Api serves it.
 /// </summary>
 [Collection("api")]
 public class ApiHostTests(ApiHosts hosts)

@@ -3,7 +3,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// ASSA (036): the card formats of its door service routers through the client's route.
+/// ASSA: the card formats of its door service routers through the client's route.
 /// </summary>
 [Collection("api")]
 public class DoorVendorAssaTests(ApiHosts hosts)

@@ -7,7 +7,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// AXIS (025): the controller store on seeded rows, whose commands go out on the "axis-system"
+/// AXIS: the controller store on seeded rows, whose commands go out on the "axis-system"
 /// queue through its message queue handler, and the doors of a group's AXIS levels.
 /// </summary>
 [Collection("api")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// Engage (010): door commands and requests on the "engage-system" queue, the group's doors of its
+/// Engage: door commands and requests on the "engage-system" queue, the group's doors of its
 /// levels, and the time schedule rules of its items.
 /// </summary>
 [Collection("api")]

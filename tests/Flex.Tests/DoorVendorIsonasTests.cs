@@ -10,7 +10,7 @@ using IsonasController = Flex.EntityFrameworkCore.IsonasController;
 namespace Flex.Tests;
 
 /// <summary>
-/// Isonas (013): door commands and the client's maintenance routes on the "isonas-system" queue,
+/// Isonas: door commands and the client's maintenance routes on the "isonas-system" queue,
 /// and its tree of doors.
 /// </summary>
 [Collection("api")]

@@ -10,7 +10,7 @@ using StatusMessage = Flex.Hardware.Notifications.Status.Message;
 namespace Flex.Tests;
 
 /// <summary>
-/// The rules of the hardware core (002): access level group validators and preprocessor, the alarm
+/// The rules of the hardware core: access level group validators and preprocessor, the alarm
 /// status and notification codes, and the type of a status from the broker.
 /// </summary>
 [Collection("api")]

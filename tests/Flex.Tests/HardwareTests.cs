@@ -13,7 +13,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// The hardware core (002) through Flex.Api: statuses from the broker on the system hub, the door
+/// The hardware core through Flex.Api: statuses from the broker on the system hub, the door
 /// commands it publishes, direct commands, time schedules, card formats and access level groups. Each
 /// test signs in an operator of its own, whose audited requests are not the other tests' latest.
 /// </summary>

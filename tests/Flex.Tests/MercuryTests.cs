@@ -13,7 +13,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// Mercury (014) through Flex.Api: its views of the driver stand-in's sample site, the command rows that
+/// Mercury through Flex.Api: its views of the driver stand-in's sample site, the command rows that
 /// its handlers write for the DRARAVAN driver, its part of the hardware tree and of the access level
 /// groups. The commands go to hardware of a site of the test's own.
 /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// The metrics (028) as Flex.Api registers them: a flush of the reporters sends the snapshot to the
+/// The metrics as Flex.Api registers them: a flush of the reporters sends the snapshot to the
 /// clients of the system hub and keeps it in the metrics cache.
 /// </summary>
 [Collection("api")]

@@ -5,7 +5,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// The dashboard of the UI (029) as Flex.Api serves it: the widgets of a door and of the dashboard,
+/// The dashboard of the UI as Flex.Api serves it: the widgets of a door and of the dashboard,
 /// computed from seeded rows, and an operator's saved widget settings. The operator signs in under a
 /// profile of its own, because the cached widgets are kept per profile.
 /// </summary>

@@ -6,7 +6,7 @@ using Xunit;
 namespace Flex.Tests;
 
 /// <summary>
-/// The UI's endpoints (029) as Flex.Api serves them: the cardholder search of UI/Personnel on
+/// The UI's endpoints as Flex.Api serves them: the cardholder search of UI/Personnel on
 /// cardholders added through API v2, and the client's settings and the licence, which need no sign-in.
 /// </summary>
 [Collection("api")]

@@ -32,7 +32,7 @@ public enum AuditAction
     Show = Retrieve,
     Update = Edit,
     View = Retrieve,
-    // The names the hardware part (002) audits its actions under.
+    // The names the hardware part audits its actions under.
     CREATE = Add,
     Command = Execute,
     Edited = Edit,
@@ -42,12 +42,12 @@ public enum AuditAction
     AccessLevelGroupCreate = Add,
     UPDATE = Edit,
     Unlock = Execute,
-    // The names the door vendors (010, 013, 025, 036) audit their actions under.
+    // The names the door vendors (Engage, Isonas, AXIS, ASSA) audit their actions under.
     FactoryReset = Execute,
     Invoke = Execute,
     Modify = Edit,
     Remove = Delete,
-    // The names Mercury (014) audits its actions under.
+    // The names Mercury audits its actions under.
     Change = Edit,
     Control = Execute,
     Download = Retrieve,

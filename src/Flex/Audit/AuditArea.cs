@@ -42,7 +42,7 @@ public enum AuditArea
     TraceHistory = InfoReadyReport,
     // The name the reports server audits its reports under.
     Report = InfoReadyReport,
-    // The names the hardware part (002) audits its actions under.
+    // The names the hardware part audits its actions under.
     AccessLevelGroup = AccessLevels,
     DeviceControl = Hardware,
     DirectCommand = Hardware,
@@ -50,13 +50,13 @@ public enum AuditArea
     General = None,
     Groups = AccessLevels,
     TIM = Hardware,
-    // The names the door vendors (010, 013, 025, 036) audit their actions under.
+    // The names the door vendors (Engage, Isonas, AXIS, ASSA) audit their actions under.
     Controller = Hardware,
     Devices = Hardware,
     Doors = Hardware,
     HardwareControllers = Hardware,
     Other = None,
-    // The names Mercury (014) audits its actions under.
+    // The names Mercury audits its actions under.
     AccessLevelGroupItem = AccessLevels,
     Cards = Credential,
     Control = Hardware,
@@ -72,8 +72,8 @@ public enum AuditArea
     Remote = Hardware,
     TimeSchedules = Hardware,
     Traces = InfoReadyReport,
-    // The name the UI (029) audits its views of a cardholder's record under.
+    // The name the UI audits its views of a cardholder's record under.
     Master = Personnel,
-    // The name the KONE service (012) audits its access level group items under.
+    // The name the KONE service audits its access level group items under.
     AccessLevelGroups = AccessLevels
 }

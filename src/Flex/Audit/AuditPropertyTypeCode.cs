@@ -14,12 +14,12 @@ public enum AuditPropertyTypeCode
     Guid = 5,
     Json = 6,
     TaskId = 7,
-    // The name the UI's audit view (029) gives the details of scheduled tasks.
+    // The name the UI's audit view gives the details of scheduled tasks.
     ScheduledTask = TaskId,
     Password = 8,
     // A text that informs (the door vendors' audit texts).
     Information = String,
-    // The names Mercury's (014) handlers give their audit texts.
+    // The names Mercury's handlers give their audit texts.
     AUDIT_STRUCT_STRING = String,
     ActivityReference = String,
     // The name the Schindler handler gives a removed card's keycard id, an integer.

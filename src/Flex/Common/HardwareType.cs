@@ -19,10 +19,10 @@ public enum HardwareType
     MonitorPointGroup,
     IsonasController,
 
-    // The controller (panel) as the hardware part (002) names it.
+    // The controller (panel) as the hardware part names it.
     Panel = Server,
 
-    // The names Mercury's (014) handlers give the points they address.
+    // The names Mercury's handlers give the points they address.
     Controller = Server,
     Port = Door,
     Monitor = InputPoint,

@@ -124,7 +124,7 @@ namespace Flex.EntityFrameworkCore
         public virtual DbSet<TKEKiosk> TKEKiosks { get; set; }
         public virtual DbSet<Transaction> Transactions { get; set; }
         public virtual DbSet<UserGroup> UserGroups { get; set; }
-        // The API's (033) group members and their access levels.
+        // The API's group members and their access levels.
         public virtual DbSet<Member> Members { get; set; }
         public virtual DbSet<SecurityLevelDescription> SecurityLevels { get; set; }
         public virtual DbSet<SchindlerProfile> SchindlerProfiles { get; set; }

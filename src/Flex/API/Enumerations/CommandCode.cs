@@ -63,13 +63,13 @@ namespace Flex.API.Enumerations
         AccessLevel = 116,
         ElevatorAccessLevel = 502,
 
-        // The names the hardware part (002) gives its door commands and the removal of a card.
+        // The names the hardware part gives its door commands and the removal of a card.
         DoorMode = AcrMode,
         DoorOverrideMode = AcrModeOverride,
         DoorModeOverride = AcrModeOverride,
         DraravanKit_KeyCardsMarkedAsDeletedBitRemoved = CardDeleteI64,
 
-        // The names Mercury (014) gives the door masks.
+        // The names Mercury gives the door masks.
         MasterForced = ForcedOpenMask,
         MasterHeld = HeldOpenMask,
     }

@@ -16,7 +16,7 @@ namespace Flex.API.Enumerations
         AccessGranted = 5,
         DoorEvents = 6,
 
-        // The names the UI's recent access widget (029) gives the denied and granted events.
+        // The names the UI's recent access widget gives the denied and granted events.
         Event = AccessDenied,
         AccessGrantedtoPerson = AccessGranted
     }

@@ -10,7 +10,7 @@ namespace Flex.API.Hubs
         Deleted,
         Edited,
 
-        // The names the hardware part (002) notifies under.
+        // The names the hardware part notifies under.
         New = Added,
         UPDATED = Edited
     }

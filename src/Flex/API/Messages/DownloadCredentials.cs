@@ -21,7 +21,7 @@ public class DownloadCredentials : INotification
         CredentialAdded,
         CredentialUpdated,
         Unknown,
-        // The credentials came from a remote system, which has downloaded them (Mercury, 014).
+        // The credentials came from a remote system, which has downloaded them (Mercury).
         Remote,
 
         // The names the elevator vendors' stores publish a changed credential profile under.

@@ -60,7 +60,7 @@ namespace Flex.API.Stores
                                      ICardholderStore cardholderStore,
                                      ICredentialStore credentialStore,
                                      IMediator mediator,
-                                     // Given by the hardware part (002) once it is registered; until then none.
+                                     // Given by the hardware part once it is registered; until then none.
                                      IAccessLevelRemover accessRemover = null
                                )
         {

@@ -60,7 +60,7 @@ namespace Flex.API.Stores
                                IFlexAudit audit,
                                ILiquidTemplateRender liquid,
                                ISettingsService settings,
-                               // Given by the hardware part (002) once it is registered; until then none.
+                               // Given by the hardware part once it is registered; until then none.
                                IAccessLevelRemover accessRemover = null)
         {
             _logger = logger;

@@ -37,7 +37,7 @@ public enum StoreOperationResult
     NullReference = InternalError,
     UnhandledException = InternalError,
 
-    // The names the hardware part's (002) stores use.
+    // The names the hardware part's stores use.
     NoRecordsFound = NotFound,
     DoesNotExist = NotFound,
     Unauthorized = Failed,
@@ -51,7 +51,7 @@ public enum StoreOperationResult
     GeneralError = InternalError,
     UnknownError = InternalError,
 
-    // The names the door vendors' (010, 013, 025, 036) stores use.
+    // The names the door vendors' (Engage, Isonas, AXIS, ASSA) stores use.
     Updated = Success,
     NoChanges = NotModified,
     Conflict = Failed,
@@ -61,7 +61,7 @@ public enum StoreOperationResult
     DatabaseProcessingError = OperationError,
     SqlFailure = OperationError,
     StoreError = InternalError,
-    // The names Mercury's (014) stores use.
+    // The names Mercury's stores use.
     NoError = Success,
     Succeeded = Success,
     NoChange = NotModified,
@@ -80,11 +80,11 @@ public enum StoreOperationResult
     UnhandledError = InternalError,
     Unknown_Exception = InternalError,
 
-    // The names the UI's cardholder store (029) answers with.
+    // The names the UI's cardholder store answers with.
     Successful = Success,
     ReferenceNotFound = NotFound,
     SqlError = OperationError,
-    // The names the elevator vendors' (012, 018, 026, 034, 035) stores use.
+    // The names the elevator vendors' (KONE, Otis, Mitsubishi, Schindler, ThyssenKrupp) stores use.
     Missing = NotFound,
     NoChangesMade = NotModified,
     NothingModified = NotModified,

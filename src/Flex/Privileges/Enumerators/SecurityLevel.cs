@@ -11,7 +11,7 @@ namespace Flex.Privileges.Enumerators
         Medium = 2,
         High = 3,
 
-        // The names Mercury (014) gives the security level of a door (the low bits 8, 4 and 2 of
+        // The names Mercury gives the security level of a door (the low bits 8, 4 and 2 of
         // its distribution mask, else none).
         None = Normal,
         Unclassified = Normal,
@@ -22,7 +22,7 @@ namespace Flex.Privileges.Enumerators
         Resident = High,
         Privileged = High,
 
-        // The names the KONE service (012) gives them, by the low four bits of a door's
+        // The names the KONE service gives them, by the low four bits of a door's
         // DistributionMask: 8, 4 and 2 are Low, Medium and High, any other Normal.
         Partial = Normal,
         Sysadmins = Normal,

@@ -4,6 +4,6 @@ namespace Flex.API.DataObjects.Enumerations
     /// The possible types of an access level.
     /// </summary>
     public enum AccessLevelType { Legacy = 0, Global = 1, Precision = 2,
-        // The sub group types of the access level groups that the hardware part (002) lists and makes.
+        // The sub group types of the access level groups that the hardware part lists and makes.
         Main = Legacy, Assets = 3, Daily = 4 }
 }

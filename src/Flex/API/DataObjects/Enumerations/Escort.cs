@@ -21,7 +21,7 @@ namespace Flex.API.DataObjects.Enumerations
         RequiresAnEscort = 2,
 
         /// <summary>
-        /// The escort setting of a new access level group that gives none (002).
+        /// The escort setting of a new access level group that gives none (the hardware core).
         /// </summary>
         NotRequired = NotAnEscort
     }

@@ -48,7 +48,7 @@ public class Settings : IJsonSerialize<Settings>
     public bool? UseOperatorSSPLists { get; set; }
 
     /// <summary>
-    /// Whether alarms clear themselves; while it is on, acknowledging asks for a dispatch text (002).
+    /// Whether alarms clear themselves; while it is on, acknowledging asks for a dispatch text (the hardware core).
     /// </summary>
     [Attributes.Settings.Settings(ValueConverter = typeof(IntValueConverter), Name = "Auto Alarm Clear", DefaultValue = 0)]
     public int? AutoAlarmClear { get; set; }

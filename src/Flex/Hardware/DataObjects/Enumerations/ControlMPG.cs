@@ -15,7 +15,7 @@ namespace Flex.Hardware.DataObjects.Enumerations
         SecuredAreaDisarm = 7,
         SecuredAreaConditionallyArm = 8,
 
-        // The names of Mercury's (014) handler; the last three are modes that only it knows.
+        // The names of Mercury's handler; the last three are modes that only it knows.
         Armed = Arm,
         Standard = StandardArm,
         ConditionalArm = SecuredAreaConditionallyArm,

@@ -12,11 +12,11 @@ namespace Flex.Hardware.DataObjects.Enumerations
         Isonas = 9,
         Engage = 13,
 
-        // The names Mercury's (014) maps give the source system of its doors and elevators.
+        // The names Mercury's maps give the source system of its doors and elevators.
         FlexCore = Mercury,
         Undefined = -1,
 
-        // The names the UI's recent access widget (029) gives the sources of a door's events:
+        // The names the UI's recent access widget gives the sources of a door's events:
         // network readers (Isonas), OSDP devices (Engage), the others (the core system).
         Network = Isonas,
         OSDPDevice = Engage,
