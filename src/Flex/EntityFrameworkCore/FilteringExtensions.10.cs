@@ -33,7 +33,7 @@ namespace Flex.EntityFrameworkCore
                 // A level matches when its own key or its controller's key appears among
                 // routing-table keys of type-0 routes assigned to the operator's profile.
                 return self.Where(p =>
-                    context.RouteDefinitions.Where(definition => definition.FilterType == 0 &&
+                    context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit &&
                                                                  context.DRARAVANOperatorRoutes.Any(t =>
                                                                      t.OperatorProfileName == operatorStore.ProfileName &&
                                                                      t.RouteID == definition.RouteID))
@@ -49,7 +49,7 @@ namespace Flex.EntityFrameworkCore
                 // operator with no tenant rows sees nothing.
                 return self.Where(p =>
                     context.RouteDefinitions.Where(definition =>
-                            definition.FilterType == 0 &&
+                            definition.FilterType == (int)RouteFilterType.Explicit &&
                             context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) &&
                             context.RouteTenants.Any(t =>
                                 context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName)

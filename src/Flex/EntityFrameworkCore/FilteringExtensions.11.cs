@@ -40,7 +40,7 @@ public static partial class FilteringExtensions
             // FilterType 0 routes reach the operator only through DRARAVANOperatorRoutes; a schedule
             // matches when a routed UniqueKey equals its own key or its set record's key.
             operatorFilter = operatorFilter.Or(p => context.RouteDefinitions
-                .Where(definition => definition.FilterType == 0 &&
+                .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit &&
                                      context.DRARAVANOperatorRoutes.Any(t =>
                                          t.OperatorProfileName == operatorStore.ProfileName &&
                                          t.RouteID == definition.RouteID))
@@ -52,7 +52,7 @@ public static partial class FilteringExtensions
             // this with the FilterType 0 branch means a schedule visible by either route kind
             // passes.
             operatorFilter = operatorFilter.Or(p => context.RouteDefinitions
-                .Where(definition => filteringOptions.Operator && definition.FilterType == 1 &&
+                .Where(definition => filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator &&
                                      definition.OperatorProfileName == operatorStore.ProfileName)
                 .Join(context.RoutingTables, definition => definition.RouteID, j => j.RouteID, (d, t) => t)
                 .Select(definition => definition.UniqueKey!.Value)
@@ -68,7 +68,7 @@ public static partial class FilteringExtensions
             return self
                 .Where(p => context.RouteDefinitions
                     .Where(definition =>
-                        definition.FilterType == 0 &&
+                        definition.FilterType == (int)RouteFilterType.Explicit &&
                         context.DRARAVANOperatorRoutes.Any(t =>
                             t.OperatorProfileName == operatorStore.ProfileName &&
                             t.RouteID == definition.RouteID))
@@ -83,7 +83,7 @@ public static partial class FilteringExtensions
             // The first Any makes an operator with no tenants match nothing rather than
             // everything.
             filter = filter.Or(p => context.RouteDefinitions
-                .Where(definition => definition.FilterType == 0 &&
+                .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit &&
                                      context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) &&
                                      context.RouteTenants.Any(t => context.DRARAVANOperatorTenants
                                                                        .Where(p => p.OperatorProfileName == operatorStore.ProfileName)
@@ -101,7 +101,7 @@ public static partial class FilteringExtensions
             return self
                 .Where(p => context.RouteDefinitions
                     .Where(definition =>
-                        filteringOptions.Operator && definition.FilterType == 1 &&
+                        filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator &&
                         definition.OperatorProfileName == operatorStore.ProfileName)
                     .Join(context.RoutingTables, definition => definition.RouteID, j => j.RouteID, (d, t) => t)
                     .Select(definition => definition.UniqueKey!.Value)
@@ -115,7 +115,7 @@ public static partial class FilteringExtensions
                     .Where(definition =>
                         filteringOptions.TenantsEnabled &&
                         filteringOptions.TenantsFiltering &&
-                        definition.FilterType == 2 &&
+                        definition.FilterType == (int)RouteFilterType.Tenant &&
                         context.DRARAVANOperatorTenants.Any(t =>
                             t.OperatorProfileName == operatorStore.ProfileName &&
                             t.OperatorTenant == definition.TenantID))

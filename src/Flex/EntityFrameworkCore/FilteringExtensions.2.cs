@@ -25,14 +25,14 @@ namespace Flex.EntityFrameworkCore
       if(filteringOptions.ExplicitOperatorFiltering && filteringOptions.Operator) {
         var operatorQuery = PredicateBuilder.New<Subcontroller>();
         operatorQuery = operatorQuery.Or(p => context.RouteDefinitions
-                      .Where(definition => definition.FilterType==0 && context.DRARAVANOperatorRoutes.Any(t=>t.OperatorProfileName==operatorStore.ProfileName && t.RouteID==definition.RouteID))
+                      .Where(definition => definition.FilterType==(int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t=>t.OperatorProfileName==operatorStore.ProfileName && t.RouteID==definition.RouteID))
                       .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                       .Select(definition => definition.UniqueKey.Value)
                       .Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
         // FilterType 1 rows match only the parent controller's key, never the subcontroller's own
         // key.
         operatorQuery = operatorQuery.Or(p => context.RouteDefinitions
-                      .Where(definition => filteringOptions.Operator && definition.FilterType==1 && definition.OperatorProfileName == operatorStore.ProfileName)
+                      .Where(definition => filteringOptions.Operator && definition.FilterType==(int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName)
                       .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                       .Select(definition => definition.UniqueKey.Value)
                       .Any(q => p.ControllerRecord.UniqueKey == q));
@@ -42,7 +42,7 @@ namespace Flex.EntityFrameworkCore
       
       if(filteringOptions.ExplicitOperatorFiltering && !filteringOptions.Operator) {
         return self.Where(p => context.RouteDefinitions
-                      .Where(definition => definition.FilterType==0 && context.DRARAVANOperatorRoutes.Any(t=>t.OperatorProfileName==operatorStore.ProfileName && t.RouteID==definition.RouteID))
+                      .Where(definition => definition.FilterType==(int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t=>t.OperatorProfileName==operatorStore.ProfileName && t.RouteID==definition.RouteID))
                       .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                       .Select(definition => definition.UniqueKey.Value)
                       .Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
@@ -52,7 +52,7 @@ namespace Flex.EntityFrameworkCore
       // An operator with no tenant rows sees nothing here, rather than the unfiltered list.
       if(filteringOptions.ExplicitTenantFiltering) {
         return self.Where(p => context.RouteDefinitions
-                      .Where(definition => definition.FilterType == 0
+                      .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit
                                 && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName==operatorStore.ProfileName)
                                 && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName==operatorStore.ProfileName).Select(p=>p.OperatorTenant).ToList().Contains(t.TenantID.Value)
                                                               && t.RouteID == definition.RouteID))
@@ -65,7 +65,7 @@ namespace Flex.EntityFrameworkCore
       if(filteringOptions.Operator) {
         return self.Where(p => context.RouteDefinitions
           .Where(definition =>
-            filteringOptions.Operator && definition.FilterType==1 && definition.OperatorProfileName == operatorStore.ProfileName)
+            filteringOptions.Operator && definition.FilterType==(int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName)
           .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
           .Select(definition => definition.UniqueKey.Value)
           .Any(q => p.ControllerRecord.UniqueKey == q));
@@ -77,7 +77,7 @@ namespace Flex.EntityFrameworkCore
         return self.Where(p => context.RouteDefinitions
           .Where(definition => filteringOptions.TenantsEnabled
                                 && filteringOptions.TenantsFiltering
-                                && definition.FilterType==2
+                                && definition.FilterType==(int)RouteFilterType.Tenant
                                 && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName==operatorStore.ProfileName && t.OperatorTenant == definition.TenantID))
           .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
           .Select(definition => definition.UniqueKey.Value)

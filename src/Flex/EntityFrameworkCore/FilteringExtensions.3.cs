@@ -26,29 +26,29 @@ namespace Flex.EntityFrameworkCore
 
 				// FilterType 0 matches routes assigned to the profile and admits a door when the
 				// routing table names either the door or its controller.
-				filter = filter.Or(p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
+				filter = filter.Or(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
 				// FilterType 1 matches definitions owned by the profile directly, and admits a
 				// door only through its controller's key, never the door's own key.
-				filter = filter.Or(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == 1 && definition.OperatorProfileName == operatorStore.ProfileName).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
+				filter = filter.Or(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
 
 				return self.Where(filter);
 			}
 			else if (filteringOptions.ExplicitOperatorFiltering && filteringOptions.Operator == false)
 			{
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
+				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
 
 				return containsPredicate;
 			}
 			else if (filteringOptions.ExplicitTenantFiltering) {
 				// A door is visible if a FilterType 0 route is tied to any tenant the profile
 				// holds; a profile with no tenants sees no doors.
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName).Select(p => p.OperatorTenant).ToList().Contains(t.TenantID.Value) && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
+				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName).Select(p => p.OperatorTenant).ToList().Contains(t.TenantID.Value) && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
 
 				return containsPredicate;
 			}
 			else if (filteringOptions.Operator)
 			{
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == 1 && definition.OperatorProfileName == operatorStore.ProfileName).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
+				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
 
 				return containsPredicate;
 			}
@@ -56,7 +56,7 @@ namespace Flex.EntityFrameworkCore
 			{
 				// FilterType 2 matches definitions whose tenant is one the profile holds, matching
 				// by controller key only.
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == 2 && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.OperatorTenant == definition.TenantID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
+				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == (int)RouteFilterType.Tenant && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.OperatorTenant == definition.TenantID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
 
 				return containsPredicate;
 			}

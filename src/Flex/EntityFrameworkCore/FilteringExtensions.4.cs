@@ -29,7 +29,7 @@ namespace Flex.EntityFrameworkCore
                 // DRARAVANOperatorRoutes, joined to their routing table entries; a record matches
                 // through its own key or its controller's key.
                 predicate = predicate.Or(p => context.RouteDefinitions
-                    .Where(definition => definition.FilterType == 0 &&
+                    .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit &&
                                          context.DRARAVANOperatorRoutes.Any(t =>
                                              t.OperatorProfileName == operatorStore.ProfileName &&
                                              t.RouteID == definition.RouteID))
@@ -41,7 +41,7 @@ namespace Flex.EntityFrameworkCore
                 // key, never the record's own key, unlike the explicit-rights branch above.
                 predicate = predicate.Or(p => context.RouteDefinitions
                     .Where(definition => filteringOptions.Operator &&
-                                         definition.FilterType == 1 &&
+                                         definition.FilterType == (int)RouteFilterType.Operator &&
                                          definition.OperatorProfileName == operatorStore.ProfileName)
                     .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                     .Select(definition => definition.UniqueKey.Value)
@@ -53,7 +53,7 @@ namespace Flex.EntityFrameworkCore
             if (filteringOptions.ExplicitOperatorFiltering && !filteringOptions.Operator)
             {
                 return self.Where(p => context.RouteDefinitions
-                    .Where(definition => definition.FilterType == 0 &&
+                    .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit &&
                                          context.DRARAVANOperatorRoutes.Any(t =>
                                              t.OperatorProfileName == operatorStore.ProfileName &&
                                              t.RouteID == definition.RouteID))
@@ -67,7 +67,7 @@ namespace Flex.EntityFrameworkCore
             if (filteringOptions.ExplicitTenantFiltering)
             {
                 return self.Where(p => context.RouteDefinitions
-                    .Where(definition => definition.FilterType == 0 &&
+                    .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit &&
                                          context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) &&
                                          context.RouteTenants.Any(t =>
                                              context.DRARAVANOperatorTenants
@@ -88,7 +88,7 @@ namespace Flex.EntityFrameworkCore
                 return self.Where(p =>
                     context.RouteDefinitions
                         .Where(definition => filteringOptions.Operator &&
-                                             definition.FilterType == 1 &&
+                                             definition.FilterType == (int)RouteFilterType.Operator &&
                                              definition.OperatorProfileName == operatorStore.ProfileName)
                         .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                         .Select(definition => definition.UniqueKey.Value)
@@ -103,7 +103,7 @@ namespace Flex.EntityFrameworkCore
                     context.RouteDefinitions
                         .Where(definition => filteringOptions.TenantsEnabled &&
                                              filteringOptions.TenantsFiltering &&
-                                             definition.FilterType == 2 &&
+                                             definition.FilterType == (int)RouteFilterType.Tenant &&
                                              context.DRARAVANOperatorTenants.Any(t =>
                                                  t.OperatorProfileName == operatorStore.ProfileName &&
                                                  t.OperatorTenant == definition.TenantID))

@@ -32,7 +32,7 @@ namespace Flex.EntityFrameworkCore
                 // Routes of filter type 0 assigned to the operator match on the area's own key or
                 // on its controller's key.
                 starter = starter.Or(p => (from routeFilter in context.RouteDefinitions
-                                            where routeFilter.FilterType == 0
+                                            where routeFilter.FilterType == (int)RouteFilterType.Explicit
                                                     && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == routeFilter.RouteID)
                                             join route in context.RoutingTables on (int?)routeFilter.RouteID equals route.RouteID
                                             select route).Select(definition => definition.UniqueKey.Value).Any(q => q == p.UniqueKey || q == p.ControllerRecord.UniqueKey));
@@ -40,7 +40,7 @@ namespace Flex.EntityFrameworkCore
                 // Routes of filter type 1 owned by the operator's profile match on the
                 // controller's key only, never on the area's own key.
                 starter = starter.Or(p => (from routeFilter in context.RouteDefinitions
-                                           where filteringOptions.Operator && routeFilter.FilterType == 1 && routeFilter.OperatorProfileName == operatorStore.ProfileName
+                                           where filteringOptions.Operator && routeFilter.FilterType == (int)RouteFilterType.Operator && routeFilter.OperatorProfileName == operatorStore.ProfileName
                                            join route in context.RoutingTables on routeFilter.RouteID equals route.RouteID
                                            select route).Select(definition => definition.UniqueKey.Value).Any(q => q == p.ControllerRecord.UniqueKey));
 
@@ -50,7 +50,7 @@ namespace Flex.EntityFrameworkCore
                 // Without the Operator option, only assigned type 0 routes count; routes owned by
                 // the profile are ignored.
                 IQueryable<AccessArea> aa = self.Where(p => (from routeFilter in context.RouteDefinitions
-                                            where routeFilter.FilterType == 0
+                                            where routeFilter.FilterType == (int)RouteFilterType.Explicit
                                                     && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == routeFilter.RouteID)
                                             join route in context.RoutingTables on routeFilter.RouteID equals route.RouteID
                                             select route).Select(definition => definition.UniqueKey.Value).Any(q => q == p.UniqueKey || q == p.ControllerRecord.UniqueKey));
@@ -65,7 +65,7 @@ namespace Flex.EntityFrameworkCore
                 // operator with no tenants sees no areas here.
                 starter = starter.Or(p => (from routeFilter in context.RouteDefinitions
                                            where
-                                            routeFilter.FilterType == 0 &&
+                                            routeFilter.FilterType == (int)RouteFilterType.Explicit &&
                                             context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) &&
                                             context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName).Select(p => p.OperatorTenant).ToList().Contains(t.TenantID.Value) && t.RouteID == routeFilter.RouteID)
                                            join route in context.RoutingTables on routeFilter.RouteID equals route.RouteID
@@ -80,7 +80,7 @@ namespace Flex.EntityFrameworkCore
                 // Only routes of filter type 1 owned by this profile count, and they are matched
                 // on the controller's key alone.
                 starter = starter.Or(p => (from routeFilter in context.RouteDefinitions
-                                           where filteringOptions.Operator && routeFilter.FilterType == 1 && routeFilter.OperatorProfileName == operatorStore.ProfileName
+                                           where filteringOptions.Operator && routeFilter.FilterType == (int)RouteFilterType.Operator && routeFilter.OperatorProfileName == operatorStore.ProfileName
                                            join route in context.RoutingTables on routeFilter.RouteID equals route.RouteID
                                            select route).Select(definition => definition.UniqueKey.Value).Any(q => q == p.ControllerRecord.UniqueKey));
 
@@ -94,7 +94,7 @@ namespace Flex.EntityFrameworkCore
                 // Routes of filter type 2 count when their TenantID is one of the operator's
                 // tenants.
                 starter = starter.Or(p => (from routeFilter in context.RouteDefinitions
-                                           where filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && routeFilter.FilterType == 2
+                                           where filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && routeFilter.FilterType == (int)RouteFilterType.Tenant
                                            && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.OperatorTenant == routeFilter.TenantID)
                                            join route in context.RoutingTables on routeFilter.RouteID equals route.RouteID
                                            select route).Select(definition => definition.UniqueKey.Value).Any(q => q == p.ControllerRecord.UniqueKey));

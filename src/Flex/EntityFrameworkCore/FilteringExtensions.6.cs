@@ -31,7 +31,7 @@ namespace Flex.EntityFrameworkCore
 
                 // FilterType 0 routes assigned to the profile through DRARAVANOperatorRoutes match a
                 // point by its own key or by its controller's key.
-                predicate = predicate.Or(p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
+                predicate = predicate.Or(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
                     .Join(
                         context.RoutingTables,
                         j => j.RouteID,
@@ -42,7 +42,7 @@ namespace Flex.EntityFrameworkCore
 
                 // FilterType 1 routes name the profile directly and match only by controller key,
                 // so a point whose own key is listed there still fails.
-                predicate = predicate.Or(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == 1 && definition.OperatorProfileName == operatorStore.ProfileName)
+                predicate = predicate.Or(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName)
                     .Join(
                         context.RoutingTables,
                         j => j.RouteID,
@@ -57,7 +57,7 @@ namespace Flex.EntityFrameworkCore
             {
                 // Explicit operator filtering without the profile option uses only the assigned
                 // FilterType 0 routes.
-                return self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
+                return self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
                 .Join(
                     context.RoutingTables,
                     j => j.RouteID,
@@ -70,7 +70,7 @@ namespace Flex.EntityFrameworkCore
             {
                 // Applies FilterType 0 routes linked through RouteTenants to any tenant of the
                 // profile. A profile with no tenants sees no points.
-                return self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName).Select(p => p.OperatorTenant).ToList().Contains(t.TenantID.Value) && t.RouteID == definition.RouteID))
+                return self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName).Select(p => p.OperatorTenant).ToList().Contains(t.TenantID.Value) && t.RouteID == definition.RouteID))
                 .Join(
                     context.RoutingTables,
                     j => j.RouteID,
@@ -82,7 +82,7 @@ namespace Flex.EntityFrameworkCore
             else if (filteringOptions.Operator)
             {
                 // Profile routes alone: only points on listed controllers are kept.
-                return self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == 1 && definition.OperatorProfileName == operatorStore.ProfileName)
+                return self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName)
                 .Join(
                     context.RoutingTables,
                     j => j.RouteID,
@@ -95,7 +95,7 @@ namespace Flex.EntityFrameworkCore
             {
                 // FilterType 2 routes match when their TenantID is one of the profile's tenants.
                 // This needs both tenant options set.
-                return self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == 2 && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.OperatorTenant == definition.TenantID))
+                return self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == (int)RouteFilterType.Tenant && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.OperatorTenant == definition.TenantID))
                 .Join(
                     context.RoutingTables,
                     j => j.RouteID,

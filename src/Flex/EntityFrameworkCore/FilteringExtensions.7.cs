@@ -40,7 +40,7 @@ namespace Flex.EntityFrameworkCore
                 // either the point's own key or its controller's key.
                 predicate = predicate.Or(p => context.RouteDefinitions
                     .Where(definition =>
-                        definition.FilterType == 0 &&
+                        definition.FilterType == (int)RouteFilterType.Explicit &&
                         context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName &&
                                                            t.RouteID == definition.RouteID))
                     .Join(context.RoutingTables, definition => definition.RouteID, j => j.RouteID,
@@ -72,7 +72,7 @@ namespace Flex.EntityFrameworkCore
                 // Create the predicate for returned routes
                 filterQuery = filterQuery.Where(p => context.RouteDefinitions
                     .Where(definition =>
-                        definition.FilterType == 0 &&
+                        definition.FilterType == (int)RouteFilterType.Explicit &&
                         context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName &&
                                                            t.RouteID == definition.RouteID))
                     .Join(context.RoutingTables, definition => definition.RouteID, j => j.RouteID,
@@ -92,7 +92,7 @@ namespace Flex.EntityFrameworkCore
                 // Create the predicate
                 filterQuery = filterQuery.Where(p => context.RouteDefinitions
                     .Where(definition =>
-                        definition.FilterType == 0 &&
+                        definition.FilterType == (int)RouteFilterType.Explicit &&
                         context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) &&
                         context.RouteTenants.Any(t => context.DRARAVANOperatorTenants
                                                           .Where(p => p.OperatorProfileName == operatorStore.ProfileName)

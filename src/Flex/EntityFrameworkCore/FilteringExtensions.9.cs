@@ -31,7 +31,7 @@ namespace Flex.EntityFrameworkCore
                 // this group or the all-groups key.
                 return self.Where(group =>
                     context.RouteDefinitions
-                        .Where(definition => definition.FilterType == 0
+                        .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit
                                              && context.DRARAVANOperatorRoutes.Any(t =>
                                                  (t.OperatorProfileName == operatorStore.ProfileName) &&
                                                  (t.RouteID == definition.RouteID)))
@@ -46,7 +46,7 @@ namespace Flex.EntityFrameworkCore
                 // key.
                 return self.Where(p =>
                     context.RouteDefinitions
-                        .Where(definition => definition.FilterType == 0
+                        .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit
                                              && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName)
                                              && context.RouteTenants.Any(t =>
                                                  context.DRARAVANOperatorTenants

@@ -29,11 +29,11 @@ namespace Flex.EntityFrameworkCore
                 // FilterType 1. A controller matching either one is kept.
                 var expresion = (LinqKit.ExpressionStarter<Controller>)
                     PredicateBuilder.New<Controller>()
-                    .Or(p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
+                    .Or(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
                     .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                     .Select(definition => definition.UniqueKey.Value)
                     .Any(q => p.UniqueKey == q))
-                    .Or(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.OperatorProfileName == operatorStore.ProfileName && definition.FilterType == 1)
+                    .Or(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.OperatorProfileName == operatorStore.ProfileName && definition.FilterType == (int)RouteFilterType.Operator)
                     .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                     .Select(definition => definition.UniqueKey.Value)
                     .Any(q => p.UniqueKey == q));
@@ -44,7 +44,7 @@ namespace Flex.EntityFrameworkCore
                 // Only the FilterType 0 routes assigned to the profile through DRARAVANOperatorRoutes
                 // count here; FilterType 1 routes owned by the profile are ignored.
                 return self.Where(
-                     p => context.RouteDefinitions.Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
+                     p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
                       .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                       .Select(definition => definition.UniqueKey.Value)
                       .Any(q => p.UniqueKey == q));
@@ -54,7 +54,7 @@ namespace Flex.EntityFrameworkCore
                 // Keeps FilterType 0 routes tied through RouteTenants to any tenant of the
                 // operator. An operator with no tenant rows sees no controllers.
                 return self.Where(
-                        p => context.RouteDefinitions.Where(definition => definition.FilterType == 0
+                        p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit
                             && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName)
                             && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants
                                 .Where(p => p.OperatorProfileName == operatorStore.ProfileName)
@@ -69,7 +69,7 @@ namespace Flex.EntityFrameworkCore
             {
                 // Only FilterType 1 routes owned by the operator's profile count here.
                 return self.Where(
-                    p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.OperatorProfileName == operatorStore.ProfileName && definition.FilterType == 1)
+                    p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.OperatorProfileName == operatorStore.ProfileName && definition.FilterType == (int)RouteFilterType.Operator)
                     .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                     .Select(definition => definition.UniqueKey.Value)
                     .Any(q => p.UniqueKey == q)
@@ -84,7 +84,7 @@ namespace Flex.EntityFrameworkCore
                            p => context.RouteDefinitions.Where(definition =>
                                filteringOptions.TenantsEnabled
                                && filteringOptions.TenantsFiltering
-                               && definition.FilterType == 2
+                               && definition.FilterType == (int)RouteFilterType.Tenant
                                && context.DRARAVANOperatorTenants.Any(t =>
                                    t.OperatorProfileName == operatorStore.ProfileName
                                    && t.OperatorTenant == definition.TenantID))

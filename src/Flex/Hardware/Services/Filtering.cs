@@ -193,7 +193,7 @@ namespace Flex.Hardware.Services
       // definition has FilterType 0. This check does not depend on any setting row.
       var routes = context.DRARAVANOperatorRoutes.AsNoTracking()
                           .Join(context.RouteDefinitions, draravanOperatorRoute => draravanOperatorRoute.RouteID, routeDefinition => routeDefinition.RouteID, (draravanOperatorRoute, routeDefinition) => new { draravanOperatorRoute, routeDefinition })
-                          .Where(s => s.draravanOperatorRoute.OperatorProfileName == _rightsStore.ProfileName && s.routeDefinition.FilterType == 0)
+                          .Where(s => s.draravanOperatorRoute.OperatorProfileName == _rightsStore.ProfileName && s.routeDefinition.FilterType == (int)RouteFilterType.Explicit)
                           .Select(s => s.draravanOperatorRoute.RouteID)
                           .Any();
 
@@ -225,7 +225,7 @@ namespace Flex.Hardware.Services
 
       var routes = await context.DRARAVANOperatorRoutes.AsNoTracking()
                                 .Join(context.RouteDefinitions, draravanOperatorRoute => draravanOperatorRoute.RouteID, routeDefinition => routeDefinition.RouteID, (draravanOperatorRoute, routeDefinition) => new { draravanOperatorRoute, routeDefinition })
-                                .Where(s => s.draravanOperatorRoute.OperatorProfileName == _rightsStore.ProfileName && s.routeDefinition.FilterType == 0)
+                                .Where(s => s.draravanOperatorRoute.OperatorProfileName == _rightsStore.ProfileName && s.routeDefinition.FilterType == (int)RouteFilterType.Explicit)
                                 .Select(s => s.draravanOperatorRoute.RouteID)
                                 .AnyAsync();
 
@@ -254,8 +254,8 @@ namespace Flex.Hardware.Services
         // PredicateBuilder.New starts from an empty expression, so each Or adds one allowed case.
         // Here a route qualifies if it is a shared definition (FilterType 0) explicitly assigned
         // to this operator, or if it is the operator's own list (FilterType 1).
-        predicate = (ExpressionStarter<RouteDefinition>)predicate.Or(p => p.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.RouteID == p.RouteID));
-        predicate = (ExpressionStarter<RouteDefinition>)predicate.Or(p => options.Operator && p.FilterType == 1 && p.OperatorProfileName == _rightsStore.ProfileName);
+        predicate = (ExpressionStarter<RouteDefinition>)predicate.Or(p => p.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.RouteID == p.RouteID));
+        predicate = (ExpressionStarter<RouteDefinition>)predicate.Or(p => options.Operator && p.FilterType == (int)RouteFilterType.Operator && p.OperatorProfileName == _rightsStore.ProfileName);
 
         // Each permitted definition expands to its routing-table rows. Rows without a UniqueKey
         // are dropped, so Guid.Empty never appears in the result.
@@ -274,7 +274,7 @@ namespace Flex.Hardware.Services
       if (options.ExplicitOperatorFiltering && options.Operator == false)
       {
         return context.RouteDefinitions.AsNoTracking()
-                      .Where(definition => definition.FilterType == 0 && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.RouteID == definition.RouteID))
+                      .Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.RouteID == definition.RouteID))
                       .Join(context.RoutingTables.AsNoTracking(), definition => definition.RouteID, table => table.RouteID, (definition, table) => table)
                       .Where(p => p.UniqueKey != null)
                       .Select(p => new FilteredItem
@@ -292,7 +292,7 @@ namespace Flex.Hardware.Services
       if (options.Operator)
       {
         return context.RouteDefinitions.AsNoTracking()
-                      .Where(definition => options.Operator && definition.FilterType == 1 && definition.OperatorProfileName == _rightsStore.ProfileName)
+                      .Where(definition => options.Operator && definition.FilterType == (int)RouteFilterType.Operator && definition.OperatorProfileName == _rightsStore.ProfileName)
                       .Join(context.RoutingTables.AsNoTracking(), definition => definition.RouteID, table => table.RouteID, (definition, table) => table)
                       .Where(p => p.UniqueKey != null)
                       .Select(p => new FilteredItem
@@ -308,7 +308,7 @@ namespace Flex.Hardware.Services
         // This branch covers definitions of FilterType 2 whose TenantID is one of this operator's
         // tenants.
         return context.RouteDefinitions.AsNoTracking()
-                      .Where(definition => options.TenantsEnabled && options.TenantsFiltering && definition.FilterType == 2 && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.OperatorTenant == definition.TenantID))
+                      .Where(definition => options.TenantsEnabled && options.TenantsFiltering && definition.FilterType == (int)RouteFilterType.Tenant && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == _rightsStore.ProfileName && t.OperatorTenant == definition.TenantID))
                       .Join(context.RoutingTables.AsNoTracking(), definition => definition.RouteID, table => table.RouteID, (definition, table) => table)
                       .Where(p => p.UniqueKey != null)
                       .Select(p => new FilteredItem

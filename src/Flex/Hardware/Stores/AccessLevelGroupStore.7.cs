@@ -33,7 +33,7 @@ namespace Flex.Hardware.Stores
                 .AsNoTracking()
                 .Where(g => (from rd in _context.RouteDefinitions
                              join rt in _context.RoutingTables on rd.RouteID equals rt.RouteID
-                             where rd.FilterType == 0
+                             where rd.FilterType == (int)RouteFilterType.Explicit
                                 && _context.DRARAVANOperatorRoutes.Any(p =>
                                     p.OperatorProfileName == _operatorRights.ProfileName
                                     && p.RouteID == rd.RouteID)

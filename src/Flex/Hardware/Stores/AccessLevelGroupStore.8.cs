@@ -30,7 +30,7 @@ namespace Flex.Hardware.Stores {
                                     rd => rd.RouteID,
                                     rt => rt.RouteID,
                                     (rd, rt) => new { rd, rt })
-                                .Where(t => t.rd.FilterType == 0
+                                .Where(t => t.rd.FilterType == (int)RouteFilterType.Explicit
                                     && _context.RouteTenants.Any(d => d.RouteID == t.rd.RouteID && _context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == _operatorRights.ProfileName).Select(p => p.OperatorTenant).Contains(d.TenantID.Value)))
                                 .Select(t => t.rt.UniqueKey)
                                 .Any(p => p.Value == g.UniqueKey || p.Value == new Guid("00000000-0000-0000-0000-00000000FFFF")));
