@@ -55,7 +55,7 @@ namespace Flex.Hardware.Mercury.Handlers
 							DRARAVANSite = site.Site1,
 							Downloaded = false,
 							DownloadOrder = 0,
-							CommandID = 0x0CE8,
+							CommandID = (int)Flex.API.Enumerations.CommandCode.AdbCardI64,
 							ObjectID = credential.CardNumber.GetValueOrDefault(),
 							DNASIO = credential.KeyCardID,
 							Spare1 = -1,
