@@ -35,30 +35,22 @@ namespace Flex.EntityFrameworkCore
 			}
 			else if (filteringOptions.ExplicitOperatorFiltering && filteringOptions.Operator == false)
 			{
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
-
-				return containsPredicate;
+				return self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
 			}
 			else if (filteringOptions.ExplicitTenantFiltering) {
 				// A door is visible if a FilterType 0 route is tied to any tenant the profile
 				// holds; a profile with no tenants sees no doors.
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName).Select(p => p.OperatorTenant).ToList().Contains(t.TenantID.Value) && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
-
-				return containsPredicate;
+				return self.Where(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorTenants.Any(p => p.OperatorProfileName == operatorStore.ProfileName) && context.RouteTenants.Any(t => context.DRARAVANOperatorTenants.Where(p => p.OperatorProfileName == operatorStore.ProfileName).Select(p => p.OperatorTenant).ToList().Contains(t.TenantID.Value) && t.RouteID == definition.RouteID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.UniqueKey == q || p.ControllerRecord.UniqueKey == q));
 			}
 			else if (filteringOptions.Operator)
 			{
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
-
-				return containsPredicate;
+				return self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.Operator && definition.FilterType == (int)RouteFilterType.Operator && definition.OperatorProfileName == operatorStore.ProfileName).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
 			}
 			else if (filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering)
 			{
 				// FilterType 2 matches definitions whose tenant is one the profile holds, matching
 				// by controller key only.
-				var containsPredicate = self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == (int)RouteFilterType.Tenant && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.OperatorTenant == definition.TenantID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
-
-				return containsPredicate;
+				return self.Where(p => context.RouteDefinitions.Where(definition => filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering && definition.FilterType == (int)RouteFilterType.Tenant && context.DRARAVANOperatorTenants.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.OperatorTenant == definition.TenantID)).Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t).Select(definition => definition.UniqueKey.Value).Any(q => p.ControllerRecord.UniqueKey == q));
 			}
 
 			// Reached when tenants are enabled without tenant filtering, or the reverse, and

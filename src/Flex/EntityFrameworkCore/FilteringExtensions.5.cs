@@ -34,7 +34,7 @@ namespace Flex.EntityFrameworkCore
                 starter = starter.Or(p => (from routeFilter in context.RouteDefinitions
                                             where routeFilter.FilterType == (int)RouteFilterType.Explicit
                                                     && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == routeFilter.RouteID)
-                                            join route in context.RoutingTables on (int?)routeFilter.RouteID equals route.RouteID
+                                            join route in context.RoutingTables on routeFilter.RouteID equals route.RouteID
                                             select route).Select(definition => definition.UniqueKey.Value).Any(q => q == p.UniqueKey || q == p.ControllerRecord.UniqueKey));
 
                 // Routes of filter type 1 owned by the operator's profile match on the
@@ -49,13 +49,11 @@ namespace Flex.EntityFrameworkCore
             {
                 // Without the Operator option, only assigned type 0 routes count; routes owned by
                 // the profile are ignored.
-                IQueryable<AccessArea> aa = self.Where(p => (from routeFilter in context.RouteDefinitions
+                return self.Where(p => (from routeFilter in context.RouteDefinitions
                                             where routeFilter.FilterType == (int)RouteFilterType.Explicit
                                                     && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == routeFilter.RouteID)
                                             join route in context.RoutingTables on routeFilter.RouteID equals route.RouteID
                                             select route).Select(definition => definition.UniqueKey.Value).Any(q => q == p.UniqueKey || q == p.ControllerRecord.UniqueKey));
-
-                return aa;
             }
             else if(filteringOptions.ExplicitTenantFiltering)
             {

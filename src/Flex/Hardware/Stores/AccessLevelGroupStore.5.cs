@@ -133,8 +133,7 @@ namespace Flex.Hardware.Stores
             IEnumerable<AccessLevelGroupItem> items = await _itemsExecutor.GetItems(result);
             result.Items = items;
 
-            StoreResult<AccessLevelGroup> retVal = new StoreResult<AccessLevelGroup>(StoreOperationResult.Success, result);
-            return retVal;
+            return new StoreResult<AccessLevelGroup>(StoreOperationResult.Success, result);
         }
 
         /// <summary>
@@ -223,8 +222,7 @@ namespace Flex.Hardware.Stores
                 }
             }
 
-            StoreResult<IEnumerable<AccessLevelGroup>> retVal = new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Success, results);
-            return retVal;
+            return new StoreResult<IEnumerable<AccessLevelGroup>>(StoreOperationResult.Success, results);
         }
     }
 }

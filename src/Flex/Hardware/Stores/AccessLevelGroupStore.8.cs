@@ -37,14 +37,12 @@ namespace Flex.Hardware.Stores {
 
             // SecurityLevel is bits 20-27 of RightsMask; for example 0x03500000 / 0x100000 = 0x35,
             // masked with 0xFF gives 0x35.
-            var groups = await query
+            return await query
                         .Select(g => new InternalGroups {
                             UniqueKey = g.UniqueKey,
                             SecurityLevel = (SecurityLevel)(g.RightsMask / 0x100000 & 0xFF),
                             IsAssignable = true
                         }).ToListAsync();
-
-            return groups;
         }
 
     }

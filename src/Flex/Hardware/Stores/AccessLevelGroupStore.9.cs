@@ -15,12 +15,10 @@ private async Task<IEnumerable<InternalGroups>> GetAccessLevelGroups()
 {
 // Read-only projection: AsNoTracking avoids change tracking, and ProjectTo selects only the
 // InternalGroups columns in SQL.
-var internalGroups = await _draravanFusionEntities.AccessLevelGroups
+return await _draravanFusionEntities.AccessLevelGroups
 .AsNoTracking()
 .ProjectTo<InternalGroups>(_mapper.ConfigurationProvider)
 .ToListAsync();
-
-return internalGroups;
 }
 
 }

@@ -107,8 +107,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
     {
         try
         {
-            var accessLevels = await GetAll(AllAccessLevelsAsync);
-            return accessLevels;
+            return await GetAll(AllAccessLevelsAsync);
         }
         catch (SqlException e)
         {
@@ -143,8 +142,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
         {
             _logger.LogGuid(nameof(uniqueKey), uniqueKey);
 
-            var storeResult = await RetrieveByUniqueKey(() => (_context.Groups.Where(q => q.GroupType == (int)GroupType.AccessLevelGroup && q.UniqueKey == uniqueKey && (q.SubGroupType == (int)AccessLevelType.Main || q.SubGroupType == (int)AccessLevelType.Assets)).OrderBy(q => q.GroupName).ProjectTo<AccessLevelGroup>(_mapper.ConfigurationProvider)).AsNoTracking().FirstOrDefaultAsync());
-            return storeResult;
+            return await RetrieveByUniqueKey(() => (_context.Groups.Where(q => q.GroupType == (int)GroupType.AccessLevelGroup && q.UniqueKey == uniqueKey && (q.SubGroupType == (int)AccessLevelType.Main || q.SubGroupType == (int)AccessLevelType.Assets)).OrderBy(q => q.GroupName).ProjectTo<AccessLevelGroup>(_mapper.ConfigurationProvider)).AsNoTracking().FirstOrDefaultAsync());
         }
         catch (SqlException e)
         {
