@@ -27,7 +27,7 @@ namespace Flex.EntityFrameworkCore
                 // Combines two rules with OR: routes assigned to the operator's profile through
                 // DRARAVANOperatorRoutes with FilterType 0, and routes owned by the profile with
                 // FilterType 1. A controller matching either one is kept.
-                var expresion = (LinqKit.ExpressionStarter<Controller>)
+                var expression = (LinqKit.ExpressionStarter<Controller>)
                     PredicateBuilder.New<Controller>()
                     .Or(p => context.RouteDefinitions.Where(definition => definition.FilterType == (int)RouteFilterType.Explicit && context.DRARAVANOperatorRoutes.Any(t => t.OperatorProfileName == operatorStore.ProfileName && t.RouteID == definition.RouteID))
                     .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
@@ -37,7 +37,7 @@ namespace Flex.EntityFrameworkCore
                     .Join(context.RoutingTables, j => j.RouteID, j => j.RouteID, (d, t) => t)
                     .Select(definition => definition.UniqueKey.Value)
                     .Any(q => p.UniqueKey == q));
-                return self.Where(expresion);
+                return self.Where(expression);
             }
             else if (filteringOptions.ExplicitOperatorFiltering && !filteringOptions.Operator)
             {
