@@ -66,7 +66,7 @@ namespace Flex.Hardware.Mercury.Handlers
 							AuditText = _audit.AddAuditDetail("Audit Text", $"Card {credential.CardNumber} DELETED by {_audit.OperatorName}", AuditPropertyTypeCode.AUDIT_STRUCT_STRING),
 							DateRequested = DateTime.Now,
 							DateSent = DateTime.Now,
-							DRARAVANCommand = 0x0CE9,
+							DRARAVANCommand = (int)Flex.API.Enumerations.CommandCode.CardDeleteI64,
 							DRARAVANSite = controller.Site,
 							DNASSP = controller.Controller1,
 							DRARAVANVariable8 = -1,
@@ -75,7 +75,7 @@ namespace Flex.Hardware.Mercury.Handlers
 							RequestedBy = _audit.OperatorName,
 							VariableQty = 0x22,	// Credential = 2 DWORDS (2) + 32 byte text (32)
 							DRARAVANStringData = cardHolderName,
-							DRARAVANStatus = 0,
+							DRARAVANStatus = (int)HardwareStatus.Pending,
 							DRARAVANVariable1 = 0,
 							DRARAVANVariable2 = 0,
 							DRARAVANVariable3 = 0,

@@ -100,7 +100,7 @@ namespace Flex.Hardware.Mercury.Handlers
 						DNASSP = door.SSP,
 						RequestedBy = operatorName,
 						VariableQty = 0,
-						DRARAVANStatus = 0,
+						DRARAVANStatus = (int)HardwareStatus.Pending,
 						DRARAVANVariable1 = door.SSP,
 						DRARAVANVariable2 = door.DoorID,
 						DRARAVANVariable3 = Convert.ToInt32(doorMode),

@@ -75,7 +75,7 @@ namespace Flex.Hardware.Mercury.Handlers
                             AuditText = auditText,
                             DateRequested = DateTime.Now,
                             DateSent = DateTime.Now,
-                            DRARAVANCommand = 308,
+                            DRARAVANCommand = (int)Flex.API.Enumerations.CommandCode.AcrMode,
                             DRARAVANSite = elevator.Site,
                             DNASSP = elevator.SSP,
                             RequestedBy = requestedBy,

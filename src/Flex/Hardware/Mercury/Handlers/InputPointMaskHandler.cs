@@ -78,7 +78,7 @@ namespace Flex.Hardware.Mercury.Handlers
                             AuditText = auditText,
                             DateRequested = DateTime.Now,
                             DateSent = Flex.Common.Globals.DefaultDateTime,
-                            DRARAVANCommand = 306,
+                            DRARAVANCommand = (int)Flex.API.Enumerations.CommandCode.MpMask,
                             DRARAVANStation = 0,
                             DRARAVANSite = point.Site,
                             DNASSP = point.Controller,

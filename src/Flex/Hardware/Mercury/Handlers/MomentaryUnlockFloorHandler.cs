@@ -77,7 +77,7 @@ namespace Flex.Hardware.Mercury.Handlers
                                 AuditText = auditText,
                                 DateRequested = DateTime.Now,
                                 DateSent = DateTime.Now,
-                                DRARAVANCommand = 311,
+                                DRARAVANCommand = (int)Flex.API.Enumerations.CommandCode.Unlock,
                                 DRARAVANSite = door.Site,
                                 DNASSP = door.SSP,
                                 RequestedBy = requestedBy,

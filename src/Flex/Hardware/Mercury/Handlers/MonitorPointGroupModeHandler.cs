@@ -102,7 +102,7 @@ namespace Flex.Hardware.Mercury.Handlers
                         DNASSP = mpg.Controller ?? 0,
                         RequestedBy = op,
                         VariableQty = 0,
-                        DRARAVANStatus = 0,
+                        DRARAVANStatus = (int)HardwareStatus.Pending,
                         DRARAVANVariable1 = mpg.Controller ?? 0,
                         DRARAVANVariable2 = mpg.IsSecuredArea ? mpg.MacroID ?? 0 : mpg.MPGNumber ?? 0,
                         DRARAVANVariable3 = cp.LParm1,
