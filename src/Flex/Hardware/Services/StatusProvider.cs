@@ -62,8 +62,7 @@ namespace Flex.Hardware.Services
                     _logger.LogException(e);
                 }
 
-                var snapshot = changes.GetSnapshot();
-                return snapshot;
+                return changes.GetSnapshot();
             }
         }
 

@@ -294,33 +294,25 @@ public partial class AlarmStore : IAlarmStore
     /// <inheritdoc />
     public async Task<StoreResult<bool>> AcknowledgeAsync(int alarmId, string dispatchText)
     {
-        var result = await ProcessAlarmAsync(alarmId, PendingAlarm.Acknowledge, dispatchText);
-
-        return result;
+        return await ProcessAlarmAsync(alarmId, PendingAlarm.Acknowledge, dispatchText);
     }
 
     /// <inheritdoc />
     public async Task<StoreResult<bool>> ClearAllAsync(int alarmId, string dispatchText)
     {
-        var result = await ProcessAlarmAsync(alarmId, PendingAlarm.ClearAll, dispatchText);
-
-        return result;
+        return await ProcessAlarmAsync(alarmId, PendingAlarm.ClearAll, dispatchText);
     }
 
     /// <inheritdoc />
     public async Task<StoreResult<bool>> ClearAsync(int alarmId, string dispatchText)
     {
-        var result = await ProcessAlarmAsync(alarmId, PendingAlarm.Clear, dispatchText);
-
-        return result;
+        return await ProcessAlarmAsync(alarmId, PendingAlarm.Clear, dispatchText);
     }
 
     /// <inheritdoc />
     public async Task<StoreResult<bool>> DismissAsync(int alarmId, string dispatchText)
     {
-        var result = await ProcessAlarmAsync(alarmId, PendingAlarm.Dismiss, dispatchText);
-
-        return result;
+        return await ProcessAlarmAsync(alarmId, PendingAlarm.Dismiss, dispatchText);
     }
 
     /// <summary>

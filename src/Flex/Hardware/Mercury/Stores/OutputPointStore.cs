@@ -93,9 +93,7 @@ namespace Flex.Hardware.Mercury.Stores
 
                 int count = await query.CountAsync();
 
-                StoreResult<int> result = new StoreResult<int>(StoreOperationResult.Success, count);
-
-                return result;
+                return new StoreResult<int>(StoreOperationResult.Success, count);
             }
             catch (SqlException ex)
             {
@@ -185,8 +183,7 @@ namespace Flex.Hardware.Mercury.Stores
                     return new StoreResult<DataObjects.OutputPoint>(StoreOperationResult.RecordNotFound, null, loc);
                 }
 
-                var result = new StoreResult<DataObjects.OutputPoint>(StoreOperationResult.Success, dataObject);
-                return result;
+                return new StoreResult<DataObjects.OutputPoint>(StoreOperationResult.Success, dataObject);
             }
             catch (SqlException ex)
             {
