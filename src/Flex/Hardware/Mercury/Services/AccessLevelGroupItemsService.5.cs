@@ -40,7 +40,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                     c == null ? default(int?) : (int?)c.Controller1,
                     d == null ? default(int?) : (int?)d.DoorID,
                     d == null ? default(Guid?) : (Guid?)d.UniqueKey,
-                    d == null ? default(string) : (string)d.Description,
+                    d == null ? default(string) : d.Description,
                     c == null ? default(Guid?) : (Guid?)c.UniqueKey,
                     d != null && d.Elevator,
                     (d.DistributionMask & 15) == 8 ? SecurityLevel.Standard
