@@ -25,7 +25,7 @@ namespace Flex.Hardware.Stores
         /// routing-table entry reached through one of the operator profile's routes with FilterType
         /// 0 carries the group's key, or carries the catch-all key, which admits every group.
         /// </summary>
-        private async Task<IEnumerable<InternalGroups>> GetUsableGroups()
+        private async Task<IEnumerable<InternalGroups>> GetOperatorRouteGroups()
         {
             // No-tracking is used because the results are only projected and read.
             return await _context.Groups

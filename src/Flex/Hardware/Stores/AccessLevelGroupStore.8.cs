@@ -18,7 +18,7 @@ namespace Flex.Hardware.Stores {
         /// Returns every group the current operator may assign, with IsAssignable always true; an
         /// empty list when no route matches the operator's profile tenants.
         /// </summary>
-        private async Task<IEnumerable<InternalGroups>> GetAccessLevelGroupList() {
+        private async Task<IEnumerable<InternalGroups>> GetTenantRouteGroups() {
 
             // A group qualifies through a FilterType 0 route owned by one of the profile's
             // tenants, linked by routing table either to the group's key or to the catch-all key,

@@ -213,7 +213,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
         var groups = await GetAssignableGroups();
         var list = new List<InternalGroups>();
 
-        list.AddRange(GetSystemGroups(groups).ToList());
+        list.AddRange(DistinctGroups(groups).ToList());
 
         return list;
     }
@@ -223,7 +223,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
     /// </summary>
     private Task<IEnumerable<InternalGroups>> OperatorExplicitGroups()
     {
-        return GetUsableGroups();
+        return GetOperatorRouteGroups();
     }
 
     /// <summary>
@@ -231,7 +231,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
     /// </summary>
     private Task<IEnumerable<InternalGroups>> TenantExplicitGroups()
     {
-        return GetAccessLevelGroupList();
+        return GetTenantRouteGroups();
     }
 
     /// <summary>
@@ -240,13 +240,13 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
     /// </summary>
     private async Task<IEnumerable<InternalGroups>> GetAssignableGroups()
     {
-        return (await GetUsableGroups()).Concat(await GetAccessLevelGroupList());
+        return (await GetOperatorRouteGroups()).Concat(await GetTenantRouteGroups());
     }
 
     /// <summary>
     /// One entry a group, however many routes admit it.
     /// </summary>
-    private static IEnumerable<InternalGroups> GetSystemGroups(IEnumerable<InternalGroups> groups)
+    private static IEnumerable<InternalGroups> DistinctGroups(IEnumerable<InternalGroups> groups)
     {
         return groups.DistinctBy(p => p.UniqueKey);
     }
