@@ -47,9 +47,9 @@ namespace Flex.Hardware.Controllers
             {
                 try
                 {
-                    var resutl = await _serviceExecutor.BuildTreeAsync();
+                    var result = await _serviceExecutor.BuildTreeAsync();
 
-                    return JSendOk(resutl);
+                    return JSendOk(result);
                 }
                 catch (Exception ex)
                 {

@@ -256,9 +256,9 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
 
             // Item retrieval is delegated to the items executor, which works from the mapped group
             // rather than the entity.
-            IEnumerable<AccessLevelGroupItem> activationTimeZone =
+            IEnumerable<AccessLevelGroupItem> items =
                 await _itemsExecutor.GetItems(_mapper.Map<AccessLevelGroup>(group));
-            return new(StoreOperationResult.Success, activationTimeZone);
+            return new(StoreOperationResult.Success, items);
         }
         catch (SqlException e)
         {

@@ -86,7 +86,7 @@ namespace Flex.Hardware.Mercury.Handlers
 
                     var op = _audit.OperatorName;
                     // A null site, controller or group number is packed as 0.
-                    var dcad = PackedAddress.Encode(HardwareType.MonitorPointGroup, mpg.Site ?? 0, mpg.Controller ?? 0, mpg.MPGNumber ?? 0);
+                    var packedAddress = PackedAddress.Encode(HardwareType.MonitorPointGroup, mpg.Site ?? 0, mpg.Controller ?? 0, mpg.MPGNumber ?? 0);
                     // In this text a null site or controller prints as empty, while a null group
                     // number prints as 0.
                     var message = $"MPG {mpg.Site}.{mpg.Controller}.MPG{mpg.MPGNumber ?? 0} CONTROLLED ({cp.Message}) by {op} : Flex";
@@ -111,7 +111,7 @@ namespace Flex.Hardware.Mercury.Handlers
                         DRARAVANVariable6 = 0,
                         DRARAVANVariable7 = 0,
                         DRARAVANVariable8 = -1,
-                        DRARAVANVariable9 = Convert.ToInt32(dcad),
+                        DRARAVANVariable9 = Convert.ToInt32(packedAddress),
                         DRARAVANStringData = string.Empty
                     });
 

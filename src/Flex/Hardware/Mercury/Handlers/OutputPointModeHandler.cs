@@ -60,7 +60,7 @@ namespace Flex.Hardware.Mercury.Handlers
                     // subcontroller 1. For example, subcontroller 2, point 3 gives (2-1)*16+3 =
                     // 19.
                     var outputPointNumber = (op.Subcontroller - 1) * 16 + op.PointNumber;
-                    var dcad = PackedAddress.Encode(HardwareType.Output, op.Site, op.Controller, outputPointNumber);
+                    var packedAddress = PackedAddress.Encode(HardwareType.Output, op.Site, op.Controller, outputPointNumber);
                     // This text shows the raw point number, while the packed address and the
                     // command use the combined number.
                     var message = $"Control Point {op.Site}.{op.Controller}.O{op.PointNumber} set to Mode {notification.Mode} by {operatorName} : Flex";
@@ -85,7 +85,7 @@ namespace Flex.Hardware.Mercury.Handlers
                         DRARAVANVariable6 = 0,
                         DRARAVANVariable7 = 0,
                         DRARAVANVariable8 = -1,
-                        DRARAVANVariable9 = Convert.ToInt32(dcad),
+                        DRARAVANVariable9 = Convert.ToInt32(packedAddress),
                         DRARAVANStringData = string.Empty
                     });
 

@@ -148,20 +148,20 @@ namespace Flex.Hardware.Mercury.Services
             }
             
             // Security check to see if the operator can assign any site, controller, or tenants
-            var relationships = await this._filtering.RetrieveOptionsAsync();
+            var options = await this._filtering.RetrieveOptionsAsync();
 
             // Site or tenant filtering only applies when operator filtering is on, or tenants are
             // both enabled and filtered.
-            if (relationships.Operator || (relationships.TenantsEnabled && relationships.TenantsFiltering))
+            if (options.Operator || (options.TenantsEnabled && options.TenantsFiltering))
             {
-                var add = await this._filtering.AllowedItemsAsync();
+                var allowed = await this._filtering.AllowedItemsAsync();
 
                 foreach (var item in mappedItems)
                 {
 
                     // An item stays assignable if either the door itself or its parent controller
                     // is in the allowed list.
-                    if (add.All(p=> p.UniqueKey != item.UniqueKey && p.UniqueKey !=  item.ParentKey))
+                    if (allowed.All(p=> p.UniqueKey != item.UniqueKey && p.UniqueKey !=  item.ParentKey))
                     {
                         item.CanAssign = false;
                     }

@@ -84,7 +84,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
         var download = new List<DownloadItem>();
         var result = new List<AccessLevelGroupItem>();
 
-        var alg = await _context.AccessLevelGroups.AsNoTracking()
+        var links = await _context.AccessLevelGroups.AsNoTracking()
             .Where(p => p.GroupID == accessLevelGroup.GroupId && p.SrcSystem == Globals.SourceSystem)
             .ToListAsync();
 
@@ -92,7 +92,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
         {
             // A group maps to at most one access level per site and controller; if no link exists,
             // nothing is removed for those doors.
-            var link = alg.FirstOrDefault(p => p.Site == group.Key.SiteId && p.SSP == group.Key.ControllerId);
+            var link = links.FirstOrDefault(p => p.Site == group.Key.SiteId && p.SSP == group.Key.ControllerId);
 
             if (link is null)
             {

@@ -194,7 +194,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
         var updateDownloadItems = new List<DownloadItem>();
 
-        var linkAssignFiltering = new List<AccessLevelGroupItem>();
+        var assignedItems = new List<AccessLevelGroupItem>();
 
         // Items are grouped by site and controller so the access level records for each link are
         // queried once per controller.
@@ -240,7 +240,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
                     audit.AddHardwareItem(Globals.ElevatorType, item.UniqueKey);
 
-                    linkAssignFiltering.Add(new MercuryAccessLevelGroupItem
+                    assignedItems.Add(new MercuryAccessLevelGroupItem
                                             {
                                                 Address             = item.Address,
                                                 Type                = Globals.ElevatorType,
@@ -267,7 +267,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
                     audit.AddHardwareItem(Globals.DoorType, item.UniqueKey);
 
-                    linkAssignFiltering.Add(new AccessLevelGroupItem
+                    assignedItems.Add(new AccessLevelGroupItem
                                             {
                                                 Address             = item.Address,
                                                 Type                = Globals.DoorType,
@@ -290,6 +290,6 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
         await _context.SaveChangesAsync();
 
-        return linkAssignFiltering;
+        return assignedItems;
     }
 }

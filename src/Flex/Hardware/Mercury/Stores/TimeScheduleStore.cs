@@ -80,13 +80,13 @@ public class TimeScheduleStore : ITimeScheduleStore
             // written to the command row, with the last part fixed at 0.
             var packedAddress = PackedAddress.Encode(HardwareType.TimeSchedule, ids.Site, ids.Controller, ids.TimeSchedule, 0);
 
-            var dls = $"Time Schedule {ids.Site}.{ids.Controller}.TS{ids.TimeSchedule} set to Mode {command} by {_operatorRights.Username} : Flex";
+            var auditText = $"Time Schedule {ids.Site}.{ids.Controller}.TS{ids.TimeSchedule} set to Mode {command} by {_operatorRights.Username} : Flex";
 
             // The command is only added to the context here; nothing reaches the database until
             // SaveChangesAsync below succeeds.
             _context.Add(new DRARAVANHardwareControl
             {
-                AuditText = dls,
+                AuditText = auditText,
                 DateRequested = DateTime.Now,
                 DateSent = DateTime.Now,
                 DRARAVANCommand = (int)Flex.API.Enumerations.CommandCode.TzCommand,
