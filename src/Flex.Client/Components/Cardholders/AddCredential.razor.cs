@@ -769,7 +769,7 @@ namespace Flex.Client.Components.Cardholders
 
 				// The dialog result value is compared as the string "true". Cancel or dismissing
 				// the dialog gives any other value and stops the save.
-				if ((string)swalResult.Value != "true")
+				if (swalResult.Value != "true")
 				{
 					return;
 				}
@@ -900,7 +900,7 @@ namespace Flex.Client.Components.Cardholders
 
 					// Only an explicit "Yes" returns true. A failed request or a declined dialog
 					// returns false.
-					result = (string)swalResult.Value == "true";
+					result = swalResult.Value == "true";
 				}
 			}
 

@@ -147,9 +147,9 @@ namespace Flex.Client.Components.Cardholders
             // Only numbers 1 to 3 have numeric labels, so for 4 and up isString is ignored and the
             // text label is returned. Numbers outside 1 to 16 yield the default label.
             var value = number switch {
-                1 => isString ? customPersonField.Field1 : (string)customPersonField.Value1,
-                2 => isString ? customPersonField.Field2 : (string)customPersonField.Value2,
-                3 => isString ? customPersonField.Field3 : (string)customPersonField.Value3,
+                1 => isString ? customPersonField.Field1 : customPersonField.Value1,
+                2 => isString ? customPersonField.Field2 : customPersonField.Value2,
+                3 => isString ? customPersonField.Field3 : customPersonField.Value3,
                 4 => customPersonField.Field4,
                 5 => customPersonField.Field5,
                 6 => customPersonField.Field6,

@@ -207,7 +207,7 @@ namespace Flex.Client.Components.Templates.Doors.Widget
                 __builder2.AddAttribute(15, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                     __builder3.OpenComponent<DevExpress.Blazor.DxFormLayoutItem>(16);
                     __builder3.AddAttribute(17, "Caption", "Mode");
-                    __builder3.AddAttribute(18, "ColSpanMd", ((int)(12)));
+                    __builder3.AddAttribute(18, "ColSpanMd", 12);
                     __builder3.AddAttribute(19, "Template", (Microsoft.AspNetCore.Components.RenderFragment<object>)((context) => (__builder4) => {
                         __builder4.OpenElement(20, "div");
                         __builder4.AddAttribute(21, "class", "input-icons");
@@ -249,8 +249,8 @@ namespace Flex.Client.Components.Templates.Doors.Widget
                         __builder4.AddMarkupContent(25, "\r\n                            ");
                         __builder4.OpenComponent<DevExpress.Blazor.DxTextBox>(26);
                         __builder4.AddAttribute(27, "CssClass", "input-field");
-                        __builder4.AddAttribute(28, "ReadOnly", ((bool)(true)));
-                        __builder4.AddAttribute(29, "Text", ((string)(message)));
+                        __builder4.AddAttribute(28, "ReadOnly", true);
+                        __builder4.AddAttribute(29, "Text", message);
                         __builder4.CloseComponent();
                         __builder4.CloseElement();
                     }
@@ -259,11 +259,11 @@ namespace Flex.Client.Components.Templates.Doors.Widget
                     __builder3.AddMarkupContent(30, "\r\n\r\n                ");
                     __builder3.OpenComponent<DevExpress.Blazor.DxFormLayoutItem>(31);
                     __builder3.AddAttribute(32, "Caption", "Held");
-                    __builder3.AddAttribute(33, "ColSpanMd", ((int)(12)));
+                    __builder3.AddAttribute(33, "ColSpanMd", 12);
                     __builder3.AddAttribute(34, "Template", (Microsoft.AspNetCore.Components.RenderFragment<object>)((context) => (__builder4) => {
                         __builder4.OpenComponent<DevExpress.Blazor.DxTextBox>(35);
-                        __builder4.AddAttribute(36, "ReadOnly", ((bool)(true)));
-                        __builder4.AddAttribute(37, "Text", ((string)(Message(HardwareStatus, "held"))));
+                        __builder4.AddAttribute(36, "ReadOnly", true);
+                        __builder4.AddAttribute(37, "Text", Message(HardwareStatus, "held"));
                         __builder4.CloseComponent();
                     }
                     ));
@@ -271,11 +271,11 @@ namespace Flex.Client.Components.Templates.Doors.Widget
                     __builder3.AddMarkupContent(38, "\r\n\r\n                ");
                     __builder3.OpenComponent<DevExpress.Blazor.DxFormLayoutItem>(39);
                     __builder3.AddAttribute(40, "Caption", "Forced");
-                    __builder3.AddAttribute(41, "ColSpanMd", ((int)(12)));
+                    __builder3.AddAttribute(41, "ColSpanMd", 12);
                     __builder3.AddAttribute(42, "Template", (Microsoft.AspNetCore.Components.RenderFragment<object>)((context) => (__builder4) => {
                         __builder4.OpenComponent<DevExpress.Blazor.DxTextBox>(43);
-                        __builder4.AddAttribute(44, "ReadOnly", ((bool)(true)));
-                        __builder4.AddAttribute(45, "Text", ((string)(Message(HardwareStatus, "force"))));
+                        __builder4.AddAttribute(44, "ReadOnly", true);
+                        __builder4.AddAttribute(45, "Text", Message(HardwareStatus, "force"));
                         __builder4.CloseComponent();
                     }
                     ));

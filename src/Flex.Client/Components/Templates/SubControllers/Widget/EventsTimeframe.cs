@@ -24,7 +24,7 @@ namespace Flex.Client.Components.Templates.SubControllers.Widget
             __builder.AddAttribute(2, "data-id", "subcontroller-eventtimeframe-widget");
             __builder.OpenComponent<DevExpress.Blazor.DxTabs>(3);
             __builder.AddAttribute(4, "CssClass", "grid-item-header");
-            __builder.AddAttribute(5, "ActiveTabIndex", (int)(ActiveTabIndex));
+            __builder.AddAttribute(5, "ActiveTabIndex", ActiveTabIndex);
             // The two-way binding goes through the ActiveTabIndex property, so a tab change also
             // re-renders through its setter.
             __builder.AddAttribute(6, "ActiveTabIndexChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<int>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => ActiveTabIndex = __value, ActiveTabIndex)));
@@ -60,7 +60,7 @@ namespace Flex.Client.Components.Templates.SubControllers.Widget
                         // Humanizer pluralises the units. For example, Hours = 1 and Interval = 15
                         // gives "Past 1 hour in 15 minute intervals", and Hours = 24 gives "24
                         // hours".
-                        __builder4.AddAttribute(27, "Text", (string)("Past " + "hour".ToQuantity(widget.Settings.Hours) + " in " + "minute".ToQuantity(widget.Settings.Interval) + " intervals"));
+                        __builder4.AddAttribute(27, "Text", "Past " + "hour".ToQuantity(widget.Settings.Hours) + " in " + "minute".ToQuantity(widget.Settings.Interval) + " intervals");
                         __builder4.CloseComponent();
                     }
                     ));
@@ -72,26 +72,26 @@ namespace Flex.Client.Components.Templates.SubControllers.Widget
                     __builder3.AddAttribute(30, "Name", "Total");
                     __builder3.AddAttribute(31, "ArgumentField", (Expression<Func<Dataset, string>>)(p => p.Argument));
                     __builder3.AddAttribute(32, "ValueField", (Expression<Func<Dataset, int>>)(p => p.Total));
-                    __builder3.AddAttribute(33, "Color", (System.Drawing.Color)(System.Drawing.Color.FromArgb(0, 127, 163)));
+                    __builder3.AddAttribute(33, "Color", System.Drawing.Color.FromArgb(0, 127, 163));
                     // Each series' Visible flag comes from the server-side settings. Legend
                     // toggling can still show or hide series within a render.
-                    __builder3.AddAttribute(34, "Visible", (bool)(widget.Settings.Total));
+                    __builder3.AddAttribute(34, "Visible", widget.Settings.Total);
                     __builder3.CloseComponent();
                     __builder3.AddMarkupContent(35, "\r\n                            ");
                     __builder3.OpenComponent<DevExpress.Blazor.DxChartAreaSeries<Dataset, string, int>>(36);
                     __builder3.AddAttribute(37, "Name", "Online");
                     __builder3.AddAttribute(38, "ArgumentField", (Expression<Func<Dataset, string>>)(p => p.Argument));
                     __builder3.AddAttribute(39, "ValueField", (Expression<Func<Dataset, int>>)(p => p.Online));
-                    __builder3.AddAttribute(40, "Color", (System.Drawing.Color)(System.Drawing.Color.FromArgb(35, 165, 83)));
-                    __builder3.AddAttribute(41, "Visible", (bool)(widget.Settings.Online));
+                    __builder3.AddAttribute(40, "Color", System.Drawing.Color.FromArgb(35, 165, 83));
+                    __builder3.AddAttribute(41, "Visible", widget.Settings.Online);
                     __builder3.CloseComponent();
                     __builder3.AddMarkupContent(42, "\r\n                            ");
                     __builder3.OpenComponent<DevExpress.Blazor.DxChartAreaSeries<Dataset, string, int>>(43);
                     __builder3.AddAttribute(44, "Name", "Offline");
                     __builder3.AddAttribute(45, "ArgumentField", (Expression<Func<Dataset, string>>)(p => p.Argument));
                     __builder3.AddAttribute(46, "ValueField", (Expression<Func<Dataset, int>>)(p => p.Offline));
-                    __builder3.AddAttribute(47, "Color", (System.Drawing.Color)(System.Drawing.Color.FromArgb(220, 53, 69)));
-                    __builder3.AddAttribute(48, "Visible", (bool)(widget.Settings.Offline));
+                    __builder3.AddAttribute(47, "Color", System.Drawing.Color.FromArgb(220, 53, 69));
+                    __builder3.AddAttribute(48, "Visible", widget.Settings.Offline);
                     __builder3.CloseComponent();
                 }
                 ));

@@ -53,13 +53,13 @@ namespace Flex.Client.Components.Templates.TimeSchedules.Widget
                 __builder2.AddAttribute(16, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder3 => {
                     __builder3.OpenComponent<DevExpress.Blazor.DxFormLayoutItem>(17);
                     __builder3.AddAttribute(18, "Caption", "Active");
-                    __builder3.AddAttribute(19, "ColSpanMd", (int)(12));
+                    __builder3.AddAttribute(19, "ColSpanMd", 12);
                     __builder3.AddAttribute(20, "Template", (Microsoft.AspNetCore.Components.RenderFragment<object>)(context => __builder4 => {
                         __builder4.OpenComponent<DevExpress.Blazor.DxTextBox>(21);
                         __builder4.AddAttribute(22, "ReadOnly", true);
                         // Each text box shows "Unknown" until a status arrives, so "No" always
                         // means a status was received and its flag was false or absent.
-                        __builder4.AddAttribute(23, "Text", (string)(HardwareStatus is null ? "Unknown": HardwareStatus["active"].WithDefault(false) ? "Yes" : "No"));
+                        __builder4.AddAttribute(23, "Text", HardwareStatus is null ? "Unknown": HardwareStatus["active"].WithDefault(false) ? "Yes" : "No");
                         __builder4.CloseComponent();
                     }
                     ));
@@ -67,13 +67,13 @@ namespace Flex.Client.Components.Templates.TimeSchedules.Widget
                     __builder3.AddMarkupContent(24, "\r\n\r\n                ");
                     __builder3.OpenComponent<DevExpress.Blazor.DxFormLayoutItem>(25);
                     __builder3.AddAttribute(26, "Caption", "Override");
-                    __builder3.AddAttribute(27, "ColSpanMd", (int)(12));
+                    __builder3.AddAttribute(27, "ColSpanMd", 12);
                     __builder3.AddAttribute(28, "Template", (Microsoft.AspNetCore.Components.RenderFragment<object>)(context => __builder4 => {
                         __builder4.OpenComponent<DevExpress.Blazor.DxTextBox>(29);
                         __builder4.AddAttribute(30, "ReadOnly", true);
                         // Override reads the "scanOverride" key, not "override". Renaming the
                         // caption does not change which field is shown.
-                        __builder4.AddAttribute(31, "Text", (string)(HardwareStatus is null ? "Unknown": HardwareStatus["scanOverride"].WithDefault(false) ? "Yes" : "No"));
+                        __builder4.AddAttribute(31, "Text", HardwareStatus is null ? "Unknown": HardwareStatus["scanOverride"].WithDefault(false) ? "Yes" : "No");
                         __builder4.CloseComponent();
                     }
                     ));
@@ -81,13 +81,13 @@ namespace Flex.Client.Components.Templates.TimeSchedules.Widget
                     __builder3.AddMarkupContent(32, "\r\n\r\n                ");
                     __builder3.OpenComponent<DevExpress.Blazor.DxFormLayoutItem>(33);
                     __builder3.AddAttribute(34, "Caption", "Scanning");
-                    __builder3.AddAttribute(35, "ColSpanMd", (int)(12));
+                    __builder3.AddAttribute(35, "ColSpanMd", 12);
                     __builder3.AddAttribute(36, "Template", (Microsoft.AspNetCore.Components.RenderFragment<object>)(context => __builder4 => {
                         __builder4.OpenComponent<DevExpress.Blazor.DxTextBox>(37);
                         __builder4.AddAttribute(38, "ReadOnly", true);
                         // Scanning reads "scanState" as a boolean, so a missing key defaults to
                         // "No".
-                        __builder4.AddAttribute(39, "Text", (string)(HardwareStatus is null ? "Unknown": HardwareStatus["scanState"].WithDefault(false) ? "Yes" : "No"));
+                        __builder4.AddAttribute(39, "Text", HardwareStatus is null ? "Unknown": HardwareStatus["scanState"].WithDefault(false) ? "Yes" : "No");
                         __builder4.CloseComponent();
                     }
                     ));
