@@ -133,16 +133,16 @@ public class DataTemplateRender : IDataTemplateRender
                 builder.CloseElement();
             }
 
-            IEnumerable<int>? done = groups.SelectMany(g => g);
+            IEnumerable<int>? groupedOrders = groups.SelectMany(g => g);
             // Templates whose Order is in no group go into one trailing div. A template that
             // shares its Order with an earlier one is left out of both places.
-            IEnumerable<DataTemplateAttribute>? done2 = matching.Where(p => !done.Contains(p.Order));
-            if (done2.Any())
+            IEnumerable<DataTemplateAttribute>? ungrouped = matching.Where(p => !groupedOrders.Contains(p.Order));
+            if (ungrouped.Any())
             {
                 builder.OpenElement(0, "div");
                 builder.AddAttribute(1, "class", "card-columns pb-4");
 
-                foreach (DataTemplateAttribute attribute in done2)
+                foreach (DataTemplateAttribute attribute in ungrouped)
                 {
                     builder.OpenComponent(0, attribute.Component);
                     if (typeof(ITemplate).IsAssignableFrom(attribute.Component))

@@ -362,14 +362,14 @@ public class StorageCaching : IStorageCaching
 
 		// Requests 500 records per page; later pages follow the server's NextPageUrl until it is
 		// empty.
-		var url2 = url.SetQueryParam("pageSize", 500, Flurl.NullValueHandling.Remove);
+		var pageUrl = url.SetQueryParam("pageSize", 500, Flurl.NullValueHandling.Remove);
 		Array? result = null;
 
 		int index = 0;
 		using var httpClient = _clientFactory.CreateClient("API");
 		do
 		{
-			var jsend = await httpClient.GetAsync<PagedJSendResponse>(url2);
+			var jsend = await httpClient.GetAsync<PagedJSendResponse>(pageUrl);
 			if (jsend == null)
 			{
 				return default;
@@ -377,7 +377,7 @@ public class StorageCaching : IStorageCaching
 
 			if (jsend?.IsSuccess() == true)
 			{
-				url2 = jsend.NextPageUrl;
+				pageUrl = jsend.NextPageUrl;
 
 				// The result array is sized once from the first page's total, so records beyond
 				// that total would overflow it. T must be an array type.
@@ -396,7 +396,7 @@ public class StorageCaching : IStorageCaching
 				// Any failed page drops the pages already read and returns default.
 				return default;
 			}
-		} while (!string.IsNullOrEmpty(url2));
+		} while (!string.IsNullOrEmpty(pageUrl));
 
 		return (T)(object)result!;
 	}

@@ -294,8 +294,8 @@ namespace Flex.Client.Components.AccessLevels
                 {
                     // The row is looked up in the saved access level to tell a new elevator with
                     // no floor group (danger) from a saved one with none (warning).
-                    var pp = AccessLevel?.Items.FirstOrDefault(p => p.UniqueKey == Data.UniqueKey);
-                    if (pp == null)
+                    var savedItem = AccessLevel?.Items.FirstOrDefault(p => p.UniqueKey == Data.UniqueKey);
+                    if (savedItem == null)
                     {
                         if (Data.State == EditState.Added && Data.FloorGroupKey == null)
                         {
@@ -304,7 +304,7 @@ namespace Flex.Client.Components.AccessLevels
                     }
                     else
                     {
-                        if (pp.FloorGroupKey == null)
+                        if (savedItem.FloorGroupKey == null)
                         {
                             return "table-warning";
                         }

@@ -195,16 +195,16 @@ public class EditCardholderGroups : LoadableComponent
             // the cardholder belongs to a default access level group and the user confirms.
             // Declining or an unsuccessful lookup leaves it false.
             bool removeDefaults = await HasDefaultAccessLevelGroups();
-            var response1 = await HttpClient.DeleteJSendAsync(
+            var removeResponse = await HttpClient.DeleteJSendAsync(
                 url.SetQueryParam("removeDefaultAccessLevels", removeDefaults, NullValueHandling.Remove),
                 toRemove.Select(p => p.UniqueKey));
-            if (response1.IsSuccess())
+            if (removeResponse.IsSuccess())
             {
                 success = true;
             }
             else
             {
-                Mixins.DisplayError(response1);
+                Mixins.DisplayError(removeResponse);
             }
         }
         // Groups that are ticked but not yet assigned, compared by UniqueKey. This runs after the
@@ -212,16 +212,16 @@ public class EditCardholderGroups : LoadableComponent
         var toAdd = _selectedGroups.Where(p => Details.PersonnelGroups.All(d => d.UniqueKey != p.UniqueKey));
         if (toAdd.Any())
         {
-            var response2 = await HttpClient.PostJSendAsync(
+            var addResponse = await HttpClient.PostJSendAsync(
                 url.SetQueryParam("addDefaultAccessLevels", addDefaultAccessLevels, NullValueHandling.Remove),
                 toAdd.Select(p => p.UniqueKey));
-            if (response2.IsSuccess())
+            if (addResponse.IsSuccess())
             {
                 success = true;
             }
             else
             {
-                Mixins.DisplayError(response2);
+                Mixins.DisplayError(addResponse);
             }
         }
         // Set when at least one of the two requests succeeded. When nothing changed, neither
@@ -238,10 +238,10 @@ public class EditCardholderGroups : LoadableComponent
             // levels apply. A credential whose lookup fails is left out of the dictionary.
             foreach (var credential in Details.Credentials)
             {
-                var response3 = await HttpClient.GetJsendAsync($"/api/v2/credential/{credential.UniqueKey}/accesslevel/groups");
-                if (response3.IsSuccess())
+                var groupsResponse = await HttpClient.GetJsendAsync($"/api/v2/credential/{credential.UniqueKey}/accesslevel/groups");
+                if (groupsResponse.IsSuccess())
                 {
-                    var accessLevelGroups = response3.Deserialize<IEnumerable<DataObjects.Hardware.AccessLevelGroup>>();
+                    var accessLevelGroups = groupsResponse.Deserialize<IEnumerable<DataObjects.Hardware.AccessLevelGroup>>();
                     // Each credential is expected to have a UniqueKey here. Adding the same key
                     // twice would throw.
                     Details.AccessLevelGroups.Add(credential.UniqueKey!.Value, accessLevelGroups.ToList()!);

@@ -42,7 +42,7 @@ public class DataTemplateAttribute : Attribute
     /// </summary>
     public static IEnumerable<DataTemplateAttribute> Find(string? name = null, string? category = null)
     {
-        List<DataTemplateAttribute> arr = new List<DataTemplateAttribute>();
+        List<DataTemplateAttribute> found = new List<DataTemplateAttribute>();
         foreach (var t in AssemblyTypes)
         {
             if ((t.GetCustomAttributes(typeof(DataTemplateAttribute), inherit: true) is DataTemplateAttribute[] array))
@@ -51,7 +51,7 @@ public class DataTemplateAttribute : Attribute
                 {
                     if (string.IsNullOrEmpty(name) && string.IsNullOrEmpty(category))
                     {
-                        arr.Add(a);
+                        found.Add(a);
                     }
                     else
                     {
@@ -62,7 +62,7 @@ public class DataTemplateAttribute : Attribute
                         {
                             if (string.IsNullOrEmpty(category) || string.IsNullOrEmpty(a.Category))
                             {
-                                arr.Add(a);
+                                found.Add(a);
                                 continue;
                             }
                         }
@@ -70,13 +70,13 @@ public class DataTemplateAttribute : Attribute
                         {
                             if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(a.Name))
                             {
-                                arr.Add(a);
+                                found.Add(a);
                                 continue;
                             }
                         }
                         if (string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase) && string.Equals(a.Category, category, StringComparison.OrdinalIgnoreCase))
                         {
-                            arr.Add(a);
+                            found.Add(a);
                         }
                     }
                 }
@@ -84,6 +84,6 @@ public class DataTemplateAttribute : Attribute
         }
         // Sorted ascending by Order, which defaults to 1. Templates with the same Order keep their
         // assembly enumeration order.
-        return arr.OrderBy(p => p.Order);
+        return found.OrderBy(p => p.Order);
     }
 }

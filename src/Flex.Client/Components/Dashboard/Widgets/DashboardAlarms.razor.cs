@@ -227,9 +227,9 @@ namespace Flex.Client.Components.Dashboard.Widgets
 
             // Descriptions are keyed by UniqueId and looked up by Alarm.EventDescriptionId.
             // ToDictionary throws on a duplicate UniqueId.
-            var temp = await Storage.Retrieve<EventDescription[]>();
+            var storedDescriptions = await Storage.Retrieve<EventDescription[]>();
 
-            descriptions = temp.ToDictionary(p => p.UniqueId, p => p);
+            descriptions = storedDescriptions.ToDictionary(p => p.UniqueId, p => p);
         }
     }
 }

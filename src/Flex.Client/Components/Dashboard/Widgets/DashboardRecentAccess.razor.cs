@@ -100,10 +100,10 @@ namespace Flex.Client.Components.Dashboard.Widgets
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            var temp = await Storage.Retrieve<EventDescription[]>(false, null);
+            var storedDescriptions = await Storage.Retrieve<EventDescription[]>(false, null);
             // ToDictionary throws if two descriptions share a UniqueId, and fails if Retrieve
             // returns null, so storage must hold a non-null array with unique ids.
-            descriptions = temp.ToDictionary(p => p.UniqueId, p => p);
+            descriptions = storedDescriptions.ToDictionary(p => p.UniqueId, p => p);
         }
         private Dictionary<int, EventDescription> descriptions = new Dictionary<int, EventDescription>();
         private Flex.Client.Components.Cardholders.DeactivateCardholderModal _deactivateModal;
