@@ -245,7 +245,7 @@ namespace Flex.Client.DataObjects.CardholderDetails
                 TriggerCode6 = 0,
                 TriggerCode7 = 0,
                 UniqueKey = uniqueKey,
-                UseLimit = 255,
+                UseLimit = MaxUseLimit,
                 VacationDate = DateTime.Now,
                 VacationDuration = -1,
                 Vip = false
