@@ -85,14 +85,14 @@ namespace Flex.Client.ViewModels
 			// showing stale items.
 			TreeItems = null;
 
-			var typed = $"?flatten={Flatten}";
+			var query = $"?flatten={Flatten}";
 			// Each filter value becomes its own repeated "filter" parameter, e.g. ["a","b"] gives
 			// "?flatten=False&filter=a&filter=b".
-			typed = Filter.Aggregate(typed, (current, item) => $"{current}&filter={item}");
+			query = Filter.Aggregate(query, (current, item) => $"{current}&filter={item}");
 
 			try
 			{
-				var response = await _httpClient.GetJsendAsync($"/api/v2/hardware/tree/{typed}");
+				var response = await _httpClient.GetJsendAsync($"/api/v2/hardware/tree/{query}");
 				if (response.IsSuccess())
 				{
 					TreeItems = response.Deserialize<HardwareTreeItem[]>();

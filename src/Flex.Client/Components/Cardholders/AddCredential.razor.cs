@@ -720,10 +720,10 @@ namespace Flex.Client.Components.Cardholders
 			assaCardFormats = await Storage.Retrieve<AssaCardFormat[]>();
 			schindlerMasterGroups = await Storage.Retrieve<SchindlerMasterGroup[]>();
 
-			var hba = await Storage.Retrieve<HostBasedMacro[]>();
+			var storedMacros = await Storage.Retrieve<HostBasedMacro[]>();
 			// Only credential macros are offered, but the id 0 entry is kept whatever its type so
 			// the "None" choice is still in the list.
-			hostBasedMacros = hba.Where(h => h.Type == HostBasedMacroType.Credential || h.Id == 0).ToArray();
+			hostBasedMacros = storedMacros.Where(h => h.Type == HostBasedMacroType.Credential || h.Id == 0).ToArray();
 			settings = await Storage.Retrieve<Settings>();
 
 			_accessLevelGroups = await Storage.Retrieve<AccessLevelGroup[]>();

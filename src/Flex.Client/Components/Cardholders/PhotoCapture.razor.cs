@@ -108,14 +108,14 @@ public class PhotoCapture : ComponentBase
     private async Task SavePhoto(byte[] photo)
     {
         using var content = new MultipartFormDataContent();
-        var someContent = new ByteArrayContent(photo);
+        var photoContent = new ByteArrayContent(photo);
         // The image is sent as the multipart part named "File" with the file name image.png.
-        someContent.Headers.ContentDisposition = new("form-data")
+        photoContent.Headers.ContentDisposition = new("form-data")
         {
             Name = "File",
             FileName = "image.png"
         };
-        content.Add(someContent);
+        content.Add(photoContent);
 
         var response = await _httpClient.PostJSendAsync($"api/v2/cardholder/{UniqueKey}/upload", content);
         if (response.IsSuccess())

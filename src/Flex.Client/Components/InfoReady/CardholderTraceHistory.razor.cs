@@ -222,11 +222,11 @@ public partial class CardholderTraceHistory : LoadableComponent
         // loaded.
         _selectedCard = CardSelection.First();
 
-        var pRequest = await HttpClient.GetJsendAsync($"/ui/personnel/minimal/{UniqueKey}");
+        var personnelResponse = await HttpClient.GetJsendAsync($"/ui/personnel/minimal/{UniqueKey}");
 
-        if (pRequest.IsSuccess())
+        if (personnelResponse.IsSuccess())
         {
-            personnel = pRequest.Deserialize<Minimal>();
+            personnel = personnelResponse.Deserialize<Minimal>();
 
             // Each credential key becomes a per-credential endpoint, and its value is the text
             // shown in the combo box.
@@ -241,7 +241,7 @@ public partial class CardholderTraceHistory : LoadableComponent
             // closes it, is skipped.
             LoadState.LoadingFinished();
                 
-            Mixins.DisplayError(pRequest);
+            Mixins.DisplayError(personnelResponse);
                 
             return;
         }
@@ -274,13 +274,13 @@ public partial class CardholderTraceHistory : LoadableComponent
             
         // The pager's zero-based index is turned back into the one-based page number the request
         // expects. Page size is fixed at 50.
-        PagedJSendResponse pRequest = await HttpClient.GetPagedJsendAsync(SelectedCard.Url, ActivePageIndex + 1, 50);
+        PagedJSendResponse pageResponse = await HttpClient.GetPagedJsendAsync(SelectedCard.Url, ActivePageIndex + 1, 50);
 
-        if (pRequest.IsSuccess())
+        if (pageResponse.IsSuccess())
         {
-            totalNumberOfPages = pRequest.TotalNumberOfPages;
+            totalNumberOfPages = pageResponse.TotalNumberOfPages;
             
-            Data = pRequest.Deserialize<TraceHistory[]>();
+            Data = pageResponse.Deserialize<TraceHistory[]>();
 
             // A render is requested explicitly because this may run from a setter that is not
             // awaited, outside the event's own render.
@@ -288,7 +288,7 @@ public partial class CardholderTraceHistory : LoadableComponent
         }
         else
         {
-            Mixins.DisplayError(pRequest);
+            Mixins.DisplayError(pageResponse);
         }
         
         // This runs on both success and failure so the indicator is always cleared.
