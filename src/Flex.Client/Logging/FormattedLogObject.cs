@@ -44,12 +44,12 @@ namespace Flex.Client.Logging
                 return string.Empty;
             }
 
-            LogObject o;
+            LogObject entry;
             // Strings are tagged String rather than List, even though string implements
             // IEnumerable.
             if(_data is string)
             {
-                o = new LogObject
+                entry = new LogObject
                 {
                     Category = _category,
                     LogLevel = _logLevel,
@@ -60,7 +60,7 @@ namespace Flex.Client.Logging
             else
             {
                 var isEnumerable = IsDataEnumerable(_data);
-                o = new LogObject
+                entry = new LogObject
                 {
                     Category = _category,
                     LogLevel = _logLevel,
@@ -72,10 +72,10 @@ namespace Flex.Client.Logging
             if (_exception != null)
             {
                 // The stored text is the demystified exception, including its stack trace.
-                o.Exception = _exception.Demystify().ToString();
+                entry.Exception = _exception.Demystify().ToString();
             }
 
-            return JsonSerializer.Serialize(o, JsonOptions);
+            return JsonSerializer.Serialize(entry, JsonOptions);
 
         }
 

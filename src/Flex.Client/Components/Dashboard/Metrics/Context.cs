@@ -43,7 +43,7 @@ namespace Flex.Client.Components.Dashboard.Metrics
         {
             // Set only when a metric is created, so a snapshot that adds values but no new names
             // returns false.
-            bool r = false;
+            bool metricAdded = false;
 
             foreach (var counter in metric.Counters)
             {
@@ -55,7 +55,7 @@ namespace Flex.Client.Components.Dashboard.Metrics
                         Parent = this
                     };
                     Counters.Add(old);
-                    r = true;
+                    metricAdded = true;
                 }
 
                 old.Update(counter);
@@ -71,7 +71,7 @@ namespace Flex.Client.Components.Dashboard.Metrics
                         Parent = this
                     };
                     Gauges.Add(old);
-                    r = true;
+                    metricAdded = true;
                 }
 
                 old.Update(gauge);
@@ -88,7 +88,7 @@ namespace Flex.Client.Components.Dashboard.Metrics
                         Parent = this
                     };
                     Histograms.Add(old);
-                    r = true;
+                    metricAdded = true;
                 }
 
                 old.Update(histogram);
@@ -105,7 +105,7 @@ namespace Flex.Client.Components.Dashboard.Metrics
                         Parent = this
                     };
                     Meters.Add(old);
-                    r = true;
+                    metricAdded = true;
                 }
 
                 old.Update(meter);
@@ -121,13 +121,13 @@ namespace Flex.Client.Components.Dashboard.Metrics
                         Parent = this
                     };
                     Timers.Add(old);
-                    r = true;
+                    metricAdded = true;
                 }
 
                 old.Update(timer);
             }
 
-            return r;
+            return metricAdded;
         }
     }
 }
