@@ -146,7 +146,7 @@ namespace Flex.Client.Components.Cardholders
 		const string CardClass = "mt-2 mb-4 px-2 py-2 p-4 border border-tertiary bg-light shadow";
 		const string DateTimeInputFormat = "yyyy-MM-ddTHH:mm:ss";
 		private AccessLevelGroup[] _accessLevelGroups;
-		private IEnumerable<AccessLevelGroup> _filtedAccessLevelGroups;
+		private IEnumerable<AccessLevelGroup> _filteredAccessLevelGroups;
 
 		protected override void BuildRenderTree(RenderTreeBuilder builder)
 		{
@@ -489,7 +489,7 @@ namespace Flex.Client.Components.Cardholders
 				builder.AddAttribute(10, "ShowCheckboxes", true);
 				builder.AddAttribute(11, "SelectionMode", ListBoxSelectionMode.Multiple);
 				builder.AddAttribute(12, "ListRenderMode", ListRenderMode.Virtual);
-				builder.AddAttribute(13, "Data", _filtedAccessLevelGroups);
+				builder.AddAttribute(13, "Data", _filteredAccessLevelGroups);
 				builder.AddAttribute(14, "Values", accessLevelGroupsToAdd);
 				builder.AddAttribute(15, "ValuesChanged", EventCallback.Factory.Create<IEnumerable<AccessLevelGroup>>(this, values => accessLevelGroupsToAdd = values));
 				builder.AddAttribute(16, "ValuesExpression", (Expression<Func<IEnumerable<AccessLevelGroup>>>)(() => accessLevelGroupsToAdd));
@@ -728,7 +728,7 @@ namespace Flex.Client.Components.Cardholders
 
 			_accessLevelGroups = await Storage.Retrieve<AccessLevelGroup[]>();
 			// Only groups the operator may assign are offered. The search keeps this same filter.
-			_filtedAccessLevelGroups = _accessLevelGroups.Where(p => p.CanAssign == true);
+			_filteredAccessLevelGroups = _accessLevelGroups.Where(p => p.CanAssign == true);
 			// Each Show starts with an empty selection, so groups picked in an earlier opening are
 			// not carried over.
 			accessLevelGroupsToAdd = new List<AccessLevelGroup>();
@@ -960,13 +960,13 @@ namespace Flex.Client.Components.Cardholders
 			Filter = text;
 			if (string.IsNullOrEmpty(text))
 			{
-				_filtedAccessLevelGroups = _accessLevelGroups.Where(p => p.CanAssign == true);
+				_filteredAccessLevelGroups = _accessLevelGroups.Where(p => p.CanAssign == true);
 			}
 			else
 			{
 				// The text is matched without regard to case against either the name or the
 				// description, and only assignable groups are kept.
-				_filtedAccessLevelGroups = _accessLevelGroups.Where(p => p.CanAssign == true && (p.Name.Contains(text, StringComparison.OrdinalIgnoreCase) || p.Description.Contains(text, StringComparison.OrdinalIgnoreCase)));
+				_filteredAccessLevelGroups = _accessLevelGroups.Where(p => p.CanAssign == true && (p.Name.Contains(text, StringComparison.OrdinalIgnoreCase) || p.Description.Contains(text, StringComparison.OrdinalIgnoreCase)));
 			}
 			InvokeAsync(StateHasChanged);
 		}

@@ -103,16 +103,16 @@ public class WidgetContainer : LoadableComponent
     /// <summary>
     /// Updates each of the underlying <see cref="WidgetItem"/>'s status
     /// </summary>
-    /// <param name="statues"></param>
+    /// <param name="statuses"></param>
     /// <returns></returns>
-    public bool UpdateStatus(DataObjects.Hardware.Status[] statues)
+    public bool UpdateStatus(DataObjects.Hardware.Status[] statuses)
     {
         // Same rule as UpdateWidgets: all widgets receive the statuses and any single true makes
         // the result true.
         bool shouldRefresh = false;
         foreach (var widget in _widgets)
         {
-            if(widget.UpdateStatus(statues))
+            if(widget.UpdateStatus(statuses))
                 shouldRefresh = true;
         }
         return shouldRefresh;
