@@ -190,85 +190,73 @@ public class ControllerStore : Abstraction.IControllerStore
     /// <inheritdoc/>
     public async Task<string> DownloadAsync(int site, DownloadCommand command)
     {
-        var result = await SendMessageAsync<Commands.Download>(site, command);
-        return result;
+        return await SendMessageAsync<Commands.Download>(site, command);
     } // DownloadAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadAsync(int site, int id, DownloadCommand command)
     {
-        var result = await SendMessageAsync<Commands.Download>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.Download>(site, id, command);
     } // DownloadAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadAccessLevelsAsync(int site, int id, DownloadAccessLevelsCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadAccessLevels>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadAccessLevels>(site, id, command);
     } // DownloadAccessLevelsAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadActionsAndRulesAsync(int site, int id, DownloadActionsAndRulesCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadActionsAndRules>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadActionsAndRules>(site, id, command);
     } // DownloadActionsAndRulesAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadCardFormatsAsync(int site, DownloadCardFormatsCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadCardFormats>(site, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadCardFormats>(site, command);
     } // DownloadCardFormatsAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadCardFormatsAsync(int site, int id, DownloadCardFormatsCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadCardFormats>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadCardFormats>(site, id, command);
     } // DownloadCardFormatsAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadCredentialAsync(int site, DownloadCredentialCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadCredential>(site, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadCredential>(site, command);
     } // DownloadCredentialAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadCredentialAsync(int site, int id, DownloadCredentialCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadCredential>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadCredential>(site, id, command);
     } // DownloadCredentialAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadCredentialsAsync(int site, DownloadCredentialsCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadCredentials>(site, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadCredentials>(site, command);
     } // DownloadCredentialsAsync
 
     /// <inheritdoc/>
     public async Task<string> DownloadCredentialsAsync(int site, int id, DownloadCredentialsCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadCredentials>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadCredentials>(site, id, command);
     } // DownloadCredentialsAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadDoorsAsync(int site, int id, DownloadDoorsCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadDoors>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadDoors>(site, id, command);
     } // DownloadDoorsAsync()
 
     /// <inheritdoc/>
     public async Task<string> DownloadTimeSchedulesAsync(int site, int id, DownloadTimeSchedulesCommand command)
     {
-        var result = await SendMessageAsync<Commands.DownloadTimeSchedules>(site, id, command);
-        return result;
+        return await SendMessageAsync<Commands.DownloadTimeSchedules>(site, id, command);
     } // DownloadTimeSchedulesAsync()
 
     /// <inheritdoc/>
@@ -483,9 +471,7 @@ public class ControllerStore : Abstraction.IControllerStore
                 /* apply the options */
                 options?.Invoke(request);
 
-                var result = await _mediator.Send(request);
-
-                return result;
+                return await _mediator.Send(request);
             }
 
             default:
@@ -541,8 +527,7 @@ public class ControllerStore : Abstraction.IControllerStore
                 /* apply the options */
                 options?.Invoke(request);
 
-                var result = await _mediator.Send(request);
-                return result;
+                return await _mediator.Send(request);
             }
 
             default:
@@ -678,7 +663,6 @@ public class ControllerStore : Abstraction.IControllerStore
                 controller.CardFormats.Add(new AxisControllerCardFormat { UniqueKey = Guid.NewGuid(), Controller = controller.UniqueKey, CardFormatID = id});
         } // foreach
 
-        var result = _context.HasChanges();
-        return result;
+        return _context.HasChanges();
     } // MapCardFormatsAsync()
 } // ControllerStore
