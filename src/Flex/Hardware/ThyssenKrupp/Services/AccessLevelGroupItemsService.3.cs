@@ -701,8 +701,7 @@ namespace Flex.Hardware.ThyssenKrupp.Services
             {
                 return null;
             }
-            IEnumerable<AccessLevelGroupItem> accessLevelGroupItems = await GetAccessLevelGroupItems(accessLevelGroup);
-            return accessLevelGroupItems;
+            return await GetAccessLevelGroupItems(accessLevelGroup);
         }
 
         public async Task<IEnumerable<AccessLevelGroupItem>> RemoveAccessLevelGroupItems(AccessLevelGroup accessLevelGroup, IEnumerable<AccessLevelGroupAddItem> items)
