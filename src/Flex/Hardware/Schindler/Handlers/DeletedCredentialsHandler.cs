@@ -69,7 +69,7 @@ public class DeletedCredentialsHandler : INotificationHandler<DeleteCredentials>
                     await _context.ExternalSystemDownloads
                         .AddAsync(new ExternalSystemDownload
                         {
-                            SrcSystem = 14,
+                            SrcSystem = Globals.SourceSystem,
                             KeycardId = cardInfo.KeyCardID,
                             Operation = 2,
                             GroupId = 0
