@@ -279,7 +279,7 @@ namespace Flex.Hardware.Schindler.Stores
                         KeycardId = schindlerCard.KeyCardId,
                         Processed = 0,
                         CreateDate = DateTime.Now,
-                        ProcessedDate = new DateTime(1900, 1, 1, 0, 0, 0),
+                        ProcessedDate = Flex.Common.Globals.DefaultDateTime,
                         Operation = (int)DownloadOperation.Update,
                         GroupId = 0
                     });

@@ -154,7 +154,7 @@ namespace Flex.Relay.DataObjects.MapperProfiles
 				{
 					// Acknowledge times on or before 1900-01-01 are treated as unset and replaced
 					// with the current local time.
-					return (source.AckDateTime <= new DateTime(1900, 1, 1, 0, 0, 0) ? DateTime.Now : source.AckDateTime);
+					return (source.AckDateTime <= Flex.Common.Globals.DefaultDateTime ? DateTime.Now : source.AckDateTime);
 				}))
 				.ForMember(p=>p.Status, m => m.MapFrom(p=> 0))
 				.ForMember(p=>p.DispatchText , m => m.MapFrom((source, target, dest, context) => context.Items["DispatchText"]))
