@@ -106,11 +106,11 @@ namespace Flex.Hardware.Kone.Stores
 
                     // The old links are removed through the change tracker, so the removal is
                     // stored together with the new link by SaveChangesAsync.
-                    ((BaseDraravanFusionModel)_context).KoneCardCallTypes.RemoveRange(await this._context.KoneCardCallTypes.Where(p => p.KeyCardId == existing.KeycardID).ToListAsync());
+                    _context.KoneCardCallTypes.RemoveRange(await this._context.KoneCardCallTypes.Where(p => p.KeyCardId == existing.KeycardID).ToListAsync());
 
                     // Only one call-type link per keycard is kept: every existing row was removed
                     // first, then this single row is added.
-                    await ((BaseDraravanFusionModel)_context).KoneCardCallTypes.AddAsync(new KoneCardCallType
+                    await _context.KoneCardCallTypes.AddAsync(new KoneCardCallType
                     {
                         KeyCardId = existing.KeycardID,
                         CallType = calltype.Value

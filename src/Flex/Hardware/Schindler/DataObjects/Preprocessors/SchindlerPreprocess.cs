@@ -81,7 +81,7 @@ namespace Flex.Hardware.Schindler.DataObjects.Preprocessors
 
             // The limit is 18 nines, so any number of up to 18 digits passes and
             // 1000000000000000000 fails.
-            return ((ulong?)keycardRecord?.KeyNumber) > 999999999999999999
+            return keycardRecord?.KeyNumber > 999999999999999999
                 ? Failure("uniqueKey", "Target credential cannot have a card number greater than 999999999999999999")
                 : null;
         }
