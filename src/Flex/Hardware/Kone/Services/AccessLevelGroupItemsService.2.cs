@@ -124,13 +124,13 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
         if (filteringOptions.Operator || (filteringOptions.TenantsEnabled && filteringOptions.TenantsFiltering))
         {
 
-            var result = await _filtering.AllowedItemsAsync();
+            var allowedItems = await _filtering.AllowedItemsAsync();
 
             foreach (var item in supported)
             {
                 // An item stays assignable if the filter allows either the panel itself or its
                 // parent door.
-                if(result.All(p => p.UniqueKey != item.UniqueKey && p.UniqueKey != item.ParentKey))
+                if(allowedItems.All(p => p.UniqueKey != item.UniqueKey && p.UniqueKey != item.ParentKey))
                 {
                     item.CanAssign = false;
                 }
@@ -166,7 +166,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
             await _context.AccessLevelGroups.AddAsync(link);
         }
 
-        var metadata = (AccessLevelGroupRightsMask)accessLevelGroup.RightsMask;
+        var rightsMask = (AccessLevelGroupRightsMask)accessLevelGroup.RightsMask;
 
         var kal = await _context.KoneAccessLevels.FirstOrDefaultAsync(p => p.ID == link.SSPAccessLevel);
 
@@ -175,7 +175,7 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
             kal = new();
             kal.ID = link.SSPAccessLevel;
             kal.Description = accessLevelGroup.Description;
-            kal.DefaultTZ = metadata.DefaultTimeSchedule;
+            kal.DefaultTZ = rightsMask.DefaultTimeSchedule;
             kal.ValidFrom = Flex.Common.Globals.DefaultDateTime;
             kal.ValidTo = Flex.Common.Globals.DefaultDateTime;
             await _context.KoneAccessLevels.AddAsync(kal);
@@ -196,11 +196,11 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
             // This query is run again for each batch, but links added in earlier batches are only
             // tracked and not yet saved, so it does not see them.
-            var accessLevels = await _context.KoneLevelFloorGroups.Where(p => p.LevelKey == link.SSPAccessLevel).Select(p => p.DOPId).ToListAsync();
+            var linkedDopIds = await _context.KoneLevelFloorGroups.Where(p => p.LevelKey == link.SSPAccessLevel).Select(p => p.DOPId).ToListAsync();
 
-            var supporteds = g.Where(p => !accessLevels.Contains((int)p));
+            var unlinkedItems = g.Where(p => !linkedDopIds.Contains((int)p));
 
-            foreach (var item in supporteds)
+            foreach (var item in unlinkedItems)
             {
                 
                 if (!item.CanAssign)

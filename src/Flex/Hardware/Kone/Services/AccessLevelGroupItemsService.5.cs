@@ -31,7 +31,7 @@ namespace Flex.Hardware.Kone.Services
       // keeps its own description and null door fields. Address packs 0x01 in the top byte, then
       // GroupId, FloorId and Id one byte each, e.g. group 2, floor 3, id 5 gives 16777216 | 131072
       // | 768 | 5 = 16908037.
-      var daProps = _context.KoneDOPs.Where(p => items.Contains(p.UniqueKey))
+      var deleteItemsQuery = _context.KoneDOPs.Where(p => items.Contains(p.UniqueKey))
         .GroupJoin(_context.Doors,
           t => (decimal?)t.DoorId,
           d => d.PackedAddress,
@@ -60,7 +60,7 @@ namespace Flex.Hardware.Kone.Services
 
       // Materialised once so the CanAssign flags set below stay on the same objects used by the
       // removal loop.
-      var deleteItems = await daProps.ToArrayAsync();
+      var deleteItems = await deleteItemsQuery.ToArrayAsync();
 
       _logger.LogEnumerable(Level.Debug, "Supported Items", deleteItems);
 
