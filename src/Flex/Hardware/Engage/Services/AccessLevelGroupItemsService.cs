@@ -118,13 +118,13 @@ namespace Flex.Hardware.Engage.Services
                 // assignable.
                 if (filteringOptions.Operator || filteringOptions is { TenantsEnabled: true, TenantsFiltering: true })
                 {
-                    var supportedItems = await _filtering.AllowedItemsAsync();
+                    var allowedItems = await _filtering.AllowedItemsAsync();
                     foreach (var item in records)
                     {
                         // A door passes if it or its parent appears in the allowed list. ParentKey
                         // is never set in the projection above, so in practice only the door's own
                         // key can match.
-                        if (supportedItems.All(p => p.UniqueKey != item.UniqueKey && p.UniqueKey != item.ParentKey))
+                        if (allowedItems.All(p => p.UniqueKey != item.UniqueKey && p.UniqueKey != item.ParentKey))
                         {
                             item.CanAssign = false;
                         }
@@ -184,8 +184,8 @@ namespace Flex.Hardware.Engage.Services
                 var filteringOptions = await _filtering.RetrieveOptionsAsync();
                 if (filteringOptions.Operator || filteringOptions is { TenantsEnabled: true, TenantsFiltering: true })
                 {
-                    var supportedItems = await _filtering.AllowedItemsAsync();
-                    foreach (var item in records.Where(p => supportedItems.All(s => s.UniqueKey != p.UniqueKey)))
+                    var allowedItems = await _filtering.AllowedItemsAsync();
+                    foreach (var item in records.Where(p => allowedItems.All(s => s.UniqueKey != p.UniqueKey)))
                     {
                         item.CanAssign = false;
                     }
@@ -284,10 +284,10 @@ namespace Flex.Hardware.Engage.Services
                 var filteringOptions = await _filtering.RetrieveOptionsAsync();
                 if (filteringOptions.Operator || filteringOptions is { TenantsEnabled: true, TenantsFiltering: true })
                 {
-                    var supportedDevices = await _filtering.AllowedItemsAsync();
+                    var allowedItems = await _filtering.AllowedItemsAsync();
                     foreach (var item in mapping)
                     {
-                        if (supportedDevices.All(p => p.UniqueKey != item.UniqueKey))
+                        if (allowedItems.All(p => p.UniqueKey != item.UniqueKey))
                         {
                             item.CanAssign = false;
                         }
@@ -471,10 +471,10 @@ namespace Flex.Hardware.Engage.Services
                 var filteringOptions = await _filtering.RetrieveOptionsAsync();
                 if (filteringOptions.Operator || filteringOptions is { TenantsEnabled: true, TenantsFiltering: true })
                 {
-                    var supportedDevices = await _filtering.AllowedItemsAsync();
+                    var allowedItems = await _filtering.AllowedItemsAsync();
                     foreach (var item in mapping)
                     {
-                        if (supportedDevices.All(p => p.UniqueKey != item.UniqueKey))
+                        if (allowedItems.All(p => p.UniqueKey != item.UniqueKey))
                         {
                             item.CanAssign = false;
                         }
@@ -691,10 +691,10 @@ namespace Flex.Hardware.Engage.Services
                 var filteringOptions = await _filtering.RetrieveOptionsAsync();
                 if (filteringOptions.Operator || filteringOptions is { TenantsEnabled: true, TenantsFiltering: true })
                 {
-                    var supportedDevices = await _filtering.AllowedItemsAsync();
+                    var allowedItems = await _filtering.AllowedItemsAsync();
                     foreach (var item in supportedItems)
                     {
-                        if (supportedDevices.All(p => p.UniqueKey != item.UniqueKey))
+                        if (allowedItems.All(p => p.UniqueKey != item.UniqueKey))
                         {
                             item.CanAssign = false;
                         }
@@ -917,10 +917,10 @@ namespace Flex.Hardware.Engage.Services
                 .Where(p => p.CanAssign == true);
             if (filteringOptions.Operator || filteringOptions is { TenantsEnabled: true, TenantsFiltering: true })
             {
-                var supportedDevices = await _filtering.AllowedItemsAsync();
+                var allowedItems = await _filtering.AllowedItemsAsync();
                 foreach (var item in items)
                 {
-                    if (supportedDevices.All(p => p.UniqueKey != item.UniqueKey && p.UniqueKey != item.ParentKey))
+                    if (allowedItems.All(p => p.UniqueKey != item.UniqueKey && p.UniqueKey != item.ParentKey))
                     {
                         item.CanAssign = false;
                     }

@@ -51,8 +51,8 @@ namespace Flex.Hardware.Engage.Stores
                 {
                     // A missing door returns NoRecord with a localized message rather than
                     // throwing.
-                    var result = _liquidLocalizer[Localize.RecordNotFound, recordType => Localize.Doors, param => new { uniqueKey }];
-                    return new StoreResult<bool>(StoreOperationResult.NoRecord, result);
+                    var message = _liquidLocalizer[Localize.RecordNotFound, recordType => Localize.Doors, param => new { uniqueKey }];
+                    return new StoreResult<bool>(StoreOperationResult.NoRecord, message);
                 }
 
                 // The audit is filled in before enqueueing, so the queued message can carry the
