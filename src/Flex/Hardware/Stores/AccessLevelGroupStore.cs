@@ -219,7 +219,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
     }
 
     /// <summary>
-    /// The groups that the operator profile's own routes admit (AccessLevelGroupStore.7).
+    /// The groups that the operator profile's own routes admit (AccessLevelGroupStore.OperatorRouteGroups).
     /// </summary>
     private Task<IEnumerable<InternalGroups>> OperatorExplicitGroups()
     {
@@ -227,7 +227,7 @@ public partial class AccessLevelGroupStore : IAccessLevelGroupStore, IAccessLeve
     }
 
     /// <summary>
-    /// The groups that the routes of the operator profile's tenants admit (AccessLevelGroupStore.8).
+    /// The groups that the routes of the operator profile's tenants admit (AccessLevelGroupStore.TenantRouteGroups).
     /// </summary>
     private Task<IEnumerable<InternalGroups>> TenantExplicitGroups()
     {

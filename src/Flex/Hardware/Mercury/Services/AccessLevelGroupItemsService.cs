@@ -60,8 +60,8 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
         return controllerSupport is not null && controllerSupport.AsBool;
     }
 
-    // CannotAssign, AddItems, EditItems and DeleteItems of this entity model are in the .4, .3, .6 and .5
-    // files; the doors of the group's access levels (AccessLevelGroups, AccessLevels) are its items.
+    // CannotAssign, AddItems, EditItems and DeleteItems of this entity model are each in the file
+    // of its name; the doors of the group's access levels (AccessLevelGroups, AccessLevels) are its items.
 
     /// <summary>
     /// The doors and elevators of the group's access level on each controller: a door with the time

@@ -1,8 +1,0 @@
-using Flex.Hardware.Services.Abstractions;
-
-namespace Flex.Hardware.Kone.Services
-{
-    public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsService
-    {
-    }
-}
