@@ -609,7 +609,7 @@ namespace Flex.API.DataObjects.Preprocessors
             // For a new holder with no active card, a disabled reason is allowed only when the
             // card type is disabled.
             if (existing == null
-                && !(target.CardType == (int)CredentialType.Disabled
+                && !(target.CardType == CredentialType.Disabled
                      && target.DisabledReason.HasValue))
             {
                 return err;
@@ -619,15 +619,15 @@ namespace Flex.API.DataObjects.Preprocessors
             // be disabled. A target with no card type therefore fails too, through the next check.
             if (existing != null
                 && target.CardType == null
-                && existing.CardType != (int)CredentialType.Disabled)
+                && existing.CardType != CredentialType.Disabled)
             {
                 return err;
             }
 
             // The check is against the holder's active card, not the card being updated.
             if (existing != null
-                && (existing.CardType != (int)CredentialType.Disabled
-                     || target.CardType != (int)CredentialType.Disabled))
+                && (existing.CardType != CredentialType.Disabled
+                     || target.CardType != CredentialType.Disabled))
             {
                 return err;
             }

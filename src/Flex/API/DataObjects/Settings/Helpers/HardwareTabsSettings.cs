@@ -117,7 +117,7 @@ internal static class HardwareTabsSettingsConfigurationExtensions
         {
             ConvertToByte(bits0),
             ConvertToByte(bits1),
-            value.DefaultTab ?? (byte)0,
+            value.DefaultTab ?? 0,
             ConvertToByte(bits2)
         });
 
