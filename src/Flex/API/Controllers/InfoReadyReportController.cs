@@ -67,16 +67,16 @@ namespace Flex.API.Controllers
                 {
                     // uniqueKey may be null here; the store receives it as is, so a missing key is
                     // the store's concern, unlike the door trace action.
-                    var doorAccess = _store.TraceHistory(uniqueKey, where, orderBy);
+                    var traceHistory = _store.TraceHistory(uniqueKey, where, orderBy);
 
                     // No page means no paging: every matching row is materialised in one list and
                     // returned without paging links.
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await traceHistory.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     // The link carries where and orderBy together with uniqueKey, and in the actions
@@ -86,7 +86,7 @@ namespace Flex.API.Controllers
 
                     // Paging is applied to the unexecuted query, so only the requested slice and
                     // whatever counts the helper needs are fetched.
-                    var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
+                    var results = await CreatePagedResultsAsync(traceHistory, page.Value, pageSize, url);
 
                     return JSendPaged(results);
                 }
@@ -116,21 +116,21 @@ namespace Flex.API.Controllers
                     // uniqueKey is nullable but read with .Value, so a request without it throws
                     // InvalidOperationException, which the catch turns into a 500 response rather
                     // than a 400.
-                    var doorAccess = _store.DoorTraceHistory(uniqueKey.Value, sourceSystem, where, orderBy);
+                    var traceHistory = _store.DoorTraceHistory(uniqueKey.Value, sourceSystem, where, orderBy);
 
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await traceHistory.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     // The route name must match the Name in the HttpGet attribute above, or
                     // Url.Link cannot build the paging link.
                     var url = Url.Link("InfoReadyDoorTrace", new { uniqueKey, sourceSystem, where, orderBy });
 
-                    var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
+                    var results = await CreatePagedResultsAsync(traceHistory, page.Value, pageSize, url);
 
                     return JSendPaged(results);
                 }
@@ -162,9 +162,9 @@ namespace Flex.API.Controllers
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await doorAccess.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     var url = Url.Link("WhoHasAccessToDoor", new { where, orderBy });
@@ -202,9 +202,9 @@ namespace Flex.API.Controllers
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await doorAccess.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     var url = Url.Link("WhoDoesNotHaveAccessToDoor", new { where, orderBy });
@@ -269,19 +269,19 @@ namespace Flex.API.Controllers
             {
                 try
                 {
-                    var doorAccess = _store.ElevatorTraceHistory(uniqueKey, where, orderBy);
+                    var traceHistory = _store.ElevatorTraceHistory(uniqueKey, where, orderBy);
 
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await traceHistory.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     var url = Url.Link("InfoReadyElevatorsTrace", new { uniqueKey, where, orderBy });
 
-                    var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
+                    var results = await CreatePagedResultsAsync(traceHistory, page.Value, pageSize, url);
 
                     return JSendPaged(results);
                 }
@@ -304,19 +304,19 @@ namespace Flex.API.Controllers
             {
                 try
                 {
-                    var doorAccess = _store.InputPointTraceHistory(uniqueKey, where, orderBy);
+                    var traceHistory = _store.InputPointTraceHistory(uniqueKey, where, orderBy);
 
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await traceHistory.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     var url = Url.Link("InfoReadyInputPointsTrace", new { uniqueKey, where, orderBy });
 
-                    var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
+                    var results = await CreatePagedResultsAsync(traceHistory, page.Value, pageSize, url);
 
                     return JSendPaged(results);
                 }
@@ -338,19 +338,19 @@ namespace Flex.API.Controllers
             {
                 try
                 {
-                    var doorAccess = _store.OutputPointTraceHistory(uniqueKey, where, orderBy);
+                    var traceHistory = _store.OutputPointTraceHistory(uniqueKey, where, orderBy);
 
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await traceHistory.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     var url = Url.Link("InfoReadyOutputPointsTrace", new { uniqueKey, where, orderBy });
 
-                    var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
+                    var results = await CreatePagedResultsAsync(traceHistory, page.Value, pageSize, url);
 
                     return JSendPaged(results);
                 }
@@ -372,19 +372,19 @@ namespace Flex.API.Controllers
             {
                 try
                 {
-                    var doorAccess = _store.MonitorPointGroupTraceHistory(uniqueKey, where, orderBy);
+                    var traceHistory = _store.MonitorPointGroupTraceHistory(uniqueKey, where, orderBy);
 
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await traceHistory.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     var url = Url.Link("InfoReadyMPGTrace", new { uniqueKey, where, orderBy });
 
-                    var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
+                    var results = await CreatePagedResultsAsync(traceHistory, page.Value, pageSize, url);
 
                     return JSendPaged(results);
                 }
@@ -407,20 +407,20 @@ namespace Flex.API.Controllers
             {
                 try
                 {
-                    var doorAccess = _store.TimeScheduleTraceHistory(uniqueKey, parentKey, where, orderBy);
+                    var traceHistory = _store.TimeScheduleTraceHistory(uniqueKey, parentKey, where, orderBy);
 
                     if (!page.HasValue)
                     {
 
-                        var doorAccesss = await doorAccess.ToListAsync();
+                        var rows = await traceHistory.ToListAsync();
 
-                        return JSendOk(doorAccesss);
+                        return JSendOk(rows);
                     }
 
                     // parentKey is carried in the paging link, in the same way as uniqueKey.
                     var url = Url.Link("InfoReadyTimeSchedulesTrace", new { uniqueKey, parentKey, where, orderBy });
 
-                    var results = await CreatePagedResultsAsync(doorAccess, page.Value, pageSize, url);
+                    var results = await CreatePagedResultsAsync(traceHistory, page.Value, pageSize, url);
 
                     return JSendPaged(results);
                 }
