@@ -751,8 +751,7 @@ public class CardholderGroupController : BroadcastController<ICardholderGroupsHu
                 // the store. The store decides what happens when they differ.
                 var result = await _store.UpdateAsync(uniqueKey, cardholderGroup);
 
-                var httpResult = CreateHttpResult(result);
-                return httpResult;
+                return CreateHttpResult(result);
             }
             catch (Exception ex)
             {

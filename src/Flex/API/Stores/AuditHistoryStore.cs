@@ -143,8 +143,7 @@ namespace Flex.API.Stores
                     .Where(p => p.UniqueKey == uniqueKey).ProjectTo<Audit>(_mapper.ConfigurationProvider)
                     .FirstOrDefaultAsync();
 
-                var storeResult = new StoreResult<Audit>(StoreOperationResult.Success, audit);
-                return storeResult;
+                return new StoreResult<Audit>(StoreOperationResult.Success, audit);
             }
             catch (SqlException ex)
             {
@@ -158,8 +157,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<Audit>(StoreOperationResult.FailedException, errorMessage);
-                return storeResult;
+                return new StoreResult<Audit>(StoreOperationResult.FailedException, errorMessage);
             }
             catch (System.Data.Common.DbException ex)
             {
@@ -170,8 +168,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<Audit>(StoreOperationResult.FailedException, errorMessage);
-                return storeResult;
+                return new StoreResult<Audit>(StoreOperationResult.FailedException, errorMessage);
             }
             catch (Exception ex)
             {
@@ -182,8 +179,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<Audit>(StoreOperationResult.FailedUnknown, errorMessage);
-                return storeResult;
+                return new StoreResult<Audit>(StoreOperationResult.FailedUnknown, errorMessage);
             }
         }
 
@@ -213,8 +209,7 @@ namespace Flex.API.Stores
 
                 var auditDetails = await query.ToListAsync();
 
-                var storeResult = new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.Success, auditDetails);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.Success, auditDetails);
             }
             catch (SqlException ex)
             {
@@ -225,8 +220,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.FailedException, errorMessage);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.FailedException, errorMessage);
             }
             catch (System.Data.Common.DbException ex)
             {
@@ -237,8 +231,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.FailedException, errorMessage);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.FailedException, errorMessage);
             }
             catch (Exception ex)
             {
@@ -249,8 +242,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.FailedUnknown, errorMessage);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditDetail>>(StoreOperationResult.FailedUnknown, errorMessage);
             }
         }
 
@@ -271,8 +263,7 @@ namespace Flex.API.Stores
                     .Where(p => p.UniqueKey == uniqueKey).OrderBy(p => p.Index).ProjectTo<AuditField>(_mapper.ConfigurationProvider)
                     .AsNoTracking().ToListAsync();
 
-                var storeResult = new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.Success, auditDetails);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.Success, auditDetails);
             }
             catch (SqlException ex)
             {
@@ -283,8 +274,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.FailedException, errorMessage);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.FailedException, errorMessage);
             }
             catch (System.Data.Common.DbException ex)
             {
@@ -295,8 +285,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.FailedException, errorMessage);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.FailedException, errorMessage);
             }
             catch (Exception ex)
             {
@@ -307,8 +296,7 @@ namespace Flex.API.Stores
                 param => new {uniqueKey = uniqueKey}];
                 _logger.LogException(errorMessage, ex);
 
-                var storeResult = new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.FailedUnknown, errorMessage);
-                return storeResult;
+                return new StoreResult<IEnumerable<AuditField>>(StoreOperationResult.FailedUnknown, errorMessage);
             }
         }
 

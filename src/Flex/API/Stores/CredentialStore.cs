@@ -1187,9 +1187,7 @@ namespace Flex.API.Stores
             var userRight = UserRights.ChangeCardholder
                                       .ToSecurityLevel(null, securityLevel);
 
-            var hasPermission = _operatorRights[userRight].HasPermission();
-
-            return hasPermission;
+            return _operatorRights[userRight].HasPermission();
         }
 
         private async Task<StoreResult<Credential>> CleanupCredentialAndChildrenAsync(Guid uniqueKey)
@@ -1269,12 +1267,10 @@ namespace Flex.API.Stores
         {
             // The group id goes in as a parameter of the table-valued function. The task is
             // returned unawaited for the caller to await.
-            var getGroupLevelsTask = _context.AccessLevelGroupLevels
+            return _context.AccessLevelGroupLevels
                 .FromSqlInterpolated($"SELECT * FROM [dbo].[FlexV2_AccessLevelsByGroupId]({groupId})")
                 .AsNoTracking()
                 .ToListAsync();
-
-            return getGroupLevelsTask;
         }
 
         /// <summary>

@@ -270,11 +270,9 @@ public partial class OperatorProfileStore : IOperatorProfileStore
     public async Task<IEnumerable<OperatorRight>> RightsAsync(string operatorProfile, params UserRights[] rights)
     {
         var profileResult = await LookupAsync(operatorProfile);
-        IEnumerable<OperatorRight> result = profileResult.Result == StoreOperationResult.Success
+        return profileResult.Result == StoreOperationResult.Success
                                                 ? profileResult.ReturnValue.Rights.Where(p => rights.Contains(p.Right))
                                                 : Array.Empty<OperatorRight>();
-
-        return result;
     }
 
     public StoreResult<IEnumerable<TreeData>> RightsTree()

@@ -189,9 +189,7 @@ namespace Flex.API.DataObjects.MapperProfiles
                     // For example, codes 1, 2, 3, 4 give 0x04030201 = 67305985. A null in any of
                     // the four codes makes the result null, and IgnoreNullValues then keeps the
                     // stored value. A code above 255 spills into the next byte.
-                    int? calc1 = (source.TriggerCode1 | (source.TriggerCode2 * 256)) | (source.TriggerCode3 << 16) | (source.TriggerCode4 << 24);
-         
-                    return calc1;
+                    return (source.TriggerCode1 | (source.TriggerCode2 * 256)) | (source.TriggerCode3 << 16) | (source.TriggerCode4 << 24);
 
 
                 }))
@@ -200,8 +198,7 @@ namespace Flex.API.DataObjects.MapperProfiles
                     // Trigger codes 5 to 7 fill the low three bytes of Site. For example, codes 1,
                     // 2, 3 give 0x030201 = 197121. As with TriggerCode, any null input leaves Site
                     // unchanged.
-                    int? calc = ((source.TriggerCode5) | (source.TriggerCode6 * 256)) | (source.TriggerCode7 << 16);
-                    return calc;
+                    return ((source.TriggerCode5) | (source.TriggerCode6 * 256)) | (source.TriggerCode7 << 16);
                 }))
                 .ForMember(p => p.OverrideCard, m => m.MapFrom(p => p.Override))
                 .IgnoreNullValues()

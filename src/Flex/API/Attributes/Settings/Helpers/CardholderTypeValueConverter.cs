@@ -40,7 +40,7 @@ namespace Flex.API.Attributes.Settings.Helpers
 
             // A SortedDictionary keeps the entries ordered by type number, 0 to 10. Custom entries
             // can hold null when no name is stored.
-            SortedDictionary<int, string> personTypeDictionary = new SortedDictionary<int, string>
+            return new SortedDictionary<int, string>
                     {
                         {(Int32)DefinedCardholderTypes.Normal, "Normal"},
                         {(Int32)DefinedCardholderTypes.Visitor, "Visitor"},
@@ -54,8 +54,6 @@ namespace Flex.API.Attributes.Settings.Helpers
                         {(Int32)DefinedCardholderTypes.Custom3, result.CustomPersonType3},
                         {(Int32)DefinedCardholderTypes.Custom4, result.CustomPersonType4}
                     };
-
-            return personTypeDictionary;
         }
 
         /// <summary>
