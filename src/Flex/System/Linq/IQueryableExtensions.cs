@@ -12,7 +12,7 @@ namespace System.Linq
         /// Custom range unit, so clients page by entity count rather than bytes, for example
         /// "Range: x-entity=10-19".
         /// </summary>
-        private const string EnityRangeUnit = "x-entity";
+        private const string EntityRangeUnit = "x-entity";
         public static IQueryable<TSource> EnableRangeByHeader<TSource>(this IQueryable<TSource> source, HttpContext context)
         {
             var rangeHeader = context.Request.GetTypedHeaders().Range;
@@ -21,17 +21,17 @@ namespace System.Linq
 
             // Only the first range is used; any further ranges in the header are ignored.
             var firstRange = rangeHeader.Ranges.First();
-            var offsetA = firstRange.From;
-            var offsetB = firstRange.To;
+            var rangeStart = firstRange.From;
+            var rangeEnd = firstRange.To;
 
             // The total is always reported as "*" because the full count is never computed here.
-            context.Response.Headers.Add("content-range", new StringValues($"{EnityRangeUnit} {offsetA}-{offsetB?.ToString() ?? "*"}/{"*"}"));
+            context.Response.Headers.Add("content-range", new StringValues($"{EntityRangeUnit} {rangeStart}-{rangeEnd?.ToString() ?? "*"}/{"*"}"));
 
             var result = source;
-            if(offsetA.HasValue)
-                result = result.Skip((int)offsetA.Value);
-            if (offsetB.HasValue && offsetA.HasValue)
-                result = result.Take((int)offsetB.Value - (int)offsetA.Value + 1);
+            if(rangeStart.HasValue)
+                result = result.Skip((int)rangeStart.Value);
+            if (rangeEnd.HasValue && rangeStart.HasValue)
+                result = result.Take((int)rangeEnd.Value - (int)rangeStart.Value + 1);
 
             // The status is 206 whenever a Range header is present, even for a suffix range with
             // no From.
