@@ -369,23 +369,23 @@ namespace Flex.API.DataObjects.Preprocessors
 
         private ValidationFailure EnforceUniqueEmployeeId(Cardholder cardholder, Settings.Settings settings)
         {
-            var employeeIdFiler = PredicateBuilder.New<Personnel>();
+            var employeeIdFilter = PredicateBuilder.New<Personnel>();
 
             // The null test inside the predicate keeps a null EmployeeId from matching rows whose
             // SSN is null.
-            employeeIdFiler.And(p => p.SSN == cardholder.EmployeeId && cardholder.EmployeeId != null);
+            employeeIdFilter.And(p => p.SSN == cardholder.EmployeeId && cardholder.EmployeeId != null);
 
             // Excluding the cardholder's own key keeps a record from clashing with itself on
             // update.
             if (cardholder.UniqueKey != null && cardholder.UniqueKey != Guid.Empty)
-                employeeIdFiler.And(p => p.UniqueKey != cardholder.UniqueKey);
+                employeeIdFilter.And(p => p.UniqueKey != cardholder.UniqueKey);
 
             // Uniqueness is enforced when the setting is on or when segregation is in use, even if
             // the setting is off.
             if (!string.IsNullOrEmpty(cardholder.EmployeeId) &&
                 (settings.Cardholder.EnforceUniqueEmployeeId == true ||
                 settings.Segregation.UsesSegregation == true) &&
-                _context.Personnels.Any(employeeIdFiler))
+                _context.Personnels.Any(employeeIdFilter))
                 return Failure("EmployeeId", "Enforce Unique Employee ID is enabled and the value is not unique.");
 
             return null;

@@ -765,23 +765,23 @@ namespace Flex.API.DataObjects.Preprocessors
             // Credential property is silently skipped.
             foreach (var property in _copyFields)
             {
-                var args1 = property.GetValue(active);
-                var args2 = property.GetValue(target);
+                var activeValue = property.GetValue(active);
+                var targetValue = property.GetValue(target);
 
                 // The == here compares boxed object references. For value-type properties it is
                 // therefore almost never true, and the null checks below do the real work.
-                if (args1 == args2)
+                if (activeValue == targetValue)
                 {
                     continue;
                 }
 
                 // Only empty fields on the target are filled. Values the caller supplied are never
                 // overwritten, and each copied field is audited.
-                if (args2 == null)
+                if (targetValue == null)
                 {
-                    if (args1 != null)
+                    if (activeValue != null)
                     {
-                        property.SetValue(target, args1);
+                        property.SetValue(target, activeValue);
                         _audit.AddDatabaseSystemOperation("Credential", property.Name, "DuplicateActiveCredential");
                     }
                 }
