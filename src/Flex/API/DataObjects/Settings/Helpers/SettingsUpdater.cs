@@ -108,10 +108,10 @@ internal class SettingsUpdater : ISettingsUpdater
                             break;
                         }
 
-                        var setting2 = CreateDefaultDraravanSetting(station, tenantId, operatorKey, attr);
+                        var newSetting = CreateDefaultDraravanSetting(station, tenantId, operatorKey, attr);
 
-                        singleValueConverter.ConvertBack(setting2, value, out var newValue);
-                        destination.Add(setting2);
+                        singleValueConverter.ConvertBack(newSetting, value, out var newValue);
+                        destination.Add(newSetting);
                         _flexAudit.AddAuditField(
                             prop.PropertyInfo.DeclaringType?.Name,
                             prop.Name,
@@ -164,7 +164,7 @@ internal class SettingsUpdater : ISettingsUpdater
         Guid? operatorKey,
         SettingsAttribute attribute)
     {
-        var setting2 = new DRARAVANSetting
+        var setting = new DRARAVANSetting
         {
             DateSetting = DateTime.Now,
             OperatorName = string.Empty,
@@ -184,20 +184,20 @@ internal class SettingsUpdater : ISettingsUpdater
         switch (attribute)
         {
             case OperatorAttribute:
-                setting2.OperatorKey = operatorKey;
-                setting2.StationName = SettingsContants.Operator;
+                setting.OperatorKey = operatorKey;
+                setting.StationName = SettingsContants.Operator;
                 break;
             default:
             {
                 if (!attribute.IsGlobal) // Явно указан IsGlobal = false
                 {
-                    setting2.StationName = station;
+                    setting.StationName = station;
                 }
 
                 break;
             }
         }
 
-        return setting2;
+        return setting;
     }
 }
