@@ -296,29 +296,29 @@ namespace Flex.API.Stores
 
                     if (defaultAccessLevels.ReturnValue.Count() > 0)
                     {
-                        foreach (var result2 in addTo)
+                        foreach (var newMember in addTo)
                         {
-                            foreach (var result3 in result2.Cards)
+                            foreach (var card in newMember.Cards)
                             {
                                 foreach (var defaultLevel in defaultAccessLevels.ReturnValue)
                                 {
-                                    _context.Attach(result3);
+                                    _context.Attach(card);
                                 }
                             }
                         }
                     }
                 }
 
-                foreach (var result2 in addTo)
+                foreach (var newMember in addTo)
                 {
-                    foreach (var result3 in result2.Cards)
+                    foreach (var card in newMember.Cards)
                     {
-                        _context.Attach(result3);
+                        _context.Attach(card);
                     }
 
-                    if (!_context.UserGroups.Any(p => p.GroupID == group.GroupID && p.UserID == result2.Person.UserID))
+                    if (!_context.UserGroups.Any(p => p.GroupID == group.GroupID && p.UserID == newMember.Person.UserID))
                     {
-                        _context.UserGroups.Add(new UserGroup { GroupID = group.GroupID, UserID = result2.Person.UserID, TenantID = result2.Person.TenantID ?? 0 });
+                        _context.UserGroups.Add(new UserGroup { GroupID = group.GroupID, UserID = newMember.Person.UserID, TenantID = newMember.Person.TenantID ?? 0 });
                     }
                 }
                 int value = await _context.SaveChangesAsync();
