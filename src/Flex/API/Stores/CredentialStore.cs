@@ -302,7 +302,7 @@ namespace Flex.API.Stores
                 {
                     foreach (var timeSchedule in precisionAccessLevel.Timeschedules)
                     {
-                        var improvedAmount = 0;
+                        var scheduleMask = 0;
 
                         foreach (var accessLevel in foundAccessLevels)
                         {
@@ -314,13 +314,13 @@ namespace Flex.API.Stores
                                 // whole call with ModelError, after earlier group levels were
                                 // already added to the context but not saved.
                                 case < 36:
-                                    improvedAmount = 255;
+                                    scheduleMask = 255;
                                     break;
                                 case < 66:
-                                    improvedAmount = 8191;
+                                    scheduleMask = 8191;
                                     break;
                                 case < 127:
-                                    improvedAmount = 32767;
+                                    scheduleMask = 32767;
                                     break;
                                 default:
                                     return new StoreResult<bool>(StoreOperationResult.ModelError);
@@ -330,7 +330,7 @@ namespace Flex.API.Stores
                             // id, and that value then becomes the new low bits of each found
                             // level.
                             precisionAccessLevel.AccessLevel = timeSchedule.AccessLevel;
-                            var scheduleAmount = accessLevel.AccessLevel & improvedAmount;
+                            var scheduleAmount = accessLevel.AccessLevel & scheduleMask;
                             accessLevel.AccessLevel = accessLevel.AccessLevel - scheduleAmount + precisionAccessLevel.AccessLevel;
                         }
 
