@@ -1212,8 +1212,8 @@ namespace Flex.API.Stores
                 duplicateFilter = duplicateFilter.Or(p => p.PIN2 == pinCode);
 
             if (cardNumber != null)
-                duplicateFilter = duplicateFilter.Or(p => (p.FCMode == 0 && p.KeyNumber == cardNumber) ||
-                                                          (p.FCMode > 0 && p.HotStamp == cardNumber));
+                duplicateFilter = duplicateFilter.Or(p => (p.FCMode == (int)HotStampModeType.WiegandNormal && p.KeyNumber == cardNumber) ||
+                                                          (p.FCMode > (int)HotStampModeType.WiegandNormal && p.HotStamp == cardNumber));
 
             // If only a facility code is given, the predicate holds nothing but an AND on an empty
             // starting predicate. What that matches depends on LinqKit's default for a new

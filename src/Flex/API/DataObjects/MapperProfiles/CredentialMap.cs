@@ -101,7 +101,7 @@ namespace Flex.API.DataObjects.MapperProfiles
                 .ForMember(p => p.KeycardID, p => p.Ignore())
                 .ForMember(p => p.LastChangeDate, m => m.Ignore())
                 .ForMember(p => p.Active, m => m.MapFrom(p => p.Active))
-                .ForMember(p => p.DisabledReason, m => m.MapFrom(p => p.CardType == 3 ? p.DisabledReason : -1))
+                .ForMember(p => p.DisabledReason, m => m.MapFrom(p => p.CardType == CredentialType.Disabled ? p.DisabledReason : -1))
                 .ForMember(p => p.PIN2, m => m.MapFrom(p => p.PinCode))
                 .ForMember(p => p.UseCount, m => m.MapFrom(p => p.UseLimit))
                 .ForMember(p => p.StartDate, m => m.MapFrom(p => p.Activation ?? DateTime.Now))
