@@ -504,16 +504,16 @@ public partial class CardholderStore : ICardholderStore
         // Include loads the cards as an empty collection for a cardholder with none, so Keycards
         // is null only when the cardholder is not found; a cardholder without cards returns
         // Success.
-        var accessCards = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
+        var person = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
         
-        if (accessCards?.Keycards == null)
+        if (person?.Keycards == null)
         {
             return new StoreResult<bool>(StoreOperationResult.RecordNotFound, false);
         }
 
         // Cards are processed one by one and the loop stops at the first failure, so cards already
         // processed keep their new levels; there is no rollback.
-        foreach (var card in accessCards.Keycards)
+        foreach (var card in person.Keycards)
         {
             var result = await _credentialStore.ApplyAccessLevelGroupsAsync(card.UniqueKey, groupKeys);
 
@@ -547,14 +547,14 @@ public partial class CardholderStore : ICardholderStore
     {
         // Same rules as ApplyAccessLevelGroupsAsync: RecordNotFound only for an unknown
         // cardholder, and processing stops at the first failing card.
-        var accessCards = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
+        var person = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
         
-        if (accessCards?.Keycards == null)
+        if (person?.Keycards == null)
         {
             return new StoreResult<bool>(StoreOperationResult.RecordNotFound, false);
         }
 
-        foreach (var card in accessCards.Keycards)
+        foreach (var card in person.Keycards)
         {
             var result = await _credentialStore.ApplyBulkAccessLevelsAsync(card.UniqueKey, bulkAccessLevel);
 
@@ -587,14 +587,14 @@ public partial class CardholderStore : ICardholderStore
     {
         // Same rules as ApplyAccessLevelGroupsAsync. The time schedule id is passed through
         // unchanged to each card.
-        var accessCards = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
+        var person = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
         
-        if (accessCards?.Keycards == null)
+        if (person?.Keycards == null)
         {
             return new StoreResult<bool>(StoreOperationResult.RecordNotFound, false);
         }
 
-        foreach (var card in accessCards.Keycards)
+        foreach (var card in person.Keycards)
         {
             var result = await _credentialStore.ApplyPrecisionAccessLevelsAsync(card.UniqueKey, doorKeys, timeScheduleId);
 
@@ -626,14 +626,14 @@ public partial class CardholderStore : ICardholderStore
     {
         // Same rules as ApplyAccessLevelGroupsAsync. With an empty key list each card is still
         // visited; the effect depends on the credential store.
-        var accessCards = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
+        var person = _context.Personnels.Include(kc => kc.Keycards).FirstOrDefault(p => p.UniqueKey == uniqueKey);
         
-        if (accessCards?.Keycards == null)
+        if (person?.Keycards == null)
         {
             return new StoreResult<bool>(StoreOperationResult.RecordNotFound, false);
         }
 
-        foreach (var card in accessCards.Keycards)
+        foreach (var card in person.Keycards)
         {
             var result = await _credentialStore.ApplyAccessLevelsAsync(card.UniqueKey, accessLevelKeys);
 
