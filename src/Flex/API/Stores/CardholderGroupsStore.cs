@@ -200,14 +200,14 @@ namespace Flex.API.Stores
                 {
                     // This lookup is tracked because RemoveRange needs tracked entities to delete
                     // them.
-                    var gp = await _context.GroupDefaultAccessLevels.FirstOrDefaultAsync(l =>
+                    var groupDefaultAccessLevel = await _context.GroupDefaultAccessLevels.FirstOrDefaultAsync(l =>
                                                            l.GroupID == group.GroupID &&
                                                            l.AccessLevelID == level &&
                                                            l.AccessTypeID == (int)e_AccessType.AccessLevelGroup);
 
-                    if (gp is not null)
+                    if (groupDefaultAccessLevel is not null)
                     {
-                        group_access.Add(gp);
+                        group_access.Add(groupDefaultAccessLevel);
                     }
                 }
 

@@ -107,11 +107,11 @@ public class PhotoStore : IPhotoStore
             Flags = 328716u
         };
 
-        var photoNameN = await _context.DRARAVANSettings.FirstOrDefaultAsync(p => p.SettingName == "PhotoNameConfiguration"); 
+        var photoNameSetting = await _context.DRARAVANSettings.FirstOrDefaultAsync(p => p.SettingName == "PhotoNameConfiguration"); 
 
-        if (photoNameN != null && photoNameN.ValueSetting1 != 0)
+        if (photoNameSetting != null && photoNameSetting.ValueSetting1 != 0)
         {
-            photoNameConfig.Flags = (uint)photoNameN.ValueSetting1;
+            photoNameConfig.Flags = (uint)photoNameSetting.ValueSetting1;
         }    //override flags if found in database
 
         var directoryPath = _directoryService.PhotoDirectory;
