@@ -116,14 +116,14 @@ namespace Flex.API.Controllers
                     var existing = await _store.SettingsAsync(station, _operatorRights.UserId);
                     // The update status is kept apart from the reread below; only it decides
                     // whether clients get notified.
-                    var upd = await _store.UpdateSettingsAsync(settings, station, _operatorRights.UserId);
+                    var updateResult = await _store.UpdateSettingsAsync(settings, station, _operatorRights.UserId);
                     // Reading again after the update returns what was actually stored, not the
                     // values that were sent.
                     var result = await _store.SettingsAsync(station, _operatorRights.UserId);
                     // Prepares the new settings for serialization using the old ones; it must run
                     // after both reads.
                     result.ReturnValue.PrepareFlexJsonSerialize(existing.ReturnValue);
-                    if (upd == StoreOperationResult.OK)
+                    if (updateResult == StoreOperationResult.OK)
                     {
                         // Clients are told only when the update succeeded; a failed update
                         // returns its own status without a broadcast.
@@ -131,7 +131,7 @@ namespace Flex.API.Controllers
                     }
                     else
                     {
-                        return CreateHttpResult(new StoreResult<Settings>(upd.Result, result.ReturnValue, upd.Message));
+                        return CreateHttpResult(new StoreResult<Settings>(updateResult.Result, result.ReturnValue, updateResult.Message));
                     }
                     return CreateHttpResult(result);
                 }

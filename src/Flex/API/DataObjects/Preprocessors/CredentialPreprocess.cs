@@ -855,7 +855,7 @@ namespace Flex.API.DataObjects.Preprocessors
 
             // The tenant value, when present, replaces the global value. A null global value
             // becomes 90.
-            var def = settings.NewCredential.DefaultActivation ?? 90;
+            var defaultDays = settings.NewCredential.DefaultActivation ?? 90;
 
             int days;
 
@@ -869,11 +869,11 @@ namespace Flex.API.DataObjects.Preprocessors
                     .FirstOrDefault();
                 if (tenantId != null && settings.Tenants.TryGetValue(tenantId.Value, out Settings.Tenant tenant))
                 {
-                    def = tenant.DefaultActivation ?? def;
+                    defaultDays = tenant.DefaultActivation ?? defaultDays;
                 }
             }
 
-            days = def;
+            days = defaultDays;
 
             // A negative default or tenant value falls back to 90, which the rule above turns into
             // one year.
