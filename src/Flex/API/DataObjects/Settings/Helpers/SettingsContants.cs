@@ -3,7 +3,7 @@ namespace Flex.API.DataObjects.Settings.Helpers;
 /// <summary>
 /// The Rgb constants are 0xRRGGBB values; for example, 135x206x250 is 0x87CEFA = 8900346.
 /// </summary>
-public class SettingsContants
+public class SettingsConstants
 {
     public const string DefaultKeyName = "NPowerDRARAVAN General";
     public const string Global = "GLOBALDNA";

@@ -174,7 +174,7 @@ internal class SettingsUpdater : ISettingsUpdater
             SettingGroup = 0,
             SettingRestriction = 0,
             StationLevel = 0,
-            StationName = SettingsContants.Global,
+            StationName = SettingsConstants.Global,
             OperatorType = 0,
             ValueSetting2 = 0,
             ValueSetting3 = 0,
@@ -185,7 +185,7 @@ internal class SettingsUpdater : ISettingsUpdater
         {
             case OperatorAttribute:
                 setting.OperatorKey = operatorKey;
-                setting.StationName = SettingsContants.Operator;
+                setting.StationName = SettingsConstants.Operator;
                 break;
             default:
             {
