@@ -2,6 +2,7 @@ using Flex.API.Attributes.Settings;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using Flex.API.Attributes.Settings.Helpers;
+using Flex.API.DataObjects.Settings.Helpers;
 
 namespace Flex.API.DataObjects.Settings.Station
 {
@@ -17,52 +18,52 @@ namespace Flex.API.DataObjects.Settings.Station
         /// the number, so adding a level needs a new key, a new property and a matching
         /// ShouldSerialize method.
         /// </summary>
-        [Station(Name = "AG_BG_ACK_PRI0", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI0", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI0 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI1", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI1", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI1 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI2", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI2", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI2 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI3", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI3", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI3 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI4", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI4", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI4 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI5", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI5", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI5 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI6", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI6", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI6 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI7", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI7", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI7 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI8", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI8", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI8 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI9", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI9", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI9 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI10", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI10", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI10 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI11", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI11", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI11 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI12", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI12", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI12 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI13", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI13", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI13 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI14", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI14", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI14 { get; set; }
 
-        [Station(Name = "AG_BG_ACK_PRI15", ValueConverter = typeof(IntValueConverter), DefaultValue = 8900346)]
+        [Station(Name = "AG_BG_ACK_PRI15", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb135x206x250)]
         public int? PRI15 { get; set; }
 
 
@@ -242,52 +243,52 @@ namespace Flex.API.DataObjects.Settings.Station
         /// All sixteen priorities share this default. Keep each key name, property name and
         /// ShouldSerialize method in step with one another.
         /// </summary>
-        [Station(Name = "AG_BG_ALARM_PRI0", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI0", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI0 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI1", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI1", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI1 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI2", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI2", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI2 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI3", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI3", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI3 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI4", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI4", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI4 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI5", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI5", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI5 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI6", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI6", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI6 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI7", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI7", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI7 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI8", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI8", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI8 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI9", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI9", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI9 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI10", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI10", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI10 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI11", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI11", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI11 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI12", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI12", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI12 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI13", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI13", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI13 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI14", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI14", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI14 { get; set; }
 
-        [Station(Name = "AG_BG_ALARM_PRI15", ValueConverter = typeof(IntValueConverter), DefaultValue = 15759480)]
+        [Station(Name = "AG_BG_ALARM_PRI15", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb240x120x120)]
         public int? PRI15 { get; set; }
 
 

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System.ComponentModel;
 using Flex.API.Attributes.Settings;
 using Flex.API.Attributes.Settings.Helpers;
+using Flex.API.DataObjects.Settings.Helpers;
 
 namespace Flex.API.DataObjects.Settings.Station
 {
@@ -56,52 +57,52 @@ namespace Flex.API.DataObjects.Settings.Station
         /// Station attribute supplies for every trouble slot. It is read through IntValueConverter
         /// under the key in Name.
         /// </summary>
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI0", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI0", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI0 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI1", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI1", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI1 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI2", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI2", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI2 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI3", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI3", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI3 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI4", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI4", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI4 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI5", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI5", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI5 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI6", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI6", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI6 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI7", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI7", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI7 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI8", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI8", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI8 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI9", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI9", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI9 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI10", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI10", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI10 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI11", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI11", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI11 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI12", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI12", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI12 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI13", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI13", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI13 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI14", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI14", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI14 { get; set; } = null;
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI15", DefaultValue = 16711552)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_BG_TROUBLE_PRI15", DefaultValue = SettingsConstants.Rgb254x255x128)]
         public int? PRI15 { get; set; } = null;
     } // class BackgroundTrouble
 } // namespace Flex.API.DataObjects.Settings.Station

@@ -2,6 +2,7 @@ using Flex.API.Helpers.Settings;
 using Flex.API.Attributes.Settings;
 using Flex.API.Attributes.Settings.Helpers;
 using System.ComponentModel;
+using Flex.API.DataObjects.Settings.Helpers;
 
 namespace Flex.API.DataObjects.Settings.Station
 {
@@ -73,52 +74,52 @@ namespace Flex.API.DataObjects.Settings.Station
         /// 16777215 is 0xFFFFFF, which is white in a 24-bit RGB value. "Name" is the stored key,
         /// and it ends in the same priority number as the property.
         /// </summary>
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI0", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI0", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI0 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI1", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI1", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI1 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI2", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI2", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI2 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI3", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI3", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI3 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI4", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI4", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI4 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI5", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI5", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI5 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI6", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI6", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI6 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI7", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI7", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI7 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI8", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI8", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI8 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI9", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI9", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI9 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI10", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI10", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI10 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI11", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI11", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI11 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI12", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI12", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI12 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI13", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI13", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI13 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI14", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI14", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI14 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI15", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ACK_PRI15", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI15 { get; set; }
     }
 }

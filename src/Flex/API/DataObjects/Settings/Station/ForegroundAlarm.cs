@@ -2,6 +2,7 @@ using Flex.API.Helpers.Settings;
 using Flex.API.Attributes.Settings;
 using Flex.API.Attributes.Settings.Helpers;
 using System.ComponentModel;
+using Flex.API.DataObjects.Settings.Helpers;
 
 namespace Flex.API.DataObjects.Settings.Station
 {
@@ -73,56 +74,56 @@ namespace Flex.API.DataObjects.Settings.Station
         /// <summary>
         /// 16777215 is 0xFFFFFF, which is white. "Name" is the stored key for each value.
         /// </summary>
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI0", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI0", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI0 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI1", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI1", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI1 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI2", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI2", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI2 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI3", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI3", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI3 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI4", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI4", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI4 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI5", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI5", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI5 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI6", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI6", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI6 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI7", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI7", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI7 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI8", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI8", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI8 { get; set; }
 
         /// <summary>
         /// The stored key ends in PRI9, but the property, and so the JSON name, is PRI09. Renaming
         /// either side changes which key or JSON name is read and written.
         /// </summary>
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI9", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI9", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI09 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI10", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI10", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI10 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI11", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI11", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI11 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI12", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI12", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI12 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI13", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI13", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI13 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI14", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI14", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI14 { get; set; }
 
-        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI15", DefaultValue = 16777215)]
+        [Station(ValueConverter = typeof(IntValueConverter), Name = "AG_FG_ALARM_PRI15", DefaultValue = SettingsConstants.Rgb255x255x255)]
         public int? PRI15 { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using Flex.API.Attributes.Settings;
 using Flex.API.Attributes.Settings.Helpers;
 using Flex.API.Helpers.Settings;
+using Flex.API.DataObjects.Settings.Helpers;
 
 namespace Flex.API.DataObjects.Settings.Station;
 
@@ -136,51 +137,51 @@ public class ForegroundTrouble : IJsonSerialize<ForegroundTrouble>
     /// Every trouble entry defaults to 128, unlike the clear entries, which default to -1. The key
     /// suffix matches the property index.
     /// </summary>
-    [Station(Name = "AG_FG_TROUBLE_PRI0", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI0", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI0 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI1", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI1", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI1 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI2", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI2", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI2 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI3", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI3", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI3 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI4", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI4", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI4 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI5", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI5", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI5 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI6", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI6", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI6 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI7", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI7", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI7 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI8", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI8", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI8 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI9", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI9", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI9 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI10", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI10", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI10 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI11", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI11", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI11 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI12", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI12", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI12 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI13", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI13", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI13 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI14", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI14", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI14 { get; set; }
 
-    [Station(Name = "AG_FG_TROUBLE_PRI15", ValueConverter = typeof(IntValueConverter), DefaultValue = 128)]
+    [Station(Name = "AG_FG_TROUBLE_PRI15", ValueConverter = typeof(IntValueConverter), DefaultValue = SettingsConstants.Rgb0x0x128)]
     public int? PRI15 { get; set; }
 }
