@@ -19,4 +19,12 @@ public class ApiHostTests(ApiHosts hosts)
 
         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
     }
+
+    [Fact]
+    public async Task TheControllersRenderHelpersAreNoEndpoints()
+    {
+        var response = await hosts.Api.GetAsync("/api/v2/hardware/assa/RenderPartial/Shared/_Layout");
+
+        Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+    }
 }

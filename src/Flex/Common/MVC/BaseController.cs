@@ -265,6 +265,7 @@ namespace Flex.Common.MVC
         [HttpPost]
         [Route("RenderPartial")]
         [ApiExplorerSettings(IgnoreApi = true)]
+        [NonAction]
         public IActionResult Partial(string view, [FromForm] IFormCollection data)
         {
             foreach (var key in data
@@ -279,6 +280,7 @@ namespace Flex.Common.MVC
         [HttpPost]
         [Route("RenderPartial/{location}/{view}")]
         [ApiExplorerSettings(IgnoreApi = true)]
+        [NonAction]
         public IActionResult Partial(string location, string view, [FromForm] IFormCollection data)
         {
             foreach (var key in data
@@ -293,6 +295,7 @@ namespace Flex.Common.MVC
         [HttpGet]
         [Route("RenderPartial/{location}/{view}")]
         [ApiExplorerSettings(IgnoreApi = true)]
+        [NonAction]
         public IActionResult Partial(string location, string view)
         {
             return PartialView($"{location}/{view}", ViewBag);
@@ -301,6 +304,7 @@ namespace Flex.Common.MVC
         [HttpGet]
         [Route("RenderPartial")]
         [ApiExplorerSettings(IgnoreApi = true)]
+        [NonAction]
         public IActionResult Partial(string view)
         {
             return PartialView(view, ViewBag);
