@@ -5,6 +5,7 @@ using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.IdentityModel.Tokens;
 using Xunit;
@@ -168,5 +169,15 @@ public class TokenTests(Hosts hosts)
         var profile = await (await browser.SendAsync(userInfo)).Content.ReadFromJsonAsync<JsonElement>();
         Assert.Equal(hosts.OperatorKey.ToString(), profile.GetProperty("sub").GetString());
         Assert.Equal(hosts.UserName, profile.GetProperty("name").GetString());
+    }
+
+    [Fact]
+    public void TheCallersAddressIsTheConnectionsUnlessForwardedHeadersAreAskedFor()
+    {
+        var context = new DefaultHttpContext();
+        context.Connection.RemoteIpAddress = IPAddress.Loopback;
+        context.Request.Headers["X-Forwarded-For"] = "192.0.2.10";
+
+        Assert.Equal("127.0.0.1", new HttpContextAccessor { HttpContext = context }.GetRequestIP());
     }
 }

@@ -13,7 +13,7 @@ namespace Microsoft.AspNetCore.Http
         /// <param name="self">An IHttpContextAccessor or an object that can return an IHttpContextAccessor.</param>
         /// <param name="tryUseXForwardHeader">If true, this method will first attempt to get the caller's IP from the X-Forwarded-For HTTP header.</param>
         /// <returns>The caller's IP.</returns>
-        public static string? GetRequestIP(this IHttpContextAccessor self, bool tryUseXForwardHeader = true)
+        public static string? GetRequestIP(this IHttpContextAccessor self, bool tryUseXForwardHeader = false)
         {
             string? ip = null;
 
