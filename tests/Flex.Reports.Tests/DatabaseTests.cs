@@ -34,6 +34,29 @@ public class DatabaseTests(Hosts hosts)
     }
 
     [Fact]
+    public async Task ReportsModelReadsTwoCardholdersOfOneCompany()
+    {
+        var (first, second) = (Guid.NewGuid(), Guid.NewGuid());
+        await hosts.Execute("""
+            WITH c AS (INSERT INTO dbo."Company" ("Company") VALUES ('Shared') RETURNING "CompanyID")
+            INSERT INTO dbo."Personnel" ("LastName", "Company", "UniqueKey") SELECT 'Doe', "CompanyID", k FROM c, (VALUES (@first), (@second)) AS v(k);
+            """, ("first", first), ("second", second));
+        try
+        {
+            DraravanReportsModel.ConnectionString = hosts.ConnectionString;
+            using var model = new DraravanReportsModel();
+            Assert.All(model.Cardholders.Include(p => p.Company).Where(p => p.UniqueKey == first || p.UniqueKey == second).ToList(), p => Assert.Equal("Shared", p.Company?.Name));
+        }
+        finally
+        {
+            await hosts.Execute("""
+                DELETE FROM dbo."Company" WHERE "CompanyID" IN (SELECT "Company" FROM dbo."Personnel" WHERE "UniqueKey" = @first);
+                DELETE FROM dbo."Personnel" WHERE "UniqueKey" IN (@first, @second);
+                """, ("first", first), ("second", second));
+        }
+    }
+
+    [Fact]
     public async Task ReportsModelReadsACardholderWithItsCompanyTypePhotoAndCredentialAndAnEventWithItsDescription()
     {
         var (cardholder, eventType) = (Guid.NewGuid(), Random.Shared.Next(900000, 999999));
@@ -53,8 +76,8 @@ public class DatabaseTests(Hosts hosts)
             DraravanReportsModel.ConnectionString = hosts.ConnectionString;
             using var model = new DraravanReportsModel();
 
-            var read = model.Cardholders.Include(p => p.Companies).Include(p => p.Photos).Include(p => p.Credentials).Single(p => p.UniqueKey == cardholder);
-            Assert.Equal(name, Assert.Single(read.Companies).Name);
+            var read = model.Cardholders.Include(p => p.Company).Include(p => p.Photos).Include(p => p.Credentials).Single(p => p.UniqueKey == cardholder);
+            Assert.Equal(name, read.Company?.Name);
             var photo = Assert.Single(read.Photos);
             Assert.Equal((0, 1, $"/api/v2/photo/{photo.UniqueKey}"), (photo.Default, photo.Display, photo.Url));
             var credential = Assert.Single(read.Credentials);

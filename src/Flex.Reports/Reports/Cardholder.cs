@@ -14,7 +14,6 @@ namespace Flex.Reports
         public Cardholder()
         {
             Photos = new List<Photo>();
-            Companies = new List<Company>();
             Credentials = new List<Credential>();
         }
 
@@ -26,7 +25,7 @@ namespace Flex.Reports
 
         public virtual IList<Photo> Photos { get; set; }
 
-        public virtual IList<Company> Companies { get; set; }
+        public virtual Company Company { get; set; }
 
         public virtual IList<Credential> Credentials { get; set; }
 

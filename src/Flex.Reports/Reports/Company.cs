@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
@@ -76,16 +77,16 @@ namespace Flex.Reports
         public static ModelBuilder RelationshipsMapping(ModelBuilder modelBuilder) =>
             modelBuilder.Entity<Company>(b =>
             {
-                // Here Company is the dependent side. Its own UniqueId is compared with
-                // Cardholder.CompanyId, so a cardholder collects every matching company in
-                // Companies. Because the link is required, each company is expected to match a
-                // cardholder.
+                // Here Company is the principal side. Its UniqueId is compared with
+                // Cardholder.CompanyId, so a company collects all of its cardholders in
+                // Cardholders. The link is optional, as a cardholder without a company has
+                // CompanyId 0, which matches no company.
                 b
-                .HasOne(x => x.Cardholder)
-                .WithMany(op => op.Companies)
-                .IsRequired(true)
-                .HasForeignKey(src => src.UniqueId)    
-                .HasPrincipalKey(x => x.CompanyId);
+                .HasMany(x => x.Cardholders)
+                .WithOne(op => op.Company)
+                .IsRequired(false)
+                .HasForeignKey(src => src.CompanyId)    
+                .HasPrincipalKey(x => x.UniqueId);
 
             });
         #region Properties                        
@@ -109,7 +110,7 @@ namespace Flex.Reports
         /// Filled through the relationship set up in RelationshipsMapping. It stays null until
         /// loaded.
         /// </summary>
-        public virtual Cardholder Cardholder { get; set; }
+        public virtual IList<Cardholder> Cardholders { get; set; }
 
         #endregion Properties    }
     }
