@@ -39,6 +39,10 @@ public class AuditTests
 	}
 
 	[Fact]
+	public void LongProperty_IsAuditedAsInteger() =>
+		Assert.Equal(AuditPropertyTypeCode.Integer, typeof(long?).ToFlexAuditPropertyTypeCode());
+
+	[Fact]
 	public async Task ChangeSavedThroughDraravanFusionModel_WritesAuditRows()
 	{
 		var configuration = new ConfigurationBuilder().Build();

@@ -19,6 +19,7 @@ public static class FlexAuditExtensions
                 return AuditPropertyTypeCode.String;
             case TypeCode.Int16:
             case TypeCode.Int32:
+            case TypeCode.Int64:
                 return AuditPropertyTypeCode.Integer;
             case TypeCode.UInt16:
             case TypeCode.UInt32:
@@ -29,7 +30,7 @@ public static class FlexAuditExtensions
             // Guid has no TypeCode of its own and reports Object, hence the explicit type check.
             case TypeCode.Object when possibleNullableType == typeof(Guid):
                 return AuditPropertyTypeCode.Guid;
-            // Types not listed here, such as bool, decimal, Int64 and Byte, become Unknown.
+            // Types not listed here, such as bool, decimal and Byte, become Unknown.
             default:
                 return AuditPropertyTypeCode.Unknown;
         }
