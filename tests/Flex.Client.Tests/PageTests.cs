@@ -112,6 +112,33 @@ public class PageTests : BunitContext
             handler.Requests.Single().Request.RequestUri!.AbsolutePath));
     }
 
+    [Fact]
+    public void ASearchTakesTheAvailableItemsBackToTheirFirstPage()
+    {
+        var items = string.Join(",", Enumerable.Range(1, 30).Select(i =>
+            $"{{\"uniqueKey\":\"{Guid.NewGuid()}\",\"type\":\"0:Door\",\"address\":\"1.{i}\",\"description\":\"Door {i}\",\"canAssign\":true}}"));
+        Services.AddSingleton(new HttpClient(new FakeHandler(r => (HttpStatusCode.OK, FakeHandler.Success(
+            r.RequestUri!.AbsolutePath.EndsWith("/items") ? $"[{items}]" : r.RequestUri.AbsolutePath.EndsWith("floorgroups") ? "[]" : "{\"name\":\"Staff\",\"items\":[]}"))))
+            { BaseAddress = new Uri("http://127.0.0.1:5000/") });
+        Services.AddSingleton<IStorageCaching>(new FakeStorage().With(User(Enum.GetNames<UserRights>()))
+            .With(new[] { new TimeScheduleSet { UniqueKey = Guid.NewGuid(), Description = "Always" } }));
+        Services.AddSingleton<ILicenseProvider>(new License());
+        Services.AddSingleton<IAlertMixins>(new AlertMixins(new SweetAlertService(new Popup(), new SweetAlertServiceOptions()), NullLogger<AlertMixins>.Instance));
+        var page = Render<client::Flex.Client.Pages.AccessLevels.Details>(p => p.Add(d => d.Id, Guid.NewGuid().ToString()));
+        page.WaitForElement(".fa-pencil-alt").ParentElement!.Click();
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindComponents<DxPager>()));
+
+        page.InvokeAsync(() => page.FindComponents<DxPager>()[0].Instance.ActivePageIndexChanged.InvokeAsync(1));
+        page.InvokeAsync(() => page.FindComponents<client::Flex.Client.Components.Shared.FilterCard>().Last().Instance.OnSearch.InvokeAsync("Door 1"));
+
+        page.WaitForAssertion(() => Assert.Equal(11, page.FindAll("table.search-result tbody tr").Count));
+    }
+
+    private sealed class License : ILicenseProvider
+    {
+        public Task<T?> Retrieve<T>() where T : client::Flex.Common.License.License, new() => Task.FromResult<T?>(new T());
+    }
+
     /// <summary>The popup's script: each dialog is answered with the JSON result set here.</summary>
     private sealed class Popup : IJSRuntime
     {

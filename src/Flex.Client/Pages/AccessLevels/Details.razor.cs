@@ -532,7 +532,7 @@ namespace Flex.Client.Pages.AccessLevels
             builder.AddAttribute(358, "Placeholder", "Enter text to filter");
             builder.AddAttribute(359, "OnSearch", EventCallback.Factory.Create<string>(this, OnSearch));
             builder.AddAttribute(360, "SearchCriteria", _searchCriteria);
-            builder.AddAttribute(361, "SearchCriteriaChanged", EventCallback.Factory.Create<string>(this, value => _searchCriteria = value));
+            builder.AddAttribute(361, "SearchCriteriaChanged", EventCallback.Factory.Create<string>(this, value => { _searchCriteria = value; _activePageIndex = 0; }));
             builder.CloseComponent();
 
             builder.OpenComponent<BSRow>(362);
@@ -652,7 +652,7 @@ namespace Flex.Client.Pages.AccessLevels
             builder.AddAttribute(246, "Placeholder", "Enter text to filter");
             builder.AddAttribute(247, "OnSearch", EventCallback.Factory.Create<string>(this, OnSearch));
             builder.AddAttribute(248, "SearchCriteria", _searchCriteria);
-            builder.AddAttribute(249, "SearchCriteriaChanged", EventCallback.Factory.Create<string>(this, value => _searchCriteria = value));
+            builder.AddAttribute(249, "SearchCriteriaChanged", EventCallback.Factory.Create<string>(this, value => { _searchCriteria = value; _activePageIndex = 0; }));
             builder.AddAttribute(250, "ChildContent", (RenderFragment)RenderFilters);
             builder.CloseComponent();
 
@@ -694,7 +694,7 @@ namespace Flex.Client.Pages.AccessLevels
                 builder.OpenComponent<DxComboBox<int, int>>(291);
                 builder.AddAttribute(292, "Data", _pageSizes);
                 builder.AddAttribute(293, "Value", _pageSize);
-                builder.AddAttribute(294, "ValueChanged", EventCallback.Factory.Create<int>(this, value => _pageSize = value));
+                builder.AddAttribute(294, "ValueChanged", EventCallback.Factory.Create<int>(this, value => { _pageSize = value; _activePageIndex = 0; }));
                 builder.AddAttribute(295, "ValueExpression", (Expression<Func<int>>)(() => _pageSize));
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -725,7 +725,7 @@ namespace Flex.Client.Pages.AccessLevels
                 builder.OpenComponent<DxComboBox<int, int>>(349);
                 builder.AddAttribute(350, "Data", _pageSizes);
                 builder.AddAttribute(351, "Value", _pageSize);
-                builder.AddAttribute(352, "ValueChanged", EventCallback.Factory.Create<int>(this, value => _pageSize = value));
+                builder.AddAttribute(352, "ValueChanged", EventCallback.Factory.Create<int>(this, value => { _pageSize = value; _activePageIndex = 0; }));
                 builder.AddAttribute(353, "ValueExpression", (Expression<Func<int>>)(() => _pageSize));
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -951,7 +951,7 @@ namespace Flex.Client.Pages.AccessLevels
                 filter.AddAttribute(256, "TextFieldName", "Value");
                 filter.AddAttribute(257, "ValueFieldName", "Key");
                 filter.AddAttribute(258, "Value", _specialFilter);
-                filter.AddAttribute(259, "ValueChanged", EventCallback.Factory.Create<int>(this, value => _specialFilter = value));
+                filter.AddAttribute(259, "ValueChanged", EventCallback.Factory.Create<int>(this, value => { _specialFilter = value; _activePageIndex = 0; }));
                 filter.AddAttribute(260, "ValueExpression", (Expression<Func<int>>)(() => _specialFilter));
                 filter.CloseComponent();
             }));
@@ -966,7 +966,7 @@ namespace Flex.Client.Pages.AccessLevels
                 filter.AddAttribute(267, "TextFieldName", "Value");
                 filter.AddAttribute(268, "ValueFieldName", "Key");
                 filter.AddAttribute(269, "Value", _parentController);
-                filter.AddAttribute(270, "ValueChanged", EventCallback.Factory.Create<Guid?>(this, value => _parentController = value));
+                filter.AddAttribute(270, "ValueChanged", EventCallback.Factory.Create<Guid?>(this, value => { _parentController = value; _activePageIndex = 0; }));
                 filter.AddAttribute(271, "ValueExpression", (Expression<Func<Guid?>>)(() => _parentController));
                 filter.CloseComponent();
             }));
@@ -1584,8 +1584,10 @@ namespace Flex.Client.Pages.AccessLevels
         /// <returns>A <see cref="Task"/> representing the asynchronous operation.</returns>
         private Task OnSearch(string search)
         {
-            // Setting the criteria re-filters both tables and the pager on the next render.
+            // Setting the criteria re-filters both tables and the pager on the next render; the
+            // pager starts again at its first page.
             _searchCriteria = search;
+            _activePageIndex = 0;
 
             return Task.CompletedTask;
         }
