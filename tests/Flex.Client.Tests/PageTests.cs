@@ -139,6 +139,27 @@ public class PageTests : BunitContext
         public Task<T?> Retrieve<T>() where T : client::Flex.Common.License.License, new() => Task.FromResult<T?>(new T());
     }
 
+    [Fact]
+    public void RemovedStepsLeaveTheStepperGroup()
+    {
+        var keys = new[] { 0, 1, 2 };
+        Microsoft.AspNetCore.Components.RenderFragment steps = b =>
+        {
+            foreach (var key in keys)
+            {
+                b.OpenComponent<client::BlazorStrap.BSStepper>(0);
+                b.SetKey(key);
+                b.CloseComponent();
+            }
+        };
+        var group = Render<client::BlazorStrap.BSStepperGroup>(p => p.Add(g => g.ChildContent, steps).Add(g => g.IsAnimated, false));
+
+        keys = new[] { 2 };
+        group.Render();
+
+        Assert.Equal(new[] { group.Instance.Selected }, group.Instance.Steppers);
+    }
+
     /// <summary>The popup's script: each dialog is answered with the JSON result set here.</summary>
     private sealed class Popup : IJSRuntime
     {

@@ -93,13 +93,12 @@ public class CodeBSStepper : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// Only the first step disposed during a teardown updates the group; later ones return early
-    /// while Disposing is set.
+    /// Every disposed step leaves the group's list and hands its selection on; Disposing is cleared
+    /// first so that the group takes the new selection, then set again for the next Select.
     /// </summary>
     public void Dispose()
     {
-        if (Group.Disposing)
-            return;
+        Group.Disposing = false;
 
         Group.Steppers.Remove(this);
         Group.Selected = Group.Selected == this ? Group.Steppers.FirstOrDefault() : Group.Selected;
