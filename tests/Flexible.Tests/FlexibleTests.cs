@@ -58,6 +58,7 @@ namespace Flexible.Tests
         [InlineData("--local -t Default", true, false, true, "Default")]
         [InlineData("--s3 --install", false, true, true, null)]
         [InlineData("--target Flex%API --unknown", false, false, true, "Flex API")]
+        [InlineData("--local --HidePrerelease false", true, false, false, null)]
         public void CommandsParse(string line, bool local, bool s3, bool hidePrerelease, string target)
         {
             var args = line.Split(' ').Select(p => p.Replace('%', ' ')).ToArray();

@@ -52,7 +52,7 @@ namespace Flexible.Frosting
         public void Initialize()
         {
             Packages = NugetPackages.GetAvailableFlexPackages(Commands.S3, Commands.Local)
-                                    .Where(p => !Commands.HidePrerelease || !p.Version.IsPreRelease)
+                                    .Where(p => Commands.HidePrerelease != true || !p.Version.IsPreRelease)
                                     .ToList();
 
             var installed = new List<PackageIdentity>();

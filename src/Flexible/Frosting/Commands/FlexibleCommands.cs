@@ -7,10 +7,11 @@ namespace Flexible.Frosting.Commands {
         public bool ShowAllTasks { get; set; }
 
         /// <summary>
-        /// Default is true, so pre-release versions are hidden unless this is turned off.
+        /// Default is true, so pre-release versions are hidden unless this is turned off with
+        /// "--HidePrerelease false"; a nullable bool takes a value where a bool is only a switch.
         /// </summary>
         [Option("HidePrerelease", Required = false, Default = true, HelpText = "Hide all of the pre-release versions")]
-        public bool HidePrerelease { get; set; }
+        public bool? HidePrerelease { get; set; }
         
         /// <summary>
         /// Picks the S3 feed; without --s3 or --local, Url resolves to S3 anyway.
