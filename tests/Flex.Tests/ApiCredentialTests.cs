@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using Npgsql;
 using Xunit;
 
 namespace Flex.Tests;
@@ -16,6 +17,26 @@ public class ApiCredentialTests(ApiHosts hosts)
         await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}/accesslevels", new[] { levelKey }));
         var levels = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}/accesslevels"));
         Assert.Equal("Lobby", Assert.Single(levels.GetProperty("credentialAccessLevels").EnumerateArray()).GetProperty("description").GetString());
+    }
+
+    [Fact]
+    public async Task AccessLevelGroupsAppliedToACredentialLeaveAnotherCardholdersPrecisionAccessAlone()
+    {
+        var controller = Random.Shared.Next(1_000, 30_000);
+        await hosts.Execute("""INSERT INTO dbo."Doors" ("Site", "SSP", "DoorID", "DistributionMask", "UniqueKey", "Description") VALUES (1, @ssp, 1, 0, gen_random_uuid(), 'Shared')""", ("ssp", controller));
+        var (_, _, _, mine) = await hosts.CredentialAndAccessLevelAsync("Mine", "Mo", "Precise");
+        var (_, _, _, theirs) = await hosts.CredentialAndAccessLevelAsync("Theirs", "Tom", "Precise");
+        // Precision access to door 1 (bit 25) of the same controller: time schedule 0 for mine, 2 for theirs (bits 5-16).
+        foreach (var (credential, level) in new[] { (mine, 33554432), (theirs, 33554432 + 64) })
+            await hosts.Execute("""INSERT INTO dbo."PersonnelAccessLevels" ("KeycardID", "Site", "SSP", "AccessLevel", "TenantID", "PrecisionAccess") SELECT "KeycardID", 1, @ssp, @level, 0, true FROM dbo."Keycards" WHERE "UniqueKey" = @key""",
+                ("ssp", controller), ("level", level), ("key", credential));
+
+        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{mine}/accesslevel/groups", new[] { Guid.NewGuid() }));
+        await using var connection = new NpgsqlConnection(hosts.ConnectionString);
+        await connection.OpenAsync();
+        await using var read = new NpgsqlCommand("""SELECT p."AccessLevel" FROM dbo."PersonnelAccessLevels" p JOIN dbo."Keycards" k ON k."KeycardID" = p."KeycardID" WHERE k."UniqueKey" = @key""", connection);
+        read.Parameters.AddWithValue("key", theirs);
+        Assert.Equal(33554432 + 64, await read.ExecuteScalarAsync());
     }
 
     [Fact]

@@ -251,7 +251,7 @@ namespace Flex.API.Stores
             var precisionAccessLevels = await GetPrecisionAccessLevelsAsync(credentialKey);
             foreach (var precisionAccessLevel in precisionAccessLevels.PrecisionAccessLevels)
             {
-                var foundAccessLevels = _context.PersonnelAccessLevels.Where(p => p.Site == precisionAccessLevel.Site && p.SSP == precisionAccessLevel.Controller);
+                var foundAccessLevels = _context.PersonnelAccessLevels.Where(p => p.Site == precisionAccessLevel.Site && p.SSP == precisionAccessLevel.Controller && p.Keycard.UniqueKey == precisionAccessLevel.CredentialKey);
                 var status = 0;
                 switch (foundAccessLevels.Count())
                 {
