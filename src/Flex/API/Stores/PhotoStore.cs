@@ -368,7 +368,7 @@ public class PhotoStore : IPhotoStore
             photo.Flags = 8;
 
         if (flag.Badge)
-            photo.Flags = 10;
+            photo.Flags = 16;
 
         var path = await GetPathForAsync(uniqueKey);
         if (!string.IsNullOrEmpty(photo.Path))
