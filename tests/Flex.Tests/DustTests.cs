@@ -15,9 +15,11 @@ public class DustTests
 	}
 
 	[Fact]
-	public void GetLinesForToken_WithoutToken_Throws()
+	public void GetLinesForToken_WithoutToken_NamesNoLines()
 	{
-		Assert.Throws<InvalidOperationException>(() => Dust.GetLinesForToken(new[] { "SELECT 1" }, "-- DUST QUERY"));
+		var lines = new[] { "SELECT 1" };
+		var (start, count) = Dust.GetLinesForToken(lines, "-- DUST QUERY");
+		Assert.Empty(lines.Skip(start).Take(count));
 	}
 
 	[Fact]

@@ -357,7 +357,7 @@ namespace Flex.Common.DUST
                 .Where(p => p.Str.Equals(token, StringComparison.OrdinalIgnoreCase))
                 .Select(p => p.Pos);
             var tokenLines = select.ToArray();
-            return (tokenLines.First() + 1, tokenLines.Last() - tokenLines.First() - 1);
+            return (tokenLines.FirstOrDefault() + 1, tokenLines.LastOrDefault() - tokenLines.FirstOrDefault() - 1);
         }
     }
 }
