@@ -14,6 +14,7 @@ public class ApiRulesTests(ApiHosts hosts)
     [Theory]
     [InlineData("POST", "/api/v2/cardholder/group", """{"name":""}""", "'Name' must not be empty.")]
     [InlineData("POST", "/api/v2/cardholder/group", """{"name":"Snow \u2603"}""", "'Name' must contain only ANSI characters")]
+    [InlineData("POST", "/api/v2/cardholder/group", """{"name":"Snowy","description":"Snow \u2603"}""", "'Description' must contain only ANSI characters")]
     [InlineData("PUT", "/api/v2/cardholder/00000000-0000-0000-0000-00000000aaaa", """{"lastName":"Nobody"}""", "A personnel record does not exists containing the supplied unique key")]
     [InlineData("PUT", "/api/v2/credential/00000000-0000-0000-0000-00000000aaaa/accesslevels", "[]", "Cannot apply a list of empty access levels")]
     public async Task RequestIsRefusedWithTheRulesMessage(string method, string url, string body, string message)

@@ -19,15 +19,15 @@ namespace FluentValidation
         }
 
         /// <summary>
-        /// Checks if the instance being validated is a string that is neither null nor empty before running the check
+        /// Checks if the property value is a string that is neither null nor empty before running the check
         /// </summary>
         /// <param name="rule">The validation rule being checked</param>
         /// <returns>The validation options</returns>
         public static IRuleBuilderOptions<T, TProperty> UnlessIsNullOrEmpty<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule, ApplyConditionTo applyConditionTo = ApplyConditionTo.AllValidators)
         {
-            // Any instance that is not a string skips the rule entirely, as do null and empty
-            // strings; only a non-empty string instance is checked.
-            return rule.Configure(config => config.ApplyCondition(p => p.InstanceToValidate is string instance && !string.IsNullOrEmpty(instance), applyConditionTo));
+            // A property value that is not a string skips the rule entirely, as do null and empty
+            // strings; only a non-empty string value is checked.
+            return rule.Configure(config => config.ApplyCondition(p => config.GetPropertyValue(p.InstanceToValidate) is string value && !string.IsNullOrEmpty(value), applyConditionTo));
         }
     }
 }
