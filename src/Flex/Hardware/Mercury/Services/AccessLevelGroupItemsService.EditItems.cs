@@ -7,6 +7,7 @@ using Flex.EntityFrameworkCore;
 using Flex.Hardware.DataObjects;
 using Flex.Hardware.Services.Abstractions;
 using Flex.Privileges;
+using Flex.Privileges.Enumerators;
 using Flex.Privileges.Extensions;
 using Gurock.SmartInspect;
 using Humanizer;
@@ -153,6 +154,10 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
                                                      TimeScheduleId  = p.set.item?.TimeSchedule1,
                                                      FloorGroupKey   = p.set.set.i.FloorGroupKey ?? Guid.Empty,
                                                      FloorGroupId    = f?.SSPFloorGroup,
+                                                     SecurityLevel   = (p.set.set.d.DistributionMask & 0xf) == 8 ? SecurityLevel.Visitor
+                                                                     : (p.set.set.d.DistributionMask & 0xf) == 4 ? SecurityLevel.Employee
+                                                                     : (p.set.set.d.DistributionMask & 0xf) == 2 ? SecurityLevel.Resident
+                                                                     : SecurityLevel.None,
                                                      CanAssign       = true
                                                  })
                            .DistinctBy(p => p.UniqueKey)
