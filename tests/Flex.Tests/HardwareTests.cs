@@ -199,6 +199,21 @@ public class HardwareTests(ApiHosts hosts)
         }
     }
 
+    /// <summary>A module that does not list a group's credentials is skipped; the other modules' items are kept.</summary>
+    [Fact]
+    public void AModuleWithoutACredentialListIsSkipped()
+    {
+        var item = new Flex.Hardware.DataObjects.AccessLevelPersonnelCredentialItem();
+        var executor = new Flex.Hardware.Services.AccessLevelPersonnelCredentialListServiceExecutor(new[] { new CredentialList(1, null), new CredentialList(2, item) });
+        Assert.Same(item, Assert.Single(executor.GetItems(Guid.NewGuid())));
+    }
+
+    private class CredentialList(int order, Flex.Hardware.DataObjects.AccessLevelPersonnelCredentialItem item) : Flex.Hardware.Services.Abstractions.IAccessLevelPersonnelCredentialListService
+    {
+        public int Order => order;
+        public IEnumerable<Flex.Hardware.DataObjects.AccessLevelPersonnelCredentialItem> GetItems(Guid groupKey) => item is null ? throw new NotImplementedException() : new[] { item };
+    }
+
 
     private static async Task PublishAsync(string topic, string payload)
     {

@@ -47,9 +47,9 @@ public class AccessLevelPersonnelCredentialListServiceExecutor
                     result.AddRange(ret);
                 }
             }
-            catch (NotImplementedException e)
+            catch (NotImplementedException)
             {
-                exceptions.Add(e);
+                // A module without this lookup is skipped.
             }
             catch (Exception e)
             {
