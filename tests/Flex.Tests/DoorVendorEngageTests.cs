@@ -48,11 +48,12 @@ public class DoorVendorEngageTests(ApiHosts hosts)
 
     /// <summary>
     /// The client's routes: a door's download as the client names it, a gateway's firmware (found by
-    /// its device reference) and its site's status (sent to the site reference).
+    /// its device reference) and its site's status (sent to the site reference, as a door's download of all is).
     /// </summary>
     [Theory]
     [InlineData("door", "download", "doorSettings", "Command.DownloadDoorSettings")]
     [InlineData("door", "download", "timeSchedules", "Command.DownloadTimeSchedules")]
+    [InlineData("door", "download", "all", "Command.RefreshSiteStatus")]
     [InlineData("gateway", "updatelockfirmware", null, "Command.UpgradeFirmware")]
     [InlineData("gateway", "refreshsitestatus", null, "Command.RefreshSiteStatus")]
     public async Task ClientRouteSendsItsRequestOnTheEngageQueue(string item, string action, string body, string command)
@@ -63,7 +64,7 @@ public class DoorVendorEngageTests(ApiHosts hosts)
 
         await ApiHosts.Data(await (await DoorVendors.ApiAsync(hosts)).PostAsJsonAsync($"/api/v2/hardware/engage/{item}/{key}/{action}", body));
 
-        var reference = action == "refreshsitestatus" ? door.SiteReference : key.ToString();
+        var reference = command == "Command.RefreshSiteStatus" ? door.SiteReference : key.ToString();
         var message = await queue.NextAsync(p => (string)p["Params"]["UniqueKey"] == reference);
         Assert.Equal(command, (string)message["MessageType"]);
         if (action == "updatelockfirmware")

@@ -36,7 +36,8 @@ namespace Flex.Hardware.Engage.Stores
 
         /// <summary>
         /// Looks up the door by its UniqueKey, audits the request, then queues one message to
-        /// "engage-system" keyed by the door's DeviceReference. An unknown download value is still
+        /// "engage-system" keyed by the door's DeviceReference ("all" refreshes the door's site, keyed
+        /// by its SiteReference). An unknown download value is still
         /// audited and still returns Success, with nothing queued.
         /// </summary>
         public async Task<StoreResult<bool>> Download(Guid uniqueKey, string download)
@@ -77,7 +78,7 @@ namespace Flex.Hardware.Engage.Stores
                                 new RefreshSiteStatus
                                 {
                                     Site = door.Site,
-                                    UniqueKey = door.DeviceReference,
+                                    UniqueKey = door.SiteReference,
                                     Expires = DateTime.Now.AddMinutes(1),
                                     CorrelationId = _audit.CorrelationId
                                 });
