@@ -86,9 +86,9 @@ namespace Flex.UI.Dashboard
                 // The source system comes from the hardware type prefix, and any type other than
                 // the door and secured-area prefixes yields Unknown.
                 var sourceSystem = GetEventSourceSystemFromHardwareType(hardwareType);
-                // The store applies Count as the row limit before the hardware filter below is
-                // added here.
-                var query = _eventStore.Get(0,0,filterList.ToArray(), null, null, result.Settings.Count, sourceSystem);
+                // The store's own row limit (its largest, 200) applies before the hardware filter
+                // below is added here; Count is taken after that filter.
+                var query = _eventStore.Get(0,0,filterList.ToArray(), null, null, int.MaxValue, sourceSystem);
 
                 // An empty key means the dashboard-level widget, which filters by the saved
                 // hardware list; an empty list leaves the query unfiltered by hardware.
@@ -104,7 +104,7 @@ namespace Flex.UI.Dashboard
                     query = query.Where(p => p.HardwareUniqueKey == uniqueKey);
 
                 // Newest first, ordered by Transaction.
-                result.Events = await query.OrderByDescending(p => p.Transaction).ToListAsync();
+                result.Events = await query.OrderByDescending(p => p.Transaction).Take(result.Settings.Count).ToListAsync();
                 
                 scope.Complete();
                 return result;
