@@ -282,6 +282,15 @@ public class ElevatorVendorTests(ApiHosts hosts)
         Assert.Contains("A ThyssenKrupp floor record must exist.", await response.Content.ReadAsStringAsync());
     }
 
+    /// <summary>A ThyssenKrupp profile without a floor side, mapped onto a keycard, keeps the keycard's rear side.</summary>
+    [Fact]
+    public void ThyssenKruppProfileWithoutAFloorSideKeepsTheKeycardsSide()
+    {
+        var keycard = new Flex.EntityFrameworkCore.Keycard { EVal2 = 2 };
+        hosts.Services.GetRequiredService<AutoMapper.IMapper>().Map(new Flex.Hardware.ThyssenKrupp.DataObjects.CredentialProfile { WalkTime = 5 }, keycard);
+        Assert.Equal((2, 5), (keycard.EVal2, keycard.EVal3));
+    }
+
     /// <summary>A credential of a new cardholder, added through the API: its key and KeycardID.</summary>
     private async Task<(Guid Key, int Keycard)> CredentialAsync()
     {

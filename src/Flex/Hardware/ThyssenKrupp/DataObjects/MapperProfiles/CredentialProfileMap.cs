@@ -30,8 +30,8 @@ namespace Flex.Hardware.ThyssenKrupp.DataObjects.MapperProfiles
 
 
             // Writes the profile back onto the keycard, with nulls ignored so existing values are
-            // kept. DefaultFloorKey goes into EVal1. FloorSide is stored as 2 for Rear and 1
-            // otherwise, so a keycard read as FRONT from 0 is written back as 1.
+            // kept. DefaultFloorKey goes into EVal1. FloorSide is stored as 2 for Rear and 1 for
+            // Front, so a keycard read as FRONT from 0 is written back as 1; no side keeps EVal2.
             CreateMap<CredentialProfile, FlexDev.Keycard>()
                 .IgnoreNullValues()
                     .ForMember(p => p.EFlag1, m => m.MapFrom(p => p.Service1))
@@ -41,7 +41,7 @@ namespace Flex.Hardware.ThyssenKrupp.DataObjects.MapperProfiles
                     .ForMember(p => p.EFlag5, m => m.MapFrom(p => p.CodeBlue))
                     .ForMember(p => p.EFlag6, m => m.MapFrom(p => p.Express))
                     .ForMember(p => p.EVal1, m => m.MapFrom(p => p.DefaultFloorKey))
-                    .ForMember(p => p.EVal2, m => m.MapFrom(p => p.FloorSide == FloorSide.Rear ? 2 : 1))
+                    .ForMember(p => p.EVal2, m => { m.PreCondition(p => p.FloorSide != null); m.MapFrom(p => p.FloorSide == FloorSide.Rear ? 2 : 1); })
                     .ForMember(p => p.EVal3, m => m.MapFrom(p => p.WalkTime))
                     .ForMember(p => p.EVal4, m => m.MapFrom(p => p.CarPreference))
                     .ForMember(p => p.EVal5, m => m.MapFrom(p => p.SubGroup));
