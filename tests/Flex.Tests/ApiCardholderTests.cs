@@ -87,20 +87,9 @@ public class ApiCardholderTests(ApiHosts hosts)
         var defaults = await DefaultsAsync();
         Assert.True(defaults[first]);
         Assert.Single(defaults, p => p.Value);
-    }
 
-    [Fact]
-    public async Task PhotoUpdatedWithTheBadgeBitGetsTheBadgeBitBack()
-    {
-        var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync("/api/v2/cardholder", new { firstName = "Bea", lastName = "Badge" })))
-            .GetProperty("uniqueKey").GetGuid();
-        var picture = new ByteArrayContent(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Database", "photo.png")));
-        picture.Headers.ContentType = new MediaTypeHeaderValue("image/png");
-        var photo = (await ApiHosts.Data(await hosts.Api.PostAsync($"/api/v2/cardholder/{key}/upload", new MultipartFormDataContent { { picture, "file", "photo.png" } })))
-            .GetProperty("uniqueKey").GetGuid();
-
-        var updated = await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/photo/{photo}", new { flags = 16 }));
-        Assert.Equal(16, updated.GetProperty("flags").GetInt32());
+        // An update with the Badge bit gives that bit back.
+        Assert.Equal(16, (await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/photo/{first}", new { flags = 16 }))).GetProperty("flags").GetInt32());
     }
 
     [Fact]

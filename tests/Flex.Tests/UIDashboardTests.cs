@@ -71,13 +71,13 @@ public class UIDashboardTests(ApiHosts hosts) : IAsyncLifetime
             VALUES (52, 'Access granted', 0, 0, true, true, false, false) ON CONFLICT DO NOTHING;
             INSERT INTO dbo."Transactions" ("EventDateTime", "Site", "Controller", "Subcontroller", "RDR_PTNumber", "EventTypeIndex", "TenantID", "AntipassbackZone",
                 "DistributionMask", "ElevatorID", "Display", "SrcSystem", "HdwUniqueKey", "PointType", "PackedAddress")
-            VALUES (@now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, @first, 4, 0), (@now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, @second, 4, 0),
-                   (@now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, @second, 4, 0);
+            SELECT @now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, CASE WHEN i = 0 THEN @first ELSE @second END, 4, 0 FROM generate_series(0, 5) i ORDER BY i;
             """, ("now", DateTime.Now), ("first", first), ("second", second));
         try
         {
-            // The second door is asked for right after the first, while the first door's widgets are cached.
-            foreach (var (door, count) in new[] { (first, 1), (second, 2) })
+            // The second door is asked for right after the first, while the first door's widgets are cached;
+            // its five newer events, as many as the widget's count, do not crowd out the first door's one.
+            foreach (var (door, count) in new[] { (first, 1), (second, 5) })
             {
                 var widget = (await ApiHosts.Data(await _ui.GetAsync($"/UI/Dashboard/Widgets/0:Door/{door}"))).EnumerateArray().Single(p => p.GetProperty("name").GetString() == "RecentAccess");
                 Assert.Equal(count, widget.GetProperty("events").GetArrayLength());
@@ -86,29 +86,6 @@ public class UIDashboardTests(ApiHosts hosts) : IAsyncLifetime
         finally
         {
             await hosts.Execute("""DELETE FROM dbo."Transactions" WHERE "HdwUniqueKey" IN (@first, @second)""", ("first", first), ("second", second));
-        }
-    }
-
-    /// <summary>A door's recent access holds its event although other hardware has more recent ones than the widget's count.</summary>
-    [Fact]
-    public async Task ADoorsRecentAccessIsNotCrowdedOutByOtherHardware()
-    {
-        var (door, other) = (Guid.NewGuid(), Guid.NewGuid());
-        await hosts.Execute("""
-            INSERT INTO dbo."EventDescriptions" ("EventTypeIndex", "TransactionDescription", "Group", "SubGroup", "LOG", "Display", "RTN", "Alarm")
-            VALUES (52, 'Access granted', 0, 0, true, true, false, false) ON CONFLICT DO NOTHING;
-            INSERT INTO dbo."Transactions" ("EventDateTime", "Site", "Controller", "Subcontroller", "RDR_PTNumber", "EventTypeIndex", "TenantID", "AntipassbackZone",
-                "DistributionMask", "ElevatorID", "Display", "SrcSystem", "HdwUniqueKey", "PointType", "PackedAddress")
-            SELECT @now, 1, 1, 0, 0, 52, 0, 0, 0, 0, true, 0, CASE WHEN i = 0 THEN @door ELSE @other END, 4, 0 FROM generate_series(0, 5) i ORDER BY i;
-            """, ("now", DateTime.Now), ("door", door), ("other", other));
-        try
-        {
-            var widget = (await ApiHosts.Data(await _ui.GetAsync($"/UI/Dashboard/Widgets/0:Door/{door}"))).EnumerateArray().Single(p => p.GetProperty("name").GetString() == "RecentAccess");
-            Assert.Equal(1, widget.GetProperty("events").GetArrayLength());
-        }
-        finally
-        {
-            await hosts.Execute("""DELETE FROM dbo."Transactions" WHERE "HdwUniqueKey" IN (@door, @other)""", ("door", door), ("other", other));
         }
     }
 
