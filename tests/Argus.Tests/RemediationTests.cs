@@ -5,6 +5,7 @@ using Argus.Example;
 using Argus.Remediation.Apply;
 using Argus.Remediation.Model;
 using Argus.Remediation.Planning;
+using Argus.Remediation.Templates;
 using Xunit;
 
 namespace Argus.Tests;
@@ -82,6 +83,17 @@ public class RemediationTests
         Assert.Equal("2", fromV1.SchemaVersion);
         Assert.All(fromV1.Items, i => Assert.Equal(PlanItemDecision.Hold, i.Decision));
         Assert.Throws<InvalidDataException>(() => PlanFile.Parse(v2.Replace("\"schemaVersion\": \"2\"", "\"schemaVersion\": \"3\"")));
+    }
+
+    [Fact]
+    public void RotationScriptShowsTheNewPasswordBeforeClearingIt()
+    {
+        var context = new ScanContext(Lab.Snapshot(true));
+        var account = context.Index.ByDn("CN=svc-sql,CN=Users,DC=corp,DC=lab")!;
+        var script = new RotateServiceAccountPasswordTemplate(["ADX-KRB-012"]).Script(Lab.Finding("ADX-KRB-012", Severity.High, account, context), context);
+
+        var shown = script.IndexOf("$new\"", StringComparison.Ordinal);
+        Assert.InRange(shown, script.IndexOf("Set-ADAccountPassword", StringComparison.Ordinal), script.IndexOf("Remove-Variable new", StringComparison.Ordinal));
     }
 
     private sealed class NoWriter : IDirectoryWriter

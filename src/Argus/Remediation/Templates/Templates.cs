@@ -266,6 +266,7 @@ public sealed class RotateServiceAccountPasswordTemplate(string[] checkIds) : Te
         // 24 random bytes encode to 32 Base64 characters with no padding (24 / 3 × 4 = 32).
         sb.Append("$bytes = [byte[]]::new(24); [Security.Cryptography.RandomNumberGenerator]::Fill($bytes); $new = [Convert]::ToBase64String($bytes)  # 32 random chars, or use your vault's generator\n");
         sb.Append("Set-ADAccountPassword -Identity $account -Reset -NewPassword (ConvertTo-SecureString $new -AsPlainText -Force)\n");
+        sb.Append("Write-Host \"New password for ${account}: $new\"\n");
         sb.Append("# Update each dependent (service / task / app pool) with the new secret here, then verify 4769 success per host.\n");
         // The plaintext is cleared only after the dependents have been updated in the step above,
         // because it can't be read back once it's removed.
