@@ -254,15 +254,17 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
 
     /// <summary>
     /// An edit that moves a door to another schedule and leaves an elevator without a floor group
-    /// (the elevator keeps floor group 1) changes the door.
+    /// (the elevator keeps floor group 1) changes the door and queues the controller's access level
+    /// for download.
     /// </summary>
     [Fact]
     public Task AnEditWithAnElevatorWithoutAFloorGroupChangesTheDoor() => WithMercuryGroupAsync(async (group, mercury) =>
     {
         await mercury.AddItems(group, new[] { new AccessLevelGroupAddItem { UniqueKey = _keys["door"], TimeScheduleKey = Guid.Parse(SampleAlways) } }, false);
         await hosts.Execute("""
-            INSERT INTO dbo."AccessLevels" ("AccessLevelID", "DoorID", "TimeSchedule", "Elevator") SELECT "AccessLevelID", 2, 1, true FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group
-            """, ("group", group.GroupId));
+            INSERT INTO dbo."AccessLevels" ("AccessLevelID", "DoorID", "TimeSchedule", "Elevator") SELECT "AccessLevelID", 2, 1, true FROM dbo."AccessLevelGroup" WHERE "GroupID" = @group;
+            DELETE FROM dbo."DRARAVANIssueCommands" WHERE "DRARAVANSite" = @site;
+            """, ("group", group.GroupId), ("site", _site));
 
         var businessHours = Guid.Parse("a1000000-0000-4000-8000-000000000812");
         var edited = await mercury.EditItems(group, new[]
@@ -272,6 +274,7 @@ public class MercuryTests(ApiHosts hosts) : IAsyncLifetime
         });
 
         Assert.Equal(businessHours, edited.Single(p => p.UniqueKey == _keys["door"]).TimeScheduleKey);
+        Assert.Equal(2L, await ScalarAsync("""SELECT count(*) FROM dbo."DRARAVANIssueCommands" WHERE "DRARAVANSite" = @site"""));
     });
 
     [Fact]

@@ -295,6 +295,9 @@ public partial class AccessLevelGroupItemsService : IAccessLevelGroupItemsServic
 
         await _context.SaveChangesAsync();
 
+        if (updateDownloadItems.Any())
+            await Download(audit, updateDownloadItems);
+
         return assignedItems;
     }
 }
