@@ -117,9 +117,9 @@ public class PageTests : BunitContext
     {
         var items = string.Join(",", Enumerable.Range(1, 30).Select(i =>
             $"{{\"uniqueKey\":\"{Guid.NewGuid()}\",\"type\":\"0:Door\",\"address\":\"1.{i}\",\"description\":\"Door {i}\",\"canAssign\":true}}"));
-        Services.AddSingleton(new HttpClient(new FakeHandler(r => (HttpStatusCode.OK, FakeHandler.Success(
-            r.RequestUri!.AbsolutePath.EndsWith("/items") ? $"[{items}]" : r.RequestUri.AbsolutePath.EndsWith("floorgroups") ? "[]" : "{\"name\":\"Staff\",\"items\":[]}"))))
-            { BaseAddress = new Uri("http://127.0.0.1:5000/") });
+        var handler = new FakeHandler(r => r.Method == HttpMethod.Post ? (HttpStatusCode.BadRequest, "{\"status\":\"error\",\"message\":\"Rejected\"}") : (HttpStatusCode.OK, FakeHandler.Success(
+            r.RequestUri!.AbsolutePath.EndsWith("/items") ? $"[{items}]" : r.RequestUri.AbsolutePath.EndsWith("floorgroups") ? "[]" : "{\"name\":\"Staff\",\"items\":[]}")));
+        Services.AddSingleton(new HttpClient(handler) { BaseAddress = new Uri("http://127.0.0.1:5000/") });
         Services.AddSingleton<IStorageCaching>(new FakeStorage().With(User(Enum.GetNames<UserRights>()))
             .With(new[] { new TimeScheduleSet { UniqueKey = Guid.NewGuid(), Description = "Always" } }));
         Services.AddSingleton<ILicenseProvider>(new License());
@@ -132,6 +132,16 @@ public class PageTests : BunitContext
         page.InvokeAsync(() => page.FindComponents<client::Flex.Client.Components.Shared.FilterCard>().Last().Instance.OnSearch.InvokeAsync("Door 1"));
 
         page.WaitForAssertion(() => Assert.Equal(11, page.FindAll("table.search-result tbody tr").Count));
+
+        // A rejected item assignment keeps the page in edit mode, with the saved name and the item still to be added.
+        page.InvokeAsync(() => page.FindComponents<DxTextBox>()[0].Instance.TextChanged.InvokeAsync("Visitors"));
+        page.Find("table.search-result .fa-plus").Closest("button")!.Click();
+        page.Find(".fa-save").ParentElement!.Click();
+        page.WaitForAssertion(() => Assert.Contains(handler.Requests, p => p.Request.Method == HttpMethod.Post));
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".spinner-border")));
+        Assert.Empty(page.FindAll(".fa-pencil-alt"));
+        Assert.Single(page.FindAll("table.search-result tr.bg-blue-4"));
+        Assert.Equal("Visitors", page.FindComponents<DxTextBox>()[0].Instance.Text);
     }
 
     private sealed class License : ILicenseProvider

@@ -1484,27 +1484,42 @@ namespace Flex.Client.Pages.AccessLevels
 
                 if (assigned.Any())
                 {
-                    // The result of each item request is discarded. Whatever happens here, the
-                    // group is reloaded below and success is still set, so edit mode closes.
-                    _ = (await HttpClient.PostJSendAsync(
+                    // A rejected item request shows its error and returns without setting success,
+                    // as a failed group update does, so edit mode stays on with the item changes.
+                    JSendResponse itemsResponse = await HttpClient.PostJSendAsync(
                         $"api/v2/hardware/accesslevel/group/{_accessLevel.UniqueKey}/items",
-                        assigned)).IsSuccess();
+                        assigned);
+                    if (!itemsResponse.IsSuccess())
+                    {
+                        Mixins.DisplayError(itemsResponse);
+                        return;
+                    }
                 }
 
                 task.ProgressValue++;
                 if (changed.Any())
                 {
-                    _ = (await HttpClient.PutJSendAsync(
+                    JSendResponse itemsResponse = await HttpClient.PutJSendAsync(
                         $"api/v2/hardware/accesslevel/group/{_accessLevel.UniqueKey}/items",
-                        changed)).IsSuccess();
+                        changed);
+                    if (!itemsResponse.IsSuccess())
+                    {
+                        Mixins.DisplayError(itemsResponse);
+                        return;
+                    }
                 }
 
                 task.ProgressValue++;
                 if (deleted.Any())
                 {
-                    _ = await HttpClient.DeleteJSendAsync(
+                    JSendResponse itemsResponse = await HttpClient.DeleteJSendAsync(
                         $"api/v2/hardware/accesslevel/group/{_accessLevel.UniqueKey}/items",
                         deleted);
+                    if (!itemsResponse.IsSuccess())
+                    {
+                        Mixins.DisplayError(itemsResponse);
+                        return;
+                    }
                 }
 
                 task.ProgressValue++;
@@ -1629,10 +1644,10 @@ namespace Flex.Client.Pages.AccessLevels
                 if (response.IsSuccess())
                 {
                     Mixins.DisplayToast("Access level updated successfully ", icon: SweetAlertIcon.Success);
-                    // After a successful PUT, CancelEdit and Track=false end the edit session on
-                    // the local copy. Save then replaces that copy with the reloaded group.
-                    _accessLevel.CancelEdit();
-                    _accessLevel.Track = false;
+                    // After a successful PUT, the sent values become the local copy's baseline and
+                    // it stays tracked, so a save that stops at a rejected item request keeps them
+                    // in edit mode. Otherwise Save replaces that copy with the reloaded group.
+                    _accessLevel.AcceptChanges();
 
                     return true;
                 }
