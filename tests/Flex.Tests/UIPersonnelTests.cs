@@ -65,6 +65,8 @@ public class UIPersonnelTests(ApiHosts hosts)
                 found = (await ApiHosts.Data(await ui.Client.GetAsync(path + "?auditAction=Add&auditAction=Edit"))).GetArrayLength();
             }
             Assert.True(found > 0, path);
+            // With no auditAction filter, every action is listed.
+            Assert.True((await ApiHosts.Data(await ui.Client.GetAsync(path))).GetArrayLength() >= found, path);
         }
     }
 

@@ -53,10 +53,11 @@ namespace Flex.UI.Controllers
             {
                 // Audits are found through their detail rows: a detail named "HardwareKey" whose
                 // value is this key's string form. The comparison is on text, so it depends on the
-                // key being stored in the same format ToString produces.
+                // key being stored in the same format ToString produces. With no auditAction given,
+                // every action is listed.
                 IQueryable<Guid> query = from AD in _context.FlexV2AuditDetails.AsNoTracking()
                                          join A in _context.FlexV2Audits.AsNoTracking() on AD.UniqueKey equals A.UniqueKey
-                                         where auditAction.Contains((AuditAction)A.AuditAction) && AD.Name == "HardwareKey" && AD.Value == uniqueKey.ToString()
+                                         where (!auditAction.Any() || auditAction.Contains((AuditAction)A.AuditAction)) && AD.Name == "HardwareKey" && AD.Value == uniqueKey.ToString()
                                          orderby A.AuditDateTime descending, AD.Index descending
                                          select A.UniqueKey;
 
@@ -122,7 +123,7 @@ namespace Flex.UI.Controllers
                 // filtering behaves the same way.
                 IQueryable<Guid> query = from AD in _context.FlexV2AuditDetails.AsNoTracking()
                                          join A in _context.FlexV2Audits.AsNoTracking() on AD.UniqueKey equals A.UniqueKey
-                                         where auditAction.Contains((AuditAction)A.AuditAction) && AD.Name == nameof(AuditKey.PersonnelUniqueKey) && AD.Value == uniqueKey.ToString()
+                                         where (!auditAction.Any() || auditAction.Contains((AuditAction)A.AuditAction)) && AD.Name == nameof(AuditKey.PersonnelUniqueKey) && AD.Value == uniqueKey.ToString()
                                          orderby A.AuditDateTime descending, AD.Index descending
                                          select A.UniqueKey;
 
@@ -179,7 +180,7 @@ namespace Flex.UI.Controllers
                 string[] credentialKeys = { "CredentialKey", nameof(AuditKey.Credential), nameof(AuditKey.KeycardKey) };
                 IQueryable<Guid> query = from AD in _context.FlexV2AuditDetails.AsNoTracking()
                                          join A in _context.FlexV2Audits.AsNoTracking() on AD.UniqueKey equals A.UniqueKey
-                                         where auditAction.Contains((AuditAction)A.AuditAction) && credentialKeys.Contains(AD.Name) && AD.Value == uniqueKey.ToString()
+                                         where (!auditAction.Any() || auditAction.Contains((AuditAction)A.AuditAction)) && credentialKeys.Contains(AD.Name) && AD.Value == uniqueKey.ToString()
                                          orderby A.AuditDateTime descending, AD.Index descending
                                          select A.UniqueKey;
 
