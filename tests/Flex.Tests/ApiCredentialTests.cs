@@ -17,6 +17,14 @@ public class ApiCredentialTests(ApiHosts hosts)
         await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}/accesslevels", new[] { levelKey }));
         var levels = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}/accesslevels"));
         Assert.Equal("Lobby", Assert.Single(levels.GetProperty("credentialAccessLevels").EnumerateArray()).GetProperty("description").GetString());
+
+        // Removing the card's only level on its controller queues a card delete.
+        await using var connection = new NpgsqlConnection(hosts.ConnectionString);
+        await connection.OpenAsync();
+        await using var deletes = new NpgsqlCommand("""SELECT count(*) FROM dbo."DRARAVANHardwareControl" WHERE "DRARAVANCommand" = 3305 AND "KeyNumber" = @number""", connection);
+        deletes.Parameters.AddWithValue("number", (long)level);
+        await ApiHosts.Data(await hosts.Api.SendAsync(new HttpRequestMessage(HttpMethod.Delete, $"/api/v2/credential/{key}/accesslevels") { Content = JsonContent.Create(new[] { levelKey }) }));
+        Assert.Equal(1L, await deletes.ExecuteScalarAsync());
     }
 
     [Fact]

@@ -668,10 +668,10 @@ namespace Flex.API.Stores
                         }
                     }
 
-                    // The delete command is queued only when no row for the same site, controller
-                    // and PAL key remains. This reads the database, where the Remove above is not
-                    // yet saved.
-                    if (!_context.PersonnelAccessLevels.Any(p => p.Site == personnelAccessLevel.Site && p.SSP == personnelAccessLevel.SSP && p.UniqueKey == item.PALUniqueKey))
+                    // The delete command is queued only when the card keeps no row on the same site
+                    // and controller. The database still holds the rows removed above (nothing is
+                    // saved yet), so those staged for removal are skipped.
+                    if (!_context.PersonnelAccessLevels.Where(p => p.Site == personnelAccessLevel.Site && p.SSP == personnelAccessLevel.SSP && p.KeycardID == personnelAccessLevel.KeycardID).AsEnumerable().Any(p => _context.StateOfEntry(p) != EntityState.Deleted))
                     {
                         await _context.AddDraravanDirectCommand(_operatorRights, auditText, personnelAccessLevel.Site, CommandCode.CardDeleteI64, 2, personnelAccessLevel.SSP, states7: keyCard.KeyNumber);
                     }
