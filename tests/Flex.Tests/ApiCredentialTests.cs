@@ -18,13 +18,20 @@ public class ApiCredentialTests(ApiHosts hosts)
         var levels = await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/credential/{key}/accesslevels"));
         Assert.Equal("Lobby", Assert.Single(levels.GetProperty("credentialAccessLevels").EnumerateArray()).GetProperty("description").GetString());
 
-        // Removing the card's only level on its controller queues a card delete.
+        // Removing the card's only level on its controller, then its precision access to a door of another one, each queues a card delete.
         await using var connection = new NpgsqlConnection(hosts.ConnectionString);
         await connection.OpenAsync();
         await using var deletes = new NpgsqlCommand("""SELECT count(*) FROM dbo."DRARAVANHardwareControl" WHERE "DRARAVANCommand" = 3305 AND "KeyNumber" = @number""", connection);
         deletes.Parameters.AddWithValue("number", (long)level);
         await ApiHosts.Data(await hosts.Api.SendAsync(new HttpRequestMessage(HttpMethod.Delete, $"/api/v2/credential/{key}/accesslevels") { Content = JsonContent.Create(new[] { levelKey }) }));
         Assert.Equal(1L, await deletes.ExecuteScalarAsync());
+
+        var (controller, door) = (Random.Shared.Next(1_000, 30_000), Guid.NewGuid());
+        await hosts.Execute("""INSERT INTO dbo."Doors" ("Site", "SSP", "DoorID", "DistributionMask", "UniqueKey", "Description") VALUES (1, @ssp, 1, 0, @door, 'Precise')""", ("ssp", controller), ("door", door));
+        await hosts.Execute("""INSERT INTO dbo."PersonnelAccessLevels" ("KeycardID", "Site", "SSP", "AccessLevel", "TenantID", "PrecisionAccess") SELECT "KeycardID", 1, @ssp, 33554432, 0, true FROM dbo."Keycards" WHERE "UniqueKey" = @key""",
+            ("ssp", controller), ("key", key));
+        await ApiHosts.Data(await hosts.Api.SendAsync(new HttpRequestMessage(HttpMethod.Delete, $"/api/v2/credential/{key}/accesslevel/precision") { Content = JsonContent.Create(new[] { door }) }));
+        Assert.Equal(2L, await deletes.ExecuteScalarAsync());
     }
 
     [Fact]

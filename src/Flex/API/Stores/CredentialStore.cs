@@ -754,8 +754,8 @@ namespace Flex.API.Stores
                     }
 
                     // Same rule as in RemoveAccessLevelsAsync: a controller delete is queued only
-                    // if no matching row is left in the database.
-                    if (!_context.PersonnelAccessLevels.Any(p => p.Site == personnelAccessLevel.Site && p.SSP == personnelAccessLevel.SSP && p.UniqueKey == item.PALUniqueKey))
+                    // if the card keeps no row there, rows staged for removal not counted.
+                    if (!_context.PersonnelAccessLevels.Where(p => p.Site == personnelAccessLevel.Site && p.SSP == personnelAccessLevel.SSP && p.KeycardID == personnelAccessLevel.KeycardID).AsEnumerable().Any(p => _context.StateOfEntry(p) != EntityState.Deleted))
                     {
                         await _context.AddDraravanDirectCommand(_operatorRights, auditText, personnelAccessLevel.Site, CommandCode.CardDeleteI64, 2, personnelAccessLevel.SSP, states7: keyCard.KeyNumber);
                     }
