@@ -62,9 +62,11 @@ public class ApiCredentialTests(ApiHosts hosts)
         var card = new { cardNumber = (ulong)Random.Shared.Next(100_000, 900_000), facilityCode = 10, cardType = 1 };
         var key = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{holder}/credential", card))).GetProperty("uniqueKey").GetGuid();
         // Card type 32 in the flags' top six bits sets bit 31, the sign bit of the stored int.
-        await hosts.Execute("""UPDATE dbo."Keycards" SET "Flags" = @flags WHERE "UniqueKey" = @key""", ("flags", int.MinValue), ("key", key));
+        await hosts.Execute("""UPDATE dbo."Keycards" SET "Flags" = @flags, "StartDate" = '2020-01-02' WHERE "UniqueKey" = @key""", ("flags", int.MinValue), ("key", key));
 
-        await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}", card));
+        // The request names no activation date, so the stored one stays.
+        var updated = await ApiHosts.Data(await hosts.Api.PutAsJsonAsync($"/api/v2/credential/{key}", card));
+        Assert.StartsWith("2020-01-02T00:00:00", updated.GetProperty("activation").GetString());
     }
 
     [Fact]

@@ -104,7 +104,8 @@ namespace Flex.API.DataObjects.MapperProfiles
                 .ForMember(p => p.DisabledReason, m => m.MapFrom(p => p.CardType == CredentialType.Disabled ? p.DisabledReason : -1))
                 .ForMember(p => p.PIN2, m => m.MapFrom(p => p.PinCode))
                 .ForMember(p => p.UseCount, m => m.MapFrom(p => p.UseLimit))
-                .ForMember(p => p.StartDate, m => m.MapFrom(p => p.Activation ?? DateTime.Now))
+                // An omitted activation keeps the stored start date; a new keycard has none and starts now.
+                .ForMember(p => p.StartDate, m => m.MapFrom((p, target) => p.Activation ?? target.StartDate ?? DateTime.Now))
                 .ForMember(p => p.StopDate, m => m.MapFrom(p => p.Expiration))
                 .ForMember(p => p.APBMode, m => m.MapFrom(p => p.ApbLocation))
                 .ForMember(p => p.PinExempt, m => m.MapFrom(p => p.PinExempt))
