@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using Xunit;
@@ -22,8 +23,14 @@ public class ApiCardholderTests(ApiHosts hosts)
         Assert.Equal("Ida", edited.GetProperty("firstName").GetString());
         Assert.Equal("Ida", (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}"))).GetProperty("firstName").GetString());
 
+        var card = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{key}/credential",
+            new { cardNumber = (ulong)Random.Shared.Next(100_000, 2_000_000_000), facilityCode = 10, cardType = 1 }))).GetProperty("keyCardID").GetInt32();
+
         await ApiHosts.Data(await hosts.Api.DeleteAsync($"/api/v2/cardholder/{key}"));
         Assert.Empty((await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholders?where=LastName == \"{lastName}\""))).EnumerateArray());
+        // The deleted cardholder's card is kept among its deleted credentials; a key that names no cardholder is not found.
+        Assert.Equal(card, Assert.Single((await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}/credentials/deleted"))).EnumerateArray()).GetProperty("keyCardID").GetInt32());
+        Assert.Equal(HttpStatusCode.NotFound, (await hosts.Api.GetAsync($"/api/v2/cardholder/{Guid.NewGuid()}/credentials/deleted")).StatusCode);
     }
 
     [Fact]

@@ -114,9 +114,12 @@ public partial class CardholderStore : ICardholderStore
     {
         _logger.LogGuid("uniqueKey", uniqueKey);
 
-        // When no cardholder matches, userId is 0 and the query below runs against UserID 0, so an
-        // unknown key returns Success with whatever rows carry that id.
+        // As in CredentialsAsync, a UserID of 0 means no cardholder matches. A deleted cardholder
+        // keeps its row (archived) and its UserID, by which its cards were archived.
         var userId = await _context.Personnels.Where(p => p.UniqueKey == uniqueKey).Select(p => p.UserID).FirstOrDefaultAsync();
+
+        if (userId == 0)
+            return new StoreResult<IEnumerable<Credential>>(StoreOperationResult.RecordNotFound, _liquidLocalizer[Localize.Credential_Not_Found_Validator_Message]);
 
         var results = await _context.DeletedKeycards.Where(p => p.UserID == userId).AsNoTracking()
             .ProjectTo<Credential>(_mapper.ConfigurationProvider).ToListAsync();
