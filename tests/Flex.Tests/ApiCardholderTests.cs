@@ -23,13 +23,15 @@ public class ApiCardholderTests(ApiHosts hosts)
         Assert.Equal("Ida", edited.GetProperty("firstName").GetString());
         Assert.Equal("Ida", (await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}"))).GetProperty("firstName").GetString());
 
+        var number = (ulong)Random.Shared.Next(100_000, 2_000_000_000);
         var card = (await ApiHosts.Data(await hosts.Api.PostAsJsonAsync($"/api/v2/cardholder/{key}/credential",
-            new { cardNumber = (ulong)Random.Shared.Next(100_000, 2_000_000_000), facilityCode = 10, cardType = 1 }))).GetProperty("keyCardID").GetInt32();
+            new { cardNumber = number, facilityCode = 10, cardType = 1 }))).GetProperty("keyCardID").GetInt32();
 
         await ApiHosts.Data(await hosts.Api.DeleteAsync($"/api/v2/cardholder/{key}"));
         Assert.Empty((await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholders?where=LastName == \"{lastName}\""))).EnumerateArray());
         // The deleted cardholder's card is kept among its deleted credentials; a key that names no cardholder is not found.
-        Assert.Equal(card, Assert.Single((await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}/credentials/deleted"))).EnumerateArray()).GetProperty("keyCardID").GetInt32());
+        var deleted = Assert.Single((await ApiHosts.Data(await hosts.Api.GetAsync($"/api/v2/cardholder/{key}/credentials/deleted"))).EnumerateArray());
+        Assert.Equal((card, number), (deleted.GetProperty("keyCardID").GetInt32(), deleted.GetProperty("cardNumber").GetUInt64()));
         Assert.Equal(HttpStatusCode.NotFound, (await hosts.Api.GetAsync($"/api/v2/cardholder/{Guid.NewGuid()}/credentials/deleted")).StatusCode);
     }
 

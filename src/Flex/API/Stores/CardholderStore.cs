@@ -842,29 +842,17 @@ public partial class CardholderStore : ICardholderStore
         _context.FlaggedCards.RemoveRange(await _context.FlaggedCards.Where(p => p.UserID == userId).ToListAsync());
         
         // Archive rows are built from the live queries before the source rows are staged for
-        // removal, keeping a record of each removed access level by its id.
-        var deletedPersonnelAccessLevels = await personnelAccessLevels
-            .Select(p => new DeletedPersonnelAccessLevel
-            {
-                ID = p.ID,
-                KeycardID = p.KeycardID,
-                LastOperator = _operatorRights.Username,
-                DateDeleted = DateTime.Now
-            })
-            .ToListAsync();
+        // removal, each a copy of a removed access level (its archive map stamps DateDeleted).
+        var deletedPersonnelAccessLevels = _mapper.Map<List<DeletedPersonnelAccessLevel>>(await personnelAccessLevels.ToListAsync());
+        deletedPersonnelAccessLevels.ForEach(p => p.LastOperator = _operatorRights.Username);
 
         _context.DeletedPersonnelAccessLevels.AddRange(deletedPersonnelAccessLevels);
         _context.PersonnelAccessLevels.RemoveRange(await personnelAccessLevels.ToListAsync());
         
-        // Each removed keycard likewise gets an archive row, which DeletedCredentialsAsync later
-        // reads back.
-        var deletedKeycards = await keycards.Select(p => new DeletedKeycard
-        {
-            KeycardID = p.KeycardID,
-            UserID = p.UserID,
-            LastOperator = _operatorRights.Username,
-            DateDeleted = DateTime.Now
-        }).ToListAsync();
+        // Each removed keycard likewise gets an archive row, a copy of the keycard, which
+        // DeletedCredentialsAsync later reads back.
+        var deletedKeycards = _mapper.Map<List<DeletedKeycard>>(await keycards.ToListAsync());
+        deletedKeycards.ForEach(p => p.LastOperator = _operatorRights.Username);
 
         _context.DeletedKeycards.AddRange(deletedKeycards);
         _context.Keycards.RemoveRange(await keycards.ToListAsync());
