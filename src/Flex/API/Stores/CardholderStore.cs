@@ -843,19 +843,21 @@ public partial class CardholderStore : ICardholderStore
         
         // Archive rows are built from the live queries before the source rows are staged for
         // removal, each a copy of a removed access level (its archive map stamps DateDeleted).
-        var deletedPersonnelAccessLevels = _mapper.Map<List<DeletedPersonnelAccessLevel>>(await personnelAccessLevels.ToListAsync());
+        var removedAccessLevels = await personnelAccessLevels.ToListAsync();
+        var deletedPersonnelAccessLevels = _mapper.Map<List<DeletedPersonnelAccessLevel>>(removedAccessLevels);
         deletedPersonnelAccessLevels.ForEach(p => p.LastOperator = _operatorRights.Username);
 
         _context.DeletedPersonnelAccessLevels.AddRange(deletedPersonnelAccessLevels);
-        _context.PersonnelAccessLevels.RemoveRange(await personnelAccessLevels.ToListAsync());
+        _context.PersonnelAccessLevels.RemoveRange(removedAccessLevels);
         
         // Each removed keycard likewise gets an archive row, a copy of the keycard, which
         // DeletedCredentialsAsync later reads back.
-        var deletedKeycards = _mapper.Map<List<DeletedKeycard>>(await keycards.ToListAsync());
+        var removedKeycards = await keycards.ToListAsync();
+        var deletedKeycards = _mapper.Map<List<DeletedKeycard>>(removedKeycards);
         deletedKeycards.ForEach(p => p.LastOperator = _operatorRights.Username);
 
         _context.DeletedKeycards.AddRange(deletedKeycards);
-        _context.Keycards.RemoveRange(await keycards.ToListAsync());
+        _context.Keycards.RemoveRange(removedKeycards);
 
         // The cardholder row itself is kept and marked Archived rather than deleted.
         person.Archived = true;
